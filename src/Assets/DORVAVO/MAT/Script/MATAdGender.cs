@@ -1,0 +1,9 @@
+namespace MATSDK
+{
+    public enum MATAdGender
+    {
+        UNKNOWN,
+        MALE,
+        FEMALE
+    }
+}

@@ -1,0 +1,8 @@
+namespace MATSDK
+{
+  public enum MATBannerPosition
+  {
+    BOTTOM_CENTER,
+    TOP_CENTER,
+  }
+}

@@ -1,0 +1,9 @@
+namespace Playground
+{
+  public enum Gender
+  {
+    kUnset,
+    kMale,
+    kFemale
+  }
+}

@@ -1,0 +1,8 @@
+namespace Playground
+{
+  public enum ProfileState
+  {
+    kUserProfile,
+    kFriendProfile
+  }
+}

@@ -1,0 +1,11 @@
+namespace Playground
+{
+  public enum CommonDisplayEventType
+  {
+    kOnClose,
+    kOnBack,
+    kOnCancel,
+    kOnConfirm,
+    kCommonEventCount
+  }
+}

@@ -1,0 +1,9 @@
+namespace Playground
+{
+  public enum FacebookHttpType
+  {
+    kPost,
+    kGet,
+    kDelete
+  }
+}

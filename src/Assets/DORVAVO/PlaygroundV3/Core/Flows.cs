@@ -1,0 +1,8 @@
+namespace Playground
+{
+  public enum Flows
+  {
+    kAuthenticationFlow,
+    kFriendsFlow
+  }
+}

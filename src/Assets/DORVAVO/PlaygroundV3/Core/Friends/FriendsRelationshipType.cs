@@ -1,0 +1,12 @@
+namespace Playground
+{
+  public enum FriendsRelationshipType
+  {
+    kNoRelationship,
+    kPendingSentInvite,
+    kPendingReceivedInvite,
+    kFriends,
+    kCurrentUser,
+    kUnknown
+  }
+}

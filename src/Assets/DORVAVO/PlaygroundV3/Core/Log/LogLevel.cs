@@ -1,0 +1,11 @@
+namespace Playground
+{
+  public enum LogLevel
+  {
+    kDebug,
+    kInfo,
+    kWarning,
+    kError,
+    kNone
+  }
+}

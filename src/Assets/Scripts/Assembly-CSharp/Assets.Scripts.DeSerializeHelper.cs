@@ -1,0 +1,6 @@
+namespace Assets.Scripts
+{
+    internal class DeSerializeHelper
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class RcgUplayLoginInformation
+    {
+        public string username
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using Assets.Scripts.Mono.Common;
+using UnityEngine;
+using UnityEngine.EventSystems;
+namespace Assets.Scripts.Mono.Session
+{
+	public class GraphicWoundPile : CardCoverFlow
+	{
+		[SerializeField]
+		private int _shiningCardsCount;
+		protected override GraphicCard3d.GraphicCardType PileType
+		{
+			get
+			{
+				return GraphicCard3d.GraphicCardType.Wound;
+			}
+		}
+		public override void AddCard(GraphicCard3d graphicCard)
+		{
+			base.AddCard(graphicCard);
+			graphicCard.Unlight();
+			if (IsOpened)
+			{
+				MakeCardsShine(0);
+			}
+		}
+		protected override void Close()
+		{
+			base.Close();
+			_newCards.Clear();
+		}
+		protected override void ArrangeCards()
+		{
+			base.ArrangeCards();
+			MakeCardsShine(_shiningCardsCount);
+		}
+		private void MakeCardsShine(int shiningCount)
+		{
+			for (int num = _graphicCards.Count - 1; num >= 0; num--)
+			{
+				GraphicCard3d graphicCard3d = _graphicCards[num];
+				if (shiningCount > 0)
+				{
+					graphicCard3d.PlayAppearFx();
+					shiningCount--;
+				}
+			}
+		}
+		private void MakeNewCardsShine()
+		{
+			for (int num = _newCards.Count - 1; num >= 0; num--)
+			{
+				GraphicCard3d graphicCard3d = _newCards[num];
+				Renderer component = graphicCard3d.Layout.GetComponent<Renderer>();
+				if (component.isVisible)
+				{
+					graphicCard3d.PlayAppearFx();
+					_newCards.RemoveAt(num);
+				}
+			}
+		}
+		protected override void PannedHandler(object sender, EventArgs e)
+		{
+			base.PannedHandler(sender, e);
+			if (_newCards.Count > 0)
+			{
+				MakeNewCardsShine();
+			}
+		}
+	}
+}

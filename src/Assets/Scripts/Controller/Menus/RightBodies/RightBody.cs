@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Mono.Menus.RightBodies
+{
+	public abstract class RightBody : MenuPartBase
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Mono.Common
+{
+	public class CanvasScalerSelector : MonoBehaviour
+	{
+		private void Awake()
+		{
+			gameObject.EnableBestCanvasScaler();
+			enabled = false;
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Assets.Scripts.NetworkClasses
+{
+  public delegate void OnlineCallback(OnlineRequest request, object data);
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.NetworkClasses
+{
+    public enum UserStatus
+    {
+        Online,
+        Offline,
+        InGame,
+        InMatchmaking,
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Assets.Scripts.Localization;
+using UnityEngine.Networking.Match;
+using Assets.Scripts.NetworkClasses;
+
+namespace Assets.Scripts.Mono.Menus
+{
+    public class RoomButton : MonoBehaviour
+    {
+        public HostData Host { get; set; }
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Triggers
+{
+    public enum AmountUpdateType
+    {
+        Gain,
+        Loss
+    }
+}

@@ -1,0 +1,19 @@
+using Assets.Scripts.Gameplay.Cards;
+
+#region Using Directives
+
+#endregion
+
+namespace Assets.Scripts
+{
+    public class TestServerGameSession : ServerGameSession
+    {
+        #region constructors
+
+        public TestServerGameSession(int sessionId) : base(sessionId)
+        {
+            _ignoreReplayCreation = true;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.NetworkClasses
+{
+	public class NoRequestData
+	{
+		public NoRequestData()
+		{
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System.Collections;
+using UnityEngine;
+using Util;
+
+public class PerlinShake : MonoBehaviour
+{
+    public bool test;
+    public float duration = 0.5f;
+    public float speed = 1f;
+    public float magnitude = 0.1f;
+    
+
+    public void PlayShake()
+    {
+        StopAllCoroutines();
+        StartCoroutine("Shake");
+    }
+
+    void Update()
+    {
+		if (test)
+        {
+            test = false;
+            PlayShake();
+        }
+    }
+
+    IEnumerator Shake()
+    {
+        var elapsed = 0.0f;
+
+        Vector3 originalCamPos = Camera.main.transform.position;
+
+        float randomStart = Random.Range(-1000.0f, 1000.0f);
+
+        while (elapsed < duration)
+        {
+            elapsed += Time.deltaTime;
+            float percentComplete = elapsed / duration;
+            float damper = 1.0f - Mathf.Clamp(2.0f * percentComplete - 1.0f, 0.0f, 1.0f);
+
+            float alpha = randomStart + speed * percentComplete;
+            float x = (float)Noise.GetNoise(alpha, 0d, 0d) * 2f - 1f;
+            float y = (float)Noise.GetNoise(0d, alpha, 0d) * 2f - 1f;
+
+            x *= magnitude * damper;
+            y *= magnitude * damper;
+			
+			Camera.main.transform.position = new Vector3(x, y, originalCamPos.z);
+
+            yield return null;
+        }
+
+		Camera.main.transform.position = originalCamPos;
+    }
+}

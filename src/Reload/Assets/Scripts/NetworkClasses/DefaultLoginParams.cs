@@ -1,0 +1,10 @@
+using FullSerializer;
+
+namespace Assets.Scripts.NetworkClasses
+{
+	internal class DefaultLoginParams
+	{
+		[fsProperty]
+		public bool rememberMe;
+	}
+}

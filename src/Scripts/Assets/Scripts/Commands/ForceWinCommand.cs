@@ -1,0 +1,12 @@
+using System;
+
+namespace Assets.Scripts
+{
+    [Serializable]
+    public class ForceWinCommand : DebugPlayerGameCommand
+    {
+        public ForceWinCommand()
+        {
+        }
+    }
+}

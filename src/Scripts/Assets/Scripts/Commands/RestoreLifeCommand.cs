@@ -1,0 +1,12 @@
+using System;
+
+namespace Assets.Scripts
+{
+    [Serializable]
+    public class RestoreLifeCommand : DebugPlayerGameCommand
+    {
+        public RestoreLifeCommand()
+        {
+        }
+    }
+}

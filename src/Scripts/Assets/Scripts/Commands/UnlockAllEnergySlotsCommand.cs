@@ -1,0 +1,12 @@
+using System;
+
+namespace Assets.Scripts
+{
+    [Serializable]
+    public class UnlockAllEnergySlotsCommand : DebugPlayerGameCommand
+    {
+        public UnlockAllEnergySlotsCommand()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine.Events;
+
+namespace Assets.Scripts.Mono
+{
+    public class VerticalPanEvent : UnityEvent<float>
+    {
+        public VerticalPanEvent() : base() {}
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Assets.Scripts.NetworkClasses
+{
+    public class AchievmentList
+    {
+        public List<int> AchievmentIds = new List<int>();
+    }
+}

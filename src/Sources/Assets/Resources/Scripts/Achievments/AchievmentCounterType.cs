@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Achievments
+{
+    public enum AchievmentCounterType
+    {
+        None,
+        Friends,
+        ConnectToFaceBook,
+        ConnectToUplay,
+        CardCraft,
+        MissionCompleted,
+    }
+}

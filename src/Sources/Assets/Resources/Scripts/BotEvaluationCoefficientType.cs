@@ -1,0 +1,14 @@
+namespace Assets.Scripts
+{
+    public enum BotEvaluationCoefficientType
+    {
+        HitPoints,
+        OpponentHitPoints,
+        Distance,
+        Equipment,
+        OpponentCards,
+        RemainingMoves,
+        EstimatedDamage,
+        SafetyDistance,
+    }
+}

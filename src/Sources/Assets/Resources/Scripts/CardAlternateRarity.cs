@@ -1,0 +1,8 @@
+namespace Assets.Scripts
+{
+	public enum CardAlternateRarity
+	{
+		Regular,
+		Foil
+	}
+}

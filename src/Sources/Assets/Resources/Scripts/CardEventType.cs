@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public enum CardEventType
+    {
+        Cycled,
+        Drawn,
+        Crushed,
+        Discarded,
+        Destroyed,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+	public enum CardPileType
+	{
+		DrawPile,
+		WoundPile,
+		TrashPile,
+		Hand
+	}
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts
+{
+	public enum CardRarity
+	{
+		Free,
+		Common,
+		Rare,
+		SuperRare,
+		Legendary,
+		Any
+	}
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+	public enum CardSet
+	{
+		Any,
+		Unreleased,
+		Noobie,
+		Hero,
+		StarterPack
+	}
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+	public enum CardType
+	{
+		Weapon,
+		Stance,
+		Item,
+		Colorless,
+		Any
+	}
+}

@@ -1,0 +1,29 @@
+namespace Assets.Scripts
+{
+    public enum ContextState
+    {
+        Craft,
+        MainMenu,
+        Shop,
+        Missions,
+        CardPackOpening,
+        CardsAndCharacters,
+        Wardrobe,
+        Rules,
+        Settings,
+        LoadingGame,
+        Matchmaking,
+        DeckBuilder,
+        GameMulligan,
+        GameStart,
+        GamePaused,
+        GameResumed,
+        GameLoose,
+        GameWin,
+        GameEnd,
+        ApplicationStart,
+        WoundPile,
+        EndGameXp,
+        EndGameRewards,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Crafting
+{
+    public enum ECraftValidity
+    {
+        Valid,
+        NewbieCard,
+        AlreadyOwnTwoCopies,
+        UnownedCard,
+        NotEnoughCraftCurrency
+    }
+}

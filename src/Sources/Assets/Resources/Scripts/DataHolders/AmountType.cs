@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Scripts.DataHolders
+{
+    public enum AmountType
+    {
+        Constant,
+        All
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Assets.Scripts.DataHolders
+{
+    public enum DeckValidity
+    {
+        Valid,
+        UnknownCard,
+        UnknownDeckClass,
+        NotUsableByThisClass,
+        TooMuchOfTheSameLegendary,
+        TooMuchOfTheSameCard,
+        TooMuchCards,
+        NotEnoughCards,
+        NotEnoughInCardsCollection,
+    }
+}

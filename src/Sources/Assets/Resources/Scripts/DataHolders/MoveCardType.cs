@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.Scripts.DataHolders
+{
+    public enum MoveCardType
+    {
+        Cycle,
+        Discard,
+        Destroy,
+    }
+}

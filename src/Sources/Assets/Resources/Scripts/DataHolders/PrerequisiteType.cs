@@ -1,0 +1,9 @@
+namespace Assets.Scripts.DataHolders
+{
+    public enum PrerequisiteType
+    {
+        CompletedMissionsAmount,
+        CharacterLevel,
+        TotalWins
+    }
+}

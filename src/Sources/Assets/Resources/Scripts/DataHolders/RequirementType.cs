@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Assets.Scripts.DataHolders
+{
+    public enum RequirementType
+    {
+        None,
+        Distance,
+        Status,
+        Attribute
+    }
+}

@@ -1,0 +1,13 @@
+namespace Assets.Scripts
+{
+    public enum EArena
+    {
+        Statue,
+        Jungle,
+        Legacy,
+
+        ActiveCount,
+
+        Colosseum = ActiveCount
+    }
+}

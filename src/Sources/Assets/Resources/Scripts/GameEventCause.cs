@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+    public enum GameEventCause
+    {
+        MoveCommand,
+        CardOrFuryEffect,
+        BeginningOfTurn,
+        EndOfTurn,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts
+{
+	public enum GameResultError
+	{
+		None,
+		NoConnection,
+		LoadProfileError,
+		StoreProfileError,
+		UnknownGameMode,
+		SessionIsOver
+	}
+}

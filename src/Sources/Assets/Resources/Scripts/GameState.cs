@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+	public enum GameState
+	{
+		None,
+		WaitingForMulligan,
+		GameStarted,
+		WaitingForPlayersToBeReady,
+		Finished
+	}
+}

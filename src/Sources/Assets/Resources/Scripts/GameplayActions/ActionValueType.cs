@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GameplayActions
+{
+    public enum ActionValueType
+    {
+        Constant,
+        Attribute
+    }
+}

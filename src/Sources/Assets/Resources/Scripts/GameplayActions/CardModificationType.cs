@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GameplayActions
+{
+    public enum CardModificationType
+    {
+        AddCardAbility,
+        SetWeaponValue,
+        ModifyFadingAndDurability,
+        ModifyFading,
+        ModifyDurability,
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GameplayActions
+{
+    public enum EnergyActionType
+    {
+        TemporaryGain,
+        Unlock,
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GameplayActions
+{
+    public enum ModifierType
+    {
+        Attribute,
+        SpecialSkill,
+        CardCost,
+    }
+}

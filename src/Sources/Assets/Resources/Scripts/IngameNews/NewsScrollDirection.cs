@@ -1,0 +1,8 @@
+namespace Assets.Scripts.IngameNews
+{
+    public enum NewsScrollDirection
+    {
+        NEWSSCROLL_HORIZONTAL,
+        NEWSSCROLL_VERTICAL
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Launcher
+{
+	internal enum DownloadStatus
+	{
+		Pending,
+		Downloading,
+		Complete
+	}
+}

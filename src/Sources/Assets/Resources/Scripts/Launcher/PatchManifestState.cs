@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Mono.AssetsLoading
+{
+	internal enum PatchManifestState
+	{
+		Instanciated,
+		Ready
+	}
+}

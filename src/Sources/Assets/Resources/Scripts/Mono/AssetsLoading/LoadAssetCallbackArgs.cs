@@ -1,0 +1,4 @@
+namespace Assets.Scripts.Mono.AssetsLoading
+{
+    public delegate void LoadAssetDlg(LoadAssetCallbackArgs args);
+}

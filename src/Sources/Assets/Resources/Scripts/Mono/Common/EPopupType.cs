@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Mono.Common
+{
+    public enum EPopupType
+    {
+        Info,
+        Alert,
+        Confirm
+    }
+}

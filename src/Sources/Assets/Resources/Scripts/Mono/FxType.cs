@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Mono
+{
+    public enum FxType
+    {
+        Spawn,
+    }
+}

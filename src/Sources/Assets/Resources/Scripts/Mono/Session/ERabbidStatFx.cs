@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Mono.Session
+{
+    public enum ERabbidStatFx
+    {
+        Life,
+        Move,
+        Armor
+    }
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts.NetworkClasses
+{
+    public enum CollectionVariationChangeReason
+    {
+        Booster,
+        MissionReward,
+        QuestReward,
+        AchievementReward,
+        CardCrafted,
+        LevelUpReward,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+	public enum SlotType
+	{
+        Weapon,
+		Stance,
+		Item,
+		Any
+	}
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts
+{
+	internal enum SocialFacadeState
+	{
+		Uninitialized,
+		Ready,
+		Disposed
+	}
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+	public enum TapType
+	{
+		Anywhere
+	}
+}

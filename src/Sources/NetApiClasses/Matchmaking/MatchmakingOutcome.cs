@@ -1,0 +1,12 @@
+namespace Assets.Scripts.NetworkClasses
+{
+	public enum MatchmakingOutcome
+	{
+		Pve,
+		Pvp,
+		PvpFallback,
+		Cancel,
+		Error,
+		Unknown
+    }
+}

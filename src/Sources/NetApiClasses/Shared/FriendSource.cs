@@ -1,0 +1,7 @@
+namespace Assets.Scripts.NetworkClasses {
+	public enum FriendSource {
+		Unknown,
+		InGame,
+		Facebook,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ChangePlayerHandInteractionEnabilityTutorialAction : TutorialAction
+    {
+        public bool Enabled { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ChangePlayerInteractionEnabilityTutorialAction : TutorialAction
+    {
+        public bool Enabled { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts
+{
+    public class ShowHandInputOnBoardTutorialAction : ShowHandInputTutorialAction
+    {
+        public int From { get; set; }
+        public int To { get; set; }
+    }
+}

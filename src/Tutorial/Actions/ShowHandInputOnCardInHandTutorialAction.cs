@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ShowHandInputOnCardInHandTutorialAction : ShowHandInputTutorialAction
+    {
+        public int CardId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ShowHandInputOnSlotTutorialAction : ShowHandInputTutorialAction
+    {
+        public SlotType TargetSlot { get; set; }
+    }
+}

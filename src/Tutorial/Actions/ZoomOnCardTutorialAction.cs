@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ZoomOnCardTutorialAction : TutorialAction
+    {
+        public int CardId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class ActivateCardTutorialAiAction : TutorialAiAction
+    {
+        public int CardId { get; set; }
+    }
+}

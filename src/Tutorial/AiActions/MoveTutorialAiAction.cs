@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class MoveTutorialAiAction : TutorialAiAction
+    {
+        public int Space { get; set; }
+    }
+}

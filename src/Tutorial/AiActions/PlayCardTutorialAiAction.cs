@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class PlayCardTutorialAiAction : TutorialAiAction
+    {
+        public int IndexInHand { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts
+{
+    public class EndGameTutorialCondition : TutorialCondition
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class EndTurnTutorialCondition : TutorialCondition
+    {
+        public ActorType Player { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class MovePlayerOnBoardSpaceTutorialCondition : TutorialCondition
+    {
+        public int Space { get; set; }
+    }
+}

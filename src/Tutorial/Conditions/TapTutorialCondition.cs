@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class TapTutorialCondition : TutorialCondition
+    {
+        public TapType TapType { get; set; }
+    }
+}

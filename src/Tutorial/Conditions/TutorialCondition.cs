@@ -1,0 +1,9 @@
+namespace Assets.Scripts
+{
+    public abstract class TutorialCondition
+    {
+        protected TutorialCondition()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Scripts
+{
+    public class WaitForSecondsTutorialCondition : TutorialCondition
+    {
+        public Single Seconds { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public class MissionCompletedEventArgs : MissionEventArgs
+    {
+        public GameResult MissionResult { get; set; }
+    }
+}

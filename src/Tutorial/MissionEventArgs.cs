@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Scripts
+{
+    public class MissionEventArgs : EventArgs
+    {
+        public int MissionNumber { get; set; }
+    }
+}

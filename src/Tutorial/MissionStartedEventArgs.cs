@@ -1,0 +1,8 @@
+namespace Assets.Scripts
+{
+    public class MissionStartedEventArgs : MissionEventArgs
+    {
+        public HudElements HiddenHudElements { get; set; }
+        public ContextualHelp ContextualComments { get; set; }
+    }
+}

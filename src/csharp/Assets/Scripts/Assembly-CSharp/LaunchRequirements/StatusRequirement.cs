@@ -1,0 +1,115 @@
+using Assets.Scripts.DataHolders;
+using Assets.Scripts.GameplayActions;
+using FullSerializer;
+using System;
+using UnityEngine;
+
+namespace Assets.Scripts.LaunchRequirements
+{
+	[Serializable]
+	public class StatusRequirement : LaunchRequirement
+	{
+		public PlayerType Player
+		{
+			get
+			{
+				return this._infos.Player;
+			}
+		}
+
+		public bool IsNotCharacterStatus
+		{
+			get
+			{
+				return this._infos.IsNotCharacterStatus;
+			}
+		}
+
+		public CharacterStatus CharacterStatus
+		{
+			get
+			{
+				return this._infos.CharacterStatus;
+			}
+		}
+
+		public bool GuardActivated
+		{
+			get
+			{
+				return this._infos.GuardActivated;
+			}
+		}
+
+		public bool GuardNotActivated
+		{
+			get
+			{
+				return this._infos.GuardNotActivated;
+			}
+		}
+
+		public bool IsNotCardStatus
+		{
+			get
+			{
+				return this._infos.IsNotCardStatus;
+			}
+		}
+
+		public CardStatus CardStatus
+		{
+			get
+			{
+				return this._infos.CardStatus;
+			}
+		}
+
+		public override void ResolveInfos(LaunchRequirementHolder infos)
+		{
+			this._infos = (infos as StatusRequirementHolder);
+		}
+
+		protected override LaunchRequirementHolder GetInfos()
+		{
+			return this._infos;
+		}
+
+		public override bool IsValid(GameSession gameSession)
+		{
+			ActorType actorType = (this.Player != PlayerType.CurrentPlayer) ? GameTools.GetOtherPlayer(base._ownerPlayer) : base._ownerPlayer;
+			bool flag;
+			if (this.IsNotCharacterStatus)
+			{
+				flag = !gameSession.HasCharacterStatus(actorType, this.CharacterStatus);
+			}
+			else
+			{
+				flag = (this.CharacterStatus == CharacterStatus.None || gameSession.HasCharacterStatus(actorType, this.CharacterStatus));
+			}
+			bool flag2;
+			if (this.IsNotCardStatus)
+			{
+				flag2 = !gameSession.HasCharacterCardStatus(actorType, this.CardStatus);
+			}
+			else
+			{
+				flag2 = (this.CardStatus == CardStatus.None || gameSession.HasCharacterCardStatus(actorType, this.CardStatus));
+			}
+			bool flag3 = true;
+			if (this.GuardActivated)
+			{
+				flag3 = gameSession.IsCharacterGuardActivated(actorType);
+			}
+			if (this.GuardNotActivated)
+			{
+				flag3 = (flag3 && !gameSession.IsCharacterGuardActivated(actorType));
+			}
+			return flag2 && flag && flag3;
+		}
+
+		[SerializeField]
+		[fsProperty]
+		private StatusRequirementHolder _infos;
+	}
+}

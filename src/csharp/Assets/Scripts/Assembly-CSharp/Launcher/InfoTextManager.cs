@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Launcher
+{
+	internal class InfoTextManager : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Assets.Scripts.Launcher
+{
+	[Serializable]
+	internal class DataCheckRequestData
+	{
+		public HashedFileList HashedFiles;
+	}
+}

@@ -7,7 +7,6 @@ using FullSerializer;
 using UnityEngine;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.Community;
 using Assets.Scripts.Missions;
 using Assets.Scripts.Quests;
 
@@ -862,7 +861,7 @@ namespace Assets.Scripts
                 throw new Exception("Already existing deck id : " + command.Deck.Id);
             }
 
-            if (command.Deck.DeckType == DeckType.BASICCLASSICDECK)
+            if (command.Deck.DeckType == DeckType.Basic)
             {
                 throw new Exception("Can't create a basic deck");
             }
@@ -902,7 +901,7 @@ namespace Assets.Scripts
                 throw new Exception("Unknown deck id : " + command.Deck.Id);
             }
 
-            if (existingDeck.DeckType == DeckType.BASICCLASSICDECK)
+            if (existingDeck.DeckType == DeckType.Basic)
             {
                 throw new Exception("Can't modify a basic deck");
             }
@@ -939,7 +938,7 @@ namespace Assets.Scripts
                 throw new Exception("Unknown deck id : " + command.DeckId);
             }
 
-            if (existingDeck.DeckType == DeckType.BASICCLASSICDECK)
+            if (existingDeck.DeckType == DeckType.Basic)
             {
                 throw new Exception("Can't delete a basic deck");
             }

@@ -100,7 +100,7 @@ namespace Assets.Scripts.IngameNews
 				yield return new WaitForSeconds(0.1f);
 			}
 
-			newsNetworkHandler.ingameNewsEnv = MsdkHandler.Instance.houstonEnv == HoustonEnv.PROD ? InGameNewsEnv.INGAMENEWSENV_PROD : InGameNewsEnv.INGAMENEWSENV_DEV;
+			newsNetworkHandler.ingameNewsEnv = MsdkHandler.Instance.houstonEnv == MsdkHandler.HoustonEnv.PROD ? InGameNewsEnv.INGAMENEWSENV_PROD : InGameNewsEnv.INGAMENEWSENV_DEV;
 			newsNetworkHandler.FetchInGameNews(OnNewsFetchedFromServer);
 		}
 

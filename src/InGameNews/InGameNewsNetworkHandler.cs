@@ -81,6 +81,12 @@ namespace Assets.Scripts.IngameNews
 		{
 			string url = string.Empty;
 
+			Config config = Config.getCurrent();
+			if (config != null && !string.IsNullOrEmpty(config.cdnAddress))
+			{
+				return config.cdnAddress + "v1/spaces/news";
+			}
+
 			switch (env)
 			{
 				case InGameNewsEnv.INGAMENEWSENV_DEV:

@@ -132,7 +132,7 @@ namespace Assets.Scripts
 
 		public void DetermineActualTargetPlayer()
 		{
-			if (_actualTargetPlayer == ActorType.None && GameTools.IsValidPlayer(_sender))
+			if (_actualTargetPlayer == ActorType.Unknown && GameTools.IsValidPlayer(_sender))
 			{
 				// If our target is ourself, then we are our own target.
 				_actualTargetPlayer = _targetPlayerType == PlayerType.Player ? _sender : GameTools.GetOtherPlayer(_sender);

@@ -223,7 +223,7 @@ namespace Assets.Scripts.Mono.Common
             // Rank sprite switch
             if (newRank != _currentRank)
             {
-                GameSound soundIdx = newRank > _currentRank ? GameSound.RankUp : GameSound.RankDown;
+                GameSound soundIdx = newRank > _currentRank ? GameSound.RankRankRaise : GameSound.RankRankLoose;
 
                 SetRankIcon(newRank);
                 SetRankText(newRank);

@@ -363,7 +363,7 @@ public class Character : ICloneable
 
         _statModifiers[DefaultModifiersList].Add(statModifier);
 
-        if(action.EndCondition != StatModifierEndCondition.None)
+        if(action.EndCondition != StatModifierEndCondition.CardLeaveBoard)
             _statModifiers[(int)action.EndCondition].Add(statModifier);
 
         OnStatModifierCreated(new StatModifierCreatedArgs
@@ -497,7 +497,7 @@ public class Character : ICloneable
         var modifiers = _statModifiers[DefaultModifiersList].Where(modifier => modifier.OwnerCardId == card.SessionId).ToList();
 
         foreach(var modifier in modifiers)
-            if(modifier.OwnerInfos.EndCondition == StatModifierEndCondition.None)
+            if(modifier.OwnerInfos.EndCondition == StatModifierEndCondition.CardLeaveBoard)
                 RemoveModiferFromAllLists(modifier);
     }
 

@@ -319,7 +319,7 @@ namespace Assets.Scripts
                             break;
 
                         case RewardType.Card:
-                            var cardRarity = rewardParam.IsFoilCard ? CardAlternateRarity.Premium : CardAlternateRarity.Regular;
+                            var cardRarity = rewardParam.IsFoilCard ? CardAlternateRarity.Foil : CardAlternateRarity.Regular;
                             TrackingCounters.Instance.SendCollectionVariationData(rewardParam.ValueId, CollectionVariationChangeReason.LevelUpReward, cardRarity, rewardParam.Amount);
                             break;
                     }

@@ -2488,7 +2488,7 @@ namespace Assets.Scripts
             {
                 _readyPlayer[playerInteger] = true;
 
-                if (CurrentGameState == GameState.Uninitialized)
+                if (CurrentGameState == GameState.None)
                 {
                     CheckIfGameCanBeStarted();
                 }
@@ -2888,7 +2888,7 @@ namespace Assets.Scripts
             AttackFlags attackFlags = AttackFlags.None;
 
             bool sameOrientation = _board.HaveCharactersSameOrientation();
-            attackFlags = attackFlags.Add<AttackFlags>(sameOrientation ? AttackFlags.FromBack : AttackFlags.FromFront);
+            attackFlags = attackFlags.Add<AttackFlags>(sameOrientation ? AttackFlags.Back : AttackFlags.Front);
 
             bool inContact = _board.AreBothCharactersInContact();
             if (sameOrientation && inContact)
@@ -2896,7 +2896,7 @@ namespace Assets.Scripts
                 attackFlags = attackFlags.Add<AttackFlags>(AttackFlags.Backstab);
             }
 
-            attackFlags = attackFlags.Add<AttackFlags>(inContact ? AttackFlags.Melee : AttackFlags.Ranged);
+            attackFlags = attackFlags.Add<AttackFlags>(inContact ? AttackFlags.HandToHand : AttackFlags.Ranged);
 
             if (_board.IsOnBoardLimit(attacked))
             {

@@ -49,7 +49,7 @@ namespace Assets.Scripts
 
         public ActorType GetBaseAttributeActor()
         {
-            return BaseAttributeOwner == PlayerType.Itself
+            return BaseAttributeOwner == PlayerType.Player
                 ? _ownerPlayer
                 : GameTools.GetOtherPlayer(_ownerPlayer);
         }
@@ -62,7 +62,7 @@ namespace Assets.Scripts
 
         public ActorType TargetActor
         {
-            get { return _targetActor != ActorType.None ? _targetActor : ConvertTargetPlayerIntoTargetActorBasedOnOwner(_ownerPlayer); }
+            get { return _targetActor != ActorType.Unknown ? _targetActor : ConvertTargetPlayerIntoTargetActorBasedOnOwner(_ownerPlayer); }
             set
             {
                 if (value != ActorType.Player1 && value != ActorType.Player2)
@@ -74,8 +74,8 @@ namespace Assets.Scripts
         private ActorType ConvertTargetPlayerIntoTargetActorBasedOnOwner(ActorType owner)
         {
             return owner == ActorType.Player1
-                ? (TargetPlayer == PlayerType.Itself ? ActorType.Player1 : ActorType.Player2)
-                : (TargetPlayer == PlayerType.Itself ? ActorType.Player2 : ActorType.Player1);
+                ? (TargetPlayer == PlayerType.Player ? ActorType.Player1 : ActorType.Player2)
+                : (TargetPlayer == PlayerType.Player ? ActorType.Player2 : ActorType.Player1);
         }
 
         #region Functions

@@ -28,6 +28,7 @@ namespace Assets.Scripts
     private const string CharacterClassesDatabaseFile = "classes.json";
     private const string CraftDatabaseFile = "craft.json";
     private const string BotNamesDatabaseFile = "bot-names.json";
+    public const string LocalisationFileLocation = "Localization/";
 
     private static readonly string BaseDataPath = Path.Combine(Application.temporaryCachePath, "Datas");
 
@@ -366,7 +367,7 @@ namespace Assets.Scripts
         {
           AttackTriggerHolder trigger = rule.Trigger as AttackTriggerHolder;
           
-          if (trigger != null && trigger.AttackType == AttackType.Embuscade && trigger.Player == PlayerType.Opponent)
+          if (trigger != null && trigger.AttackType == AttackType.Backstab && trigger.Player == PlayerType.Opponent)
           {
             Debug.Log("Card " + card.DatabaseId);
           }
@@ -477,7 +478,7 @@ namespace Assets.Scripts
           CardAbilityTriggerHolder trigger = rule.Trigger as CardAbilityTriggerHolder;
           if (trigger != null)
           {
-            if (trigger.AbilityType == CardAbilityType.PaidAbility && card.ActivationType == CardActivationType.Activated)
+            if (trigger.AbilityType == Triggers.CardAbilityType.PaidAbility && card.ActivationType == CardActivationType.Pay)
             {
               card.ActivationType = CardActivationType.Pay;
             }
@@ -638,7 +639,7 @@ namespace Assets.Scripts
           StatModifierActionHolder statAction = rule.GameplayAction as StatModifierActionHolder;
           if (statAction != null)
           {
-            if (statAction.ModifierType == ModifierType.Simple)
+            if (statAction.ModifierType == ModifierType.Attribute)
             {
               statAction.Attribute = AttributeType.Moves;
             }
@@ -692,7 +693,7 @@ namespace Assets.Scripts
         CardSet cs = CardSet.Unreleased;
         if (card.Released)
         {
-          cs = card.Rarity == CardRarity.Common ? CardSet.Standard : CardSet.Classic;
+          cs = card.Rarity == CardRarity.Common ? CardSet.Noobie : CardSet.Hero;
         }
         card.CardSet = cs;
       }

@@ -1,14 +1,8 @@
-using Assets.Scripts.CommunicationClasses;
-using Assets.Scripts.CommunicationClasses.Data;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.Tutorials;
-using Assets.Scripts.UI.DataHolders;
 using UnityEngine;
-using Assets.Scripts.UI.Screens;
 using TouchScript.Gestures;
 using UnityEngine.UI;
-using Assets.Scripts.UI;
 using Assets.Scripts.Localization;
 
 namespace Assets.Scripts
@@ -175,15 +169,15 @@ namespace Assets.Scripts
                 StartOnlineNetworkGateway();
             }
             
-            _clientGameSession = new ClientGameSession();
+            _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
             
             if (debugSoloInLocal)
             {
-                _botGameSession = new ClientGameSession();
-                _emulatedServerSession = new ServerGameSession();
+                _botGameSession = new ClientGameSession(0);
+                _emulatedServerSession = new ServerGameSession(0);
                 _ai = new Bot(_botGameSession, _emulatedServerSession, ClientProfileSession.Profile.IsNoob);
-                _emulatedServerSession.WaitFor(true);
+                _emulatedServerSession.WaitFor(true, false);
             }
             else
             {
@@ -202,12 +196,12 @@ namespace Assets.Scripts
         {
             StartLocalNetworkGateway();
             
-            _clientGameSession = new ClientGameSession();
+            _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
             
-            _botGameSession = new ClientGameSession();
-            _emulatedServerSession = new ServerGameSession();
-            _emulatedServerSession.WaitFor(true);
+            _botGameSession = new ClientGameSession(0);
+            _emulatedServerSession = new ServerGameSession(0);
+            _emulatedServerSession.WaitFor(true, false);
             
             _ai = new Bot(_botGameSession, _emulatedServerSession, true);
             _ai.ForceDepthMax(2);
@@ -228,7 +222,7 @@ namespace Assets.Scripts
         {
             StartOnlineNetworkGateway();
             
-            _clientGameSession = new ClientGameSession();
+            _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
             
             _botGameSession = null;
@@ -240,11 +234,11 @@ namespace Assets.Scripts
         {
             StartLocalNetworkGateway();
             
-            _clientGameSession = new ClientGameSession();
+            _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
             
-            _botGameSession = new ClientGameSession();
-            _emulatedServerSession = new ServerGameSession();
+            _botGameSession = new ClientGameSession(0);
+            _emulatedServerSession = new ServerGameSession(0);
         }
 
         private static void FlushSessions()
@@ -426,7 +420,7 @@ namespace Assets.Scripts
 
             if (_emulatedServerSession == null)   // If a server container doesnt yet exist, create one.
             {
-                _emulatedServerSession = new ServerGameSession();
+                _emulatedServerSession = new ServerGameSession(0);
             }
 
             StartServerCommand command = new StartServerCommand {Sender = ActorType.Unknown ,Receiver = ActorType.Server};

@@ -3,8 +3,6 @@ using Assets.Scripts.NetworkClasses;
 using System;
 using System.Collections.Generic;
 using FullSerializer;
-using Assets.Scripts.PopUp;
-using Assets.Scripts.Store;
 
 namespace Assets.Scripts
 {

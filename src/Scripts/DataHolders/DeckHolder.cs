@@ -240,7 +240,7 @@ namespace Assets.Scripts.DataHolders
             List<CollectedCard> toRemove = new List<CollectedCard>();
             foreach (CollectedCard card in _cards.AllCards)
             {
-                if (!card.Infos.Released || _deckType == DeckType.Premade && card.Infos.Rarity != CardRarity.Common)
+                if (!card.Infos.Released || _deckType == DeckType.Basic && card.Infos.Rarity != CardRarity.Common)
                 {
                     toRemove.Add(card);
                 }

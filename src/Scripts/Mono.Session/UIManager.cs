@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.DebugClasses;
 using Assets.Scripts.GameplayActions;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Raid.Stats;
 using Assets.Scripts.Mono.Social;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Gameplay.GameActions;
 using Assets.Scripts.GameplayActions;
 
 namespace Assets.Scripts

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.Common.Spells;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.AssetsLoading;

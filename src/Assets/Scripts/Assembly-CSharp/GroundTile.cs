@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Managers;
 using Assets.Scripts.GameplayActions;
 using Assets.Scripts.Mono.AssetsLoading;
 using UnityEngine;

@@ -204,7 +204,7 @@ namespace Assets.Scripts
                     playCardAction.Value = 0;
                 }else
                     playCardAction.Value = playCardAction.Card.ManaCost;
-            } else if (playCardAction.Card.CardType == CardType.None) {
+            } else if (playCardAction.Card.CardType == CardType.Any) {
                 // We should not play AT ALL card with no type
                 playCardAction.Value = 0;
             }
@@ -368,7 +368,7 @@ namespace Assets.Scripts
             Card weapon = session.GetWeapon(_owner);
             if (weapon == null) { return; }
             CardActivationStatus status = session.GetCardActivationStatus(weapon);
-            if (status == CardActivationStatus.Activatable) { return; }
+            if (status == CardActivationStatus.Activable) { return; }
             if (status == CardActivationStatus.OutOfRange) {
                 IEnumerable<int> reachablesByMove = session.GetReachablePositionsWithMoveAction(_owner);
                 int optimalPosition = DetermineClosestAttackSpot(session, weapon.GetAttackRange(), reachablesByMove);
@@ -607,7 +607,7 @@ namespace Assets.Scripts
             Card opponentWeapon = serverSession.GetWeapon(_opponent);
             if (opponentWeapon != null) {
                 CardActivationStatus opponentWeaponActivationStatus = serverSession.GetCardActivationStatus(opponentWeapon);
-                if (opponentWeaponActivationStatus == CardActivationStatus.OutOfRange || opponentWeaponActivationStatus == CardActivationStatus.Activatable) {
+                if (opponentWeaponActivationStatus == CardActivationStatus.OutOfRange || opponentWeaponActivationStatus == CardActivationStatus.Activable) {
                     opponentAttackValue = opponentWeapon.GetAttackValue();
                 }
             }

@@ -33,7 +33,7 @@ namespace Assets.Scripts.DataHolders
 
         [SerializeField]
         [fsProperty]
-        private CardActivationType _activationType = CardActivationType.PlayerTurn;
+        private CardActivationType _activationType = CardActivationType.None;
 
         [SerializeField]
         [fsProperty]
@@ -49,7 +49,7 @@ namespace Assets.Scripts.DataHolders
 
         [fsProperty]
         [SerializeField]
-        private CardType _type = CardType.Attack;
+        private CardType _type = CardType.Weapon;
 
         [SerializeField]
         [fsProperty]
@@ -96,7 +96,7 @@ namespace Assets.Scripts.DataHolders
             get { return _isOverriddenAsUnreleased ? CardSet.Unreleased : _cardSet; }
             set
             {
-                if (value != CardSet.None)
+                if (value != CardSet.Any)
                 {
                     _cardSet = value;
                 }
@@ -104,7 +104,7 @@ namespace Assets.Scripts.DataHolders
         }
 
         public bool Released {
-            get { return _isOverriddenAsUnreleased || _cardSet != CardSet.Unreleased; }
+            get { return !_isOverriddenAsUnreleased && _cardSet != CardSet.Unreleased; }
         }
 
         public bool IsOverriddenAsUnreleased {

@@ -219,7 +219,7 @@ namespace Assets.Scripts.DebugClasses
                 DisplayRabbids();
                 DisplayActiveRabbidArrow();
 
-                if (_winner != ActorType.None)
+                if (_winner != ActorType.Unknown)
                 {
                     DisplayGameResults();
                 }

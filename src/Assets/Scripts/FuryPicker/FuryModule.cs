@@ -8,7 +8,6 @@ using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.NetworkClasses;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

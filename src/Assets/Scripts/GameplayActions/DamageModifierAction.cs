@@ -35,10 +35,10 @@ namespace Assets.Scripts.GameplayActions
             if (CardType != Scripts.CardType.Any && CardType != cardType)
                 return false;
 
-            if (DamageType != DamageType.Undetermined && DamageType != damageType)
+            if (DamageType != DamageType.Any && DamageType != damageType)
                 return false;
 
-            if (AttackType != AttackType.Undetermined && !GameTools.DoesAttackFlagsMatchAttackType(attackFlags, AttackType))
+            if (AttackType != AttackType.Any && !GameTools.DoesAttackFlagsMatchAttackType(attackFlags, AttackType))
                 return false;
 
             return true;

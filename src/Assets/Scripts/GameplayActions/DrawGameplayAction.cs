@@ -43,7 +43,7 @@ namespace Assets.Scripts.GameplayActions
 
         public override bool WillFumble(GameSession gameSession)
         {
-            if (_infos.TargetPlayer != PlayerType.Itself)
+            if (_infos.TargetPlayer != PlayerType.Player)
                 return false; // pour l'instant friendly fumble only
 
             // piocher dans main ou pion de blessure soit nécessite une carte dans la pile correspondante

@@ -26,7 +26,7 @@ namespace Assets.Scripts.GameplayActions
 
         public override bool WillFumble(GameSession gameSession)
         {
-            if (_infos.EnergyActionType == EnergyActionType.Gain)
+            if (_infos.EnergyActionType == EnergyActionType.TemporaryGain)
                 return gameSession.IsCharacterAtFullEnergy(TargetActor);
             return false;
         }

@@ -30,7 +30,7 @@ namespace Assets.Scripts.GameplayActions
 
         public override bool WillFumble(GameSession gameSession)
         {
-            if (_infos.ModificationType == CardModificationType.GainAbilities)
+            if (_infos.ModificationType == CardModificationType.AddCardAbility)
             {
                 var hasConcernedCardWithoutAbilities = gameSession.HasPlayerEquipedCardInSpecifiedSlotWithoutAbility(TargetActor, _infos.SlotType, _infos.CardAbilities);
 

@@ -22,7 +22,7 @@ namespace Assets.Scripts.GameplayActions
 
         public bool IsWeaponModifier
         {
-            get { return ModifierType == ModifierType.AttributeChange && (Attribute == AttributeType.WeaponAttackValue || Attribute == AttributeType.WeaponRangeValue) ; }
+            get { return ModifierType == ModifierType.Attribute && (Attribute == AttributeType.WeaponAttackValue || Attribute == AttributeType.WeaponRangeValue) ; }
         }
 
         public ModifierType ModifierType { get { return _infos.ModifierType; } }
@@ -35,7 +35,7 @@ namespace Assets.Scripts.GameplayActions
 
         public StatModifierActionHolder Infos { get { return _infos; } }
 
-        public bool IsMoveModifier { get { return _infos.ModifierType == ModifierType.AttributeChange && _infos.Attribute == AttributeType.Moves; } }
+        public bool IsMoveModifier { get { return _infos.ModifierType == ModifierType.Attribute && _infos.Attribute == AttributeType.Moves; } }
 
         public override void ResolveInfos(GameplayActionHolder infos)
         {
@@ -54,7 +54,7 @@ namespace Assets.Scripts.GameplayActions
 
         public override bool WillFumble(GameSession gameSession)
         {
-            if (_infos.ModifierType == ModifierType.AttributeChange)
+            if (_infos.ModifierType == ModifierType.Attribute)
             {
                 if (_infos.Attribute == AttributeType.WeaponAttackValue
                     || _infos.Attribute == AttributeType.WeaponRangeValue)
@@ -66,7 +66,7 @@ namespace Assets.Scripts.GameplayActions
 
         public override bool DoesGiveOneTurnTemporaryWeaponBonus()
         {
-            return _infos.ModifierType == ModifierType.AttributeChange &&
+            return _infos.ModifierType == ModifierType.Attribute &&
                    (_infos.Attribute == AttributeType.WeaponAttackValue
                     || _infos.Attribute == AttributeType.WeaponRangeValue)
                    && (_infos.EndCondition == StatModifierEndCondition.BeginningOfNextTurn ||

@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 namespace Assets.Scripts.Mono.Menus
 {
-  public class IntroductionSequence : MonoBehaviour
+  public class AnimatedIntroduction : MonoBehaviour
   {
     private UnityAction _callback;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.DataHolders;
 using UnityEngine;
-using Assets.Scripts.Card;
-using Assets.Scripts.CommunicationClasses;
 using Assets.Scripts.Localization;
 
 namespace Assets.Scripts.Missions

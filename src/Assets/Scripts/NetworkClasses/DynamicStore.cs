@@ -48,7 +48,7 @@ namespace Assets.Scripts.NetworkClasses
         public DynamicStore(
             int autoRefreshInterval = 900,
             List<ServiceInstance> serviceInstances = null)
-            : base(serviceInstances)
+            : base(serviceInstances, null)
         {
             if (_serviceInstances == null)
             {
@@ -430,7 +430,7 @@ namespace Assets.Scripts.NetworkClasses
             string response = content as string;
             if (string.IsNullOrEmpty(response))
             {
-                this.CompleteCurrentRequest(false);
+                this.CompleteCurrentRequest(false, null);
                 return;
             }
 
@@ -444,7 +444,7 @@ namespace Assets.Scripts.NetworkClasses
             }
             catch (Exception)
             {
-                this.CompleteCurrentRequest(false);
+                this.CompleteCurrentRequest(false, null);
             }
         }
 

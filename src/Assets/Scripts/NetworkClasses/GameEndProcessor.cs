@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.Enums;
 using Assets.Scripts.Missions;
 using UnityEngine;
 using CharacterClassType = Assets.Scripts.DataHolders.CharacterClassType;

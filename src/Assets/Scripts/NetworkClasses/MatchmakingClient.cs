@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Assets.Scripts.DataHolders;
 using FullSerializer;
-using NOSEC = Assets.Scripts.NetworkClasses.NodeOnlineServiceErrorCode;
 using UnityEngine;
 
 namespace Assets.Scripts.NetworkClasses

@@ -17,7 +17,7 @@ using Assets.Scripts.Localization;
 
 namespace Assets.Scripts.NetworkClasses
 {
-	using TimeZoneInfo = Assets.Scripts.Mono.TimeZoneInfo;
+	using TimeZoneInfo = System.TimeZoneInfo;
 
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Localization;
-using UnityEngine.Networking.Match;
 using Assets.Scripts.NetworkClasses;
 
 namespace Assets.Scripts.Mono.Menus

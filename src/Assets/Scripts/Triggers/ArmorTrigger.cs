@@ -38,7 +38,7 @@ namespace Assets.Scripts.Triggers
             var playerTypeMatched = true;
             if (Player != PlayerType.Any)
             {
-                var player = Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var player = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 playerTypeMatched = player == eventArguments.EventActor;
             }
 

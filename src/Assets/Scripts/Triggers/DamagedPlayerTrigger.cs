@@ -1,4 +1,5 @@
 using Assets.Scripts.DataHolders;
+using Assets.Scripts.GameplayActions;
 using JetBrains.Annotations;
 
 namespace Assets.Scripts.Triggers
@@ -22,7 +23,7 @@ namespace Assets.Scripts.Triggers
             // Checks the player matches
             if (_infos.Player != PlayerType.Any)
             {
-                var player = _infos.Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var player = _infos.Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 if (player != eventArguments.EventActor)
                 {
                     return false;
@@ -58,7 +59,7 @@ namespace Assets.Scripts.Triggers
 
             if (_infos.Damager != PlayerType.Any)
             {
-                var damager = _infos.Damager == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var damager = _infos.Damager == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 if (damager != damageEvent.DamageSource)
                 {
                     return false;

@@ -27,7 +27,7 @@ namespace Assets.Scripts.Triggers
                 var updateMatched = updatedGuardEvent.ChangeType == ChangeType;
                 if (Player != PlayerType.Any)
                 {
-                    var player = Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                    var player = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                     playerTypeMatched = player == eventArguments.EventActor;
                 }
 

@@ -33,7 +33,7 @@ namespace Assets.Scripts.Triggers
             var isLocalActor = true;
             if (Player != PlayerType.Any)
             {
-                var player = Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var player = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 isLocalActor = player == eventArguments.EventActor;
             }
 

@@ -22,7 +22,7 @@ namespace Assets.Scripts.Triggers
             // Checks the player matches
             if (_infos.Player != PlayerType.Any)
             {
-                var player = _infos.Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var player = _infos.Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 if (player != eventArguments.EventActor)
                 {
                     return false;

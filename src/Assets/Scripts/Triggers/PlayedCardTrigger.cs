@@ -41,7 +41,7 @@ namespace Assets.Scripts.Triggers
                 var playerMatches = true;
                 if (Player != PlayerType.Any)
                 {
-                    var player = Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                    var player = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                     playerMatches = player == eventArguments.EventActor;
                 }
 

@@ -29,7 +29,7 @@ namespace Assets.Scripts.Triggers
 
                 switch (_infos.ActivationType)
                 {       
-                    case TrapActivationType.ThisTrap:
+                    case TrapActivationType.TrapHeldByCard:
                         return trapDisappearedEvent.ReferenceCard == _ownerCard;
                     case TrapActivationType.AnyTrapOwnByPlayer:
                         return trapDisappearedEvent.ReferenceCard.OwnerPlayer == _ownerPlayer;

@@ -28,7 +28,7 @@ namespace Assets.Scripts.Triggers
 
             if (_infos.Player != PlayerType.Any)
             {
-                var player = _infos.Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                var player = _infos.Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                 playerMatches = player == eventArguments.EventActor;
             }
             else

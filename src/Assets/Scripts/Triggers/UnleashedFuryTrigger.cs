@@ -22,7 +22,7 @@ namespace Assets.Scripts.Triggers
             {
                 if (Player != PlayerType.Any)
                 {
-                    var player = Player == PlayerType.Self ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+                    var player = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
                     return player == eventArguments.EventActor;
                 }
                 return true;

@@ -1,6 +1,5 @@
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Localization;
-using ScaleformGUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -134,11 +133,11 @@ namespace Assets.Scripts.Mono.Menus.RightBodies
 			{
 				if (incremented)
 				{
-					SoundManager.Instance.PlaySound(_currentPackCount >= ChestPackThreshold ? GameSound.MenuPlusChest : GameSound.MenuPlus);
+					SoundManager.Instance.PlaySound(_currentPackCount >= ChestPackThreshold ? GameSound.ShopAddChestPack : GameSound.ShopAddCardPack);
 				}
 				else
 				{
-					SoundManager.Instance.PlaySound(_currentPackCount >= ChestPackThreshold ? GameSound.MenuMinusChest : GameSound.MenuMinus);
+					SoundManager.Instance.PlaySound(_currentPackCount >= ChestPackThreshold ? GameSound.ShopRemoveChestPack : GameSound.ShopRemoveCardPack);
 				}
 				RefreshDisplayedCardPacks();
 			}

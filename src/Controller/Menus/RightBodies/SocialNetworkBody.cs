@@ -1,4 +1,3 @@
-using UnityEngine.Networking.Match;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
-using Assets.Scripts.Infrastructure;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

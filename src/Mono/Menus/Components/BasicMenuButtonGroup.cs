@@ -1,8 +1,6 @@
-using Assets.Scripts.Infrastructure;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Assets.Scripts.NetworkClasses;
 using UnityEngine.Events;
 

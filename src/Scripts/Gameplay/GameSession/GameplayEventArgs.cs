@@ -1,6 +1,3 @@
-using Assets.Scripts.Gameplay;
-using Assets.Scripts.Gameplay.GameActions;
-
 #region Using Directives
 
 #endregion
@@ -49,7 +46,7 @@ namespace Assets.Scripts
     {
         #region properties
 
-        public Cards.Card Fury { get; set; }
+        public Card Fury { get; set; }
 
         #endregion
     }
@@ -64,7 +61,7 @@ namespace Assets.Scripts
     {
         #region properties
 
-        public Cards.Card Weapon { get; set; }
+        public Card Weapon { get; set; }
         public int NewAttackValue { get; set; }
         public int NewRangeValue { get; set; }
 

@@ -1,10 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Battlefields;
-using Assets.Scripts.Gameplay;
-using Assets.Scripts.Gameplay.Cards;
-using Assets.Scripts.Gameplay.Characters;
-using Assets.Scripts.Gameplay.GameActions;
 using Assets.Scripts.NetworkClasses;
 using UnityEngine;
 using NodeSessionManager = Assets.Scripts.NetworkClasses.NodeSessionManager;

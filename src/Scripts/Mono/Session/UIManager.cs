@@ -5,16 +5,12 @@ using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Missions;
 using Assets.Scripts.NetworkClasses;
-using PlayerStatistics;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.XP;
-using HandlersDelegates;
 using TouchScript;
-using UnityExtensions;
 
 namespace Assets.Scripts.Mono.Session
 {
@@ -403,13 +399,13 @@ namespace Assets.Scripts.Mono.Session
 			if(_gameSession.GetCharacterRemainingMoves(_owner) > 0)
 				return;
 
-			for (SlotType slotType = SlotType.Weapon; slotType <= SlotType.Specialist; slotType++)
+			for (SlotType slotType = SlotType.Weapon; slotType <= SlotType.Item; slotType++)
 			{
 				var slot = _sessionHUD.Slots.GetGraphicSlot(true, slotType);
 				if (slot != null && slot.HoldsCard)
 				{
 					var activationStatus = _gameSession.GetCardActivationStatus(slot.SessionLogicCard);
-					if(activationStatus == CardActivationStatus.CanBeActivated)
+					if(activationStatus == CardActivationStatus.Activable)
 						return;
 				}
 			}
@@ -444,7 +440,7 @@ namespace Assets.Scripts.Mono.Session
 			}
 
 			// Display error handling popup
-			if (args.GameResultInfos.ErrorOccured != GameResultError.NoError)
+			if (args.GameResultInfos.ErrorOccured != GameResultError.None)
 			{
 				HandleEndGameErrors(args);
 			}
@@ -469,8 +465,8 @@ namespace Assets.Scripts.Mono.Session
 			switch (_endSequenceStep)
 			{
 				case EEndSequenceStep.ZoomForEndGame:
-					SoundManager.Instance.SetContextState(HasWon ? ContextState.GameWon : ContextState.GameLost);
-					SoundManager.Instance.PlaySound(HasWon ? GameSound.UiGameVictory : GameSound.UiGameDefeat);
+					SoundManager.Instance.SetContextState(HasWon ? ContextState.GameWin : ContextState.GameLoose);
+					SoundManager.Instance.PlaySound(HasWon ? GameSound.GameSessionGameWin : GameSound.GameSessionGameLoose);
 					DisplayEndGameZoomSequence();
 					break;
 				case EEndSequenceStep.GameResultPanel:
@@ -601,7 +597,7 @@ namespace Assets.Scripts.Mono.Session
 
 		private void DisplayCharacterUnlocking()
 		{
-			if (_gameResultInfos.UnlockedClass != HeroesInfos.CharacterClass.None)
+			if (_gameResultInfos.UnlockedClass != CharacterClassType.None)
 			{
 				var rabbid = GetRabbid(_owner);
 				rabbid.SetInReward();

@@ -154,14 +154,14 @@ namespace Assets.Scripts.Mono
         {
             _windowBackGroundGameObject.SetActive(_isWithPanel);
             gameObject.GetComponent<Animator>().SetTrigger("HasToClose");
-            var soundId = HasWon ? GameSound.GameSessionEndWinClick : GameSound.GameSessionEndLoseClick;
+            var soundId = HasWon ? GameSound.EndGamePanelVictoryVanished : GameSound.EndGamePanelDefeatVanished;
             SoundManager.Instance.PlaySound(soundId);
         }
 
         public void OnStartPanelApparition()
         {
 
-            var soundId = HasWon ? GameSound.GameSessionEndWinStartPanel : GameSound.GameSessionEndLoseStartPanel;
+            var soundId = HasWon ? GameSound.EndGamePanelVictorySub : GameSound.EndGamePanelDefeatSub;
             SoundManager.Instance.PlaySound(soundId);
         }
 

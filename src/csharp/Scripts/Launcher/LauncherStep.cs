@@ -13,7 +13,7 @@ namespace Assets.Scripts.Launcher
 
 		protected virtual void OnEnable()
 		{
-			Service = OnlineServiceLocator.CreateOnlineService(null, null);
+			Service = OnlineServiceLocator.CreateOnlineService((List<ServiceInstance>)null, null);
 			Serializer = new fsSerializer();
 			ClientHashes = new HashedFileList();
 			InitDownloadService();

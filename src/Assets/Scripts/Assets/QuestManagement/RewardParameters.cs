@@ -107,11 +107,11 @@ namespace Assets.Scripts
         private int GetRandomCardId(CardSet cardSet, CardRarity rarity, System.Random randomSeed)
         {
             var cards = new List<Assets.Scripts.DataHolders.CardHolder>();
-            if (cardSet != CardSet.Unknown && rarity != CardRarity.Any)
+            if (cardSet != CardSet.Any && rarity != CardRarity.Any)
             {
                 cards = Globals.CardsDatabase.Cards.FindAll(card => card.CardSet == cardSet && card.Rarity == rarity);
             }
-            else if (cardSet == CardSet.Unknown)
+            else if (cardSet == CardSet.Any)
             {
                 cards = Globals.CardsDatabase.Cards.FindAll(card => card.Rarity == rarity);
             }

@@ -48,7 +48,7 @@ namespace Assets.Scripts.Mono.Common
 			InitializeCommon(cardInfo);
 			_manaText.text = cardInfo.ManaCost.ToString();
 
-			if (cardInfo.Type == CardType.Crew)
+			if (cardInfo.Type == CardType.Weapon)
 			{
                 _weaponArea.SetActive(true);
                 SetAttackInfo(cardInfo.GetAttackValue(), cardInfo.GetAttackRange());

@@ -1,6 +1,5 @@
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Menus.Popups;
-using Assets.Scripts.Mono.PlatformManager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -206,7 +206,7 @@ namespace Assets.Scripts.Mono.Common
 
 		public void ActivateRarityFxs()
 		{
-			if( _availableLayoutFeedback == null || _cardInfo.Rarity < CardRarity.Epic)
+			if( _availableLayoutFeedback == null || _cardInfo.Rarity < CardRarity.SuperRare)
 				return;
 
 			_availableLayoutFeedback.GetComponent<Renderer>().material.SetTexture("_RampTex", GraphicDataBank.Instance.RarityIconsTextures.GetRarityFxTexture(_cardInfo.Rarity));
@@ -259,7 +259,7 @@ namespace Assets.Scripts.Mono.Common
 			{
 				tips.Add(L.Strings.Get(StringID.TOOLTIP_CARD_TRAP));
 			}
-			if( _cardInfo.ActivationType == CardActivationType.Durability && _cardInfo.Type != CardType.Wait)
+			if( _cardInfo.ActivationType == CardActivationType.Durability && _cardInfo.Type != CardType.Stance)
 			{
 				tips.Add(L.Strings.Get(StringID.TOOLTIP_CARD_USE));
 			}

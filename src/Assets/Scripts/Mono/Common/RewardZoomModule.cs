@@ -67,5 +67,13 @@ namespace Assets.Scripts.Mono.Common
             instance.SetTexts(cardData.Name, cardData.CardDescription);
             instance.gameObject.SetLayerRecursively(this.gameObject.layer);
         }
+
+        private void InitCostumeDisplay(RewardParameters reward)
+        {
+            _titleText.text = Strings.Get(StringID.SHOP_BTN_COSTUME);
+            GameObject instance = Instantiate(_costumeRewardPrefab);
+            instance.transform.SetParentAsOrigin(_rewardHelper);
+            instance.SetLayerRecursively(this.gameObject.layer);
+        }
     }
 }

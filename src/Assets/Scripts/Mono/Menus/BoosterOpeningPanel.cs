@@ -259,12 +259,12 @@ namespace Assets.Scripts.Mono.Menus
 
         private void ShakeCamera(GraphicCard3d card)
         {
-            if (card.CardInfo.Rarity < CardRarity.Gold || _cameraShakes == null) 
+            if (card.CardInfo.Rarity < CardRarity.SuperRare || _cameraShakes == null) 
                 return;
             
             foreach (var shake in _cameraShakes)
             {
-                shake.PlayShake();
+                shake.PlayShake(null);
             }
         }
 

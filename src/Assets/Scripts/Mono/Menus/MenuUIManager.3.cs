@@ -169,7 +169,7 @@ namespace Assets.Scripts.Mono.Menus
             SoundManager.Instance.PlaySound(GameSound.DeckBuilderCardZoom);
 
             var cardId = card2D.CardId;
-            var cardAltRarity = card2D.IsFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Normal;
+            var cardAltRarity = card2D.IsFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Regular;
             if (Menu.ClientProfileSession.IsNewCard(cardId, cardAltRarity))
             {
                 Menu.ClientProfileSession.UnsetCardAsNew(cardId, cardAltRarity);
@@ -203,7 +203,7 @@ namespace Assets.Scripts.Mono.Menus
             {
                 case 0:
                     var quantity = Menu.ClientProfileSession.CardsCollection.GetCardQuantity(_cardZoomModule.SelectedCardId, _cardZoomModule.SelectedCardAlternateRarity);
-                    if (quantity > 2 && (_cardZoomModule.GetCardDestructionValidity() == ECraftValidity.Allowed))
+                    if (quantity > 2 && (_cardZoomModule.GetCardDestructionValidity() == ECraftValidity.Valid))
                     {
                         _cardZoomModule.Overlay.interactable = false;
                         _cardZoomModule.SetButtonsInteractable(false);
@@ -656,7 +656,7 @@ namespace Assets.Scripts.Mono.Menus
         {
             SoundManager.Instance.PlaySound(GameSound.UIMainButton);
             var validity = _cardZoomModule.GetCardDestructionValidity();
-            if (validity == ECraftValidity.Allowed)
+            if (validity == ECraftValidity.Valid)
             {
                 var quantity = Menu.ClientProfileSession.CardsCollection.GetCardQuantity(_cardZoomModule.SelectedCardId, _cardZoomModule.SelectedCardAlternateRarity);
                 if (quantity <= 2)

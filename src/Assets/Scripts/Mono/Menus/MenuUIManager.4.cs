@@ -1,32 +1,18 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Achievments;
-using Assets.Scripts.BootScene;
 using Assets.Scripts.Crafting;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Missions;
-using Assets.Scripts.MsdkWrapper.Privacy.GeoIp;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Ftue;
-using Assets.Scripts.Mono.InMatchUI.Controls;
-using Assets.Scripts.Mono.InMatchUI.Skeleton;
-using Assets.Scripts.Mono.Matchmaking.Popup;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Menus.RightBodies;
-using Assets.Scripts.Mono.Migration.Popups;
-using Assets.Scripts.Mono.Pages.Social;
 using Assets.Scripts.Mono.Social;
-using Assets.Scripts.Mono.SocialHandler;
-using Assets.Scripts.Mono.SocialHandler.Friends;
-using Assets.Scripts.MsdkWrapper.Localization.GameLanguages;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.ServerParameters.Fetching;
-using Assets.Scripts.Singleton;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -34,30 +20,6 @@ namespace Assets.Scripts.Mono.Menus
 {
     public partial class MenuUIManager : MenuManagerBase
     {
-        private MenuSkeleton _menuSkeleton;
-        private SocialUI     _socialUi;
-
-        //GenericPopup for ColumnChallenge, matchmaking, challenges questions and awnsers...
-        private GenericPopup _challengingPopup;
-        private GenericPopup _infoPopup;
-
-        //Modules
-        private CardZoomModule _cardZoomModule;
-        private RewardModule   _rewardModule;
-
-        //Left Columns per Button
-        private SettingSelectorColumn           _settingSelectorColumn;
-        private DeckBuilderColumn               _deckBuilderColumn;
-        private CardCollectionClassSelectorColumn _cardCollectionClassSelectorColumn;
-
-        //Right Bodies per Button
-        private SettingsBody               _settingsBody;
-        private CreditBody                 _creditBody;
-        private SocialNetworkBody          _socialNetworkBody;
-        private NotificationsBody          _notificationsBody;
-        private MissionsBody               _missionsBody;
-        private CollectionOverviewBody _currentCollectionOverviewBody;
-
         private void CraftCreateCardButtonHandler()
         {
             SoundManager.Instance.PlaySound(GameSound.UIMainButton);

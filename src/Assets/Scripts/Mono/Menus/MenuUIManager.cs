@@ -2,38 +2,18 @@ using System.Collections.Generic;
 using System;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.Achievments;
-using Assets.Scripts.Managers.CloudBackup.Scripts.ScriptCode.Interface.Class;
 using Assets.Scripts.Mono.AssetsLoading;
-using Assets.Scripts.Mono.BackendSelector;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Common.Mission;
-using Assets.Scripts.Mono.Consts;
-using Assets.Scripts.Mono.Effects.Burn;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.Mono.Social;
-using Assets.Scripts.Mono.Tracking;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.Code.Network.Interface.Proto;
 using Assets.Scripts.Mono.Tutorial;
-using Assets.Scripts.Network.Interface.Model;
-using Assets.Scripts.Network.Interface.Model.Leaderboard;
-using Assets.Scripts.Network.Interface.Model.Match;
-using Assets.Scripts.Network.Interface.Model.Status;
-using Assets.Scripts.Network.Interface.NodeLogic;
-using Assets.Scripts.Network.Interface.Service;
-using Assets.Scripts.Network.Interface.Session;
-using Assets.Scripts.NetworkClasses.NodeEvent.Eventargs;
-using GnxSdk.Net.Networking;
-using GnxSdk.System;
-using GnxSdk.UplaySDK;
-using GnxSdk;
 using UnityEngine.SceneManagement;
 
-using MSDK;
 
 using TouchScript.Pointers;
 

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 namespace Assets.Scripts
 {

@@ -1,10 +1,8 @@
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.DataHolders.Battlepasses;
 using Assets.Scripts.GameplayActions;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.TouchScript;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.DataHolders.Battlepasses;
 using Assets.Scripts.GameplayActions;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;

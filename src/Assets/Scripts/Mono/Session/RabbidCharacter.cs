@@ -465,8 +465,8 @@ namespace Assets.Scripts.Mono.Session
             bool isHighAttack = (_animator.GetInteger(RabbidCharacter.HitIndexKey) == 0) && (!_animator.GetBool(RabbidCharacter.HitBlockKey));
             bool isBlockedAttack = false;
             GameSound gSound = (isHighAttack)
-                                ? ((isBlockedAttack) ? GameSound.GameSessionRabbidsHitHighBlockedFX : GameSound.GameSessionRabbidsHitHighFX)
-                                : ((isBlockedAttack) ? GameSound.GameSessionRabbidsHitLowBlockedFX : GameSound.GameSessionRabbidsHitLowFX);
+                                ? ((isBlockedAttack) ? GameSound.GameSessionRabbidsAttackHighCloseStart : GameSound.GameSessionRabbidsAttackHighCloseStart)
+                                : ((isBlockedAttack) ? GameSound.GameSessionRabbidsAttackLowCloseStart : GameSound.GameSessionRabbidsAttackLowCloseStart);
 
             SoundManager.Instance.PlaySound(gSound, gameObject);
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Constants;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.GameplayActions;
 using Assets.Scripts.GraphicEvents;
@@ -8,16 +7,11 @@ using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.FX;
-using Assets.Scripts.Mono.Gameplay;
-using Assets.Scripts.Mono.ModulesInGame;
-using Assets.Scripts.Mono.Play3d;
-using Assets.Scripts.Mono.Play3d.CardPlay;
-using Assets.Scripts.Networking;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Menu = Gameplay.Session.Menu;
+using Menu = Assets.Scripts.Menu;
 using Assets.Scripts.DebugClasses;
 
 namespace Assets.Scripts.Mono.Session
@@ -852,7 +846,7 @@ namespace Assets.Scripts.Mono.Session
             _gameResultInfos = gameResultInfos;
 
             // Sound
-            var soundToPlay = gameResultInfos.Result == GameResult.Win ? GameSound.GameOverWinMelody : GameSound.GameOverLoseMelody;
+            var soundToPlay = gameResultInfos.Result == GameResult.Win ? GameSound.GameSessionGameWin : GameSound.GameSessionGameLoose;
             SoundManager.Instance.PlaySound(soundToPlay);
             MsdkHandler.Instance.SetPreviousGameResult(gameResultInfos.Result == GameResult.Win);
         }
@@ -1527,7 +1521,7 @@ namespace Assets.Scripts.Mono.Session
         public void ShowToolTipForRabbid(RabbidCharacter rabbid)
         {
             CharacterStatus status = rabbid.GetCurrentStatus();
-            if (status != CharacterStatus.NoStatus)
+            if (status != CharacterStatus.None)
             {
                 string s = Strings.GetStatusDescriptionLocalizedText(status);
                 Vector3 screenPos = new Vector3(RabbidToolTipDecalX, RabbidToolTipDecalY, 0f);

@@ -1,15 +1,9 @@
 using System;
 using System.Linq;
-using Assets.Scripts.GameAction;
-using Assets.Scripts.GameActions;
 using Assets.Scripts.GraphicEvents;
-using Assets.Scripts.Mono.Ui;
-using Assets.Scripts.System.Ui;
 using TouchScript.Hit;
 using UnityEngine;
-using Assets.Scripts.GameActions.Condition;
 using Assets.Scripts.GameplayActions;
-using DG.Tweening;
 using UnityEngine.UI;
 using TouchScript;
 

@@ -1,27 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Content;
 using Assets.Scripts.EventsHandlers;
-using Assets.Scripts.GameConcept;
 using Assets.Scripts.GameplayActions;
-using Assets.Scripts.Gameplay.Pause;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Missions;
-using Assets.Scripts.Missions.Tuto3;
 using Assets.Scripts.Mono;
 using Assets.Scripts.Mono.AssetsLoading;
-using Assets.Scripts.Mono.Audio;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.DragAndDrop;
-using Assets.Scripts.Mono.HUD.Connection;
-using Assets.Scripts.Mono.HUD.HudBackground;
-using Assets.Scripts.Mono.Session.PocketFx;
 using Assets.Scripts.Mono.Shake;
 using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.RewardsSystem;
-using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using Action = System.Action;
@@ -58,7 +47,7 @@ namespace Assets.Scripts.Mono.Session
 
             _graphicEventManager.QueueGraphicEvent(UpdateSlotsActivableStates, ComputeUiSlotCardsArgs(e.EventActor));
 	    }
-        private void CharacterMoveHandler(object sender, Assets.Scripts.GameplayActions.CharacterMoveEventArgs eventArguments)
+        private void CharacterMoveHandler(object sender, CharacterMovedArgs eventArguments)
         {
             _graphicEventManager.QueueGraphicEvent(LaunchRabbidMoveFX, eventArguments);
             TreatMove(eventArguments);
@@ -563,7 +552,7 @@ namespace Assets.Scripts.Mono.Session
             GameEndedArgs gameEndedArgs = graphicEvent.Args as GameEndedArgs;
             if (gameEndedArgs != null)
             {
-                ActorType winner = gameEndedArgs.GameResultInfos.Result == EndGameResult.Victory ? _owner : _opponent;
+                ActorType winner = gameEndedArgs.GameResultInfos.Result == GameResult.Win ? _owner : _opponent;
 
                 RabbidCharacter winningRabbid = GetRabbid(winner);
                 winningRabbid.PlayWinAnimation(graphicEvent);
@@ -581,7 +570,7 @@ namespace Assets.Scripts.Mono.Session
             }
         }
 
-        private void TreatMove(CharacterMoveEventArgs args)
+        private void TreatMove(CharacterMovedArgs args)
         {
             _graphicEventManager.QueueGraphicEvent(NotifyRabbidDepartureFromTile, args);
             _graphicEventManager.QueueGraphicEvent(LaunchRabbidMove, args);

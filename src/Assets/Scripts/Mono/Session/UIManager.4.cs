@@ -7,14 +7,12 @@ using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.EventsHandlers;
+using Assets.Scripts.GameplayActions;
 using Assets.Scripts.Localization;
 using TouchScript;
 using TouchScript.Gestures;
 using UnityEngine;
-using Assets.Scripts.Mono.Tweening;
 using UnityEngine.EventSystems;
-using Assets.Scripts.Mono.Display;
-using Assets.Scripts.Mono.Display.Pixelate;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Mono.Session
@@ -166,7 +164,7 @@ namespace Assets.Scripts.Mono.Session
 
             _hasCurrentClickOutsideWoundPile = false;
 
-            SoundManager.Instance.SetContextState(isOpen ? ContextState.GameSessionWoundPile : ContextState.GameSessionNeutral);
+            SoundManager.Instance.SetContextState(isOpen ? ContextState.WoundPile : ContextState.GameResumed);
 
             if (isOpen)
                 MsdkHandler.Instance.PushAndroidBackKeyListner(WoundPileButtonHandler, false);
@@ -556,7 +554,7 @@ namespace Assets.Scripts.Mono.Session
 
         void LaunchRabbidMove(GraphicEvent graphicEvent)
         {
-            var args = graphicEvent.Args as CharacterMoveEventArgs;
+            var args = graphicEvent.Args as CharacterMovedArgs;
             if(args != null)
             {
                 RabbidCharacter rabbid = GetRabbid(args.EventActor);
@@ -579,7 +577,7 @@ namespace Assets.Scripts.Mono.Session
 
         void NotifyRabbidDepartureFromTile(GraphicEvent graphicEvent)
         {
-            var args = graphicEvent.Args as CharacterMoveEventArgs;
+            var args = graphicEvent.Args as CharacterMovedArgs;
             if (args != null)
             {
                 _sessionArena.OnPlayerExitTile(args.InitialPosition, args.EventActor == _owner);
@@ -590,7 +588,7 @@ namespace Assets.Scripts.Mono.Session
 
         void NotifyRabbidArrivalOnTile(GraphicEvent graphicEvent)
         {
-            var args = graphicEvent.Args as CharacterMoveEventArgs;
+            var args = graphicEvent.Args as CharacterMovedArgs;
             if(args != null)
             {
                 _sessionArena.OnPlayerEnterTile(args.Destination, args.EventActor == _owner);
@@ -601,7 +599,7 @@ namespace Assets.Scripts.Mono.Session
 
         void LaunchRabbidMoveFX(GraphicEvent graphicEvent)
         {
-            var args = graphicEvent.Args as CharacterMoveEventArgs;
+            var args = graphicEvent.Args as CharacterMovedArgs;
             if (args != null)
             {
                 RabbidCharacter rabbid = GetRabbid(args.EventActor);
@@ -712,7 +710,7 @@ namespace Assets.Scripts.Mono.Session
             RabbidCharacter rabbid = GetRabbid(args.EventActor);
             rabbid.StopStatusFxs();
 
-            if (args.NewStatus != CharacterStatus.Undefined)
+            if (args.NewStatus != CharacterStatus.None)
             {
                 rabbid.PlayStatusFx(args.NewStatus);
             }

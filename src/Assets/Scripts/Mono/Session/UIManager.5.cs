@@ -5,7 +5,6 @@ using System.Linq;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.Localization;
 using Assets.Scripts.GraphicEvents;
-using Assets.Scripts.GraphicEvents.Data;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.NetworkClasses;
@@ -570,7 +569,7 @@ namespace Assets.Scripts.Mono.Session
 
         private void SimulateRabbidMoveEvent(int destination, int initialPosition)
         {
-            var args = new CharacterMoveEventArgs
+            var args = new CharacterMovedArgs
             {
                 EventActor = _owner,
                 Destination = destination,

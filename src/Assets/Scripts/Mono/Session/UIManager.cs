@@ -7,7 +7,6 @@ using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Popup;
 using Assets.Scripts.Mono.Tutorial;
 using UnityEngine;
 using UnityEngine.Events;
@@ -556,7 +555,7 @@ namespace Assets.Scripts.Mono.Session
 				if (slot.HoldsCard)
 				{
 					CardActivationStatus status = _gameSession.GetCardActivationStatus(slot.SessionLogicCard);
-					slot.ActivateInteraction(status == CardActivationStatus.AllUsesPossible && canPlayerInteract);
+					slot.ActivateInteraction(status == CardActivationStatus.Activable && canPlayerInteract);
 				}
 			}
 		}
@@ -700,7 +699,7 @@ namespace Assets.Scripts.Mono.Session
 
 			bool isPlayer = player == _owner;
 			_sessionHUD.SetupEndTurnButton(isPlayer);
-			SoundManager.Instance.PlaySound(_hasRanOutOfTime ? GameSound.TurnFlamedStarts_Chrono : GameSound.TurnFlamedStarts);
+			SoundManager.Instance.PlaySound(_hasRanOutOfTime ? GameSound.GameSessionTimerExploded : GameSound.GameSessionTimerStopped);
 			_hasRanOutOfTime = false;
 			
 			graphicEvent.OnEventDone();
@@ -729,7 +728,7 @@ namespace Assets.Scripts.Mono.Session
 
 		private void DisplayTurnCountdown()
 		{
-			if (_playingActor == ActorType.EndTurn)
+			if (_playingActor == ActorType.Unknown)
 			{
 				return;
 			}

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Mono.Social
 
             var formattedFriendName = _friend.username;
 
-            if (_friend.status != UserStatus.Waiting && _friend.status != UserStatus.Offline)
+            if (_friend.status != UserStatus.Online && _friend.status != UserStatus.Offline)
             {
                 formattedFriendName += string.Format("({0})", _friend.status.ToString());
             }
@@ -114,7 +114,7 @@ namespace Assets.Scripts.Mono.Social
         {
             HideAllButtons();
             _fightButton.gameObject.SetActive(true);
-            if (_friend.status != UserStatus.Waiting)
+            if (_friend.status != UserStatus.Online)
             {
                 _fightButton.interactable = false;
 

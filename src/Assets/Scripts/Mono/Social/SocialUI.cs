@@ -769,7 +769,7 @@ namespace Assets.Scripts.Mono.Social
 
             //Create network protocol
             NetworkGatewayManager.CreateDefaultGateway();
-            NetworkGatewayManager.Default.PlayerToken = _socialFacade.CurrentPlayerToken;
+            ((NodeNetworkGateway)NetworkGatewayManager.Default).PlayerToken = _socialFacade.CurrentPlayerToken;
 
             Menu.SetGameMode(GameMode.FriendDuel);
             Menu.OpponentType = "player";

@@ -6,7 +6,6 @@ using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Common.Sound;
 using Assets.Scripts.Mono.Session;
 using TMPro;
 using UnityEngine;
@@ -462,7 +461,7 @@ namespace Assets.Scripts.Mono.Tutorial
             //Specific case for quit card zoom
             TapTutorialCondition tapTutorialCondition = GetRemainingTutorialConditionOfType<TapTutorialCondition>();
 
-            if (tapTutorialCondition != null && (tapTutorialCondition.TapType == TapType.OnScreen) && !skippedText)
+            if (tapTutorialCondition != null && (tapTutorialCondition.TapType == TapType.Anywhere) && !skippedText)
             {
                 RemoveRemainingTutorialCondition(tapTutorialCondition);
             }
@@ -483,7 +482,7 @@ namespace Assets.Scripts.Mono.Tutorial
 
         private void RabbidMoveEndedHandler(GraphicEvent graphicEvent)
         {
-            var args = graphicEvent.Args as CharacterMoveEventArgs;
+            var args = graphicEvent.Args as CharacterMovedArgs;
 
             if (args == null)
             {
@@ -609,7 +608,7 @@ namespace Assets.Scripts.Mono.Tutorial
             }
         }
 
-        private void CharacterMovedOnDemandHandler(object sender, CharacterMoveEventArgs args)
+        private void CharacterMovedOnDemandHandler(object sender, CharacterMovedArgs args)
         {
             // Used for move on demand event
 

@@ -322,7 +322,7 @@ namespace Assets.Scripts.NetworkClasses
                 return gamePlayerClass == playerClassType;
             }
 
-            if (task.TaskParameters.PlayerTaskClassType == TaskParametersHolder.TaskClassType.AnyClass)
+            if (task.TaskParameters.PlayerTaskClassType == TaskParametersHolder.TaskClassType.None)
                 return true;
 
             return false;
@@ -330,7 +330,7 @@ namespace Assets.Scripts.NetworkClasses
 
         private bool CheckOpponentClass(CharacterClassType gameOpponentClass, TaskHolder task)
         {
-            if (task.TaskParameters.OpponentTaskClassType == TaskParametersHolder.TaskClassType.AnyClass)
+            if (task.TaskParameters.OpponentTaskClassType == TaskParametersHolder.TaskClassType.None)
                 return true;
 
             if (task.TaskParameters.OpponentTaskClassType == TaskParametersHolder.TaskClassType.SpecifiedClass)
@@ -346,7 +346,7 @@ namespace Assets.Scripts.NetworkClasses
 
         private bool CheckGameMode(GameMode gameMode, TaskHolder task)
         {
-            if (task.TaskParameters.GameModeType == TaskParametersHolder.TaskGameModeType.AnyMode)
+            if (task.TaskParameters.GameModeType == TaskParametersHolder.TaskGameModeType.None)
                 return true;
 
             if (task.TaskParameters.GameModeType == TaskParametersHolder.TaskGameModeType.SpecifiedMode)

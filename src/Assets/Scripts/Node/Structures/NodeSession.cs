@@ -327,7 +327,7 @@ namespace Assets.Scripts.NetworkClasses
                 {
                     Cause = gameLostCause,
                     Player = ActorType.Player1,
-                    Result = (winner == ActorType.Player1) ? GameResult.Win : GameResult.Loss
+                    Result = (winner == ActorType.Player1) ? GameResult.Win : GameResult.Lose
                 };
 
                 OnGameResultAvailable(new GameResultArgs() { Infos = resultInfosForPlayerOne });
@@ -336,7 +336,7 @@ namespace Assets.Scripts.NetworkClasses
                 {
                     Cause = gameLostCause,
                     Player = ActorType.Player2,
-                    Result = (winner == ActorType.Player2) ? GameResult.Win : GameResult.Loss
+                    Result = (winner == ActorType.Player2) ? GameResult.Win : GameResult.Lose
                 };
 
                 OnGameResultAvailable(new GameResultArgs() { Infos = resultInfosForPlayerTwo });

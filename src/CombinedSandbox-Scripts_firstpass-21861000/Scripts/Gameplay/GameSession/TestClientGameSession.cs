@@ -1,8 +1,5 @@
 using System;
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.Gameplay.Cards;
-using Assets.Scripts.Gameplay.Characters;
-using Assets.Scripts.Managers;
 using Assets.Scripts.NetworkClasses;
 
 #region Using Directives

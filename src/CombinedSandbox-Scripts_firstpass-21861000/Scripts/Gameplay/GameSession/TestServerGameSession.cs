@@ -1,4 +1,3 @@
-using Assets.Scripts.Gameplay.Cards;
 
 #region Using Directives
 

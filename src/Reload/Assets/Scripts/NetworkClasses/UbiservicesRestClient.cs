@@ -18,7 +18,7 @@ namespace Assets.Scripts.NetworkClasses
 		public event EventHandler<NodeProfileEventArgs> EventsSent;
 
 		public UbiservicesRestClient(List<ServiceInstance> serviceInstances = null)
-			: base(serviceInstances)
+			: base(serviceInstances, null)
 		{
 			if (_serviceInstances == null)
 			{
@@ -83,7 +83,7 @@ namespace Assets.Scripts.NetworkClasses
 			_loginInfos.UplayId = value.AsString;
 			_loginInfos.UplayUsername = value2.AsString;
 			_loginInfos.VallaraTicket = value4.AsString;
-			VallaraSession instanceBySource = VallaraSession.GetInstanceBySource(DeviceId.PC);
+			VallaraSession instanceBySource = VallaraSession.GetInstanceBySource(VallaraSessionSource.RESTFUL);
 			instanceBySource.VallaraTicket = value4.AsString;
 			DateTime dateTime = DateTime.Parse(value5.AsString);
 			DateTime dateTime2 = DateTime.Parse(value6.AsString);
@@ -224,7 +224,7 @@ namespace Assets.Scripts.NetworkClasses
 		{
 			if (enableEvents)
 			{
-				VallaraSession vallaraSession = ((!Globals.IsRunningOnMobile()) ? VallaraSession.GetInstanceBySource(DeviceId.PC) : VallaraSession.GetInstanceBySource(DeviceId.Mobile));
+				VallaraSession vallaraSession = ((!Globals.IsRunningOnMobile()) ? VallaraSession.GetInstanceBySource(VallaraSessionSource.RESTFUL) : VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH));
 				EventsRequestData.Info info = new EventsRequestData.Info(vallaraSession.ProfileId, gameSessionId, playerSessionId, _vallaraSpaceId);
 				EventsRequestData data = new EventsRequestData(info, events);
 				OnlineRequest onlineRequest = createNewRequest("v2/profiles/" + vallaraSession.ProfileId + "/events", HTTPMethods.Post, data, SendEventsCompletedHandler, 10000, 3, 5000);
@@ -252,7 +252,7 @@ namespace Assets.Scripts.NetworkClasses
 
 		public void LinkProfileWithFacebook(string fbAccessToken, OnlineCallback callback)
 		{
-			VallaraSession vallaraSession = ((!Globals.IsRunningOnMobile()) ? VallaraSession.GetInstanceBySource(DeviceId.PC) : VallaraSession.GetInstanceBySource(DeviceId.Android));
+			VallaraSession vallaraSession = ((!Globals.IsRunningOnMobile()) ? VallaraSession.GetInstanceBySource(VallaraSessionSource.RESTFUL) : VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH));
 			LinkProfileRequestData data = new LinkProfileRequestData(vallaraSession.VallaraTicket);
 			OnlineRequest onlineRequest = createNewRequest("v2/users/" + vallaraSession.UserId + "/profiles", HTTPMethods.Post, data, callback, 10000, 3, 5000);
 			string text = "fb t=" + fbAccessToken;
@@ -289,7 +289,7 @@ namespace Assets.Scripts.NetworkClasses
 			{
 				text = exception.Message;
 			}
-			CompleteCurrentRequest(completed: false, new NodeOnlineServiceError(NOSEC.UBISERVICES_GENERIC_FAILURE, text));
+			CompleteCurrentRequest(false, new NodeOnlineServiceError(NOSEC.UBISERVICES_GENERIC_FAILURE, text));
 		}
 
 		private string InterpretUbiservicesResponse(Exception exception)
@@ -306,7 +306,7 @@ namespace Assets.Scripts.NetworkClasses
 
 		protected override void process(object content, OnlineRequest request)
 		{
-			CompleteCurrentRequest(completed: true, content);
+			CompleteCurrentRequest(true, content);
 		}
 
 		private class ConfigurationHolder

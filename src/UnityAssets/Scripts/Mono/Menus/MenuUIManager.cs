@@ -8,7 +8,6 @@ using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
-using MSDK;
 using UnityEngine;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;
@@ -344,7 +343,7 @@ namespace Assets.Scripts.Mono.Menus
             var prefab = AssetLoadingUtilities.LoadAnimatedStoryboardPrefab();
 
             _animatedIntroduction = Instantiate(prefab);
-            _animatedIntroduction.Play(LaunchTutorial);
+            _animatedIntroduction.StartDisplay(LaunchTutorial);
         }
 
         private void StopAnimatedIntroductionProcess()

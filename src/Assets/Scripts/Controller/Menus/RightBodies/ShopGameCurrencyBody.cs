@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.NetworkClasses;
-using MSDK;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

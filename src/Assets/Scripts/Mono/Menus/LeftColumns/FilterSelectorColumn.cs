@@ -145,14 +145,14 @@ namespace Assets.Scripts.Mono.Menus.LeftColumns
 		private void ManaButtonHandler(int manaCost)
 		{
 			SwitchButton manaSwitch = GetManaSwitch(manaCost);
-			SoundManager.Instance.PlaySound(manaSwitch.IsOn ? GameSound.uiPlayerDeckCardFilter1 : GameSound.uiPlayerDeckCardFilter1_disable);
+			SoundManager.Instance.PlaySound(manaSwitch.IsOn ? GameSound.DeckBuilderSearchCristalHighlight : GameSound.DeckBuilderSearchCristalUnlight);
 			ManaFiltered.Invoke(manaCost, manaSwitch.IsOn);
 		}
 
 		private void CardTypeButtonHandler(CardType cardType)
 		{
 			SwitchButton cardTypeSwitch = GetCardTypeSwitch(cardType);
-			SoundManager.Instance.PlaySound(cardTypeSwitch.IsOn ? GameSound.uiPlayerDeckOrderFilter3 : GameSound.uiPlayerDeckOrderFilter3_disable);
+			SoundManager.Instance.PlaySound(cardTypeSwitch.IsOn ? GameSound.DeckBuilderSearchTypeHighlight : GameSound.DeckBuilderSearchTypeUnlight);
 			CardTypeFiltered.Invoke(cardType, cardTypeSwitch.IsOn);
 		}
 

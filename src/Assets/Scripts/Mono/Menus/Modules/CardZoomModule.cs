@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Common;
 using Assets.Scripts.Crafting;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Localization;

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Mono.Menus.Modules
             _title.text = Strings.GetTutorialTitle(missionIdx);
             _description.text = Strings.GetTutorialDescription(missionIdx);
 
-            var opponent = Tutorial.GetOpponent(missionIdx);
+            var opponent = global::Assets.Scripts.Tutorial.GetOpponent(missionIdx);
             _opponentAvatar.sprite = GraphicDataBank.Instance.CharacterAvatarsPortraits.FindAvatarPortrait(opponent);
         }
     }

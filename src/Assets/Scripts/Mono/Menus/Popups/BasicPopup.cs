@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Mono.Common;
 using TouchScript.Layers;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

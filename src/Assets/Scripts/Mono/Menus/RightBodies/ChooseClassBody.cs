@@ -34,7 +34,7 @@ namespace Assets.Scripts.Mono.Menus.RightBodies
         {
             base.SetClassInfo(classType);
             _classNameText.text = Strings.GetCharacterClassLocalizedName(classType);
-            _avatarImage.sprite = AssetLoadingUtilities.LoadClassChoiceSprite(classType);
+            _avatarImage.sprite = AssetLoadingUtilities.LoadClassChoiceSprite(classType, !IsChoosingForLocal);
         }
 
         public void SetFightAction(UnityAction callback)

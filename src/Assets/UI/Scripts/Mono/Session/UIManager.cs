@@ -9,10 +9,7 @@ using Assets.Scripts.DataHolders;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Session.GraphicClasses;
-using Assets.Scripts.Mono.Session.GraphicEventsHandlers;
 using Assets.Scripts.Mono.Social;
-using Assets.Scripts.Dispatching.Packets;
 using Assets.Scripts.Missions;
 using Assets.Scripts.NetworkClasses;
 

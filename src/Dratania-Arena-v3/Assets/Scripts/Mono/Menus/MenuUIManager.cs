@@ -2,24 +2,20 @@ using Assets.Scripts.DataHolders;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Common.PlayerCard;
 using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.Mono.Social;
 using Assets.Scripts.Mono.Tutorial;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.UI.Main_Menu.Migration;
 using System.Collections;
 using System.Collections.Generic;
 using TouchScript;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using MenuToggle = Assets.Scripts.Mono.Menus.MenuToggle;
 
 namespace Assets.Scripts.Mono.Menus
 {

@@ -1,13 +1,10 @@
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Missions;
 using Assets.Scripts.NetworkClasses;
-using LordeRen.NetworkClasses.Communicating;
-using LordeRen.NetworkClasses.Messages;
 using System.Collections.Generic;
 
 namespace Assets.Scripts
 { 
-#if SpellGauntlet_SERVER
     public class GameDataGatherer
     {
         protected readonly ActorType _owner;
@@ -142,5 +139,4 @@ namespace Assets.Scripts
             _completedMissions.Add( e.MissionId );
         }
     }
-#endif
 }

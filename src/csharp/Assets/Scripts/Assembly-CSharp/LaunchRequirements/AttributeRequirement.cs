@@ -53,7 +53,7 @@ namespace Assets.Scripts.LaunchRequirements
 
 		public override bool IsValid(GameSession gameSession)
 		{
-			ActorType actorType = Player == PlayerType.CurrentPlayer ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
+			ActorType actorType = Player == PlayerType.Player ? _ownerPlayer : GameTools.GetOtherPlayer(_ownerPlayer);
 			int value = gameSession.GetPlayerAttribute(actorType, Attribute);
 			bool isLessThan = LessThan == -1 || value < LessThan;
 			bool isMoreThan = MoreThan == -1 || value > MoreThan;

@@ -48,7 +48,7 @@ namespace Assets.Scripts.LaunchRequirements
 			int maximum = 0;
 			switch (this.MaximumDistanceType)
 			{
-			case DistanceType.Fix:
+			case DistanceType.Constant:
 				maximum = this.MaximumDistance;
 				break;
 			}

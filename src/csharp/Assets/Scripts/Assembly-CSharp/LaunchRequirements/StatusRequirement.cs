@@ -77,7 +77,7 @@ namespace Assets.Scripts.LaunchRequirements
 
 		public override bool IsValid(GameSession gameSession)
 		{
-			ActorType actorType = (this.Player != PlayerType.CurrentPlayer) ? GameTools.GetOtherPlayer(base._ownerPlayer) : base._ownerPlayer;
+			ActorType actorType = (this.Player != PlayerType.Player) ? GameTools.GetOtherPlayer(base._ownerPlayer) : base._ownerPlayer;
 			bool flag;
 			if (this.IsNotCharacterStatus)
 			{

@@ -115,6 +115,7 @@ namespace Assets.Scripts.Launcher
 			var path = Path.Combine(_dataCachePath, filename);
 			try
 			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				File.WriteAllText(path, data);
 			}
 			catch (System.Exception e)

@@ -3,7 +3,6 @@ using System.Collections;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.FX;
 using Assets.Scripts.Mono.Session;
-using SharedEnums;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.BackOffice.Data;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Mono.FX;
 using Assets.Scripts.Mono.Session;
-using SharedEnums;
 using UnityEngine;
 
 namespace Assets.Scripts.Mono {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.Event_Args;
 using Assets.Scripts.NetworkClasses;
-using Menu;
 
 namespace Assets.Scripts.Missions {
 	public class MissionManager {
@@ -26,9 +24,9 @@ namespace Assets.Scripts.Missions {
 
 		public MissionManager()
 		{
-			_profile = ClientProfileSession.Profile;
+			_profile = Menu.ClientProfileSession.Profile;
 			_randomSeed = new Random();
-			_maxOrderedMissionIndex = ClientProfileSession.OrderedMissionIndex;
+			_maxOrderedMissionIndex = Menu.ClientProfileSession.OrderedMissionIndex;
 
 			InitMissionListFromProfile();
 		}
@@ -60,8 +58,8 @@ namespace Assets.Scripts.Missions {
 		}
 
 		private void RegisterProfileEvents () {
-			ClientProfileSession.RegisterPackOpeningCompletedHandler (PackOpeningCompletedHandler);
-			ClientProfileSession.RegisterDeckCreationCompletedHandler (DeckCreationCompletedHandler);
+			Menu.ClientProfileSession.RegisterPackOpeningCompletedHandler (PackOpeningCompletedHandler);
+			Menu.ClientProfileSession.RegisterDeckCreationCompletedHandler (DeckCreationCompletedHandler);
 		}
 
 		public void RegisterMissionCompleteHandler(EventHandler<MissionCompletedArgs> handler) {
@@ -190,7 +188,7 @@ namespace Assets.Scripts.Missions {
 
 		private List<TaskHolder> GetReapetableMissionsFromDatabase()
 		{
-			return Globals.TasksDatabase.Tasks.FindAll(task => task.TaskParameters.TaskType == TaskType.Mission && task.TaskParameters.OrderType == TaskOrderType.NonOrdered &&
+			return Globals.TasksDatabase.Tasks.FindAll(task => task.TaskParameters.TaskType == TaskType.Mission && task.TaskParameters.OrderType == TaskOrderType.Repeatable &&
 				!_currentMissionListIds.Contains(task.DatabaseId));
 		}
 

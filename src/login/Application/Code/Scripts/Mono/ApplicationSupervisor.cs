@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Assets.Scripts.Event_Args;
 
 namespace Assets.Scripts.Mono {
 	public class ApplicationSupervisor : MonoBehaviour {

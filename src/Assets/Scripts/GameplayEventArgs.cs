@@ -1,0 +1,14 @@
+using System;
+
+namespace Assets.Scripts
+{
+    public class GameplayEventArgs : EventArgs
+    {
+        #region properties
+
+        public ActorType EventActor { get; set; }
+        public GameSession GameSession { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Mono.FX
+{
+    public class FX_FadeEmissivPlay : FX_FadeEmissiv
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Mono.Menus.RightBodies
+{
+	public class CreditBody : RightBody
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.NetworkClasses
+{
+    public class StandardTrackingEventData
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Assets.Scripts
+{
+    public class CardCrushedArgs : SlotCardEventArgs
+    { }
+}

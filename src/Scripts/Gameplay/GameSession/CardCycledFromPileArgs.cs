@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class CardCycledFromPileArgs : CardCycledArgs
+    {
+        #region properties
+
+        public CardPileType Pile { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class CardCycledFromSlotArgs : CardCycledArgs
+    {
+        #region properties
+
+        public Slot Slot { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class CardDiscardedFromSlotArgs : CardDiscardedArgs
+    {
+        #region properties
+
+        public Slot Slot { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class CardPlayedArgs : SlotCardEventArgs
+    {
+        #region properties
+
+        public Card CrushedCard { get; set; }
+
+        #endregion
+    }
+}

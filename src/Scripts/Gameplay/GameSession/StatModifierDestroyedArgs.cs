@@ -1,0 +1,13 @@
+using Assets.Scripts.GameplayActions;
+
+namespace Assets.Scripts
+{
+    public class StatModifierDestroyedArgs : GameplayEventArgs
+    {
+        #region properties
+
+        public StatModifier Modifier { get; set; }
+
+        #endregion
+    }
+}

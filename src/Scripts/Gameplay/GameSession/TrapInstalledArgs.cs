@@ -1,0 +1,11 @@
+namespace Assets.Scripts
+{
+    public class TrapInstalledArgs : GameplayEventArgs
+    {
+        #region properties
+
+        public int Position { get; set; }
+
+        #endregion
+    }
+}

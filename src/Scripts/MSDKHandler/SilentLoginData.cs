@@ -1,0 +1,5 @@
+public class SilentLoginData
+{
+    public string VallaraId;
+    public string VallaraTicket;
+}

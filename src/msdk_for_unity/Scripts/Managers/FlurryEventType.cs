@@ -1,0 +1,6 @@
+public enum FlurryEventType
+{
+    START_SESSION,
+    END_SESSION,
+    IAP
+}

@@ -4,7 +4,7 @@
 // The game runs single-threaded in a frame loop: a request is sent on a worker, and its outcome (State,
 // Response, Exception, the callback) is handed over on the game's thread only, when the request is next
 // polled as a coroutine (HTTPRequest is an IEnumerator that ends when the answer is in) or when
-// HTTPManager.OnUpdate() is called.
+// HTTPManager.OnUpdate() is called (every frame by the HTTPUpdateDelegator object, as in BestHTTP).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -460,6 +460,27 @@ namespace BestHTTP
         }
     }
 
+    // As in BestHTTP, a hidden object of the scene calls HTTPManager.OnUpdate() every frame.
+    public class HTTPUpdateDelegator : UnityEngine.MonoBehaviour
+    {
+        private static HTTPUpdateDelegator _instance;
+
+        public static void CheckInstance()
+        {
+            if (_instance == null)
+            {
+                var go = new UnityEngine.GameObject("HTTP Update Delegator");
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                _instance = go.AddComponent<HTTPUpdateDelegator>();
+            }
+        }
+
+        private void Update()
+        {
+            HTTPManager.OnUpdate();
+        }
+    }
+
     public static class HTTPManager
     {
         private static readonly object _lock = new object();
@@ -537,6 +558,7 @@ namespace BestHTTP
                     _active.Add(request);
                 }
             }
+            HTTPUpdateDelegator.CheckInstance();
         }
 
         internal static void Untrack(HTTPRequest request)
@@ -720,6 +742,3 @@ namespace BestHTTP.JSON
     }
 }
 
-namespace BestHTTP.SocketIO
-{
-}

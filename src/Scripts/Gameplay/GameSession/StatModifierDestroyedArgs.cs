@@ -8,6 +8,11 @@ namespace Assets.Scripts
 
         public StatModifier Modifier { get; set; }
 
+        public bool IsCardCostModifier
+        {
+            get { return Modifier is CardCostStatModifier; }
+        }
+
         #endregion
     }
 }

@@ -37,7 +37,7 @@ namespace Assets.Scripts.Mono.FX
 
             _elapsedTime += Time.deltaTime;
             float progress = _duration > 0f ? Mathf.Clamp01(_elapsedTime / _duration) : 1f;
-            ApplyAlphaFactor(_isReversed ? Mathf.Lerp(_alphaEndValue, _alphaStartValue, progress) : Mathf.Lerp(_alphaStartValue, _alphaEndValue, progress));
+            ApplyAlpha(_isReversed ? Mathf.Lerp(_alphaEndValue, _alphaStartValue, progress) : Mathf.Lerp(_alphaStartValue, _alphaEndValue, progress));
 
             if (progress >= 1f)
             {
@@ -68,13 +68,13 @@ namespace Assets.Scripts.Mono.FX
         #endregion
 
         #region PRIVATE_METHODS
-        private void ApplyAlphaFactor(float factor)
+        private void ApplyAlpha(float alpha)
         {
             for (int i = 0; i < _childrenRenderers.Count; i++)
             {
                 if (_childrenRenderers[i] != null && _childrenRenderers[i].material.HasProperty(ColorProperty))
                 {
-                    SetMaterialAlpha(_childrenRenderers[i], ColorProperty, _renderersAlpha[i] * factor);
+                    SetMaterialAlpha(_childrenRenderers[i], ColorProperty, alpha);
                 }
             }
 
@@ -82,7 +82,26 @@ namespace Assets.Scripts.Mono.FX
             {
                 if (_childrenGraphics[i] != null)
                 {
-                    SetGraphicAlpha(_childrenGraphics[i], _graphicsAlpha[i] * factor);
+                    SetGraphicAlpha(_childrenGraphics[i], alpha);
+                }
+            }
+        }
+
+        private void RestoreSavedAlpha()
+        {
+            for (int i = 0; i < _childrenRenderers.Count; i++)
+            {
+                if (_childrenRenderers[i] != null && _childrenRenderers[i].material.HasProperty(ColorProperty))
+                {
+                    SetMaterialAlpha(_childrenRenderers[i], ColorProperty, _renderersAlpha[i]);
+                }
+            }
+
+            for (int i = 0; i < _childrenGraphics.Length; i++)
+            {
+                if (_childrenGraphics[i] != null)
+                {
+                    SetGraphicAlpha(_childrenGraphics[i], _graphicsAlpha[i]);
                 }
             }
         }
@@ -125,7 +144,7 @@ namespace Assets.Scripts.Mono.FX
 
             if (_childrenRenderers != null && _renderersAlpha != null)
             {
-                ApplyAlphaFactor(1f);
+                RestoreSavedAlpha();
             }
         }
 

@@ -370,6 +370,9 @@ namespace Assets.Scripts.Mono.Menus
                 }
 
                 _loginPanel.Hide();
+                Menu.InitializeMissionManager();
+                Menu.InitializeQuestManager();
+                Menu.InitializeAchievmentManager();
                 OnLoggedIn();
             }
             else

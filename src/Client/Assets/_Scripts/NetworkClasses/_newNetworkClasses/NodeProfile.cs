@@ -4,7 +4,6 @@ using System;
 using BestHTTP;
 using FullSerializer;
 using System.Linq;
-using BestHTTP.SocketIO;
 
 namespace Assets.Scripts.NetworkClasses
 {

@@ -1,0 +1,67 @@
+// The start: the engine's part for the boot scene and no more. It points the engine stand-in's folders at a run
+// folder, starts the backend stand-in on 127.0.0.1 serving the data folder, points Config at it (its RCG_*
+// settings), builds the boot scene's objects and steps frames until GameFlow asks for the next scene.
+//   dotnet run --project example/Example.csproj -- [run folder, default ./run] [data folder, default the repository's data/]
+//   RABBIDS_BACKEND_PORT  the backend stand-in's port (default: a free port)
+// Exit code 0 when the next scene was asked for; 1 when a step failed (GameFlow's error popup) or on timeout.
+using System;
+using System.IO;
+using Backend;
+using Boot;
+using UnityEngine;
+
+namespace Example
+{
+    public class Program
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
+
+        public static int Main(string[] args)
+        {
+            string runFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "run");
+            string dataFolder = args.Length > 1 ? Path.GetFullPath(args[1]) : LocalServices.FindDataFolder(AppContext.BaseDirectory, Directory.GetCurrentDirectory());
+            if (dataFolder == null)
+            {
+                Console.Error.WriteLine("No data folder found: give it as the second argument.");
+                return 1;
+            }
+
+            LocalServices.SetEnginePaths(runFolder, dataFolder);
+            BackendServer backend = LocalServices.StartBackend(LocalServices.BackendPort(), dataFolder);
+            try
+            {
+                LocalServices.PointConfigAt(backend);
+                Console.WriteLine("Backend stand-in: " + backend.BaseUrl + " serving " + dataFolder);
+                Console.WriteLine("Engine folders: " + runFolder);
+
+                BootScene scene = BootScene.Build();
+                bool done = scene.Run(Timeout, PrintMessage);
+                Console.WriteLine("Downloaded: " + LocalServices.CountDownloads(backend, 0, "data/v1/download/") + " data file(s), "
+                    + LocalServices.CountDownloads(backend, 0, "assetbundles/") + " asset bundle(s)");
+                if (done)
+                {
+                    Console.WriteLine("Next scene: " + EngineLoop.RequestedScene);
+                    return 0;
+                }
+                if (scene.ErrorMessage != null)
+                {
+                    Console.WriteLine("Step failure: " + scene.ErrorMessage);
+                }
+                else
+                {
+                    Console.WriteLine("Timeout while showing: " + scene.LoadingMessage);
+                }
+                return 1;
+            }
+            finally
+            {
+                backend.Stop();
+            }
+        }
+
+        private static void PrintMessage(string message)
+        {
+            Console.WriteLine("[GameFlow] " + message);
+        }
+    }
+}

@@ -14,7 +14,7 @@ namespace Example
 {
     public class Program
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
 
         public static int Main(string[] args)
         {
@@ -36,8 +36,8 @@ namespace Example
 
                 BootScene scene = BootScene.Build();
                 bool done = scene.Run(Timeout, PrintMessage);
-                Console.WriteLine("Downloaded: " + LocalServices.CountDownloads(backend, 0, "data/v1/download/") + " data file(s), "
-                    + LocalServices.CountDownloads(backend, 0, "assetbundles/") + " asset bundle(s)");
+                Console.WriteLine("Downloaded: " + LocalServices.Downloads(backend, 0, "data/v1/download/").Count + " data file(s), "
+                    + LocalServices.Downloads(backend, 0, "assetbundles/").Count + " asset bundle(s)");
                 if (done)
                 {
                     Console.WriteLine("Next scene: " + EngineLoop.RequestedScene);

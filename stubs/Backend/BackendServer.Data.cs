@@ -50,7 +50,8 @@ namespace Backend
             }
         }
 
-        // The files of the data folder the client gets (*.json, by file name).
+        // The files of the data folder the client gets (*.json, by path relative to the data folder; the engine's
+        // Resources and the asset bundles are not game data).
         public Dictionary<string, string> DataFiles()
         {
             Dictionary<string, string> files = new Dictionary<string, string>(StringComparer.Ordinal);
@@ -58,8 +59,8 @@ namespace Backend
             {
                 foreach (string file in Directory.GetFiles(_dataFolder, "*.json", SearchOption.AllDirectories))
                 {
-                    string name = Path.GetFileName(file);
-                    if (!files.ContainsKey(name))
+                    string name = Path.GetRelativePath(_dataFolder, file).Replace('\\', '/');
+                    if (!name.StartsWith("Resources/", StringComparison.Ordinal) && !name.StartsWith("AssetBundles/", StringComparison.Ordinal))
                     {
                         files[name] = file;
                     }
@@ -141,7 +142,8 @@ namespace Backend
             foreach (KeyValuePair<string, string> file in serverFiles)
             {
                 string clientHash;
-                if (!clientHashes.TryGetValue(file.Key, out clientHash) || clientHash != FileHasher(File.ReadAllBytes(file.Value)))
+                // the client names its files without their folder
+                if (!clientHashes.TryGetValue(Path.GetFileName(file.Key), out clientHash) || clientHash != FileHasher(File.ReadAllBytes(file.Value)))
                 {
                     toUpdate.Add(file.Key);
                 }
@@ -175,7 +177,7 @@ namespace Backend
         private BackendAnswer DataDownload(string name)
         {
             string file;
-            if (name.IndexOf("..", StringComparison.Ordinal) >= 0 || !DataFiles().TryGetValue(Path.GetFileName(name), out file))
+            if (name.IndexOf("..", StringComparison.Ordinal) >= 0 || !DataFiles().TryGetValue(name, out file))
             {
                 return BackendAnswer.Raw(404, "text/plain", "No data file " + name);
             }

@@ -26,8 +26,6 @@ namespace Boot
         private GameFlow _gameFlow;
         private NetworkInitializer _networkInitializer;
         private TextMeshProUGUI _loadingText;
-        private TextMeshProUGUI _downloadingText;
-        private ProgressBar _downloadingBar;
 
         public GameFlow GameFlow
         {
@@ -51,19 +49,6 @@ namespace Boot
                 }
                 int end = text.IndexOf('\n');
                 return end < 0 ? text : text.Substring(0, end);
-            }
-        }
-
-        // The download progress GameFlow shows ("3/6"), null while its bar is hidden.
-        public string DownloadMessage
-        {
-            get
-            {
-                if (!_downloadingBar.gameObject.activeSelf)
-                {
-                    return null;
-                }
-                return _downloadingText.text;
             }
         }
 
@@ -93,6 +78,7 @@ namespace Boot
 
             new GameObject("ApplicationSupervisor").AddComponent<ApplicationSupervisor>();
             new GameObject("AutoLog").AddComponent<AutoLog>();
+            // The object the online services run their requests on (NetworkPrefabManager.Default).
             GameObject network = new GameObject("Network");
             network.AddComponent<NetworkPrefab>();
             network.AddComponent<OnlineServiceLocator>();
@@ -106,10 +92,10 @@ namespace Boot
             GameObject bar = AddChild(root, "DownloadingBar");
             GameObject mask = AddChild(bar, "Mask");
             ((RectTransform)mask.transform).sizeDelta = new Vector2(600f, 20f);
-            scene._downloadingBar = bar.AddComponent<ProgressBar>();
-            SetField(scene._downloadingBar, "_mask", mask.transform);
-            SetField(scene._downloadingBar, "_speed", 1f);
-            scene._downloadingText = AddChild(bar, "DownloadingText").AddComponent<TextMeshProUGUI>();
+            ProgressBar downloadingBar = bar.AddComponent<ProgressBar>();
+            SetField(downloadingBar, "_mask", mask.transform);
+            SetField(downloadingBar, "_speed", 1f);
+            TextMeshProUGUI downloadingText = AddChild(bar, "DownloadingText").AddComponent<TextMeshProUGUI>();
             GameObject splash = AddChild(root, "Splash");
             splash.AddComponent<Image>();
             splash.SetActive(false);
@@ -138,22 +124,22 @@ namespace Boot
             gameFlow.Steps = steps;
             gameFlow.NextSceneName = NextSceneName;
             gameFlow.LoadingText = scene._loadingText;
-            gameFlow.DownloadingBar = scene._downloadingBar;
-            gameFlow.DownloadingText = scene._downloadingText;
+            gameFlow.DownloadingBar = downloadingBar;
+            gameFlow.DownloadingText = downloadingText;
             gameFlow.DotApparitionTime = 0.3f;
             root.SetActive(true);
             return scene;
         }
 
         // One frame of the engine, then a short pause for the answers that come over the network.
-        public void StepFrame()
+        public static void StepFrame()
         {
             EngineLoop.Step(FrameTime);
             Thread.Sleep(1);
         }
 
         // Steps frames until the condition holds (true) or the time is up (false).
-        public bool StepUntil(Func<bool> condition, TimeSpan timeout)
+        public static bool StepUntil(Func<bool> condition, TimeSpan timeout)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (!condition())
@@ -172,7 +158,6 @@ namespace Boot
         public bool Run(TimeSpan timeout, Action<string> onMessage)
         {
             string lastMessage = null;
-            string lastDownload = null;
             Stopwatch clock = Stopwatch.StartNew();
             while (clock.Elapsed <= timeout)
             {
@@ -184,12 +169,6 @@ namespace Boot
                         onMessage(message);
                     }
                     lastMessage = message;
-                    string download = DownloadMessage;
-                    if (download != lastDownload && download != null)
-                    {
-                        onMessage("  " + download);
-                    }
-                    lastDownload = download;
                 }
                 if (ErrorMessage != null)
                 {

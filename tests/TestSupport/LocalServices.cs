@@ -1,6 +1,7 @@
 // The settings that point the engine stand-in and the game's Config at this machine, and the backend stand-in
 // that serves the data folder. Shared by the start program (example/, which compiles this file too) and the tests.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -84,19 +85,20 @@ namespace Boot
             }
         }
 
-        // How many data files and asset bundles the backend served since the given point of its request log.
-        public static int CountDownloads(BackendServer backend, int fromRequest, string pathPart)
+        // The names of the files that the backend served under a path ("data/v1/download/", "assetbundles/") since
+        // the given point of its request log.
+        public static List<string> Downloads(BackendServer backend, int fromRequest, string pathPart)
         {
-            int count = 0;
-            var log = backend.RequestLog;
+            List<string> names = new List<string>();
+            List<string> log = backend.RequestLog;
             for (int i = fromRequest; i < log.Count; i++)
             {
                 if (log[i].StartsWith("GET ", StringComparison.Ordinal) && log[i].IndexOf(pathPart, StringComparison.Ordinal) >= 0)
                 {
-                    count++;
+                    names.Add(log[i].Substring(log[i].LastIndexOf('/') + 1));
                 }
             }
-            return count;
+            return names;
         }
     }
 }

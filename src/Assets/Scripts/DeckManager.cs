@@ -93,9 +93,19 @@ namespace Assets.Scripts
             get { return _decks; }
         }
 
+        /// <summary>
+        /// The deck chosen by the local player, else the last deck he played
+        /// </summary>
         public DeckHolder LocalPlayerDeck
         {
-            get { return _localPlayerDeck; }
+            get
+            {
+                if (_localPlayerDeck == null && Menu.ClientProfileSession != null)
+                {
+                    return Menu.ClientProfileSession.LastUsedDeck;
+                }
+                return _localPlayerDeck;
+            }
             set { _localPlayerDeck = value; }
         }
 

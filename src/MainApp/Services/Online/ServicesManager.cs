@@ -97,6 +97,7 @@ namespace Assets.Scripts.NetworkClasses
 				anonymousService.Dispose();
 			}
 			_anonymousServices.Clear();
+			_initialized = false;
 		}
 	}
 }

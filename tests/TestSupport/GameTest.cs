@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts;
 using Assets.Scripts.Mono.AssetsLoading;
+using Assets.Scripts.NetworkClasses;
 using Backend;
 using Boot;
 using UnityEngine;
@@ -77,14 +78,15 @@ namespace Tests
         }
 
         // Ends a start as the end of the process would: every engine object, and the game's statics that a start
-        // sets up and that a next start would find stale (the bundles AssetBundleManager keeps loaded, the
-        // metadata listener of the destroyed NetworkInitializer).
+        // sets up and that a next start would find stale (the bundles AssetBundleManager keeps loaded, the online
+        // services, the metadata listener of the destroyed NetworkInitializer).
         public static void ResetEngine()
         {
             if (UnityEngine.Object.FindObjectOfType<AssetBundleManager>() != null)
             {
                 AssetBundleManager.Shutdown();
             }
+            OnlineServiceLocator.Release();
             EngineLoop.Reset();
             BuildInfo.MetadataRequestCompleted = null;
         }

@@ -104,32 +104,6 @@ namespace BestHTTP
                 return _dataAsText;
             }
         }
-
-        public List<string> GetHeaderValues(string name)
-        {
-            if (Headers == null)
-            {
-                return null;
-            }
-            foreach (KeyValuePair<string, List<string>> header in Headers)
-            {
-                if (string.Equals(header.Key, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return header.Value;
-                }
-            }
-            return null;
-        }
-
-        public string GetFirstHeaderValue(string name)
-        {
-            List<string> values = GetHeaderValues(name);
-            if (values == null || values.Count == 0)
-            {
-                return null;
-            }
-            return values[0];
-        }
     }
 
     public class HTTPRequest : IEnumerator
@@ -143,18 +117,8 @@ namespace BestHTTP
         private HTTPResponse _pendingResponse;
         private Exception _pendingException;
 
-        public HTTPRequest(Uri uri)
-            : this(uri, HTTPMethods.Get, null)
-        {
-        }
-
         public HTTPRequest(Uri uri, HTTPMethods methodType)
             : this(uri, methodType, null)
-        {
-        }
-
-        public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback)
-            : this(uri, HTTPMethods.Get, callback)
         {
         }
 
@@ -194,8 +158,6 @@ namespace BestHTTP
 
         public OnRequestFinishedDelegate Callback { get; set; }
 
-        public object Tag { get; set; }
-
         public HTTPRequestStates State { get; private set; }
 
         public HTTPResponse Response { get; private set; }
@@ -219,23 +181,6 @@ namespace BestHTTP
                 _headers[name] = values;
             }
             values.Add(value);
-        }
-
-        public void SetHeader(string name, string value)
-        {
-            List<string> values = new List<string>();
-            values.Add(value);
-            _headers[name] = values;
-        }
-
-        public string GetFirstHeaderValue(string name)
-        {
-            List<string> values;
-            if (_headers.TryGetValue(name, out values) && values.Count > 0)
-            {
-                return values[0];
-            }
-            return null;
         }
 
         public HTTPRequest Send()
@@ -496,8 +441,6 @@ namespace BestHTTP
         }
 
         public static bool KeepAliveDefaultValue { get; set; }
-
-        public static bool IsCachingDisabled { get; set; }
 
         public static TimeSpan ConnectTimeout { get; set; }
 

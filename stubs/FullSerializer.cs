@@ -15,6 +15,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -97,24 +98,9 @@ namespace FullSerializer
             get { return new fsData(); }
         }
 
-        public static fsData True
-        {
-            get { return new fsData(true); }
-        }
-
-        public static fsData False
-        {
-            get { return new fsData(false); }
-        }
-
         public static fsData CreateDictionary()
         {
             return new fsData(new Dictionary<string, fsData>(StringComparer.Ordinal));
-        }
-
-        public static fsData CreateList()
-        {
-            return new fsData(new List<fsData>());
         }
 
         public fsDataType Type
@@ -371,11 +357,6 @@ namespace FullSerializer
             return Print(data, Formatting.None);
         }
 
-        public static string PrettyJson(fsData data)
-        {
-            return Print(data, Formatting.Indented);
-        }
-
         private static string Print(fsData data, Formatting formatting)
         {
             StringWriter text = new StringWriter(CultureInfo.InvariantCulture);
@@ -459,26 +440,9 @@ namespace FullSerializer
             get { return !_success; }
         }
 
-        public bool Succeeded
-        {
-            get { return _success; }
-        }
-
         public bool HasWarnings
         {
             get { return _messages != null && _messages.Count > 0; }
-        }
-
-        public IEnumerable<string> RawMessages
-        {
-            get
-            {
-                if (_messages == null)
-                {
-                    return new string[0];
-                }
-                return _messages;
-            }
         }
 
         public string FormattedMessages
@@ -509,11 +473,6 @@ namespace FullSerializer
             return this;
         }
 
-        public fsResult Merge(fsResult other)
-        {
-            return AddMessages(other);
-        }
-
         public static fsResult operator +(fsResult a, fsResult b)
         {
             return a.AddMessages(b);
@@ -524,15 +483,6 @@ namespace FullSerializer
             if (Failed)
             {
                 throw new Exception("FullSerializer failure: " + FormattedMessages);
-            }
-            return this;
-        }
-
-        public fsResult AssertSuccessWithoutWarnings()
-        {
-            if (Failed || HasWarnings)
-            {
-                throw new Exception("FullSerializer failure or warning: " + FormattedMessages);
             }
             return this;
         }
@@ -596,17 +546,9 @@ namespace FullSerializer
     public sealed class fsObjectAttribute : Attribute
     {
         public Type Processor;
-        public string VersionString;
-        public Type[] PreviousModels;
 
         public fsObjectAttribute()
         {
-        }
-
-        public fsObjectAttribute(string versionString, params Type[] previousModels)
-        {
-            VersionString = versionString;
-            PreviousModels = previousModels;
         }
     }
 
@@ -1532,6 +1474,26 @@ namespace FullSerializer
             }
         }
 
+        // The assemblies of this serializer's own load context first (a process may hold the game twice, each copy
+        // in a load context of its own), then every other one.
+        private static List<Assembly> SearchedAssemblies()
+        {
+            List<Assembly> assemblies = new List<Assembly>();
+            AssemblyLoadContext own = AssemblyLoadContext.GetLoadContext(typeof(fsSerializer).Assembly);
+            if (own != null)
+            {
+                assemblies.AddRange(own.Assemblies);
+            }
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!assemblies.Contains(assembly))
+                {
+                    assemblies.Add(assembly);
+                }
+            }
+            return assemblies;
+        }
+
         private static Type ResolveType(string name)
         {
             if (string.IsNullOrEmpty(name))
@@ -1548,7 +1510,7 @@ namespace FullSerializer
                 type = Type.GetType(name, false);
                 if (type == null)
                 {
-                    foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                    foreach (Assembly assembly in SearchedAssemblies())
                     {
                         type = assembly.GetType(name, false);
                         if (type != null)
@@ -1564,7 +1526,7 @@ namespace FullSerializer
                     if (comma > 0 && shortName.IndexOf('[') < 0)
                     {
                         shortName = shortName.Substring(0, comma).Trim();
-                        foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                        foreach (Assembly assembly in SearchedAssemblies())
                         {
                             type = assembly.GetType(shortName, false);
                             if (type != null)

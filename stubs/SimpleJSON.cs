@@ -1,6 +1,6 @@
 // Stands in for SimpleJSON, the small JSON tree reader that the in-game news and the MSDK ticket result use:
-// JSONNode (JSON.Parse / JSONNode.Parse, indexers by key and by index, Value, As* conversions, Count,
-// Children, ToString) with JSONClass, JSONArray and JSONData. Parsing is done for real (Newtonsoft.Json).
+// JSONNode (JSONNode.Parse, indexers by key and by index, Value, IsNull, Count, Add, ToString, the conversion
+// to string) with JSONClass, JSONArray and JSONData. Parsing is done for real (Newtonsoft.Json).
 // Reading a key or index that is not there gives an empty node (Value "", converts to a null string).
 using System;
 using System.Collections.Generic;
@@ -10,14 +10,6 @@ using Newtonsoft.Json;
 
 namespace SimpleJSON
 {
-    public static class JSON
-    {
-        public static JSONNode Parse(string json)
-        {
-            return JSONNode.Parse(json);
-        }
-    }
-
     public class JSONNode
     {
         public virtual JSONNode this[string key]
@@ -43,16 +35,6 @@ namespace SimpleJSON
             get { return 0; }
         }
 
-        public virtual IEnumerable<JSONNode> Children
-        {
-            get { return new JSONNode[0]; }
-        }
-
-        public virtual IEnumerable<string> Keys
-        {
-            get { return new string[0]; }
-        }
-
         public virtual bool IsNull
         {
             get { return false; }
@@ -65,77 +47,6 @@ namespace SimpleJSON
         public void Add(JSONNode item)
         {
             Add(null, item);
-        }
-
-        public virtual int AsInt
-        {
-            get
-            {
-                int value;
-                int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-                if (value == 0)
-                {
-                    double d;
-                    if (double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
-                    {
-                        value = (int)d;
-                    }
-                }
-                return value;
-            }
-        }
-
-        public virtual long AsLong
-        {
-            get
-            {
-                long value;
-                long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-                return value;
-            }
-        }
-
-        public virtual float AsFloat
-        {
-            get
-            {
-                float value;
-                float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
-                return value;
-            }
-        }
-
-        public virtual double AsDouble
-        {
-            get
-            {
-                double value;
-                double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
-                return value;
-            }
-        }
-
-        public virtual bool AsBool
-        {
-            get
-            {
-                bool value;
-                if (bool.TryParse(Value, out value))
-                {
-                    return value;
-                }
-                return !string.IsNullOrEmpty(Value) && Value != "0";
-            }
-        }
-
-        public virtual JSONArray AsArray
-        {
-            get { return this as JSONArray; }
-        }
-
-        public virtual JSONClass AsObject
-        {
-            get { return this as JSONClass; }
         }
 
         public override string ToString()
@@ -151,11 +62,6 @@ namespace SimpleJSON
         internal virtual void Write(JsonTextWriter writer)
         {
             writer.WriteNull();
-        }
-
-        public static implicit operator JSONNode(string s)
-        {
-            return new JSONData(s);
         }
 
         public static implicit operator string(JSONNode d)
@@ -281,24 +187,6 @@ namespace SimpleJSON
             get { return _order.Count; }
         }
 
-        public override IEnumerable<JSONNode> Children
-        {
-            get
-            {
-                List<JSONNode> children = new List<JSONNode>();
-                foreach (string key in _order)
-                {
-                    children.Add(_items[key]);
-                }
-                return children;
-            }
-        }
-
-        public override IEnumerable<string> Keys
-        {
-            get { return _order.ToArray(); }
-        }
-
         public override void Add(string key, JSONNode item)
         {
             if (key == null)
@@ -370,11 +258,6 @@ namespace SimpleJSON
             get { return _items.Count; }
         }
 
-        public override IEnumerable<JSONNode> Children
-        {
-            get { return _items.ToArray(); }
-        }
-
         public override void Add(string key, JSONNode item)
         {
             _items.Add(item);
@@ -415,30 +298,6 @@ namespace SimpleJSON
         {
             _data = value;
             _kind = value == null ? Kind.Null : Kind.String;
-        }
-
-        public JSONData(int value)
-        {
-            _data = value.ToString(CultureInfo.InvariantCulture);
-            _kind = Kind.Number;
-        }
-
-        public JSONData(float value)
-        {
-            _data = value.ToString("R", CultureInfo.InvariantCulture);
-            _kind = Kind.Number;
-        }
-
-        public JSONData(double value)
-        {
-            _data = value.ToString("R", CultureInfo.InvariantCulture);
-            _kind = Kind.Number;
-        }
-
-        public JSONData(bool value)
-        {
-            _data = value ? "true" : "false";
-            _kind = Kind.Bool;
         }
 
         internal JSONData(string value, Kind kind)

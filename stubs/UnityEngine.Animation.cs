@@ -1,6 +1,7 @@
 // Stand-in for Unity's animation (Animator, AnimatorStateInfo, StateMachineBehaviour, legacy Animation):
 // inert holder, not the real library. Parameters are kept; nothing is animated. As with the tweens, a state
-// that is played counts as finished at once (normalizedTime 1, not playing). State machine behaviours get
+// that is played counts as finished at once (normalizedTime 1, not playing); a legacy Animation that is played
+// is playing until the end of that frame (a clip of one frame). State machine behaviours get
 // their OnStateEnter/OnStateExit only from RaiseStateEnter/RaiseStateExit (stand-in-only, for the start
 // program and the tests).
 using System.Collections.Generic;
@@ -171,6 +172,7 @@ namespace UnityEngine
     public sealed class Animation : Behaviour
     {
         private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+        private int _playedFrame = -1;
 
         public AnimationState this[string name]
         {
@@ -188,30 +190,34 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return false; }
+            get { return _playedFrame == EngineLoop.FrameCount; }
         }
 
         public bool Play()
         {
+            _playedFrame = EngineLoop.FrameCount;
             return true;
         }
 
         public bool Play(string animation)
         {
+            _playedFrame = EngineLoop.FrameCount;
             return true;
         }
 
         public void Stop()
         {
+            _playedFrame = -1;
         }
 
         public void Stop(string name)
         {
+            _playedFrame = -1;
         }
 
         public bool IsPlaying(string name)
         {
-            return false;
+            return isPlaying;
         }
     }
 }

@@ -13,7 +13,8 @@
 // Resources.Load looks in <dataPath>/Resources: a TextAsset from <path>.txt, .json, .bytes (also .xml, .csv);
 // a ScriptableObject type T from <path>.json (made with CreateInstance and filled with Newtonsoft.Json,
 // private [SerializeField] fields included); an untyped Load of a .json with a top-level "$type" naming a
-// ScriptableObject class gives that object. Objects handed to EngineLoop.RegisterResource(path, asset) are
+// ScriptableObject class gives that object; a .json whose "$type" names a component class is a prefab (a
+// GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load. Objects handed to EngineLoop.RegisterResource(path, asset) are
 // found first (a component type T is looked up on a registered GameObject). Anything else: null.
 // Debug.Log* write to Console.Out and raise Application.logMessageReceived.
 
@@ -989,6 +990,18 @@ namespace UnityEngine
                 return null;
             }
             string basePath = Path.Combine(Root, key);
+            if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
+            {
+                GameObject prefab = TryLoadPrefab(basePath + ".json", key);
+                if (prefab != null)
+                {
+                    if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+                    {
+                        return prefab.GetComponent(systemTypeInstance);
+                    }
+                    return prefab;
+                }
+            }
             if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
             {
                 string jsonPath = basePath + ".json";
@@ -1018,6 +1031,54 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        // A prefab: a .json whose top-level "$type" names a component class gives a GameObject asset carrying that
+        // component, its serialized fields filled from the other keys (OnAfterDeserialize called as Unity does).
+        // The same path gives the same prefab until the engine is reset.
+        private static GameObject TryLoadPrefab(string jsonPath, string key)
+        {
+            if (!File.Exists(jsonPath))
+            {
+                return null;
+            }
+            JObject obj;
+            try
+            {
+                obj = JToken.Parse(File.ReadAllText(jsonPath)) as JObject;
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+            JToken typeToken = obj == null ? null : obj["$type"];
+            if (typeToken == null || typeToken.Type != JTokenType.String)
+            {
+                return null;
+            }
+            Type type = EngineCore.FindType((string)typeToken);
+            if (type == null || !typeof(Component).IsAssignableFrom(type))
+            {
+                return null;
+            }
+            GameObject prefab = GameObject.CreateAsset(Path.GetFileName(key));
+            Component component = prefab.GetComponent(type);
+            if (component == null)
+            {
+                component = prefab.AddComponent(type);
+            }
+            obj.Remove("$type");
+            JsonSerializerSettings settings = new JsonSerializerSettings();
+            settings.ContractResolver = new UnitySerializationContractResolver();
+            settings.ObjectCreationHandling = ObjectCreationHandling.Replace;
+            JsonConvert.PopulateObject(obj.ToString(), component, settings);
+            ISerializationCallbackReceiver receiver = component as ISerializationCallbackReceiver;
+            if (receiver != null)
+            {
+                receiver.OnAfterDeserialize();
+            }
+            Register(key, prefab);
+            return prefab;
         }
 
         private static ScriptableObject TryLoadTypedScriptable(string json, string key)

@@ -2,17 +2,21 @@
 // bundles are blank placeholder files (the art is missing) in a plain format of the stand-in's own:
 //
 //   a bundle file is JSON text   {"assets":["name",...], "texts":{"name":"text",...},
-//                                 "components":{"name":["ComponentType",...],...}}
+//                                 "components":{"name":["ComponentType",...],...},
+//                                 "types":{"name":"AssetType",...}}
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
-//       asset carries, added without lifecycle calls, their fields left blank).
+//       asset carries, added without lifecycle calls, their fields left blank; "types" names the type of an
+//       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
+//       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
 //       {"manifest":{"bundle":["direct dependency",...],...}, "hashes":{"bundle":"32 hex digits",...}}
 //       ("hashes" optional); LoadAsset<AssetBundleManifest>("AssetBundleManifest") returns the manifest.
 //   Any other content (not JSON) is not an asset bundle: LoadFromFile/LoadFromMemory/WWW.assetBundle give null.
 //
 // LoadAsset(name, type) of a listed name (or any name when there is no list; names match case-insensitively,
-// by full name or by file name without extension) gives: for GameObject (or an untyped load) a blank
+// by full name or by file name without extension) gives: for a name in "types", a blank instance of that type
+// (for an untyped load or a type it derives from; null for another type); else for GameObject (or an untyped load) a blank
 // GameObject placeholder named after the asset, with a RectTransform, outside the scene (it gets no Awake
 // until instantiated); for a Component type the placeholder with that component added; for a TextAsset the
 // text of "texts"; for a ScriptableObject a new instance; for another type a new blank instance where a
@@ -28,6 +32,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -132,13 +137,21 @@ namespace UnityEngine
         private readonly AssetBundleManifest _manifest;
         private readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
         private readonly Dictionary<string, List<string>> _components = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> _types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private bool _unloaded;
 
-        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components)
+        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types)
         {
             name = bundleName;
             _assetNames = assetNames;
             _manifest = manifest;
+            if (types != null)
+            {
+                foreach (KeyValuePair<string, JToken> pair in types)
+                {
+                    _types[pair.Key] = (string)pair.Value;
+                }
+            }
             if (components != null)
             {
                 foreach (KeyValuePair<string, JToken> pair in components)
@@ -226,7 +239,7 @@ namespace UnityEngine
                 {
                     manifest = new AssetBundleManifest(manifestObject, root["hashes"] as JObject);
                 }
-                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject);
+                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject);
                 _loaded[bundleName] = bundle;
                 return bundle;
             }
@@ -418,6 +431,23 @@ namespace UnityEngine
                 return null;
             }
             string assetName = Path.GetFileNameWithoutExtension(listed);
+            Type declared = DeclaredType(assetName);
+            if (declared != null)
+            {
+                if (type != typeof(Object) && !type.IsAssignableFrom(declared))
+                {
+                    return null;
+                }
+                return Cached(listed, declared, delegate
+                {
+                    Object o = BlankAsset(declared);
+                    if (o != null)
+                    {
+                        o.name = assetName;
+                    }
+                    return o;
+                });
+            }
             if (type == typeof(Object) || type == typeof(GameObject))
             {
                 return Placeholder(listed, assetName);
@@ -453,6 +483,70 @@ namespace UnityEngine
                     o.name = assetName;
                     return o;
                 });
+            }
+            return null;
+        }
+
+        // The type "types" gives an asset (by its name, or by a name with one '*'), null when none.
+        private Type DeclaredType(string assetName)
+        {
+            string typeName;
+            if (!_types.TryGetValue(assetName, out typeName))
+            {
+                foreach (KeyValuePair<string, string> pair in _types)
+                {
+                    int star = pair.Key.IndexOf('*');
+                    if (star >= 0 && assetName.Length >= pair.Key.Length - 1
+                        && assetName.StartsWith(pair.Key.Substring(0, star), StringComparison.OrdinalIgnoreCase)
+                        && assetName.EndsWith(pair.Key.Substring(star + 1), StringComparison.OrdinalIgnoreCase))
+                    {
+                        typeName = pair.Value;
+                        break;
+                    }
+                }
+            }
+            if (typeName == null)
+            {
+                return null;
+            }
+            Type type = EngineCore.FindType(typeName);
+            if (type == null || !typeof(Object).IsAssignableFrom(type))
+            {
+                Debug.LogWarning("AssetBundle '" + this.name + "': no asset type " + typeName + " for " + assetName);
+                return null;
+            }
+            return type;
+        }
+
+        // A blank instance: a ScriptableObject made as Unity makes one, else the first public constructor that takes
+        // default values (fewest parameters first).
+        private static Object BlankAsset(Type type)
+        {
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                return type.IsAbstract ? null : ScriptableObject.CreateInstance(type);
+            }
+            if (type.IsAbstract)
+            {
+                return null;
+            }
+            List<ConstructorInfo> constructors = new List<ConstructorInfo>(type.GetConstructors());
+            constructors.Sort(delegate (ConstructorInfo a, ConstructorInfo b) { return a.GetParameters().Length.CompareTo(b.GetParameters().Length); });
+            foreach (ConstructorInfo constructor in constructors)
+            {
+                ParameterInfo[] parameters = constructor.GetParameters();
+                object[] args = new object[parameters.Length];
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    args[i] = parameters[i].ParameterType.IsValueType ? Activator.CreateInstance(parameters[i].ParameterType) : null;
+                }
+                try
+                {
+                    return (Object)constructor.Invoke(args);
+                }
+                catch (TargetInvocationException)
+                {
+                }
             }
             return null;
         }

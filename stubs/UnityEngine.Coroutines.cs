@@ -1,15 +1,14 @@
-// Stand-in for the Unity engine (coroutines, yield instructions, Invoke timers): not the engine; a plain
-// scheduler driven by UnityEngine.EngineLoop.Step. A coroutine runs up to its first yield when it is started;
+// Stand-in for the Unity engine (coroutines, yield instructions): not the engine; a plain scheduler driven
+// by UnityEngine.EngineLoop.Step. A coroutine runs up to its first yield when it is started;
 // then: null or any unknown object = next frame; WaitForSeconds = game time (Time.time);
-// WaitForSecondsRealtime = Time.realtimeSinceStartup; WaitForEndOfFrame = end of the current frame;
-// WaitForFixedUpdate = after the next FixedUpdate; WaitUntil/WaitWhile/CustomYieldInstruction (WWW among them)
-// = while keepWaiting; a nested IEnumerator or a Coroutine = until it completes; AsyncOperation = until isDone.
+// WaitForEndOfFrame = end of the current frame; WaitForFixedUpdate = after the next FixedUpdate;
+// CustomYieldInstruction (WWW among them) = while keepWaiting; a nested IEnumerator or a Coroutine = until it
+// completes; AsyncOperation = until isDone.
 // An exception inside a coroutine is logged (Debug.LogException) and ends it, as in Unity.
 
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -54,70 +53,6 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float _waitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_waitUntil < 0f)
-                {
-                    _waitUntil = Time.realtimeSinceStartup + waitTime;
-                }
-                bool wait = Time.realtimeSinceStartup < _waitUntil;
-                if (!wait)
-                {
-                    _waitUntil = -1f;
-                }
-                return wait;
-            }
-        }
-
-        public override void Reset()
-        {
-            _waitUntil = -1f;
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !_predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return _predicate(); }
-        }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum WaitKind
@@ -148,11 +83,6 @@ namespace UnityEngine
             _owner = owner;
             _routine = routine;
             _methodName = methodName;
-        }
-
-        internal bool IsDone
-        {
-            get { return _done; }
         }
     }
 
@@ -192,8 +122,6 @@ namespace UnityEngine
                 return _progress;
             }
         }
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
@@ -475,100 +403,6 @@ namespace UnityEngine
                 c._done = true;
             }
             _active.Clear();
-        }
-
-        internal static int Count
-        {
-            get { return _active.Count; }
-        }
-    }
-
-    internal static class InvokeScheduler
-    {
-        private sealed class Entry
-        {
-            internal MonoBehaviour Owner;
-            internal string MethodName;
-            internal float Time;
-            internal float RepeatRate;
-            internal bool Cancelled;
-        }
-
-        private static readonly List<Entry> _entries = new List<Entry>();
-
-        internal static void Add(MonoBehaviour owner, string methodName, float delay, float repeatRate)
-        {
-            Entry e = new Entry();
-            e.Owner = owner;
-            e.MethodName = methodName;
-            e.Time = UnityEngine.Time.time + delay;
-            e.RepeatRate = repeatRate;
-            _entries.Add(e);
-        }
-
-        internal static void Cancel(MonoBehaviour owner, string methodName)
-        {
-            for (int i = _entries.Count - 1; i >= 0; i--)
-            {
-                Entry e = _entries[i];
-                if ((object)e.Owner == (object)owner && (methodName == null || e.MethodName == methodName))
-                {
-                    e.Cancelled = true;
-                    _entries.RemoveAt(i);
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (Entry e in _entries)
-            {
-                if ((object)e.Owner == (object)owner && (methodName == null || e.MethodName == methodName))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        internal static void Run()
-        {
-            Entry[] snapshot = _entries.ToArray();
-            foreach (Entry e in snapshot)
-            {
-                if (e.Cancelled || e.Time > UnityEngine.Time.time)
-                {
-                    continue;
-                }
-                if (e.Owner._destroyed)
-                {
-                    _entries.Remove(e);
-                    continue;
-                }
-                if (e.RepeatRate > 0f)
-                {
-                    e.Time += e.RepeatRate;
-                }
-                else
-                {
-                    _entries.Remove(e);
-                }
-                if (e.Owner.isActiveAndEnabled || e.RepeatRate <= 0f)
-                {
-                    MethodInfo m = EngineCore.FindMethod(e.Owner.GetType(), e.MethodName, 0);
-                    if (m == null)
-                    {
-                        Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.MethodName + " couldn't be called.");
-                        continue;
-                    }
-                    EngineCore.CallMessage(e.Owner, e.MethodName);
-                }
-            }
-        }
-
-        internal static void Clear()
-        {
-            _entries.Clear();
         }
     }
 }

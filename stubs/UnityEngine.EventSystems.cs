@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI event system (UnityEngine.EventSystems: EventSystem, UIBehaviour, PointerEventData,
+// Stand-in for Unity's UI event system (UnityEngine.EventSystems: UIBehaviour, BaseEventData, PointerEventData,
 // the handler interfaces): inert holder, not the real library. No pointer is read; handlers run only when
 // code calls them.
 
@@ -32,23 +32,12 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public class EventSystem : UIBehaviour
-    {
-    }
-
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-        }
-
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
     }

@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine.Events: UnityAction, UnityEvent, UnityEvent<T0..T3>): not the
-// engine; the listeners added in code are kept and invoked for real, in the order they were added
-// (there are no persistent, inspector-made listeners: GetPersistentEventCount is 0).
+// Stand-in for the Unity engine (UnityEngine.Events: UnityAction, UnityEvent, UnityEvent<T0>, UnityEvent<T0, T1>):
+// not the engine; the listeners added in code are kept and invoked for real, in the order they were added
+// (there are no persistent, inspector-made listeners).
 
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -13,28 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
-    public enum UnityEventCallState
-    {
-        Off = 0,
-        EditorAndRuntime = 1,
-        RuntimeOnly = 2
-    }
-
-    public enum PersistentListenerMode
-    {
-        EventDefined = 0,
-        Void = 1,
-        Object = 2,
-        Int = 3,
-        Float = 4,
-        String = 5,
-        Bool = 6
-    }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -90,42 +67,6 @@ namespace UnityEngine.Events
             {
                 _listeners.Clear();
             }
-        }
-
-        // Listeners added in code (the stand-in's own count; not a Unity member).
-        internal int ListenerCount
-        {
-            get
-            {
-                lock (_listeners)
-                {
-                    return _listeners.Count;
-                }
-            }
-        }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return null;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return string.Empty;
-        }
-
-        public void SetPersistentListenerState(int index, UnityEventCallState state)
-        {
-        }
-
-        public static MethodInfo GetValidMethodInfo(object obj, string functionName, Type[] argumentTypes)
-        {
-            return obj.GetType().GetMethod(functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, argumentTypes, null);
         }
 
         public override string ToString()
@@ -186,60 +127,11 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in Snapshot())
             {
                 ((UnityAction<T0, T1>)d)(arg0, arg1);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (Delegate d in Snapshot())
-            {
-                ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (Delegate d in Snapshot())
-            {
-                ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
             }
         }
     }

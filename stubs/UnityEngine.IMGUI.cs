@@ -1,5 +1,10 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUIStyle, GUISkin, GUIStyleState): inert holder, not the real
-// library. Nothing is drawn and nothing is clicked: GUI.Button returns false.
+// library. Nothing is drawn and nothing is clicked: GUI.Button returns false, except for a click that a test
+// asks for.
+//
+// Stand-in-only API (not Unity's), for the tests:
+//   UnityEngine.GUI.ClickNextButton(string label)
+//       the next GUI.Button call with this label returns true (once), as a click on that button would.
 namespace UnityEngine
 {
     public class GUIStyleState
@@ -54,6 +59,7 @@ namespace UnityEngine
     public class GUI
     {
         private static GUISkin _skin;
+        private static string _clickedLabel;
 
         static GUI()
         {
@@ -91,12 +97,27 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return Clicked(text);
         }
 
         public static bool Button(Rect position, string text, GUIStyle style)
         {
-            return false;
+            return Clicked(text);
+        }
+
+        public static void ClickNextButton(string label)
+        {
+            _clickedLabel = label;
+        }
+
+        private static bool Clicked(string text)
+        {
+            if (_clickedLabel == null || _clickedLabel != text || !enabled)
+            {
+                return false;
+            }
+            _clickedLabel = null;
+            return true;
         }
 
         public static void DrawTexture(Rect position, Texture image)

@@ -74,8 +74,6 @@ namespace UnityEngine
             }
         }
 
-        public int sortingOrder { get; set; }
-
         // No cameras are drawn: an enabled renderer on an active object counts as seen.
         public bool isVisible
         {
@@ -89,25 +87,11 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
     }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-
-        public Mesh mesh
-        {
-            get
-            {
-                if (sharedMesh == null)
-                {
-                    sharedMesh = new Mesh();
-                }
-                return sharedMesh;
-            }
-            set { sharedMesh = value; }
-        }
     }
 
     public sealed class Mesh : Object
@@ -260,11 +244,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-            : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
@@ -384,16 +363,8 @@ namespace UnityEngine
         public LightShadows shadows { get; set; }
     }
 
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI (UnityEngine.UI: Graphic, Image, Text, Button, Toggle, Slider, ScrollRect, InputField,
+// Stand-in for Unity UI (UnityEngine.UI: Graphic, Image, RawImage, Text, Button, Slider, ScrollRect, InputField,
 // layout and canvas components): inert holder, not the real library. Nothing is drawn or laid out; what the
 // code sets is kept, and the events (onClick, onValueChange) invoke their listeners.
 using System.Collections.Generic;
@@ -23,11 +23,6 @@ namespace UnityEngine.UI
         {
             get { return _material; }
             set { _material = value; }
-        }
-
-        public virtual Texture mainTexture
-        {
-            get { return null; }
         }
 
         public bool raycastTarget { get; set; }
@@ -57,36 +52,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
         public Sprite sprite { get; set; }
         public Sprite overrideSprite { get; set; }
-        public Type type { get; set; }
-
-        public override Texture mainTexture
-        {
-            get
-            {
-                Sprite shown = overrideSprite != null ? overrideSprite : sprite;
-                return shown != null ? shown.texture : null;
-            }
-        }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-
-        public override Texture mainTexture
-        {
-            get { return texture; }
-        }
     }
 
     public class Text : MaskableGraphic
@@ -98,8 +70,6 @@ namespace UnityEngine.UI
             get { return _text; }
             set { _text = value; }
         }
-
-        public int fontSize { get; set; }
         public TextAnchor alignment { get; set; }
     }
 
@@ -126,10 +96,6 @@ namespace UnityEngine.UI
         {
             get { return targetGraphic as Image; }
             set { targetGraphic = value; }
-        }
-
-        public virtual void Select()
-        {
         }
 
         protected override void OnEnable()

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (object model, component lifecycle, frame loop): not the engine; a plain
 // stand-in that lets the game's code run outside Unity.
 //
-// Object model: Object (name, instance id, Unity's "== null" for destroyed objects), GameObject, Component,
+// Object model: Object (name, Unity's "== null" for destroyed objects), GameObject, Component,
 // Behaviour, MonoBehaviour, Transform (parent/children, local values with parent TRS), RectTransform,
 // ScriptableObject. AddComponent calls Awake then OnEnable when the object is active in the hierarchy; Start
 // runs once before the first Update of a behaviour; the message methods (Awake, OnEnable, Start, Update,
@@ -13,14 +13,14 @@
 // Stand-in-only API (not Unity's), for the start program and the tests:
 //   UnityEngine.EngineLoop.Step(float deltaTime)
 //       one frame: advances Time.time (scaled), deltaTime, unscaledTime, unscaledDeltaTime,
-//       realtimeSinceStartup, frameCount; then runs pending Start calls, FixedUpdate, Update, Invoke timers,
+//       realtimeSinceStartup, frameCount; then runs pending Start calls, FixedUpdate, Update,
 //       coroutines waiting on null/WaitForSeconds/... , LateUpdate, OnGUI (once), WaitForEndOfFrame
 //       continuations, the deferred Destroy calls, and OnApplicationQuit after Application.Quit.
 //   UnityEngine.EngineLoop.Run(Func<bool> until, int maxFrames, float deltaTime)
 //       steps frames until `until` returns true (checked before each frame) or maxFrames frames ran;
 //       returns whether `until` became true.
 //   UnityEngine.EngineLoop.Reset()
-//       destroys every object, clears coroutines, invokes, time, Application.Quit's flag and RequestedScene.
+//       destroys every object, clears coroutines, time, Application.Quit's flag and RequestedScene.
 //   UnityEngine.EngineLoop.RequestedScene
 //       the last scene name asked for by Application.LoadLevel/LoadLevelAsync or
 //       SceneManager.LoadScene/LoadSceneAsync (null when none).
@@ -38,6 +38,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Loader;
 
 namespace UnityEngine
 {
@@ -88,11 +89,6 @@ namespace UnityEngine
         }
 
         public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
 
         public override string ToString()
         {
@@ -166,49 +162,14 @@ namespace UnityEngine
             return EngineCore.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return EngineCore.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return EngineCore.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return EngineCore.Instantiate(original, null, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return EngineCore.Instantiate(original, parent, true, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)EngineCore.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)EngineCore.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)EngineCore.Instantiate(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)EngineCore.Instantiate(original, null, true, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)EngineCore.Instantiate(original, parent, true, true, position, rotation);
         }
 
         // ---- Destroy ----
@@ -230,11 +191,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj)
         {
             Destroy(obj, 0f);
-        }
-
-        public static void DestroyObject(Object obj, float t)
-        {
-            Destroy(obj, t);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -415,12 +371,6 @@ namespace UnityEngine
             }
         }
 
-        public bool active
-        {
-            get { return activeSelf; }
-            set { SetActive(value); }
-        }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -463,18 +413,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (!c._destroyed && c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -494,19 +432,6 @@ namespace UnityEngine
             }
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in _components)
-            {
-                if (!c._destroyed && type.IsInstanceOfType(c))
-                {
-                    list.Add(c);
-                }
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -515,11 +440,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -546,80 +466,6 @@ namespace UnityEngine
             return result;
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren<T>(false, results);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            EngineCore.CollectInChildren(this, type, includeInactive, list, false);
-            return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return (T)(object)GetComponentInParent(typeof(T));
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            List<Component> list = new List<Component>();
-            EngineCore.CollectInParent(this, type, false, list, true);
-            return list.Count > 0 ? list[0] : null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            EngineCore.CollectInParent(this, typeof(T), includeInactive, list, false);
-            T[] result = new T[list.Count];
-            for (int i = 0; i < list.Count; i++)
-            {
-                result[i] = (T)(object)list[i];
-            }
-            return result;
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            EngineCore.CollectInParent(this, type, includeInactive, list, false);
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -635,24 +481,6 @@ namespace UnityEngine
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (Component c in GetComponentsInChildren(typeof(MonoBehaviour), false))
-            {
-                EngineCore.SendMessageTo((MonoBehaviour)c, methodName, parameter);
-            }
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -687,30 +515,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineCore.SceneObjects())
-            {
-                if (go.activeInHierarchy && go._tag == tag)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
 
         internal override void ResetCloneState()
@@ -749,18 +553,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject != null ? _gameObject.tag : "Untagged"; }
-            set
-            {
-                if (_gameObject != null)
-                {
-                    _gameObject.tag = value;
-                }
-            }
-        }
-
         public bool CompareTag(string tag)
         {
             return _gameObject != null && _gameObject.CompareTag(tag);
@@ -771,49 +563,9 @@ namespace UnityEngine
             return _gameObject != null ? _gameObject.GetComponent<T>() : default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject != null ? _gameObject.GetComponent(type) : null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            return _gameObject != null ? _gameObject.GetComponent(type) : null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return _gameObject != null ? _gameObject.GetComponents<T>() : new T[0];
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            _gameObject.GetComponents<T>(results);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject != null ? _gameObject.GetComponents(type) : new Component[0];
-        }
-
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return _gameObject.GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -826,79 +578,9 @@ namespace UnityEngine
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            _gameObject.GetComponentsInChildren<T>(false, results);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            _gameObject.GetComponentsInChildren<T>(includeInactive, results);
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return _gameObject.GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return _gameObject.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return _gameObject.GetComponentInParent(type);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return _gameObject.GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInParent<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive)
-        {
-            return _gameObject.GetComponentsInParent(type, includeInactive);
-        }
-
         public void SendMessage(string methodName)
         {
             _gameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            _gameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            _gameObject.BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            _gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
         }
     }
 
@@ -935,8 +617,6 @@ namespace UnityEngine
         internal bool _awoken;
         internal bool _running;
         internal bool _started;
-
-        public bool useGUILayout { get; set; }
 
         internal override void OnEnabledChanged()
         {
@@ -992,11 +672,6 @@ namespace UnityEngine
             return CoroutineScheduler.Start(this, routine, methodName);
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             CoroutineScheduler.StopRoutine(this, routine);
@@ -1015,41 +690,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             CoroutineScheduler.StopAll(this);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            InvokeScheduler.Add(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            InvokeScheduler.Add(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            InvokeScheduler.Cancel(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            InvokeScheduler.Cancel(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return InvokeScheduler.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return InvokeScheduler.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -1170,14 +810,6 @@ namespace UnityEngine
             return b == 0f ? a : a / b;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public Transform Find(string n)
         {
             if (n == null)
@@ -1208,11 +840,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public Transform FindChild(string n)
-        {
-            return Find(n);
         }
 
         public bool IsChildOf(Transform p)
@@ -1249,11 +876,6 @@ namespace UnityEngine
                 index = list.Count;
             }
             list.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public void SetAsLastSibling()
@@ -1344,41 +966,10 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-                return _parent == null ? local : _parent.localToWorldMatrix * local;
-            }
-        }
-
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return localToWorldMatrix.inverse; }
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent == null ? local : _parent.TransformPoint(local);
-        }
-
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -1388,36 +979,9 @@ namespace UnityEngine
             return new Vector3(SafeDiv(v.x, _localScale.x), SafeDiv(v.y, _localScale.y), SafeDiv(v.z, _localScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return rotation * Vector3.Scale(lossyScale, vector);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = Quaternion.Inverse(rotation) * vector;
-            Vector3 s = lossyScale;
-            return new Vector3(SafeDiv(v.x, s.x), SafeDiv(v.y, s.y), SafeDiv(v.z, s.z));
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
         }
 
         public void Translate(Vector3 translation, Space relativeTo)
@@ -1435,23 +999,6 @@ namespace UnityEngine
         public void Translate(float x, float y, float z)
         {
             Translate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if (relativeTo != null)
-            {
-                position = position + relativeTo.TransformDirection(translation);
-            }
-            else
-            {
-                position = position + translation;
-            }
         }
 
         public void Rotate(Vector3 eulers)
@@ -1477,11 +1024,6 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
         public void Rotate(Vector3 axis, float angle)
         {
             Rotate(axis, angle, Space.Self);
@@ -1500,26 +1042,11 @@ namespace UnityEngine
             }
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target)
         {
             if (target != null)
             {
                 LookAt(target.position, Vector3.up);
-            }
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            if (target != null)
-            {
-                LookAt(target.position, worldUp);
             }
         }
 
@@ -1546,26 +1073,10 @@ namespace UnityEngine
             Vertical = 1
         }
 
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
-
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
         private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
         private Vector2 _pivot = new Vector2(0.5f, 0.5f);
-
-        internal void CopyRectValuesFrom(RectTransform other)
-        {
-            _anchorMin = other._anchorMin;
-            _anchorMax = other._anchorMax;
-            _sizeDelta = other._sizeDelta;
-            _pivot = other._pivot;
-        }
 
         public Vector2 anchorMin
         {
@@ -1664,25 +1175,6 @@ namespace UnityEngine
             _sizeDelta = sd;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchorValue = end ? 1f : 0f;
-            Vector2 amin = _anchorMin;
-            amin[axis] = anchorValue;
-            _anchorMin = amin;
-            Vector2 amax = _anchorMax;
-            amax[axis] = anchorValue;
-            _anchorMax = amax;
-            Vector2 sd = _sizeDelta;
-            sd[axis] = size;
-            _sizeDelta = sd;
-            Vector2 ap = anchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - _pivot[axis]) : inset + size * _pivot[axis];
-            anchoredPosition = ap;
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             Rect r = rect;
@@ -1699,10 +1191,6 @@ namespace UnityEngine
             {
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
             }
-        }
-
-        public void ForceUpdateRectTransforms()
-        {
         }
     }
 
@@ -1721,31 +1209,6 @@ namespace UnityEngine
             EngineCore.CallMessage(so, "OnEnable");
             return so;
         }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t;
-                try
-                {
-                    t = asm.GetType(className, false);
-                }
-                catch (Exception)
-                {
-                    t = null;
-                }
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t))
-                {
-                    return CreateInstance(t);
-                }
-            }
-            return null;
-        }
-
-        public void SetDirty()
-        {
-        }
     }
 
     public class UnityException : Exception
@@ -1755,32 +1218,6 @@ namespace UnityEngine
         }
 
         public UnityException(string message) : base(message)
-        {
-        }
-
-        public UnityException(string message, Exception innerException) : base(message, innerException)
-        {
-        }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException()
-        {
-        }
-
-        public MissingReferenceException(string message) : base(message)
-        {
-        }
-    }
-
-    public class MissingComponentException : Exception
-    {
-        public MissingComponentException()
-        {
-        }
-
-        public MissingComponentException(string message) : base(message)
         {
         }
     }
@@ -1984,7 +1421,16 @@ namespace UnityEngine
                 }
             }
             Type found = null;
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            // the assemblies of the stand-in's own load context first: a process may hold the game twice
+            List<Assembly> assemblies = new List<Assembly>(AssemblyLoadContext.GetLoadContext(_standInAssembly).Assemblies);
+            foreach (Assembly other in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!assemblies.Contains(other))
+                {
+                    assemblies.Add(other);
+                }
+            }
+            foreach (Assembly asm in assemblies)
             {
                 Type[] types;
                 try
@@ -2185,7 +1631,7 @@ namespace UnityEngine
             }
         }
 
-        // Active for the searches (GetComponentsInChildren/InParent): activeSelf up the chain, so that the
+        // Active for the searches (GetComponent(s)InChildren): activeSelf up the chain, so that the
         // searches work on prefab assets as Unity's do.
         private static bool IsActiveForSearch(GameObject go)
         {
@@ -2224,29 +1670,6 @@ namespace UnityEngine
                     if (firstOnly && list.Count > 0)
                     {
                         return;
-                    }
-                }
-            }
-        }
-
-        internal static void CollectInParent(GameObject go, Type type, bool includeInactive, List<Component> list, bool firstOnly)
-        {
-            for (Transform t = go._transform; t != null; t = t._parent)
-            {
-                GameObject g = t._gameObject;
-                if (!includeInactive && !IsActiveForSearch(g))
-                {
-                    continue;
-                }
-                foreach (Component c in g._components)
-                {
-                    if (!c._destroyed && type.IsInstanceOfType(c))
-                    {
-                        list.Add(c);
-                        if (firstOnly)
-                        {
-                            return;
-                        }
                     }
                 }
             }
@@ -2353,7 +1776,17 @@ namespace UnityEngine
                 Component source = pair.Key as Component;
                 if (source != null && !(source is Transform))
                 {
+                    ISerializationCallbackReceiver receiver = source as ISerializationCallbackReceiver;
+                    if (receiver != null)
+                    {
+                        receiver.OnBeforeSerialize();
+                    }
                     CopyFields(source, pair.Value, map);
+                    receiver = pair.Value as ISerializationCallbackReceiver;
+                    if (receiver != null)
+                    {
+                        receiver.OnAfterDeserialize();
+                    }
                 }
             }
             Transform rootTransform = rootClone._transform;
@@ -2758,7 +2191,6 @@ namespace UnityEngine
                     CallMessage(mb, "OnDestroy");
                 }
                 CoroutineScheduler.StopAll(mb);
-                InvokeScheduler.Cancel(mb, null);
                 _behaviours.Remove(mb);
             }
             c._destroyed = true;
@@ -2865,7 +2297,6 @@ namespace UnityEngine
                     CallMessage(mb, "Update");
                 }
             }
-            InvokeScheduler.Run();
             CoroutineScheduler.ResumeUpdate();
             foreach (MonoBehaviour mb in snapshot)
             {
@@ -2908,7 +2339,6 @@ namespace UnityEngine
             _scriptables.Clear();
             _pendingDestroy.Clear();
             CoroutineScheduler.Clear();
-            InvokeScheduler.Clear();
             Time.ResetTime();
             Application.ResetState();
         }

@@ -36,6 +36,15 @@ namespace Backend
         // When set, the metadata answer refuses any other client version (UNKNOWN_VERSION).
         public string RequiredVersion { get; set; }
 
+        // When set, the bundle check answers MAINTENANCE.
+        public bool BundleCheckInMaintenance { get; set; }
+
+        // When set, the bundle check refuses any other client version: GAME_VERSION_MISMATCH with this version as
+        // the server's.
+        public string BundleVersion { get; set; }
+
+        private const long MaintenanceErrorCode = 33554609;
+
         public static string DefaultFileHasher(byte[] data)
         {
             using (SHA1 sha1 = SHA1.Create())
@@ -235,6 +244,16 @@ namespace Backend
             string version = Str(body, "Version");
             string platform = Str(body, "Platform");
             string quality = Str(body, "QualitySetting");
+            if (BundleCheckInMaintenance)
+            {
+                return Error(MaintenanceErrorCode, "The game is in maintenance.");
+            }
+            if (!string.IsNullOrEmpty(BundleVersion) && version != BundleVersion)
+            {
+                JObject errorData = new JObject();
+                errorData["serverVersion"] = BundleVersion;
+                return Error(ErrorCodes.GAME_VERSION_MISMATCH, "The game version changed.", errorData);
+            }
             string directory = BundleDirectory(version, platform, quality);
             bool fallback = false;
             if (directory == null && quality != "High")

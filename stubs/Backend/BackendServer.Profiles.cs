@@ -244,6 +244,37 @@ namespace Backend
             return session;
         }
 
+        // The sessions the mobile SDK stand-ins open in the game's process (stubs/MSDK.cs, stubs/Playground.cs):
+        // a Playground sign-in gives "playground-ticket-<its account id>", a silent login the device's anonymous
+        // "silent-ticket-<device id>" for the anonymous account "device-<device id>" (which needs the legal opt-ins
+        // accepted). Null for any other ticket.
+        private UbiSession MobileSession(string uplayId, string ticket)
+        {
+            if (uplayId == null || ticket == null)
+            {
+                return null;
+            }
+            UbiSession session = new UbiSession();
+            session.UserId = uplayId;
+            session.Ticket = ticket;
+            session.SessionId = Guid.NewGuid().ToString();
+            session.Expiration = DateTime.UtcNow.AddHours(3);
+            if (ticket == "playground-ticket-" + uplayId)
+            {
+                session.Email = uplayId;
+                session.NameOnPlatform = uplayId;
+                return session;
+            }
+            if (uplayId.StartsWith("device-", StringComparison.Ordinal) && ticket == "silent-ticket-" + uplayId.Substring("device-".Length))
+            {
+                session.Anonymous = true;
+                session.Email = uplayId;
+                session.NameOnPlatform = "Guest";
+                return session;
+            }
+            return null;
+        }
+
         private UbiSession SessionFromAuthorization(string authorization)
         {
             if (authorization == null)
@@ -451,6 +482,14 @@ namespace Backend
             string ticket = Str(body, "vallaraTicket");
             UbiSession session;
             if (ticket == null || !_ubiSessionsByTicket.TryGetValue(ticket, out session))
+            {
+                session = MobileSession(uplayId, ticket);
+                if (session != null && session.Anonymous && !_policiesAccepted)
+                {
+                    return Error(ErrorCodes.NOT_AUTHORIZED, "The legal opt-ins must be accepted before an anonymous login.");
+                }
+            }
+            if (session == null)
             {
                 return Error(ErrorCodes.INVALID_UBITICKET, "The Ubisoft services ticket is invalid.");
             }
@@ -711,6 +750,13 @@ namespace Backend
                     ApplySecondaryTrade(profile, task);
                     return null;
                 case "InitializePrimaryTradeProfileTask":
+                    {
+                        // a purchase number for the store to buy under; nothing is given before a paid purchase is validated
+                        JObject output = new JObject();
+                        output["$type"] = "Assets.Scripts.PrimaryTradeInitOutput";
+                        output["PurchaseNumber"] = NewId();
+                        return output;
+                    }
                 case "ExecutePrimaryTradeProfileTask":
                     throw new BackendTaskException(ErrorCodes.UNABLE_TO_VALIDATE_PURCHASE, "Nothing is paid: the purchase is refused.");
                 default:

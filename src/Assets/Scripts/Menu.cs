@@ -408,7 +408,7 @@ namespace Assets.Scripts
                 SimulateStartServerCommand();
             }
 
-            if (_currentExecMode == ExecMode.Tutorial)
+            if (_currentExecMode == ExecMode.Tutorial || _currentExecMode == ExecMode.Replay)
             {
                 SimulateStartServerCommand();
             }

@@ -116,7 +116,7 @@ namespace Assets.Scripts.Achievments
                 return;
             }
 
-            if (_profile.GetCountForAchievmentType(AchievmentCounterType.ConnectToFaceBook) == 0)
+            if (_profile.GetCountForAchievmentType(AchievmentCounterType.ConnectToFaceBook) <= 0)
             {
                 Menu.ClientProfileSession.RequestProfileCommand(new UpdateFacebookConnectCountCommand(), FacebookCounterUpdatedHandler);
             }

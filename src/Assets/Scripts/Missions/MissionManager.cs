@@ -230,7 +230,7 @@ namespace Assets.Scripts.Missions
             }
             if (taskParameters.OpponentTaskClassType == TaskParametersHolder.TaskClassType.SpecifiedClass)
             {
-                _missionParameters.AddRequiredOpponentType(taskParameters.RequiredPlayerType);
+                _missionParameters.AddRequiredOpponentType(taskParameters.RequiredOpponentType);
             }
             else if (taskParameters.OpponentTaskClassType == TaskParametersHolder.TaskClassType.Random)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using FullSerializer;
@@ -219,13 +220,13 @@ namespace Assets.Scripts.NetworkClasses
                         toReturn = _promos[i];
 
                         DateTime startDate;
-                        if (!DateTime.TryParse(toReturn.start_date, out startDate))
+                        if (!DateTime.TryParse(toReturn.start_date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out startDate))
                         {
                             startDate = DateTime.MaxValue;
                         }
 
                         DateTime endDate;
-                        if (!DateTime.TryParse(toReturn.end_date, out endDate))
+                        if (!DateTime.TryParse(toReturn.end_date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out endDate))
                         {
                             endDate = DateTime.MinValue;
                         }
@@ -254,13 +255,13 @@ namespace Assets.Scripts.NetworkClasses
                 for (int i = 0; i < _promos.Count; i++)
                 {
                     DateTime startDate;
-                    if (!DateTime.TryParse(_promos[i].start_date, out startDate))
+                    if (!DateTime.TryParse(_promos[i].start_date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out startDate))
                     {
                         startDate = DateTime.MaxValue;
                     }
 
                     DateTime endDate;
-                    if (!DateTime.TryParse(_promos[i].end_date, out endDate))
+                    if (!DateTime.TryParse(_promos[i].end_date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out endDate))
                     {
                         endDate = DateTime.MinValue;
                     }

@@ -18,6 +18,10 @@ namespace Assets.Scripts.Mono.Menus
             ShowLoading(false);
 
             InitializeCrafting();
+            if (_notificationConfig != null)
+            {
+                _notificationConfig.SetProfile(Menu.ClientProfileSession.Profile);
+            }
             LoadGameConfig();
             LoadSeasonInfo();
             StartLoadUserCoroutine();

@@ -6,7 +6,7 @@ namespace Assets.Scripts.NetworkClasses
     {
         private static TrackingCounters _instance;
 
-        private bool _initialized;
+        private ProfileSession _session;
 
         public static TrackingCounters Instance
         {
@@ -31,12 +31,16 @@ namespace Assets.Scripts.NetworkClasses
 
         public void InitializeTrackingCounters()
         {
-            if (_initialized || Menu.ClientProfileSession == null)
+            if (Menu.ClientProfileSession == null || Menu.ClientProfileSession == _session)
             {
                 return;
             }
-            _initialized = true;
-            Menu.ClientProfileSession.ProfileReady += ProfileReadyHandler;
+            if (_session != null)
+            {
+                _session.ProfileReady -= ProfileReadyHandler;
+            }
+            _session = Menu.ClientProfileSession;
+            _session.ProfileReady += ProfileReadyHandler;
         }
 
         private void ProfileReadyHandler(NodeProfile profile)

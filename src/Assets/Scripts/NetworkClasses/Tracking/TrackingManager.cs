@@ -96,7 +96,13 @@ namespace Assets.Scripts.NetworkClasses
 
         public static void Term()
         {
+            if (_ubiservices != null)
+            {
+                _ubiservices.EventsSent -= eventsSentHandler;
+            }
             _ubiservices = null;
+            _pendingEvents = null;
+            _cs = null;
 
             if (_timer != null)
             {

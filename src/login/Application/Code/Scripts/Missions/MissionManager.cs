@@ -49,11 +49,13 @@ namespace Assets.Scripts.Missions {
 
 		public void RegisterGameSessionEvents(GameSession gameSession) {
 			_gameSession = gameSession;
+			_actorType = gameSession.Owner;
 			_gameSession.RegisterCharacterMovedHandler(MoveHandler);
 			_gameSession.RegisterCharacterDamaged(CharacterDamagedHandler);
 			_gameSession.RegisterAttackStartedHandler(AttackStartedHandler);
 			_gameSession.RegisterCardPlayedHandler(CardPlayedHandler);
 			_gameSession.RegisterCardPaidAbilityActivatedHandler(CardPaidAbilityActivatedHandler);
+			InternalUnregisterMissionCompleteHandler();
 			InternalRegisterMissionCompleteHandler();
 		}
 

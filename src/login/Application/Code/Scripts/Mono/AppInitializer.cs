@@ -8,6 +8,7 @@ namespace Assets.Scripts.Mono {
 
 			Globals.OnApplicationInitialized();
 			WriteDefaultPlayerPrefs ();
+			SoundManager.Instance.SetInitalValues();
 			NotifyStepComplete();
 		}
 

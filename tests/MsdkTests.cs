@@ -1,0 +1,200 @@
+using System;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.NetworkClasses;
+using Backend;
+using Boot;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The mobile SDK layer as a device with MSDK set up runs it: MsdkSettings with its keys (registered by the test,
+    // the shipped settings have none), MsdkHandler made by the profile session at start-up, its handlers enabled once
+    // the server directory is ready. The SDK itself is the stand-in (stubs/MSDK.cs, stubs/Playground.cs).
+    public class MsdkTests : ProfileTest
+    {
+        public MsdkTests()
+        {
+            MSDK.Reset();
+            PlaygroundInitializer.SignOutAccount();
+        }
+
+        public override void Dispose()
+        {
+            MSDK.Reset();
+            PlaygroundInitializer.SignOutAccount();
+            base.Dispose();
+        }
+
+        private static MsdkHandler StartWithMsdk()
+        {
+            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
+            settings.MsdkSqliteKey = "test-sqlite-key";
+            settings.AndroidPublicKey = "test-public-key";
+            settings.EnableFacebook = true;
+            settings.EnableLocalNotification = true;
+            settings.EnableSilentLogin = true;
+            EngineLoop.RegisterResource("MsdkSettings", settings);
+            RunBootFlow();
+            Assert.IsType<ProfileSessionWithMSDK>(Session);
+            Assert.NotNull(MsdkHandler.Instance);
+            Assert.True(StepUntil(delegate { return MsdkHandler.Instance.isSilentlyLoggedIn(); }), "the MSDK handlers were not enabled");
+            return MsdkHandler.Instance;
+        }
+
+        private static PlaygroundLoginData LoginToPlayground(MsdkHandler msdk)
+        {
+            PlaygroundLoginData loginData = null;
+            msdk.LoginToPlayground(false, delegate (PlaygroundLoginData data) { loginData = data; });
+            Assert.True(StepUntil(delegate { return loginData != null; }));
+            return loginData;
+        }
+
+        [Fact]
+        public void AUbisoftAccountLoginThroughMsdkLogsThePlayerInToTheBackend()
+        {
+            MsdkHandler msdk = StartWithMsdk();
+            PlaygroundInitializer.SignInAccount("uplay-" + Guid.NewGuid().ToString("N").Substring(0, 8), "Raymond", false);
+
+            PlaygroundLoginData loginData = LoginToPlayground(msdk);
+            Assert.True(loginData.IsLoggedIn);
+            // as the login screen's playgroundLoginDoneHandler sends it
+            SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty, UplayId = loginData.VallaraId, VallaraTicket = loginData.VallaraTicket });
+
+            Assert.True(Session.LoggedIn);
+            Assert.Equal(Backend.GetProfileInfo(loginData.VallaraId).Id, Session.UserId);
+        }
+
+        [Fact]
+        public void AUbisoftAccountLoginWithNobodySignedInIsCancelledAndReachesNoBackend()
+        {
+            MsdkHandler msdk = StartWithMsdk();
+            int requests = Backend.RequestLog.Count;
+
+            PlaygroundLoginData loginData = LoginToPlayground(msdk);
+
+            Assert.False(loginData.IsLoggedIn);
+            Assert.Equal(PlaygroundInitializer.ERROR_CANCELLED, loginData.ErrorCode);
+            Assert.False(msdk.isPlaygroundLoggedIn());
+            Assert.DoesNotContain(Backend.RequestLog.Skip(requests), delegate (string r) { return r.Contains("profiles/v1/login"); });
+        }
+
+        [Fact]
+        public void AnAnonymousLoginIsRefusedUntilTheEulaIsAccepted()
+        {
+            StartWithMsdk();
+            Assert.False(Backend.PoliciesAccepted, "another test accepted the EULA of this backend");
+
+            // as SendAnonymousLoginInfos sends it: no e-mail, the silent login of the device
+            NodeProfileEventArgs refused = Send(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+            Assert.False(refused.success);
+            Assert.Equal((int)NOSEC.NOT_AUTHORIZED, refused.errorCode);
+            Assert.False(Session.LoggedIn);
+
+            // as ShowEulaPopup and DoAnonymousLogin do
+            PoliciesClient policies = (PoliciesClient)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.PC);
+            policies.Retrieve("US");
+            policies.Accept();
+            Assert.True(StepUntil(delegate { return policies.IsAccepted; }));
+            SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+
+            Assert.True(Session.LoggedIn);
+            Assert.Equal(Backend.GetProfileInfo(MsdkHandler.Instance.GetSilentLoginData().VallaraId).Id, Session.UserId);
+        }
+
+        [Fact]
+        public void BuyingGoldEndsUnpaidAndLeavesTheGoldUnchanged()
+        {
+            BuyingGoldSetUp();
+            int goldBefore = Session.Currency;
+            bool? success = null;
+            msdk_TransactionStatus status = msdk_TransactionStatus.MSDK_TX_STATUS_PENDING;
+
+            InAppPurchasesHandler.Instance.executePurchase("starter_pack", 1, delegate (bool ok, string message, msdk_TransactionStatus s) { success = ok; status = s; });
+            Assert.True(StepUntil(delegate { return success.HasValue; }));
+            Reload();
+
+            Assert.False(success.Value);
+            Assert.Equal(msdk_TransactionStatus.MSDK_TX_STATUS_FAILED, status);
+            Assert.Equal(goldBefore, Session.Currency);
+            Assert.Single(Tasks("InitializePrimaryTradeProfileTask"));
+            Assert.Empty(Tasks("ExecutePrimaryTradeProfileTask"));
+            Assert.True(Session.PendingPurchase.isEmpty);
+        }
+
+        [Fact]
+        public void APaidPurchaseGoesThroughThePrimaryTradeCommands()
+        {
+            BuyingGoldSetUp();
+            int goldBefore = Session.Currency;
+            // the backend's validation of the store receipt and its trade, as the test's stand-in for them
+            Backend.SetTaskHandler("ExecutePrimaryTradeProfileTask", delegate (BackendTaskContext context)
+            {
+                context.Sec["currency"] = goldBefore + 500;
+                JObject output = new JObject();
+                output["$type"] = typeof(PrimaryTradeExecOutput).FullName;
+                output["TransactionId"] = context.Task["_transactionId"];
+                return output;
+            });
+            MSDK.PayNextPurchase();
+            bool? success = null;
+
+            InAppPurchasesHandler.Instance.executePurchase("starter_pack", 1, delegate (bool ok, string message, msdk_TransactionStatus s) { success = ok; });
+            Assert.True(StepUntil(delegate { return success.HasValue; }));
+
+            Assert.True(success.Value);
+            Assert.Single(Tasks("InitializePrimaryTradeProfileTask"));
+            JObject executed = Tasks("ExecutePrimaryTradeProfileTask").Single();
+            Assert.StartsWith("TX-", (string)executed["_transactionId"]);
+            Assert.Equal(goldBefore + 500, Session.Currency);
+            Assert.True(Session.PendingPurchase.isEmpty);
+        }
+
+        [Fact]
+        public void AFacebookShareWithNoSessionAsksForTheFacebookLogin()
+        {
+            StartWithMsdk();
+
+            FacebookShare.ShareDeckBuilderDeck("My deck", "Knight", string.Empty, "My deck");
+            Assert.True(StepUntil(delegate { return MSDK.ConnectRequests.Count > 0; }));
+            for (int i = 0; i < 10; i++)
+            {
+                BootScene.StepFrame();
+            }
+
+            Assert.Equal(MSDK.msdk_NetworkId.NETWORK_FACEBOOK, MSDK.ConnectRequests[0]);
+            Assert.Empty(MSDK.PublishedMessages);
+            Assert.False(MsdkHandler.Instance.IsFacebookLoggedIn());
+        }
+
+        [Fact]
+        public void AScheduledLocalNotificationIsListed()
+        {
+            MsdkHandler msdk = StartWithMsdk();
+
+            msdk.CreateLocalNotification("Rabbids", "Your chest is ready", 30, 2);
+
+            MSDK.msdk_LocalNotification[] scheduled = MSDK.Notification_GetScheculedLocal();
+            Assert.Single(scheduled);
+            Assert.Equal("Your chest is ready", scheduled[0].body);
+            Assert.Equal(150u, scheduled[0].fireTime);
+            Assert.Equal(1, msdk.CancelAllLocalNotifications());
+            Assert.Empty(MSDK.Notification_GetScheculedLocal());
+        }
+
+        // A logged-in player with the store loaded (the dynamic store the gold shop reads) and the MSDK store's
+        // product for the backend store's primary trade.
+        private static void BuyingGoldSetUp()
+        {
+            StartWithMsdk();
+            string mail = NewAccount();
+            SendAndSucceed(new LoginProfileCommand { MailAddress = mail, Password = Password });
+            MSDK.StoreItems.Add(MSDK.CreateStoreItem(7423, "starter_pack", "Starter pack", "0.99", "starter"));
+            DynamicStore store = (DynamicStore)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.DS);
+            Assert.True(StepUntil(delegate { return store.GetPrimaryTradeByProductId("starter_pack") != null; }), "the store was not loaded");
+            Assert.Equal(500, InAppPurchasesHandler.Instance.getCurrencyAmountFromProduct("starter_pack"));
+        }
+    }
+}

@@ -85,7 +85,7 @@ namespace Tests
 
         // Ends a start as the end of the process would: every engine object, and the game's statics that a start
         // sets up and that a next start would find stale (the bundles AssetBundleManager keeps loaded, the online
-        // services, the metadata listener of the destroyed NetworkInitializer).
+        // services and the tracking, the metadata listener of the destroyed NetworkInitializer).
         public static void ResetEngine()
         {
             if (UnityEngine.Object.FindObjectOfType<AssetBundleManager>() != null)
@@ -93,6 +93,7 @@ namespace Tests
                 AssetBundleManager.Shutdown();
             }
             OnlineServiceLocator.Release();
+            TrackingManager.Term();
             EngineLoop.Reset();
             BuildInfo.MetadataRequestCompleted = null;
         }

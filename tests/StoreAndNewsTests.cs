@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using Assets.Scripts;
+using Assets.Scripts.IngameNews;
+using Assets.Scripts.Localization;
+using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Menus.RightBodies;
+using Assets.Scripts.NetworkClasses;
+using Backend;
+using Boot;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class StoreAndNewsTests : GameTest
+    {
+        [Fact]
+        public void TheGameConfigIsReadFromTheServer()
+        {
+            RunBootFlow();
+            Backend.GameConfig["enableInAppPurchases"] = false;
+            Backend.GameConfig["releaseScientist"] = false;
+            GameConfigService service = (GameConfigService)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.GAMECFG);
+            bool retrieved = false;
+            service.RetrieveGameConfigCompleted += delegate { retrieved = true; };
+
+            service.RetrieveGameConfig();
+
+            Assert.True(StepUntil(delegate { return retrieved; }));
+            Assert.False(GameConfig.getCurrent().enableInAppPurchases);
+            Assert.False(GameConfig.getCurrent().releaseScientist);
+        }
+
+        [Fact]
+        public void TheSeasonInfoIsReadFromTheServer()
+        {
+            RunBootFlow();
+            Backend.SeasonEnd = new DateTime(2027, 1, 15, 12, 0, 0, DateTimeKind.Utc);
+            SeasonService service = (SeasonService)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.SEASON);
+            SeasonInfos infos = null;
+            service.GetCurrentSeasonInfosCompleted += delegate (object sender, EventArgs e) { infos = e as SeasonInfos; };
+
+            service.GetCurrentSeasonInfos();
+
+            Assert.True(StepUntil(delegate { return infos != null; }));
+            Assert.Equal(Backend.CurrentSeason, infos.value);
+            Assert.Equal(Backend.SeasonEnd, infos.endDate.ToUniversalTime());
+        }
+
+        [Fact]
+        public void TheNewsFeedAndItsImageAreRead()
+        {
+            RunBootFlow();
+            Backend.NewsText = "Season 3 starts today.";
+            string publicFolder = Path.Combine(ServedDataFolder, "public");
+            Directory.CreateDirectory(Path.Combine(publicFolder, "news"));
+            byte[] image = new byte[] { 137, 80, 78, 71, 1, 2, 3 };
+            File.WriteAllBytes(Path.Combine(publicFolder, "news", "banner.png"), image);
+            Backend.PublicFolder = publicFolder;
+            bool loaded = false;
+            EventHandler<EventArgs> loadComplete = delegate { loaded = true; };
+            NewsFeed.LoadComplete += loadComplete;
+            object downloaded = null;
+            try
+            {
+                NewsFeed.Load();
+                NewsFeed.DownloadImageFromServer(Backend.BaseUrl + "news/banner.png", delegate (object sender, EventArgs e) { downloaded = ((NewsFeedDonwloadImageEventArgs)e).data; });
+
+                Assert.True(StepUntil(delegate { return loaded && downloaded != null; }));
+            }
+            finally
+            {
+                NewsFeed.LoadComplete -= loadComplete;
+                Backend.PublicFolder = null;
+            }
+            Assert.Equal("Season 3 starts today.", NewsFeed.Content);
+            Assert.Equal(image, (byte[])downloaded);
+        }
+
+        [Fact]
+        public void TheInGameNewsAreReadFromThisMachine()
+        {
+            RunBootFlow();
+            InGameNewsNetworkHandler handler = new GameObject("InGameNews").AddComponent<InGameNewsNetworkHandler>();
+            bool completed = false;
+
+            handler.FetchInGameNews(delegate { completed = true; });
+
+            Assert.True(StepUntil(delegate { return completed; }));
+            Assert.Single(handler.newsItems);
+            Assert.Equal("Welcome", handler.newsItems[0].title);
+            Assert.Equal("The local server is up.", handler.newsItems[0].message);
+            Assert.Equal(1, handler.newsItems[0].priority);
+            Assert.False(handler.newsItems[0].obj.ispaid);
+            Assert.Contains("GET /v1/spaces/news", Backend.RequestLog);
+        }
+    
+        [Fact]
+        public void BuyingACardPackSendsTheStoresTradeAndTakesItsPrice()
+        {
+            RunBootFlow();
+            ProfileSession session = LogInWithCurrency(250);
+            ShopCardPackBody body;
+            MenuUIManager menu = BuildShop(out body);
+            int tasksBefore = Backend.ReceivedTasks.Count;
+            bool bought = false;
+            session.SecondaryTradeCompleted += delegate { bought = true; };
+
+            body.BuyButtonClicked.Invoke();
+
+            Assert.True(StepUntil(delegate { return bought && session.Currency == 150; }));
+            List<BackendReceivedTask> tasks = Backend.ReceivedTasks.GetRange(tasksBefore, Backend.ReceivedTasks.Count - tasksBefore);
+            BackendReceivedTask trade = tasks.Find(delegate (BackendReceivedTask t) { return t.TaskType.EndsWith("ExecuteSecondaryTradeProfileTask"); });
+            Assert.NotNull(trade);
+            JObject task = JObject.Parse(trade.Json);
+            Assert.Equal("5000", (string)task["_o"]["trade_id"]);
+            Assert.Equal("100", (string)task["_o"]["source"]["items"][0]["amount"]);
+            Assert.Equal(1, (int)task["_count"]);
+            Assert.Equal(1, session.BoosterCount);
+        }
+
+        [Fact]
+        public void ACardPackIsRefusedBeforeAnyRequestWhenTheCurrencyIsShort()
+        {
+            RunBootFlow();
+            LogInWithCurrency(99);
+            ShopCardPackBody body;
+            BuildShop(out body);
+            int requestsBefore = Backend.RequestLog.Count;
+
+            body.BuyButtonClicked.Invoke();
+            for (int i = 0; i < 30; i++)
+            {
+                BootScene.StepFrame();
+            }
+
+            List<string> requests = Backend.RequestLog.GetRange(requestsBefore, Backend.RequestLog.Count - requestsBefore);
+            Assert.DoesNotContain("POST /tasks/v1/request", requests);
+            GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+            Assert.NotNull(popup);
+            Assert.Equal(Strings.Get(StringID.SHOP_DESC_NOT_ENOUGH_CURRENCY), popup.transform.Find("Content").GetComponent<TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void OnlyThePromosWhoseUtcWindowHoldsNowAreActiveWhateverTheDeviceTimeZone()
+        {
+            RunBootFlow();
+            DynamicStore store = (DynamicStore)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.DS);
+            JToken promos = Backend.Store["promos"];
+            DateTime now = DateTime.UtcNow;
+            Backend.Store["promos"] = new JArray(Promo("Ended", now.AddHours(-5), now.AddHours(-2)), Promo("Current", now.AddHours(-1), now.AddHours(2)), Promo("Coming", now.AddHours(2), now.AddHours(5)));
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                store.Refresh();
+                Assert.True(StepUntil(delegate { return store.Promos.Count == 3; }));
+
+                List<DynamicStorePromo> active = store.GetAllActivePromos();
+
+                Assert.Single(active);
+                Assert.Equal("Current", active[0].title);
+                Assert.Equal("Current", store.GetPromoForTrade("5000").title);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+                Backend.Store["promos"] = promos;
+                store.Refresh();
+                StepUntil(delegate { return store.Promos.Count == 1; });
+            }
+        }
+
+        private static JObject Promo(string title, DateTime start, DateTime end)
+        {
+            JObject promo = new JObject();
+            promo["title"] = title;
+            promo["start_date"] = start.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+            promo["end_date"] = end.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+            promo["occur_every"] = "";
+            promo["rebate"] = "0";
+            promo["bonus"] = "10";
+            promo["trade_ids"] = new JArray("5000");
+            return promo;
+        }
+
+        private static ProfileSession LogInWithCurrency(int currency)
+        {
+            string mail = "store-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
+            Backend.AddAccount(mail, "secret");
+            ProfileSession session = Menu.ClientProfileSession;
+            NodeProfileEventArgs result = null;
+            session.RequestProfileCommand(new LoginProfileCommand { MailAddress = mail, Password = "secret" }, delegate (object sender, NodeProfileEventArgs e) { result = e; });
+            Assert.True(StepUntil(delegate { return result != null; }));
+            Assert.True(result.success, result.errorMessage);
+            JObject sec = (JObject)JObject.Parse(Backend.GetProfileDocument(session.Profile.id))["sec"];
+            sec["currency"] = currency;
+            Backend.SetSecuredData(session.Profile.id, sec.ToString());
+            NodeProfileEventArgs loaded = null;
+            session.RequestProfileCommand(new LoadProfileCommand(), delegate (object sender, NodeProfileEventArgs e) { loaded = e; });
+            Assert.True(StepUntil(delegate { return loaded != null; }));
+            Assert.Equal(currency, session.Currency);
+            return session;
+        }
+
+        // The shop's card pack page as the menu sets it up (InitShopCardPackBody): the pack price from the store's
+        // trade 5000, the buy button joined to the menu's handler.
+        private static MenuUIManager BuildShop(out ShopCardPackBody body)
+        {
+            // the build's MSDK settings (the data folder's copy has no keys): the popups register with MsdkHandler
+            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
+            settings.MsdkSqliteKey = "local";
+            settings.AndroidPublicKey = "local";
+            EngineLoop.RegisterResource("MsdkSettings", settings);
+            GameObject bodyObject = new GameObject("ShopCardPackBody");
+            bodyObject.SetActive(false);
+            body = bodyObject.AddComponent<ShopCardPackBody>();
+            SetField(body, "_buyButton", new GameObject("Buy").AddComponent<Button>());
+            SetField(body, "_minusButton", new GameObject("Minus").AddComponent<Button>());
+            SetField(body, "_plusButton", new GameObject("Plus").AddComponent<Button>());
+            SetField(body, "_cardPacksCounter", new GameObject("Counter").AddComponent<TextMeshProUGUI>());
+            SetField(body, "_currentPriceText", new GameObject("Price").AddComponent<TextMeshProUGUI>());
+            SetField(body, "_buyButtonGlow", new GameObject("Glow"));
+            SetField(body, "_cardPacks", new GameObject[] { new GameObject("Pack") });
+            bodyObject.SetActive(true);
+            GameObject menuObject = new GameObject("MenuUIManager");
+            menuObject.SetActive(false);
+            MenuUIManager menu = menuObject.AddComponent<MenuUIManager>();
+            SetField(menu, "_shopCardPackBody", body);
+            // InitShopCardPackBody's own lines after the prefab is instantiated
+            body.BuyButtonClicked.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), menu, "ShopCardPackBuyButtonHandler"));
+            body.SetCardPackPrice((int)typeof(MenuUIManager).GetMethod("GetCardPackPrice", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
+            return menu;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+    }
+}

@@ -6,7 +6,8 @@
 //                                 "types":{"name":"AssetType",...}}
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
-//       asset carries, added without lifecycle calls, their fields left blank; "types" names the type of an
+//       asset carries, added without lifecycle calls, their fields left blank but for references to the
+//       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects; "types" names the type of an
 //       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -581,11 +582,34 @@ namespace UnityEngine
                             Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
                             continue;
                         }
-                        go.AddComponent(componentType);
+                        WireBlankReferences(go, go.AddComponent(componentType));
                     }
                 }
                 return go;
             });
+        }
+
+        // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
+        // are wired to blank child objects of that kind, one level deep, so that the placeholder's code finds them.
+        private static void WireBlankReferences(GameObject go, Component component)
+        {
+            for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
+                    Type fieldType = field.FieldType;
+                    if (!serialized || field.GetValue(component) != null || fieldType.IsAbstract
+                        || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
+                    {
+                        continue;
+                    }
+                    GameObject child = GameObject.CreateAsset(field.Name);
+                    child.AddComponent(typeof(RectTransform));
+                    child.transform.SetParent(go.transform, false);
+                    field.SetValue(component, fieldType == typeof(GameObject) ? (object)child : child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
+                }
+            }
         }
 
         public Object[] LoadAllAssets()

@@ -38,8 +38,6 @@ namespace Tests
 
         // After a won solo match, the WinGame mission (task 2) is complete and its reward is claimed; the PlayGame
         // mission (task 5, Knight only) does not advance for a non-Knight player.
-        // Nothing in the program registers a MissionManager on a match (NodeSession.InitializeMissionManagers is empty
-        // and uncalled) nor calls its TreatEndGame: the test does both where that code would.
         [Fact]
         public void SoloMatchWinCompletesMissionWhoseRewardIsCollected()
         {
@@ -273,7 +271,6 @@ namespace Tests
             Login();
             Mission playCards = Menu.MissionManager.GetMissionByTaskId(1);
             GameSession client = StartSoloMatch(CharacterClassType.Wizard, CharacterClassType.Knight);
-            Menu.MissionManager.RegisterGameSessionEvents(client);
             bool turnBegan = false;
             int botCardsPlayed = 0;
             client.PlayerTurnBegan += delegate { turnBegan = true; };
@@ -372,17 +369,15 @@ namespace Tests
             return result;
         }
 
-        // A solo match won by the bot's concession, with Menu.MissionManager registered on it and told of its end.
+        // A solo match won by the bot's concession.
         private static void WinSoloMatch(CharacterClassType playerClass, CharacterClassType botClass)
         {
             GameSession client = StartSoloMatch(playerClass, botClass);
-            Menu.MissionManager.RegisterGameSessionEvents(client);
             GameEndedArgs ended = null;
             client.GameEnded += delegate (object s, GameEndedArgs e) { ended = e; };
             NetworkGatewayManager.Default.Send(new ConcedeCommand { Sender = Menu.GetAiPlayer(), Receiver = ActorType.Server });
             Assert.True(StepUntil(delegate { return ended != null; }), "the match did not end");
             Assert.Equal(GameResult.Win, ended.GameResultInfos.Result);
-            Menu.MissionManager.TreatEndGame(client.Owner, client.Owner);
         }
 
         // A solo match against the bot in local, started as the play-mode screens start it.

@@ -171,6 +171,7 @@ namespace Assets.Scripts
             
             _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
+            RegisterMissionManager();
             
             if (debugSoloInLocal)
             {
@@ -224,6 +225,7 @@ namespace Assets.Scripts
             
             _clientGameSession = new ClientGameSession(0);
             _clientGameSession.GameEnded += GameEndedHandler;
+            RegisterMissionManager();
             
             _botGameSession = null;
             _emulatedServerSession = null;
@@ -330,6 +332,23 @@ namespace Assets.Scripts
             }
             
             _clientProfileSession.Profile.UpdateStatus(UserStatus.Online);
+        }
+
+        // The player's missions follow the solo and multiplayer matches of the player's session
+        private static void RegisterMissionManager()
+        {
+            if (_missionManager == null)
+            {
+                return;
+            }
+            _missionManager.RegisterGameSessionEvents(_clientGameSession);
+            _clientGameSession.GameEnded += MissionGameEndedHandler;
+        }
+
+        private static void MissionGameEndedHandler(object sender, GameEndedArgs e)
+        {
+            ActorType player = e.GameResultInfos.Player;
+            _missionManager.TreatEndGame(player, e.GameResultInfos.Result == GameResult.Win ? player : GameTools.GetOtherPlayer(player));
         }
 
         private static void UnregisterNetworkEvents()

@@ -9,7 +9,5 @@ namespace Assets.Scripts.DataHolders
 	public class BotNameHolder
 	{
 		[fsProperty, SerializeField] private List<string> _names = new List<string>();
-
-		public List<string> Names { get { return _names; } }
 	}
 }

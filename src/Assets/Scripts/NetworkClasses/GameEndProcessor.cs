@@ -238,8 +238,8 @@ namespace Assets.Scripts.NetworkClasses
 
         private void UpdatePlayersDataBasedOnGameResolution()
         {
-            _profileAGameResults = new GameResultInfos { Player = ActorType.Player1 };
-            _profileBGameResults = new GameResultInfos { Player = ActorType.Player2 };
+            _profileAGameResults = new GameResultInfos { Player = ActorType.Player1, Cause = _gameLostCause };
+            _profileBGameResults = new GameResultInfos { Player = ActorType.Player2, Cause = _gameLostCause };
 
             _historyGameA = new NodeProfileHistoryGame();
             _historyGameB = new NodeProfileHistoryGame();

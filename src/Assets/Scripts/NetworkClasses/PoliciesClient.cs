@@ -31,11 +31,6 @@ namespace Assets.Scripts.NetworkClasses
 			}
 		}
 
-		public string LegalOptinsKey
-		{
-			get { return _legalOptinsKey; }
-		}
-
 		public bool IsAccepted
 		{
 			get { return _accepted; }

@@ -43,8 +43,6 @@ namespace Assets.Scripts.Mono.Menus.Components
             get { return _buyButton.onClick; }
         }
 
-        public DateTime PromoEndDate { get; private set; }
-
         public void SetParams(string title, string quantity, bool hasBonus, string bonusText, string price, string iconKey)
         {
             _titleText.text = title;
@@ -67,7 +65,6 @@ namespace Assets.Scripts.Mono.Menus.Components
 
         public void SetPromoParams(bool hasPromo, string promoQuantity, bool hasPromoBonus, string promoBonusText, DateTime promoEndDate)
         {
-            PromoEndDate = promoEndDate;
             _promoPanel.SetActive(hasPromo);
             _promoQuantityText.text = promoQuantity;
             _promoBonusPanel.SetActive(hasPromoBonus);

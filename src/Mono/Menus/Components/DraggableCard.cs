@@ -51,11 +51,6 @@ namespace Assets.Scripts.Mono.Menus.Components
             get { return _draggedCardPosition; }
         }
 
-        public bool IsDragging
-        {
-            get { return _isDragging; }
-        }
-
         private void Awake()
         {
             _card2D = GetComponent<Card2d>();

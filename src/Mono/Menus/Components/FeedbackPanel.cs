@@ -15,16 +15,8 @@ namespace Assets.Scripts.Mono.Menus.Components
         [SerializeField]
         private GameObject _errorBackground;
 
-        public string Message
-        {
-            get { return _messageText != null ? _messageText.text : string.Empty; }
-        }
-
-        public bool IsHint { get; private set; }
-
         public void Display(string message, bool isHint)
         {
-            IsHint = isHint;
             if (_messageText != null)
             {
                 _messageText.text = message;

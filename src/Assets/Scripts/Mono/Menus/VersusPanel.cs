@@ -33,11 +33,6 @@ namespace Assets.Scripts.Mono.Menus
         private UnityAction _abortAction;
         private Coroutine _versusCoroutine;
 
-        public MatchInfo MatchInfo
-        {
-            get { return _matchInfo; }
-        }
-
         private void OnEnable()
         {
             Connection.Down += ConnectionDownHandler;

@@ -31,11 +31,6 @@ namespace Assets.Scripts.Mono.Menus.RightBodies
 			get { return _missionsButton; }
 		}
 
-		public Button CardPackButton
-		{
-			get { return _cardPackButton; }
-		}
-
 		public Button.ButtonClickedEvent MissionsButtonClickedEvent
 		{
 			get { return _missionsButton.onClick; }

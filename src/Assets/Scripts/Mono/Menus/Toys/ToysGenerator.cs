@@ -23,11 +23,6 @@ namespace Assets.Scripts.Mono.Menus.Toys
         private bool _frontAnimationsEnabled;
         private float _nextSpawnTime;
 
-        public bool FrontAnimationsEnabled
-        {
-            get { return _frontAnimationsEnabled; }
-        }
-
         public void SetupContainerFrontSiblingIndex()
         {
             if (_frontContainer != null)

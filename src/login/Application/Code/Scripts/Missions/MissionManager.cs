@@ -10,7 +10,7 @@ namespace Assets.Scripts.Missions {
 		private GameSession _gameSession;
 		private Random _randomSeed;
 		private int _maxOrderedMissionIndex;
-		private ActorType _actorType;
+		private ActorType _actorType { get { return _gameSession.Owner; } }
 		private int _nbOfCompletedMission;
 		private NodeProfile _profile;
 		private List<Mission> _currentMissionList = new List<Mission>(5);
@@ -49,7 +49,6 @@ namespace Assets.Scripts.Missions {
 
 		public void RegisterGameSessionEvents(GameSession gameSession) {
 			_gameSession = gameSession;
-			_actorType = gameSession.Owner;
 			_gameSession.RegisterCharacterMovedHandler(MoveHandler);
 			_gameSession.RegisterCharacterDamaged(CharacterDamagedHandler);
 			_gameSession.RegisterAttackStartedHandler(AttackStartedHandler);

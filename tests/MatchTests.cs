@@ -1,0 +1,472 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.DataHolders;
+using Assets.Scripts.DebugClasses;
+using Assets.Scripts.NetworkClasses;
+using Boot;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // A local match as the menus start it and the in-match UI drives it: the player's commands go through
+    // NetworkGatewayManager.Default, as UIManager, FuryModule and MenuUIManager send them.
+    public class LocalMatch
+    {
+        private readonly List<GameCommand> _received = new List<GameCommand>();
+        private bool _turnBegan;
+        private GameEndedArgs _ended;
+        private List<GameCommand> _recorded;
+
+        public GameSession Client
+        {
+            get { return Menu.ClientGameSession; }
+        }
+
+        public GameSession Server
+        {
+            get { return Menu.EmulatedServerSession; }
+        }
+
+        public List<GameCommand> Received
+        {
+            get { return _received; }
+        }
+
+        public GameEndedArgs Ended
+        {
+            get { return _ended; }
+        }
+
+        // The commands of a recorded match (RecordSoloMatch), in the order the server received them.
+        public List<GameCommand> Recorded
+        {
+            get { return _recorded; }
+        }
+
+        // The boot flow, then the login form's command against the backend stand-in.
+        public static void BootAndLogIn()
+        {
+            GameTest.RunBootFlow();
+            string mail = "match" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
+            GameTest.Backend.AddAccount(mail, "pw");
+            NodeProfileEventArgs result = null;
+            Menu.ClientProfileSession.RequestProfileCommand(new LoginProfileCommand { MailAddress = mail, Password = "pw" }, delegate(object sender, NodeProfileEventArgs e) { result = e; });
+            Assert.True(GameTest.StepUntil(delegate { return result != null; }), "no login answer");
+            Assert.True(result.success, "login: " + result.errorCode + " " + result.errorMessage);
+        }
+
+        // Practice against the bot with debugSoloInLocal, as MenuUIManager does it: the chosen decks, then
+        // PrepareGameLaunch (sessions, both SelectDeckCommands, the bot's class); the match scene is not loaded yet.
+        public static LocalMatch PrepareSolo()
+        {
+            return PrepareSolo(null);
+        }
+
+        // onGateway: called as soon as Menu has created the gateway, before the first command.
+        public static LocalMatch PrepareSolo(Action<NetworkGateway> onGateway)
+        {
+            Config.getCurrent().debugSoloInLocal = true;
+            Menu.SetExecMode(ExecMode.Solo);
+            Menu.SetGameMode(GameMode.BasicPractice);
+            List<DeckHolder> decks = Menu.ClientProfileSession.DecksCollection.Where(d => GameTools.IsPlayableCharacterClassType(d.Class)).ToList();
+            DeckHolder playerDeck = decks[0];
+            DeckManager.Default.SetSelectedDeck(playerDeck);
+            CharacterClassType opponentClass = decks.First(d => d.Class != playerDeck.Class).Class;
+            DeckManager.Default.SetSelectedAiDeck(opponentClass);
+
+            Menu.InitializeGameBasedOnExecMode();
+            if (onGateway != null)
+            {
+                onGateway(NetworkGatewayManager.Default);
+            }
+            NetworkGatewayManager.Default.Send(new SelectDeckCommand { Sender = Menu.DetermineHostedPlayer(), Receiver = ActorType.Server, DeckId = DeckManager.Default.LocalPlayerDeck.Id });
+            Menu.SetBotCharacterClass(opponentClass);
+            NetworkGatewayManager.Default.Send(new SelectDeckCommand { Sender = Menu.GetAiPlayer(), Receiver = ActorType.Server, DeckId = DeckManager.Default.AiDeck.Id });
+            return new LocalMatch();
+        }
+
+        // Starts listening to the session and the gateway (call once the sessions exist).
+        public void Listen()
+        {
+            Client.PlayerTurnBegan += delegate { _turnBegan = true; };
+            Client.GameEnded += delegate(object sender, GameEndedArgs e) { _ended = e; };
+            NetworkGatewayManager.Default.OnRecieveInfos += delegate(GameCommand command) { _received.Add(command); };
+        }
+
+        // The match scene: UIManager.Start calls Menu.OnGameMapLoaded; the fury picker sends SelectFury; once its
+        // assets are loaded the UI tells the server it is ready.
+        public void EnterMatchScene()
+        {
+            Listen();
+            Menu.OnGameMapLoaded();
+            int fury = Globals.CharacterClassesDatabase.GetCharacterClass(DeckManager.Default.LocalPlayerDeck.Class).GetFuryCardIndex(0);
+            Send(new SelectFuryCommand { Sender = Menu.DetermineHostedPlayer(), Receiver = ActorType.Server, FuryCardIndex = fury });
+            Send(new NotifyClientIsReadyCommand { Sender = Client.Owner, Receiver = ActorType.Server });
+        }
+
+        public static LocalMatch StartSolo()
+        {
+            BootAndLogIn();
+            LocalMatch match = PrepareSolo();
+            match.EnterMatchScene();
+            return match;
+        }
+
+        // A short solo match (mulligan, a card, end of turn, the bot's turn, concession), each command the server
+        // receives kept as it was sent (GameSession's own recording starts only with the game and is switched off),
+        // then written with the game's GameReplayer to the Replays folder.
+        public static LocalMatch RecordSoloMatch()
+        {
+            List<GameCommand> sent = new List<GameCommand>();
+            int seed = 0;
+            LocalMatch match = PrepareSolo(delegate(NetworkGateway gateway)
+            {
+                gateway.OnCommandSent = delegate(GameCommand command)
+                {
+                    if (command is InitializeGameCommand)
+                    {
+                        seed = ((InitializeGameCommand)command).Seed;
+                    }
+                    if (command.Receiver == ActorType.Server && !(command is StartServerCommand))
+                    {
+                        sent.Add((GameCommand)command.Clone());
+                    }
+                };
+            });
+            match._recorded = sent;
+            match.EnterMatchScene();
+            match.Mulligan();
+            Assert.True(match.PumpUntilPlayerTurn());
+            Card card = match.Client.GetPlayableCards(ActorType.Player1).First();
+            match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = card.SessionId });
+            match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.True(match.PumpUntilPlayerTurn());
+            match.Send(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.NotNull(match.Ended);
+
+            GameReplayer recorder = new GameReplayer { Seed = seed, Player1Deck = DeckManager.Default.Player1Deck, Player2Deck = DeckManager.Default.Player2Deck };
+            recorder.CreateReplayFile();
+            foreach (GameCommand command in sent)
+            {
+                recorder.AppendGameCommandToReplayFile(command);
+            }
+            recorder.CloseReplayFile();
+            return match;
+        }
+
+        public void Send(GameCommand command)
+        {
+            NetworkGatewayManager.Default.Send(command);
+        }
+
+        public void Mulligan()
+        {
+            Send(new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, RerolledCardsId = new List<int>() });
+        }
+
+        // Steps frames; at each turn start the UI (NotifyPlayerTurnBegan) tells the server it is ready.
+        public bool PumpUntil(Func<bool> condition)
+        {
+            return GameTest.StepUntil(delegate
+            {
+                if (_turnBegan)
+                {
+                    _turnBegan = false;
+                    Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                }
+                return condition();
+            });
+        }
+
+        public bool PumpUntilPlayerTurn()
+        {
+            return PumpUntil(delegate { return Client.ActivePlayer == ActorType.Player1 && Server.CurrentGameState == GameState.GameStarted; });
+        }
+
+        // The server's answer to the last command it treated (valid or refused).
+        public NotifyIdleServerCommand LastIdle()
+        {
+            return (NotifyIdleServerCommand)_received.Last(command => command is NotifyIdleServerCommand);
+        }
+    }
+
+    public class MatchTests : GameTest
+    {
+        [Fact]
+        public void ASoloMatchAgainstTheBotIsPlayedThroughMenuUntilTheConcession()
+        {
+            LocalMatch match = LocalMatch.StartSolo();
+            GameSession client = match.Client;
+            Assert.Equal(ActorType.Player1, client.Owner);
+            Assert.Equal(GameState.WaitingForMulligan, client.CurrentGameState);
+            Assert.Equal(5, client.GetCardsInHandCount(ActorType.Player1));
+
+            // The mulligan: two cards tapped, then confirmed; two others come in their place.
+            List<int> rerolled = client.GetHand(ActorType.Player1).Take(2).Select(c => c.SessionId).ToList();
+            int drawPile = match.Server.GetDrawPile(ActorType.Player1).Count();
+            match.Send(new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, RerolledCardsId = rerolled });
+            Assert.True(client.HasAlreadyPerformedMulligan(ActorType.Player1));
+            Assert.True(client.HasAlreadyPerformedMulligan(ActorType.Player2), "the bot did not answer the mulligan");
+            Assert.Equal(5, client.GetCardsInHandCount(ActorType.Player1));
+            Assert.Equal(drawPile, match.Server.GetDrawPile(ActorType.Player1).Count());
+            Assert.Equal(Hand(match.Server), Hand(client));
+            Assert.True(match.PumpUntilPlayerTurn(), "the player's turn never came");
+
+            // Play the cheapest playable card: it leaves the hand and its cost is paid.
+            Card card = client.GetPlayableCards(ActorType.Player1).OrderBy(c => client.GetCardCost(c)).First();
+            int energy = client.GetCharacterCurrentEnergy(ActorType.Player1);
+            int cost = client.GetCardCost(card);
+            int handSize = client.GetCardsInHandCount(ActorType.Player1);
+            match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = card.SessionId });
+            Assert.True(match.LastIdle().SourceCommandValid);
+            Assert.DoesNotContain(client.GetHand(ActorType.Player1), c => c.SessionId == card.SessionId);
+            Assert.Equal(handSize - 1, client.GetCardsInHandCount(ActorType.Player1));
+            Assert.Equal(energy - cost, client.GetCharacterCurrentEnergy(ActorType.Player1));
+            Assert.Equal(energy - cost, match.Server.GetCharacterCurrentEnergy(ActorType.Player1));
+
+            // Move to a reachable square: moves are spent by the distance.
+            List<int> reachable = client.GetReachablePositionsWithMoveAction(ActorType.Player1).ToList();
+            if (reachable.Count > 0)
+            {
+                int destination = reachable[0];
+                int moves = client.GetCharacterRemainingMoves(ActorType.Player1);
+                int distance = client.GetDistanceToPlayer(ActorType.Player1, destination);
+                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = destination });
+                Assert.Equal(destination, client.GetCharacterPosition(ActorType.Player1));
+                Assert.Equal(destination, match.Server.GetCharacterPosition(ActorType.Player1));
+                Assert.Equal(moves - distance, client.GetCharacterRemainingMoves(ActorType.Player1));
+            }
+
+            // End the turn: the bot plays its own and gives the turn back.
+            int turn = client.CurrentTurn;
+            int botCommands = match.Received.Count(c => c is PlayerGameCommand && c.Receiver == ActorType.AllPlayers);
+            match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.True(match.PumpUntilPlayerTurn(), "the bot did not give the turn back");
+            Assert.Equal(turn + 1, client.CurrentTurn);
+            // The new turn's cards are known alike on the client and the server; the bot's only by their count.
+            Assert.Equal(Hand(match.Server), Hand(client));
+            Assert.Equal(match.Server.GetCardsInHandCount(ActorType.Player2), client.GetCardsInHandCount(ActorType.Player2));
+            Assert.True(match.Received.Count(c => c is EndTurnCommand) >= 2);
+            Assert.True(match.Received.Count(c => c is PlayerGameCommand && c.Receiver == ActorType.AllPlayers) > botCommands + 1);
+
+            match.Send(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.NotNull(match.Ended);
+            Assert.Equal(ActorType.Player1, match.Ended.GameResultInfos.Player);
+            Assert.Equal(GameResult.Lose, match.Ended.GameResultInfos.Result);
+            Assert.Equal(GameState.Finished, client.CurrentGameState);
+            Assert.True(client.IsGameFinished());
+            // Menu's end of game: the match's gateway is gone.
+            Assert.Null(NetworkGatewayManager.Default);
+        }
+
+        [Fact]
+        public void AConcessionDuringTheMulliganEndsTheMatchWithItsCauseForBothPlayers()
+        {
+            LocalMatch match = LocalMatch.StartSolo();
+            Assert.Equal(GameState.WaitingForMulligan, match.Server.CurrentGameState);
+
+            match.Send(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+
+            Assert.NotNull(match.Ended);
+            List<GameResultInfos> results = match.Received.OfType<NotifyGameEndCommand>().Select(command => command.GameResultInfos).ToList();
+            Assert.Equal(2, results.Count);
+            GameResultInfos player = results.Single(result => result.Player == ActorType.Player1);
+            GameResultInfos bot = results.Single(result => result.Player == ActorType.Player2);
+            Assert.Equal(GameResult.Lose, player.Result);
+            Assert.Equal(GameResult.Win, bot.Result);
+            Assert.Same(player, match.Ended.GameResultInfos);
+            Assert.Equal(GameLostCause.Concede, player.Cause);
+            Assert.Equal(GameLostCause.Concede, bot.Cause);
+        }
+
+        [Fact]
+        public void InvalidCommandsAreRefusedWithTheirValidityAndChangeNothing()
+        {
+            LocalMatch match = LocalMatch.StartSolo();
+            GameSession client = match.Client;
+            GameSession server = match.Server;
+
+            // The mulligan: a card rerolled twice, a card not in hand, a second mulligan.
+            Card first = client.GetHand(ActorType.Player1).First();
+            AssertRefused(match, new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, RerolledCardsId = new List<int> { first.SessionId, first.SessionId } }, CommandValidity.CantRerollSameCardTwice);
+            AssertRefused(match, new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, RerolledCardsId = new List<int> { 9999 } }, CommandValidity.CantRerollCardNotInHand);
+            match.Mulligan();
+            AssertRefused(match, new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, RerolledCardsId = new List<int>() }, CommandValidity.CantPerformMulliganRightNow);
+            Assert.True(match.PumpUntilPlayerTurn());
+
+            int handSize = client.GetCardsInHandCount(ActorType.Player1);
+            int position = client.GetCharacterPosition(ActorType.Player1);
+            AssertRefused(match, new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = 9999 }, CommandValidity.CardNotInHand);
+            Card unplayable = client.GetHand(ActorType.Player1).FirstOrDefault(c => client.GetCardCost(c) > client.GetCharacterCurrentEnergy(ActorType.Player1));
+            if (unplayable != null)
+            {
+                AssertRefused(match, new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = unplayable.SessionId }, CommandValidity.NotEnoughEnergyToPlayCard);
+            }
+            // Out of reach: the opponent's square, and the far end of the board.
+            int opponent = client.GetCharacterPosition(ActorType.Player2);
+            int farEnd = opponent < position ? 8 : 0;
+            AssertRefused(match, new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = opponent }, CommandValidity.UnreachablePosition, CommandValidity.NotEnoughRemainingMoves);
+            if (client.GetDistanceToPlayer(ActorType.Player1, farEnd) > client.GetCharacterRemainingMoves(ActorType.Player1))
+            {
+                AssertRefused(match, new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = farEnd }, CommandValidity.NotEnoughRemainingMoves);
+            }
+            AssertRefused(match, new EndTurnCommand { Sender = ActorType.Player2, Receiver = ActorType.Server }, CommandValidity.PlayerIsNotActive);
+            AssertRefused(match, new SelectFuryCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, FuryCardIndex = 1 }, CommandValidity.CantSelectFuryTwice);
+            AssertRefused(match, new NextReplayStepCommand { Sender = ActorType.Player1, Receiver = ActorType.Server }, CommandValidity.NotAReplayGame);
+            Assert.Equal(handSize, client.GetCardsInHandCount(ActorType.Player1));
+            Assert.Equal(position, client.GetCharacterPosition(ActorType.Player1));
+            Assert.Equal(ActorType.Player1, server.ActivePlayer);
+
+            match.Send(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.NotNull(match.Ended);
+            Assert.Equal(CommandValidity.GameIsAlreadyFinished, Validity(server, new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server }));
+        }
+
+        [Fact]
+        public void TheCheatPanelsAutoWinEndsTheLocalMatchWithThePlayerWinning()
+        {
+            LocalMatch match = LocalMatch.StartSolo();
+            match.Mulligan();
+            Assert.True(match.PumpUntilPlayerTurn());
+            // SessionHUD creates the panel when DebugConstants.UseCheat is set; the options popup shows it.
+            new GameObject("CHEAT").AddComponent<CheatUi>();
+
+            // Its energy button fills every slot (10) and every point of energy, on the server and the client.
+            GUI.ClickNextButton("Unlock Energy");
+            BootScene.StepFrame();
+            Assert.Equal(10, match.Server.GetCharacterEnergySlots(ActorType.Player1));
+            Assert.Equal(10, match.Server.GetCharacterCurrentEnergy(ActorType.Player1));
+            Assert.Equal(10, match.Client.GetCharacterEnergySlots(ActorType.Player1));
+            Assert.Equal(10, match.Client.GetCharacterCurrentEnergy(ActorType.Player1));
+
+            // 666 damage to the opponent; a raised guard takes a frontal hit whole and breaks, then the next one wins.
+            bool guarded = match.Server.IsCharacterGuardActivated(ActorType.Player2);
+            int life = match.Server.GetCharacterLife(ActorType.Player2);
+            GUI.ClickNextButton("Auto Win");
+            BootScene.StepFrame();
+            if (match.Ended == null)
+            {
+                Assert.True(guarded, "the auto win did not end the match");
+                Assert.Equal(life, match.Server.GetCharacterLife(ActorType.Player2));
+                Assert.False(match.Server.IsCharacterGuardActivated(ActorType.Player2));
+                GUI.ClickNextButton("Auto Win");
+                BootScene.StepFrame();
+            }
+
+            Assert.NotNull(match.Ended);
+            Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
+            Assert.Equal(ActorType.Player1, match.Ended.GameResultInfos.Player);
+            Assert.True(match.Server.GetCharacterLife(ActorType.Player2) <= 0);
+            Assert.Equal(GameState.Finished, match.Server.CurrentGameState);
+        }
+
+        [Fact]
+        public void TheDebugBoardsButtonsDriveTheMatch()
+        {
+            LocalMatch.BootAndLogIn();
+            LocalMatch match = LocalMatch.PrepareSolo();
+            match.Listen();
+            GameObject board = new GameObject("DebugUI");
+            board.AddComponent<DebugUIResources>();
+            board.AddComponent<DebugUI>();
+            BootScene.StepFrame();
+            // DebugUI.Start starts the local server and says the client is ready; the fury is the picker's part.
+            Assert.Equal(ActorType.Player1, match.Client.Owner);
+            int fury = Globals.CharacterClassesDatabase.GetCharacterClass(DeckManager.Default.LocalPlayerDeck.Class).GetFuryCardIndex(0);
+            match.Send(new SelectFuryCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, FuryCardIndex = fury });
+            Assert.Equal(GameState.WaitingForMulligan, match.Server.CurrentGameState);
+
+            // The board shows its buttons to the active player; before the mulligan, whoever starts.
+            if (match.Client.ActivePlayer != ActorType.Player1)
+            {
+                match.Mulligan();
+            }
+            else
+            {
+                GUI.ClickNextButton("Mul");
+                BootScene.StepFrame();
+            }
+            Assert.True(match.Client.HasAlreadyPerformedMulligan(ActorType.Player1));
+            Assert.True(match.PumpUntilPlayerTurn());
+
+            Card card = match.Client.GetPlayableCards(ActorType.Player1).First();
+            int handSize = match.Client.GetCardsInHandCount(ActorType.Player1);
+            GUI.ClickNextButton(card.CardInfo.Name);
+            BootScene.StepFrame();
+            Assert.Equal(handSize - 1, match.Client.GetCardsInHandCount(ActorType.Player1));
+
+            if (match.Client.GetReachablePositionsWithMoveAction(ActorType.Player1).Any() && match.Client.GetCharacterRemainingMoves(ActorType.Player1) > 0)
+            {
+                int destination = match.Client.GetReachablePositionsWithMoveAction(ActorType.Player1).First();
+                GUI.ClickNextButton("Go");
+                BootScene.StepFrame();
+                Assert.Equal(destination, match.Client.GetCharacterPosition(ActorType.Player1));
+            }
+
+            int turn = match.Client.CurrentTurn;
+            GUI.ClickNextButton("End Turn");
+            BootScene.StepFrame();
+            Assert.Equal(ActorType.Player2, match.Server.ActivePlayer);
+            Assert.True(match.PumpUntilPlayerTurn(), "the bot did not give the turn back");
+            Assert.Equal(turn + 1, match.Client.CurrentTurn);
+        }
+
+        [Fact]
+        public void AReplayFileOfAPlayedMatchIsReplayedStepByStepThroughReplayMode()
+        {
+            LocalMatch.BootAndLogIn();
+            LocalMatch match = LocalMatch.RecordSoloMatch();
+            List<GameCommand> sent = match.Recorded;
+            List<int> hand = match.Client.GetHand(ActorType.Player1).Select(c => c.DatabaseId).ToList();
+            int[] positions = { match.Client.GetCharacterPosition(ActorType.Player1), match.Client.GetCharacterPosition(ActorType.Player2) };
+            int[] lives = { match.Client.GetCharacterLife(ActorType.Player1), match.Client.GetCharacterLife(ActorType.Player2) };
+            int turn = match.Client.CurrentTurn;
+            Menu.OnMainmenuLoaded();
+
+            // The replay: the server reads the file when the match scene starts it; each press of the end turn
+            // button (UIManager in replay mode) plays the next command.
+            GameReplayer.ReplayFileToLoad = null;
+            Menu.SetExecMode(ExecMode.Replay);
+            Menu.InitializeGameBasedOnExecMode();
+            LocalMatch replay = new LocalMatch();
+            replay.Listen();
+            Menu.OnGameMapLoaded();
+            Assert.Equal(ActorType.Player1, replay.Client.Owner);
+            for (int step = 0; step < sent.Count && replay.Ended == null; step++)
+            {
+                replay.Send(new NextReplayStepCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            }
+
+            Assert.NotNull(replay.Ended);
+            Assert.Equal(GameResult.Lose, replay.Ended.GameResultInfos.Result);
+            Assert.Equal(turn, replay.Client.CurrentTurn);
+            Assert.Equal(hand, replay.Client.GetHand(ActorType.Player1).Select(c => c.DatabaseId).ToList());
+            Assert.Equal(positions, new[] { replay.Client.GetCharacterPosition(ActorType.Player1), replay.Client.GetCharacterPosition(ActorType.Player2) });
+            Assert.Equal(lives, new[] { replay.Client.GetCharacterLife(ActorType.Player1), replay.Client.GetCharacterLife(ActorType.Player2) });
+        }
+
+        private static List<string> Hand(GameSession session)
+        {
+            return session.GetHand(ActorType.Player1).Select(c => c.SessionId + ":" + c.DatabaseId).OrderBy(c => c).ToList();
+        }
+
+        private static CommandValidity Validity(GameSession server, GameCommand command)
+        {
+            command.DetermineActualTargetPlayer();
+            return command.Validate(server);
+        }
+
+        // The server refuses the command (its idle answer says so) for one of the given reasons.
+        private static void AssertRefused(LocalMatch match, GameCommand command, params CommandValidity[] expected)
+        {
+            Assert.Contains(Validity(match.Server, command), expected);
+            int answers = match.Received.Count;
+            match.Send(command);
+            Assert.True(match.Received.Count > answers, "no answer to " + command.GetType().Name);
+            Assert.False(match.LastIdle().SourceCommandValid, command.GetType().Name + " was accepted");
+        }
+    }
+}

@@ -179,6 +179,7 @@ namespace Tests
         {
             LocalMatch.BootAndLogIn();
             ShareSessionWithMobileSignIn();
+            WaitForTheTrackingSwitch();
             LocalMatch match = LocalMatch.PrepareSolo();
             match.EnterMatchScene();
             match.Mulligan();
@@ -221,11 +222,21 @@ namespace Tests
 
             LogIn(session);
             ShareSessionWithMobileSignIn();
+            WaitForTheTrackingSwitch();
 
             Assert.True(StepUntil(delegate { return Backend.TrackingBatches.Count > before; }));
             BackendTrackingBatch batch = Backend.TrackingBatches[before];
             Assert.Equal(VallaraSession.MainInstance.ProfileId, batch.ProfileId);
             Assert.Equal(session.Profile.id, (string)JObject.Parse(batch.Events[0])["obj"]["PlayerId"]);
+        }
+
+        // Events are sent only once the Ubisoft services' configuration, fetched at start, has switched them on
+        // (Event_REST); a batch sent before stays pending.
+        private static void WaitForTheTrackingSwitch()
+        {
+            OnlineService ubiservices = OnlineServiceLocator.GetOnlineService(OnlineServiceKey.VALLARA);
+            FieldInfo enableEvents = typeof(UbiservicesRestClient).GetField("enableEvents", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(StepUntil(delegate { return (bool)enableEvents.GetValue(ubiservices); }), "the events were never switched on");
         }
 
         // The build is a mobile one (Globals.IsRunningOnMobile): tracking uses the Ubisoft session of the MSDK

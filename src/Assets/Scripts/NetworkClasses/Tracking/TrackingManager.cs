@@ -101,6 +101,7 @@ namespace Assets.Scripts.NetworkClasses
                 _ubiservices.EventsSent -= eventsSentHandler;
             }
             _ubiservices = null;
+            _queuedEvents = null;
             _pendingEvents = null;
             _cs = null;
 

@@ -212,20 +212,5 @@ namespace Tests
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
-
-        private static int _accounts;
-
-        // Logs a session in with a new account, as the login panel does (LoginProfileCommand).
-        private static ProfileSession LogIn(ProfileSession session)
-        {
-            _accounts++;
-            string mail = "social" + _accounts + "-" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@test.local";
-            Backend.AddAccount(mail, "secret");
-            NodeProfileEventArgs result = null;
-            session.RequestProfileCommand(new LoginProfileCommand { MailAddress = mail, Password = "secret" }, delegate (object sender, NodeProfileEventArgs e) { result = e; });
-            Assert.True(StepUntil(delegate { return result != null; }), "no login answer");
-            Assert.True(result.success, "login failed: " + result.errorMessage);
-            return session;
-        }
     }
 }

@@ -7,137 +7,56 @@ using Assets.Scripts.DataHolders;
 using Assets.Scripts.Missions;
 using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.Quests;
-using Backend;
-using FullSerializer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    // Jobs 13 (missions, quests, achievements, rewards, season reset) and the XP part of 18. The backend stand-in
-    // computes no rules: where the real backend would generate or validate, a task handler of the test does it.
-    public class MissionTests : GameTest
+    // Jobs 13 (missions, quests, achievements, rewards, season reset) and the XP part of 18, with the backend as the
+    // start sets it up (LocalServices.StartBackend): it does the server's part of the tasks; no test supplies one.
+    public class MissionTests : ProfileTest
     {
-        private static readonly string[] HandledTasks =
-        {
-            "ResetQuestTask", "ResetMissionTask", "CollectMissionRewardProfileTask", "CreateCardProfileTask",
-            "ClaimAchievmentRewardProfileTask", "ResetSeasonProfileTask"
-        };
-
-        // The backend is shared by all test classes: the task handlers set here are taken off again.
-        public override void Dispose()
-        {
-            foreach (string task in HandledTasks)
-            {
-                Backend.SetTaskHandler(task, null);
-            }
-            base.Dispose();
-        }
-
-        // After a won solo match, the WinGame mission (task 2) is complete and its reward is claimed; the PlayGame
-        // mission (task 5, Knight only) does not advance for a non-Knight player.
+        // A new account's login asks once for its quests and missions; the login fails here (no answer) when the
+        // resets leave the profile as it was. The quests come from the quest task (6), the missions are the first
+        // ordered one (1) and the repeatable ones, and the day's quest is not done and the mission day ends.
         [Fact]
-        public void SoloMatchWinCompletesMissionWhoseRewardIsCollected()
+        public void NewAccountLogsInWithQuestsAndMissionsFromTheTaskDatabase()
         {
-            RunBootFlow();
-            string missions = ToJson(GenerateMissions(2, 5));
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), missions);
-            JObject collectTask = null;
-            Backend.SetTaskHandler("CollectMissionRewardProfileTask", delegate (BackendTaskContext c)
-            {
-                collectTask = c.Task;
-                int index = (int)c.Task["_missionIndex"];
-                JObject mission = (JObject)c.Sec["missionParameters"]["Content"][index];
-                mission["CompletionCounter"] = mission["GoalValue"];
-                c.Sec["currentCompletedMissions"][index] = true;
-                JObject cards = c.Sec["cards"] as JObject ?? new JObject(new JProperty("_cards", new JArray()));
-                ((JArray)cards["_cards"]).Add(new JObject(new JProperty("_cardId", c.Task["_reward"]["ValueId"]), new JProperty("_rarity", "Regular"), new JProperty("_count", 1)));
-                c.Sec["cards"] = cards;
-                return null;
-            });
             Login();
 
-            MissionManager manager = Menu.MissionManager;
-            Mission win = manager.GetMissionByTaskId(2);
-            Mission knightGames = manager.GetMissionByTaskId(5);
-            Assert.NotNull(win);
-            Assert.NotNull(knightGames);
-            List<MissionCompletedArgs> completed = new List<MissionCompletedArgs>();
-            manager.RegisterMissionCompleteHandler(delegate (object s, MissionCompletedArgs e) { completed.Add(e); });
-
-            WinSoloMatch(CharacterClassType.Wizard, CharacterClassType.Knight);
-
-            Assert.True(win.IsComplete);
-            Assert.Equal(0, knightGames.CompletionCounter);
-            Assert.Equal(2, Assert.Single(completed).MissionId);
-            Assert.Equal(ActorType.Player1, completed[0].Actor);
-            Assert.True(manager.HasUnclaimedCompletedMission());
-
-            int index = Menu.ClientProfileSession.MissionParameters.Content.FindIndex(p => p.Id == 2);
-            RewardParameters reward = win.MissionParameters.Reward;
-            NodeProfileEventArgs collected = Request(new CollectMissionRewardProfileCommand { MissionIndex = index, Reward = reward });
-            Assert.True(collected.success, collected.errorMessage);
-            Assert.Equal(index, (int)collectTask["_missionIndex"]);
-            Assert.True(Menu.ClientProfileSession.CurrentCompletedMissions[index]);
-            Assert.False(manager.HasUnclaimedCompletedMission());
-            Assert.True(Menu.ClientProfileSession.Profile.CardsCollection.Contains(reward.ValueId));
-        }
-
-        // A quest served by the profile gives its opponent and reward list; once won, GetRewardList gives the same.
-        [Fact]
-        public void QuestFromProfileGivesItsRewardList()
-        {
-            RunBootFlow();
-            QuestsParametersList quests = GenerateQuests(6);
-            quests.LastWonQuest = 6;
-            ServeQuestsAndMissions(ToJson(quests), ToJson(GenerateMissions(1)));
-            Login();
-
-            Quest quest = Menu.QuestManager.GetQuestIndex(Menu.ClientProfileSession.Profile.NumberOfCompletedQuestDays + 1);
-            Assert.Equal(6, quest.Param.TaskId);
-            Assert.Equal(CharacterClassType.Ninja, quest.Param.OpponentClass);
-            RewardParameters reward = Assert.Single(quest.Param.RewardList);
-            Assert.Equal(RewardType.GoldCoin, reward.Type);
-            Assert.Equal(100, reward.Amount);
+            NodeProfile profile = Session.Profile;
+            Assert.Single(Tasks("ResetQuestTask"));
+            Assert.Single(Tasks("ResetMissionTask"));
             Assert.Equal(6, Menu.QuestManager.GetCurrentQuestId());
-            Assert.Equal(6, Menu.QuestManager.GetLastWonQuestId());
-            Assert.Equal(100, Assert.Single(Menu.QuestManager.GetRewardList()).Amount);
+            Assert.Equal(100, Assert.Single(Menu.QuestManager.GetQuestIndex(1).Param.RewardList).Amount);
+            Assert.False(profile.IsCurrentQuestDayCompleted);
+            Assert.Equal(new[] { 1, 3, 4, 5, 17 }, profile.MissionsParameters.Content.Select(m => m.Id));
+            Assert.InRange(profile.TimeUntilTheEndOfMissions.TotalHours, 23, 24);
         }
 
-        // Crafting a first card raises the craft counter (the backend's part); the reload raises the CraftFirstCard
-        // achievement (task 7) once, and its reward is claimed as the menu claims it.
+        // Crafting a first card raises the craft counter; the reload raises the CraftFirstCard achievement (task 7)
+        // once, its reward (50 craft currency) is claimed as the menu claims it, and a second claim is refused.
         [Fact]
-        public void CraftCounterReachingGoalRaisesAchievmentWhoseRewardIsClaimed()
+        public void FirstCraftRaisesAchievmentWhoseRewardIsClaimedOnce()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(1)));
-            Backend.SetTaskHandler("CreateCardProfileTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["AchievmentCounters"] = JObject.Parse("{\"Counters\":[{\"Type\":\"CardCraft\",\"Count\":1}]}");
-                return null;
-            });
-            Backend.SetTaskHandler("ClaimAchievmentRewardProfileTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["CompletedAchievmentList"] = new JObject(new JProperty("AchievmentIds", new JArray(c.Task["_achievmentId"])));
-                return JObject.Parse("{\"$type\":\"Assets.Scripts.ClaimTaskRewardData\",\"TaskId\":" + c.Task["_achievmentId"] + "}");
-            });
-            Login();
+            string mail = Login();
+            CardHolder card = Globals.CardsDatabase.Cards.First(c => c.Released && c.IsCreable);
+            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = Globals.CraftDatabase.GetCraftCreationCost(card.Rarity); });
             List<int> raised = new List<int>();
             Menu.AchievmentManager.RegisterAchievmentCompleteHandler(delegate (object s, AchievmentCompletedArgs e) { raised.Add(e.AchievmentId); });
-            Assert.Empty(raised);
 
-            Assert.True(Request(new CreateCardProfileCommand { CardId = Globals.CardsDatabase.Cards[0].DatabaseId }).success);
+            SendAndSucceed(new CreateCardProfileCommand { CardId = card.DatabaseId });
             Assert.Equal(7, Assert.Single(raised));
 
-            NodeProfileEventArgs claimed = Request(new ClaimAchievmentRewardProfileCommand { AchievmentId = raised[0] });
-            Assert.True(claimed.success, claimed.errorMessage);
-            ClaimTaskRewardData data = (ClaimTaskRewardData)((ProfileTaskCompleteEventArgs)claimed).output.data;
-            RewardParameters reward = Assert.Single(RewardManager.GetRewardListParametersFromHolderId(data.TaskId));
-            Assert.Equal(RewardType.MoonSlime, reward.Type);
-            Assert.Equal(50, reward.Amount);
-            Assert.True(Menu.ClientProfileSession.Profile.IsAchievementComplete(7));
+            ClaimAchievmentRewardProfileCommand claim = new ClaimAchievmentRewardProfileCommand { AchievmentId = 7 };
+            NodeProfileEventArgs claimed = SendAndSucceed(claim);
+            Assert.Equal(7, ((ClaimTaskRewardData)((ProfileTaskCompleteEventArgs)claimed).output.data).TaskId);
+            Assert.Equal(50, Session.Profile.CraftCurrency);
+            Assert.True(Session.Profile.IsAchievementComplete(7));
+            NodeProfileEventArgs again = Send(claim);
+            Assert.Equal((int)NOSEC.INVALID_REWARD_CLAIM, again.errorCode);
+            Assert.Equal(50, Session.Profile.CraftCurrency);
             Assert.Single(raised);
         }
 
@@ -160,47 +79,36 @@ namespace Tests
             Assert.Equal(first.ValueId, again.ValueId);
         }
 
-        // A new season: the load asks for a season reset, whose answer (the backend's rewards) reaches the
-        // SeasonReset event; the reward task of the previous rank (8: the rank-10 tier, task 15) gives its rewards.
+        // A new season: the load asks for a season reset, whose answer reaches the SeasonReset event and the session
+        // goes on; the previous rank (8: the rank-10 tier, task 15) is kept and its tier's rewards given.
         [Fact]
         public void SeasonResetGivesRewardsOfPreviousRankTier()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(1)));
-            Login();
-            string rewards = ToJson(RewardManager.GetRewardListParametersFromHolderId(RewardManager.GetSeasonResetId(8)));
-            // The backend's part of a season reset: the previous season's rank kept, the rewards of its tier, and the
-            // profile taken into the new season (the stand-in's season goes back to the profile's).
-            Backend.SetTaskHandler("ResetSeasonProfileTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["previousSeason"] = JObject.Parse("{\"rank\":8,\"stars\":2,\"position\":40}");
-                c.Sec["rank"] = 15;
-                Backend.CurrentSeason = 1;
-                return JObject.Parse("{\"$type\":\"Assets.Scripts.SeasonResetData\",\"PreviousSeasonRank\":8,\"PreviousSeasonStars\":2,\"PlayedPreviousSeason\":true,\"NewSeasonRank\":15,\"RewardsList\":" + rewards + "}");
-            });
+            string mail = Login();
+            GiveSecuredData(mail, delegate (JObject sec) { sec["rank"] = 8; sec["stars"] = 2; });
             SeasonResetData reset = null;
-            Menu.ClientProfileSession.SeasonReset += delegate (object s, NodeProfileEventArgs e) { reset = e as SeasonResetData; };
+            Session.SeasonReset += delegate (object s, NodeProfileEventArgs e) { reset = e as SeasonResetData; };
             Backend.CurrentSeason = 2;
             try
             {
-                Assert.True(Request(new LoadProfileCommand()).success);
+                Reload();
             }
             finally
             {
                 Backend.CurrentSeason = 1;
             }
 
-            Assert.NotNull(reset);
             Assert.Equal(8, reset.PreviousSeasonRank);
-            Assert.Equal(8, Menu.ClientProfileSession.LastSeasonRank);
-            int taskId = RewardManager.GetSeasonResetId(Menu.ClientProfileSession.LastSeasonRank);
-            Assert.Equal(15, taskId);
+            Assert.True(reset.PlayedPreviousSeason);
+            Assert.Equal(8, Session.LastSeasonRank);
+            Assert.Equal(15, RewardManager.GetSeasonResetId(Session.LastSeasonRank));
+            Assert.Equal(15, Session.Profile.Rank);
             Assert.Equal(2, reset.RewardsList.Count);
-            CardHolder card = Globals.CardsDatabase.FindCard(reset.RewardsList[0].ValueId);
             Assert.Equal(RewardType.SeasonResetCard, reset.RewardsList[0].Type);
-            Assert.Equal(CardRarity.Rare, card.Rarity);
-            Assert.Equal(RewardType.GoldCoin, reset.RewardsList[1].Type);
+            Assert.Equal(CardRarity.Rare, Globals.CardsDatabase.FindCard(reset.RewardsList[0].ValueId).Rarity);
+            Assert.True(Session.CardsCollection.Contains(reset.RewardsList[0].ValueId));
             Assert.Equal(200, reset.RewardsList[1].Amount);
+            Assert.Equal(200, Session.Currency);
         }
 
         // The first tutorial game won: GameEndProcessor computes the XP of the player's class (45 - the loser's
@@ -209,8 +117,6 @@ namespace Tests
         [Fact]
         public void TutorialWinGivesXpLevelUpAndItsReward()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(1)));
             Login();
             Menu.SetExecMode(ExecMode.Tutorial);
             Menu.InitializeGameBasedOnExecMode();
@@ -237,28 +143,42 @@ namespace Tests
             JObject tutorialEnd = JObject.Parse(Backend.ReceivedTasks.Last(t => t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")).Json);
             Assert.Equal(2, (int)tutorialEnd["_xpInfos"]["_level"][ninja]);
             Assert.Equal(xp, (int)tutorialEnd["_xpInfos"]["_xpInLevel"][ninja]);
+            Reload();
+            Assert.Equal(2, Menu.GetLevelOfClass(CharacterClassType.Ninja));
+            Assert.Equal(xp, Menu.GetXpInLevelOfClass(CharacterClassType.Ninja));
         }
 
-        // Mission rules over two matches with the manager made at login: a mission against a given opponent class
-        // (task 17: win against a Ninja) is generated with that class, does not advance when a Knight is beaten, and
-        // completes, raising MissionCompleted once, when a Ninja is beaten in the next match.
+        // Mission rules over two matches with the manager made at login: the mission against a given opponent class
+        // (task 17: win against a Ninja) does not advance when a Knight is beaten, nor the Knight-only PlayGame mission
+        // (task 5) for a Wizard; it completes once when a Ninja is beaten, and its reward (50 coins) is collected once.
         [Fact]
-        public void MissionAgainstNinjaCompletesOnceWhenANinjaIsBeaten()
+        public void MissionAgainstNinjaCompletesOnceAndItsRewardIsCollectedOnce()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(17)));
             Login();
-            Mission againstNinja = Menu.MissionManager.GetMissionByTaskId(17);
+            MissionManager manager = Menu.MissionManager;
+            Mission againstNinja = manager.GetMissionByTaskId(17);
             Assert.Equal(CharacterClassType.Ninja, Assert.Single(againstNinja.MissionParameters.RequiredOpponentTypes.Types));
             List<MissionCompletedArgs> completed = new List<MissionCompletedArgs>();
-            Menu.MissionManager.RegisterMissionCompleteHandler(delegate (object s, MissionCompletedArgs e) { completed.Add(e); });
+            manager.RegisterMissionCompleteHandler(delegate (object s, MissionCompletedArgs e) { completed.Add(e); });
 
             WinSoloMatch(CharacterClassType.Wizard, CharacterClassType.Knight);
             Assert.Equal(0, againstNinja.CompletionCounter);
             WinSoloMatch(CharacterClassType.Wizard, CharacterClassType.Ninja);
 
             Assert.True(againstNinja.IsComplete);
+            Assert.Equal(0, manager.GetMissionByTaskId(5).CompletionCounter);
             Assert.Equal(17, Assert.Single(completed).MissionId);
+            Assert.Equal(ActorType.Player1, completed[0].Actor);
+            Assert.True(manager.HasUnclaimedCompletedMission());
+            int index = Session.MissionParameters.Content.FindIndex(p => p.Id == 17);
+            CollectMissionRewardProfileCommand collect = new CollectMissionRewardProfileCommand { MissionIndex = index, Reward = againstNinja.MissionParameters.Reward };
+            SendAndSucceed(collect);
+            Assert.True(Session.CurrentCompletedMissions[index]);
+            Assert.False(manager.HasUnclaimedCompletedMission());
+            Assert.Equal(50, Session.Currency);
+            Assert.Equal((int)NOSEC.INVALID_REWARD_CLAIM, Send(collect).errorCode);
+            Reload();
+            Assert.Equal(50, Session.Currency);
         }
 
         // Mission rules, in the match: a card the player plays advances the PlayCards mission (task 1); the bot's
@@ -266,8 +186,6 @@ namespace Tests
         [Fact]
         public void PlayerCardPlayedAdvancesPlayCardsMissionAndBotCardsDoNot()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(1)));
             Login();
             Mission playCards = Menu.MissionManager.GetMissionByTaskId(1);
             GameSession client = StartSoloMatch(CharacterClassType.Wizard, CharacterClassType.Knight);
@@ -297,46 +215,11 @@ namespace Tests
             Assert.Equal(1, playCards.CompletionCounter);
         }
 
-        // Error path of the claims: the backend refuses a mission reward (the mission is not complete on its side)
-        // and an achievement reward; each command reports the backend's error and the profile keeps both unclaimed.
-        [Fact]
-        public void RefusedRewardClaimsReportTheErrorAndLeaveRewardsUnclaimed()
-        {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(2)));
-            Backend.SetTaskHandler("CollectMissionRewardProfileTask", delegate (BackendTaskContext c)
-            {
-                throw new BackendTaskException(ErrorCodes.INVALID_PARAM, "The mission is not complete.");
-            });
-            Backend.SetTaskHandler("ClaimAchievmentRewardProfileTask", delegate (BackendTaskContext c)
-            {
-                throw new BackendTaskException(ErrorCodes.INVALID_PARAM, "The achievement is not complete.");
-            });
-            Login();
-            Mission win = Menu.MissionManager.GetMissionAtIndex(0);
-            int currency = Menu.ClientProfileSession.Currency;
-
-            NodeProfileEventArgs mission = Request(new CollectMissionRewardProfileCommand { MissionIndex = 0, Reward = win.MissionParameters.Reward });
-            NodeProfileEventArgs achievment = Request(new ClaimAchievmentRewardProfileCommand { AchievmentId = 7 });
-
-            Assert.False(mission.success);
-            Assert.Equal(ErrorCodes.INVALID_PARAM, (long)mission.errorCode);
-            Assert.False(achievment.success);
-            Assert.Equal(ErrorCodes.INVALID_PARAM, (long)achievment.errorCode);
-            Assert.False(Menu.ClientProfileSession.CurrentCompletedMissions[0]);
-            Assert.False(Menu.ClientProfileSession.Profile.IsAchievementComplete(7));
-            Assert.Equal(currency, Menu.ClientProfileSession.Currency);
-            NodeProfileEventArgs next = Request(new LoadProfileCommand());
-            Assert.True(next.success, "the session is stuck after a refused claim: " + next.errorMessage);
-        }
-
         // Achievement rules: connecting Facebook on a profile that never counted it (no counter yet) asks the
         // backend to count it, as the ConnectToFacebook achievement needs.
         [Fact]
         public void FacebookConnectionOnProfileWithoutCounterIsCounted()
         {
-            RunBootFlow();
-            ServeQuestsAndMissions(ToJson(GenerateQuests(6)), ToJson(GenerateMissions(1)));
             Login();
             Assert.Equal(-1, Menu.ClientProfileSession.Profile.GetCountForAchievmentType(AchievmentCounterType.ConnectToFaceBook));
             SocialUI socialUi = new GameObject("SocialUI").AddComponent<SocialUI>();
@@ -349,24 +232,15 @@ namespace Tests
 
         // === helpers ===
 
-        // Logs in as the login panel does, then creates the managers as MenuUIManager.LoginCompletedHandler does.
-        private static void Login()
+        // Logs in a new account as the login panel does, then creates the managers as
+        // MenuUIManager.LoginCompletedHandler does.
+        private static string Login()
         {
-            string mail = "m" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
-            Backend.AddAccount(mail, "pw");
-            NodeProfileEventArgs result = Request(new LoginProfileCommand { MailAddress = mail, Password = "pw" });
-            Assert.True(result.success, result.errorCode + " " + result.errorMessage);
+            string mail = StartAndLogIn();
             Menu.InitializeMissionManager();
             Menu.InitializeQuestManager();
             Menu.InitializeAchievmentManager();
-        }
-
-        private static NodeProfileEventArgs Request(ProfileCommand command)
-        {
-            NodeProfileEventArgs result = null;
-            Menu.ClientProfileSession.RequestProfileCommand(command, delegate (object s, NodeProfileEventArgs e) { result = e; });
-            Assert.True(StepUntil(delegate { return result != null; }), command.GetType().Name + " got no answer");
-            return result;
+            return mail;
         }
 
         // A solo match won by the bot's concession.

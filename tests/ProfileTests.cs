@@ -288,7 +288,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CraftingACardThePlayerCanAffordCostsItsRarityValueAndSendsTheCreateCommand()
+        public void CraftingACardThePlayerCanAffordCostsItsRarityValueAndAddsACopy()
         {
             string mail = StartAndLogIn();
             CardHolder card = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsCreable && Globals.CraftDatabase.GetCraftCreationCost(c.Rarity) > 0; });
@@ -303,9 +303,8 @@ namespace Tests
             Assert.True(StepUntil(delegate { return result != null; }));
 
             Assert.True(result.success, result.errorMessage);
-            JObject task = Tasks("CreateCardProfileTask").Single();
-            Assert.Equal(card.DatabaseId, (int)task["_cardId"]);
-            Assert.False((bool)task["_isFoilCard"]);
+            Assert.Equal(1, Session.CardsCollection.GetCardQuantity(card.DatabaseId, CardAlternateRarity.Regular));
+            Assert.Equal(0, Session.Profile.CraftCurrency);
         }
 
         [Fact]
@@ -347,47 +346,31 @@ namespace Tests
             Assert.Equal(reward, crafter.GetCraftDestructionReward(card, false));
             // the last copy is in a deck: the screen asks to confirm that the deck becomes invalid
             Assert.False(Session.HasEnoughCardsForPlayerDecks(card.DatabaseId, CardAlternateRarity.Regular, 0));
-            // the backend's rule, as the test's stand-in for it: the card goes, the reward the client shows comes
-            Backend.SetTaskHandler("DestroyCardProfileTask", delegate (BackendTaskContext context)
-            {
-                context.Sec["cards"] = CardsJson();
-                context.Sec["craftCurrency"] = reward;
-                return null;
-            });
-
             NodeProfileEventArgs result = null;
             crafter.DestroyCard(card, false, delegate (object s, NodeProfileEventArgs e) { result = e; });
             Assert.True(StepUntil(delegate { return result != null; }));
 
             Assert.True(result.success, result.errorMessage);
-            Assert.Equal(card.DatabaseId, (int)Tasks("DestroyCardProfileTask").Single()["_cardId"]);
             Assert.Equal(reward, Session.Profile.CraftCurrency);
             Assert.Equal(0, Session.CardsCollection.GetCardQuantity(card.DatabaseId));
         }
 
+        // A pack taken, five cards that packs hold added to the collection and given to the booster screen.
         [Fact]
         public void OpeningABoosterGivesThePackResultToTheBoosterScreen()
         {
-            StartAndLogIn();
-            List<int> regular = Globals.CardsDatabase.Cards.Where(delegate (CardHolder c) { return c.Released; }).Take(4).Select(delegate (CardHolder c) { return c.DatabaseId; }).ToList();
-            int foil = regular[0];
-            Backend.SetTaskHandler("OpenPackProfileTask", delegate (BackendTaskContext context)
-            {
-                JObject output = new JObject();
-                output["$type"] = typeof(OpenPackResult).FullName;
-                output["OpenedRegularCardsId"] = new JArray(regular.ToArray());
-                output["OpenedFoilCardsId"] = new JArray(foil);
-                return output;
-            });
+            string mail = StartAndLogIn();
+            GiveSecuredData(mail, delegate (JObject sec) { sec["boosterCount"] = 1; });
+            int owned = Session.CardsCollection.Count();
 
             NodeProfileEventArgs result = SendAndSucceed(new OpenPackProfileCommand());
 
             // as BoosterOpeningPanel.PackOpeningCompletedHandler reads it
             OpenPackResult opened = (result as ProfileTaskCompleteEventArgs).output.data as OpenPackResult;
-            Assert.NotNull(opened);
-            Assert.Equal(regular, opened.OpenedRegularCardsId);
-            Assert.Equal(new List<int> { foil }, opened.OpenedFoilCardsId);
-            Assert.Single(Tasks("OpenPackProfileTask"));
+            Assert.Equal(5, opened.OpenedRegularCardsId.Count);
+            Assert.All(opened.OpenedRegularCardsId, delegate (int id) { Assert.True(Globals.CardsDatabase.FindCard(id).IsOpenableInPack); });
+            Assert.Equal(owned + 5, Session.CardsCollection.Count());
+            Assert.Equal(0, Session.BoosterCount);
         }
 
         private static int CraftValue(string table, CardRarity rarity)

@@ -2,7 +2,8 @@
 // (profiles/v1/*), the profile tasks (tasks/v1/request) and purchase validation (always refused).
 // A profile document is {"pub": {...}, "sec": {...}} as NodeProfile reads it; it is sent unsigned (the
 // signature value "unknown"), no key is made. Tasks store what they carry (decks, the trade they name) and
-// compute none of the game's rules; a test or the start may add a handler per task type (SetTaskHandler).
+// compute none of the game's rules; the start adds a handler per task type whose effect needs the game's classes
+// (SetTaskHandler, see LocalServices.StartBackend).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -675,6 +676,10 @@ namespace Backend
                         handler = null;
                     }
                     JToken data = handler != null ? handler(context) : DefaultTask(profile, shortType, context);
+                    if (shortType == "ResetSeasonProfileTask")
+                    {
+                        profile.Season = _currentSeason;
+                    }
                     output["data"] = data == null ? JValue.CreateNull() : data;
                     output["errorCode"] = 0;
                     output["errorMessage"] = null;
@@ -743,9 +748,6 @@ namespace Backend
                         decks.RemoveAt(index);
                         return null;
                     }
-                case "ResetSeasonProfileTask":
-                    profile.Season = _currentSeason;
-                    return null;
                 case "ExecuteSecondaryTradeProfileTask":
                     ApplySecondaryTrade(profile, task);
                     return null;

@@ -8,15 +8,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts;
-using Assets.Scripts.DataHolders;
-using Assets.Scripts.Missions;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.Quests;
 using Backend;
 using Boot;
-using FullSerializer;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +32,6 @@ namespace Tests
             SetUpOnce();
             ResetEngine();
             ResetFolders();
-            ServeQuestsAndMissions(null, null);
         }
 
         public static BackendServer Backend
@@ -96,58 +90,6 @@ namespace Tests
             TrackingManager.Term();
             EngineLoop.Reset();
             BuildInfo.MetadataRequestCompleted = null;
-        }
-
-        protected static string ToJson<T>(T value)
-        {
-            fsData data;
-            new fsSerializer().TrySerialize(value, out data).AssertSuccess();
-            return fsJsonPrinter.CompressedJson(data);
-        }
-
-        // Missions as the backend generates them on a mission reset: from the task database, by the game's Mission.
-        protected static MissionParametersList GenerateMissions(params int[] taskIds)
-        {
-            MissionParametersList list = new MissionParametersList();
-            foreach (int id in taskIds)
-            {
-                list.Content.Add(new Mission(Globals.TasksDatabase.FindTask(id)).MissionParameters);
-            }
-            return list;
-        }
-
-        protected static QuestsParametersList GenerateQuests(params int[] taskIds)
-        {
-            QuestsParametersList list = new QuestsParametersList();
-            foreach (int id in taskIds)
-            {
-                QuestParameters quest = new QuestParameters(id) { OpponentClass = CharacterClassType.Ninja };
-                foreach (TaskRewardParameterHolder holder in Globals.TasksDatabase.FindTask(id).RewardList)
-                {
-                    quest.AddReward(RewardManager.ComputeRewardParametersFromRewardHolder(holder, new System.Random(id)));
-                }
-                list.Content.Add(quest);
-            }
-            return list;
-        }
-
-        // The backend stand-in computes no game rules: the quest and mission resets that a profile load asks for give
-        // these lists (JSON of the game's classes); null gives the data's quest (task 6) and first mission (task 1).
-        protected static void ServeQuestsAndMissions(string quests, string missions)
-        {
-            Backend.SetTaskHandler("ResetQuestTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["QuestsParametersList"] = JToken.Parse(quests ?? ToJson(GenerateQuests(6)));
-                c.Sec["questTimestamp"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                return null;
-            });
-            Backend.SetTaskHandler("ResetMissionTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["missionParameters"] = JToken.Parse(missions ?? ToJson(GenerateMissions(1)));
-                c.Sec["missionTimestamp"] = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds();
-                c.Sec["currentCompletedMissions"] = new JArray(false, false, false, false, false);
-                return null;
-            });
         }
 
         private static int _accounts;

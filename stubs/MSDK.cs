@@ -1,8 +1,8 @@
 // Plain stand-in for Ubisoft's Mobile SDK native plugin (MSDK: social connection, wall posts, analytics,
 // local and push notifications, silent login, in-app purchases through the primary store).
 // Nothing here talks to a device or a network. Nobody is signed in to a social network until a test calls
-// SignInAccount; the silent login answers with this device's anonymous account; the store lists its products,
-// but every purchase ends unpaid unless a test calls PayNextPurchase first.
+// SignInAccount; the init succeeds; the silent login answers with this device's anonymous account; the store lists
+// the backend store's products, but every purchase ends unpaid unless a test calls PayNextPurchase first.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -170,10 +170,22 @@ public static class MSDK
         public string message = string.Empty;
     }
 
+    public class msdk_InitializationFields
+    {
+        public uint minLogLevel;
+        public msdk_Mode mode;
+        public string sqliteKey;
+        public string googlePlayDeveloperPublicKey;
+        public IntPtr vm;
+        public IntPtr androidActivity;
+    }
+
     public class msdk_SilentLoginInfo
     {
         public string vallaraId;
         public string vallaraTicket;
+        public string profileId;
+        public string sessionId;
     }
 
     #region Test hooks
@@ -225,6 +237,7 @@ public static class MSDK
         _silentLoginStatus = msdk_Status.MSDK_NOT_STARTED;
         _purchaseStatus = msdk_Status.MSDK_NOT_STARTED;
         _restoreStatus = msdk_Status.MSDK_NOT_STARTED;
+        _initStatus = msdk_Status.MSDK_NOT_STARTED;
         StoreItems = DefaultStoreItems();
     }
 
@@ -254,9 +267,27 @@ public static class MSDK
 
     private static msdk_Status _initStatus = msdk_Status.MSDK_NOT_STARTED;
 
+    public static void InitializationFields_Init(msdk_InitializationFields fields)
+    {
+        fields.minLogLevel = (uint)msdk_LogLevel.MSDK_LOG_LEVEL_FATAL;
+        fields.mode = msdk_Mode.MODE_PROD;
+        fields.sqliteKey = string.Empty;
+        fields.googlePlayDeveloperPublicKey = string.Empty;
+    }
+
+    public static void msdk_Init(msdk_InitializationFields fields)
+    {
+        _initStatus = msdk_Status.MSDK_SUCCESS;
+    }
+
     public static msdk_Status msdk_StatusInit()
     {
         return _initStatus;
+    }
+
+    public static void Ubiservices_ConfigureSDK(string buildId, string environment, string customConfigJson)
+    {
+        // no native Ubisoft services here: the game's own REST clients talk to the backend stand-in
     }
 
     #endregion
@@ -390,6 +421,8 @@ public static class MSDK
         msdk_SilentLoginInfo info = new msdk_SilentLoginInfo();
         info.vallaraId = "device-" + DeviceUDID();
         info.vallaraTicket = "silent-ticket-" + DeviceUDID();
+        info.profileId = new Guid(DeviceUDID()).ToString();
+        info.sessionId = Guid.NewGuid().ToString();
         return info;
     }
 
@@ -618,13 +651,12 @@ public static class MSDK
     private static List<msdk_PrimaryStoreItem> DefaultStoreItems()
     {
         List<msdk_PrimaryStoreItem> items = new List<msdk_PrimaryStoreItem>();
-        items.Add(CreateStoreItem(1, "gold_pack_1", "Pile of gold", "0.99", "gold_xs"));
-        items.Add(CreateStoreItem(2, "gold_pack_2", "Bag of gold", "4.99", "gold_s"));
-        items.Add(CreateStoreItem(3, "gold_pack_3", "Chest of gold", "9.99", "gold_m"));
+        // the backend store's primary trades: trade id, product id
+        items.Add(CreateStoreItem(7423, "starter_pack", "Starter pack", "0.99", "starter"));
         return items;
     }
 
-    public static msdk_PrimaryStoreItem CreateStoreItem(uint itemId, string productId, string title, string price, string iconKey)
+    private static msdk_PrimaryStoreItem CreateStoreItem(uint itemId, string productId, string title, string price, string iconKey)
     {
         msdk_PrimaryStoreItem item = new msdk_PrimaryStoreItem();
         item.itemId = itemId;

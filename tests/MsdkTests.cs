@@ -1,18 +1,24 @@
 using System;
 using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.Mono.AssetsLoading;
+using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Menus.Components;
+using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Boot;
 using Newtonsoft.Json.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
-    // The mobile SDK layer as a device with MSDK set up runs it: MsdkSettings with its keys (registered by the test,
-    // the shipped settings have none), MsdkHandler made by the profile session at start-up, its handlers enabled once
-    // the server directory is ready. The SDK itself is the stand-in (stubs/MSDK.cs, stubs/Playground.cs).
+    // The mobile SDK layer as the start runs it: the shipped MsdkSettings (placeholder keys), MsdkHandler made by the
+    // profile session at start-up, its handlers enabled and its init run once the server directory is ready. The SDK
+    // itself is the stand-in (stubs/MSDK.cs, stubs/Playground.cs).
     public class MsdkTests : ProfileTest
     {
         public MsdkTests()
@@ -30,17 +36,9 @@ namespace Tests
 
         private static MsdkHandler StartWithMsdk()
         {
-            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
-            settings.MsdkSqliteKey = "test-sqlite-key";
-            settings.AndroidPublicKey = "test-public-key";
-            settings.EnableFacebook = true;
-            settings.EnableLocalNotification = true;
-            settings.EnableSilentLogin = true;
-            EngineLoop.RegisterResource("MsdkSettings", settings);
             RunBootFlow();
             Assert.IsType<ProfileSessionWithMSDK>(Session);
-            Assert.NotNull(MsdkHandler.Instance);
-            Assert.True(StepUntil(delegate { return MsdkHandler.Instance.isSilentlyLoggedIn(); }), "the MSDK handlers were not enabled");
+            Assert.True(StepUntil(delegate { return MsdkHandler.Instance.IsMsdkInitDone && MsdkHandler.Instance.isSilentlyLoggedIn(); }), "the MSDK init did not complete");
             return MsdkHandler.Instance;
         }
 
@@ -50,6 +48,28 @@ namespace Tests
             msdk.LoginToPlayground(false, delegate (PlaygroundLoginData data) { loginData = data; });
             Assert.True(StepUntil(delegate { return loginData != null; }));
             return loginData;
+        }
+
+        [Fact]
+        public void DismissingAFailedStepsPopupClosesItAndRunsTheBootFlowAgain()
+        {
+            BootScene scene = BootScene.Build();
+            Backend.BundleCheckInMaintenance = true;
+            try
+            {
+                Assert.False(scene.Run(Timeout, null));
+            }
+            finally
+            {
+                Backend.BundleCheckInMaintenance = false;
+            }
+            GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+
+            ((Button)MatchScene.GetField(popup, "_dismissButton")).onClick.Invoke();
+            BootScene.StepFrame();
+
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GenericPopup>());
+            Assert.True(scene.Run(Timeout, null));
         }
 
         [Fact]
@@ -105,14 +125,18 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingGoldEndsUnpaidAndLeavesTheGoldUnchanged()
+        public void TheGoldShopListsTheStoresProductAndBuyingItEndsUnpaidWithTheGoldUnchanged()
         {
             BuyingGoldSetUp();
             int goldBefore = Session.Currency;
+            ShopGameCurrencyBody shop = BuildGoldShop();
             bool? success = null;
             msdk_TransactionStatus status = msdk_TransactionStatus.MSDK_TX_STATUS_PENDING;
+            shop.PurchaseCompleted += delegate { success = true; };
+            shop.PurchaseError += delegate (string message, msdk_TransactionStatus s) { success = false; status = s; };
+            Assert.True(StepUntil(delegate { return UnityEngine.Object.FindObjectOfType<CurrencyItem>() != null; }), "the gold shop listed nothing");
 
-            InAppPurchasesHandler.Instance.executePurchase("starter_pack", 1, delegate (bool ok, string message, msdk_TransactionStatus s) { success = ok; status = s; });
+            UnityEngine.Object.FindObjectsOfType<CurrencyItem>().Single().BuyButonClickedEvent.Invoke();
             Assert.True(StepUntil(delegate { return success.HasValue; }));
             Reload();
 
@@ -184,14 +208,40 @@ namespace Tests
             Assert.Empty(MSDK.Notification_GetScheculedLocal());
         }
 
-        // A logged-in player with the store loaded (the dynamic store the gold shop reads) and the MSDK store's
-        // product for the backend store's primary trade.
+        // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
+        // the menu's sprite sheets (its icons) loaded as the menu loads them.
+        private static ShopGameCurrencyBody BuildGoldShop()
+        {
+            bool loaded = false;
+            AssetBundleManager.LoadManualAssetBundle(EAssetBundle.menuspritesheets, delegate { loaded = true; });
+            Assert.True(StepUntil(delegate { return loaded; }));
+            GameObject itemObject = EngineLoop.CreateAsset("CurrencyItem");
+            itemObject.AddComponent<RectTransform>();
+            CurrencyItem item = itemObject.AddComponent<CurrencyItem>();
+            foreach (string text in new string[] { "_titleText", "_quantityText", "_bonusText", "_priceText", "_promoQuantityText", "_promoBonusText", "_promoEndText" })
+            {
+                MatchScene.SetField(item, text, new GameObject(text).AddComponent<TextMeshProUGUI>());
+            }
+            foreach (string panel in new string[] { "_bonusPanel", "_promoPanel", "_promoBonusPanel" })
+            {
+                MatchScene.SetField(item, panel, new GameObject(panel));
+            }
+            MatchScene.SetField(item, "_buyButton", new GameObject("Buy").AddComponent<Button>());
+            GameObject shopObject = new GameObject("ShopGameCurrencyBody");
+            shopObject.SetActive(false);
+            ShopGameCurrencyBody shop = shopObject.AddComponent<ShopGameCurrencyBody>();
+            MatchScene.SetField(shop, "_currencyItemPrefab", item);
+            MatchScene.SetField(shop, "_currencyItemHelper", new GameObject("Items", typeof(RectTransform)).transform);
+            shopObject.SetActive(true);
+            return shop;
+        }
+
+        // A logged-in player with the store loaded (the dynamic store the gold shop reads).
         private static void BuyingGoldSetUp()
         {
             StartWithMsdk();
             string mail = NewAccount();
             SendAndSucceed(new LoginProfileCommand { MailAddress = mail, Password = Password });
-            MSDK.StoreItems.Add(MSDK.CreateStoreItem(7423, "starter_pack", "Starter pack", "0.99", "starter"));
             DynamicStore store = (DynamicStore)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.DS);
             Assert.True(StepUntil(delegate { return store.GetPrimaryTradeByProductId("starter_pack") != null; }), "the store was not loaded");
             Assert.Equal(500, InAppPurchasesHandler.Instance.getCurrencyAmountFromProduct("starter_pack"));

@@ -178,7 +178,6 @@ namespace Tests
         public void AfterAMatchTheGatherersRecapEventsReachTheTrackingService()
         {
             LocalMatch.BootAndLogIn();
-            ShareSessionWithMobileSignIn();
             WaitForTheTrackingSwitch();
             LocalMatch match = LocalMatch.PrepareSolo();
             match.EnterMatchScene();
@@ -192,7 +191,7 @@ namespace Tests
             Assert.Equal(VallaraSession.MainInstance.UserId, (string)recap["obj"]["UPlayId"]);
             Assert.Equal(DeckManager.Default.LocalPlayerDeck.Id.ToString(), (string)recap["obj"]["DeckId"]);
             Assert.Equal((int)GameMode.BasicPractice, (int)recap["obj"]["GameType"]);
-            Assert.True(Backend.TrackingBatches.Exists(delegate (BackendTrackingBatch batch) { return batch.ProfileId == VallaraSession.MainInstance.ProfileId && batch.Events.Exists(delegate (string e) { return e.Contains("custom.pvp.recap"); }); }));
+            Assert.True(Backend.TrackingBatches.Exists(delegate (BackendTrackingBatch batch) { return batch.ProfileId == VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH).ProfileId && batch.Events.Exists(delegate (string e) { return e.Contains("custom.pvp.recap"); }); }));
         }
 
         // The event of that type that the tracking service received for the logged-in player (earlier tests of the
@@ -221,12 +220,11 @@ namespace Tests
             int before = Backend.TrackingBatches.Count;
 
             LogIn(session);
-            ShareSessionWithMobileSignIn();
             WaitForTheTrackingSwitch();
 
             Assert.True(StepUntil(delegate { return Backend.TrackingBatches.Count > before; }));
             BackendTrackingBatch batch = Backend.TrackingBatches[before];
-            Assert.Equal(VallaraSession.MainInstance.ProfileId, batch.ProfileId);
+            Assert.Equal(VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH).ProfileId, batch.ProfileId);
             Assert.Equal(session.Profile.id, (string)JObject.Parse(batch.Events[0])["obj"]["PlayerId"]);
         }
 
@@ -237,19 +235,6 @@ namespace Tests
             OnlineService ubiservices = OnlineServiceLocator.GetOnlineService(OnlineServiceKey.VALLARA);
             FieldInfo enableEvents = typeof(UbiservicesRestClient).GetField("enableEvents", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True(StepUntil(delegate { return (bool)enableEvents.GetValue(ubiservices); }), "the events were never switched on");
-        }
-
-        // The build is a mobile one (Globals.IsRunningOnMobile): tracking uses the Ubisoft session of the MSDK
-        // sign-in, which the native SDK fills on a device; here it is the session of the e-mail login.
-        private static void ShareSessionWithMobileSignIn()
-        {
-            VallaraSession rest = VallaraSession.GetInstanceBySource(VallaraSessionSource.RESTFUL);
-            VallaraSession mobile = VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH);
-            mobile.ProfileId = rest.ProfileId;
-            mobile.UserId = rest.UserId;
-            mobile.VallaraTicket = rest.VallaraTicket;
-            mobile.SessionId = rest.SessionId;
-            mobile.Expiration = rest.Expiration;
         }
 
         // Steps this client's frames and the other client's in turn until the condition holds (true) or time is up.

@@ -218,11 +218,6 @@ namespace Tests
         // trade 5000, the buy button joined to the menu's handler.
         private static MenuUIManager BuildShop(out ShopCardPackBody body)
         {
-            // the build's MSDK settings (the data folder's copy has no keys): the popups register with MsdkHandler
-            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
-            settings.MsdkSqliteKey = "local";
-            settings.AndroidPublicKey = "local";
-            EngineLoop.RegisterResource("MsdkSettings", settings);
             GameObject bodyObject = new GameObject("ShopCardPackBody");
             bodyObject.SetActive(false);
             body = bodyObject.AddComponent<ShopCardPackBody>();

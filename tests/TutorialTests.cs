@@ -91,7 +91,6 @@ namespace Tests
             // TutorialUIManager prefab; once all is loaded it tells the server it is ready.
             Menu.OnGameMapLoaded();
             MatchScene.Build();
-            MatchScene.EnableMsdk();
             UnityEngine.Object.Instantiate(MatchScene.TutorialUIManagerPrefab());
             BootScene.StepFrame();
             match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });

@@ -1,4 +1,5 @@
 using System.Collections;
+using Assets.Scripts.NetworkClasses;
 using UnityEngine;
 
 /// <summary>
@@ -38,6 +39,11 @@ public class SilentLoginHandler : MonoBehaviour
             _loginData = new SilentLoginData();
             _loginData.VallaraId = info.vallaraId;
             _loginData.VallaraTicket = info.vallaraTicket;
+            VallaraSession session = VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH);
+            session.UserId = info.vallaraId;
+            session.VallaraTicket = info.vallaraTicket;
+            session.ProfileId = info.profileId;
+            session.SessionId = info.sessionId;
             MsdkLogger.LogDebugMsg("SilentLogin", "Silently logged in: " + _loginData.VallaraId);
         }
         else

@@ -167,6 +167,7 @@ namespace Tests
 
             InAppPurchasesHandler.Instance.executePurchase("starter_pack", 1, delegate (bool ok, string message, msdk_TransactionStatus s) { success = ok; });
             Assert.True(StepUntil(delegate { return success.HasValue; }));
+            Backend.SetTaskHandler("ExecutePrimaryTradeProfileTask", null);
 
             Assert.True(success.Value);
             Assert.Single(Tasks("InitializePrimaryTradeProfileTask"));

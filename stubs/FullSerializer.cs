@@ -8,6 +8,7 @@
 // "$type": "<full type name>" as first key (a list, dictionary or plain value held as `object` is
 // wrapped as {"$type": ..., "$content": ...}), and is read back as that type. Unknown keys are ignored,
 // missing keys leave the member's initialised value.
+// fsJsonParser.Parse(text) throws the parser's failure on text that isn't JSON; Parse(text, out data) returns it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -239,7 +240,7 @@ namespace FullSerializer
         public static fsData Parse(string input)
         {
             fsData data;
-            Parse(input, out data);
+            Parse(input, out data).AssertSuccess();
             return data;
         }
 

@@ -7,7 +7,8 @@
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
-//       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects; "types" names the type of an
+//       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
+//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"); "types" names the type of an
 //       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -574,24 +575,30 @@ namespace UnityEngine
                 List<string> typeNames;
                 if (_components.TryGetValue(listed, out typeNames) || _components.TryGetValue(assetName, out typeNames))
                 {
-                    foreach (string typeName in typeNames)
-                    {
-                        Type componentType = EngineCore.FindType(typeName);
-                        if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-                        {
-                            Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
-                            continue;
-                        }
-                        WireBlankReferences(go, go.AddComponent(componentType));
-                    }
+                    AddComponents(go, assetName, typeNames);
                 }
                 return go;
             });
         }
 
+        private void AddComponents(GameObject go, string assetName, List<string> typeNames)
+        {
+            foreach (string typeName in typeNames)
+            {
+                Type componentType = EngineCore.FindType(typeName);
+                if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+                {
+                    Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
+                    continue;
+                }
+                WireBlankReferences(go, go.AddComponent(componentType), assetName);
+            }
+        }
+
         // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
-        // are wired to blank child objects of that kind, one level deep, so that the placeholder's code finds them.
-        private static void WireBlankReferences(GameObject go, Component component)
+        // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
+        // carries the components that "components" names under "asset/field".
+        private void WireBlankReferences(GameObject go, Component component, string assetName)
         {
             for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
@@ -607,6 +614,11 @@ namespace UnityEngine
                     GameObject child = GameObject.CreateAsset(field.Name);
                     child.AddComponent(typeof(RectTransform));
                     child.transform.SetParent(go.transform, false);
+                    List<string> partTypes;
+                    if (_components.TryGetValue(assetName + "/" + field.Name, out partTypes))
+                    {
+                        AddComponents(child, assetName + "/" + field.Name, partTypes);
+                    }
                     field.SetValue(component, fieldType == typeof(GameObject) ? (object)child : child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
                 }
             }

@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Filters;
 using Assets.Scripts.Localization;
+using Assets.Scripts.NetworkClasses;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -114,6 +117,63 @@ namespace Tests
             Assert.Contains("APAC", Strings.GetFormat(StringID.ERROR_MSG_WRONG_REGION, "APAC"));
             Assert.Equal("NO_SUCH_KEY:EnglishFinal", Strings.Get("NO_SUCH_KEY"));
             Assert.Equal("NO_SUCH_KEY:French", Strings.Get("NO_SUCH_KEY", Language.French));
+        }
+
+        // A served strings file that isn't JSON: the parser's failure reaches the table's own check, which falls back
+        // to the built-in file (there is none) instead of loading nothing in silence.
+        [Fact]
+        public void AStringsFileThatIsNotJsonFailsToParseAndTheTableFallsBack()
+        {
+            File.WriteAllText(Path.Combine(ServedDataFolder, "EnglishFinal.json"), "<html>not found</html>");
+            List<string> errors = new List<string>();
+            Application.LogCallback onLog = delegate (string condition, string stackTrace, LogType type)
+            {
+                if (type == LogType.Error)
+                {
+                    errors.Add(condition);
+                }
+            };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                RunBootFlow();
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+            }
+
+            Assert.Contains(errors, delegate (string e) { return e.Contains("Invalid JSON"); });
+            Assert.Contains("Loading default language file...", errors);
+            Assert.Equal("SETTINGS_TITLE:EnglishFinal", Strings.Get(StringID.SETTINGS_TITLE));
+        }
+
+        // The game config served with releaseScientist false: once the databases are loaded, the Scientist's cards
+        // and class are marked unreleased.
+        [Fact]
+        public void AServedGameConfigWithoutTheScientistMarksItsCardsAndClassUnreleased()
+        {
+            // as in a new process: the processor asks for the config once
+            typeof(GameConfigProcessor).GetField("_gc", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Backend.GameConfig["releaseScientist"] = false;
+            try
+            {
+                RunBootFlow();
+                CharacterClass scientist = Globals.CharacterClassesDatabase.GetCharacterClass(CharacterClassType.Scientist);
+                Assert.True(StepUntil(delegate { return scientist.IsOverriddenAsUnreleased; }));
+                List<CardHolder> cards = Globals.CardsDatabase.Cards.Where(delegate (CardHolder c) { return c.Class == CharacterClassType.Scientist; }).ToList();
+                Assert.NotEmpty(cards);
+                Assert.All(cards, delegate (CardHolder c) { Assert.False(c.Released); });
+                Assert.False(GameTools.IsPlayableCharacterClassType(CharacterClassType.Scientist));
+                Assert.True(Globals.CardsDatabase.Cards.Exists(delegate (CardHolder c) { return c.Class == CharacterClassType.Knight && c.Released; }));
+            }
+            finally
+            {
+                // the databases stay loaded for the next tests: the config served again releases the Scientist
+                Backend.GameConfig["releaseScientist"] = true;
+                ((GameConfigService)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.GAMECFG)).RetrieveGameConfig();
+                StepUntil(delegate { return !GameTools.IsScientistOverriddenAsUnplayable; });
+            }
         }
 
         [Fact]

@@ -401,5 +401,57 @@ namespace Tests
             Assert.True(StepUntil(delegate { return client.CurrentGameState == GameState.WaitingForMulligan || client.CurrentGameState == GameState.GameStarted; }), "the match did not start");
             return client;
         }
+
+        // A login through the menu's login panel (the panel and reward module of the menu bundle, set up as the menu's
+        // InitLoginPanel and InitRewardModule do): an achievement completed afterwards (the first craft) is claimed by
+        // the menu at once and its reward shown.
+        [Fact]
+        public void AnAchievmentCompletedAfterAMenuLoginIsClaimedAndItsRewardShown()
+        {
+            RunBootFlow();
+            Backend.SetTaskHandler("CreateCardProfileTask", delegate (BackendTaskContext c)
+            {
+                c.Sec["AchievmentCounters"] = JObject.Parse("{\"Counters\":[{\"Type\":\"CardCraft\",\"Count\":1}]}");
+                return null;
+            });
+            Backend.SetTaskHandler("ClaimAchievmentRewardProfileTask", delegate (BackendTaskContext c)
+            {
+                return JObject.Parse("{\"$type\":\"Assets.Scripts.ClaimTaskRewardData\",\"TaskId\":" + c.Task["_achievmentId"] + "}");
+            });
+            // the login panel calls MsdkHandler: the build's MSDK settings, until the start's own carry keys (issue 14)
+            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
+            settings.MsdkSqliteKey = "local";
+            settings.AndroidPublicKey = "local";
+            EngineLoop.RegisterResource("MsdkSettings", settings);
+            AssetBundle prefabs = AssetBundle.LoadFromFile(System.IO.Path.Combine(Assets.Scripts.Mono.AssetsLoading.AssetLoadingUtilities.GetPatchDirectory(), "menuprefabs"));
+            Assets.Scripts.Mono.Menus.LoginPanel panel = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Menus.LoginPanel>("LoginModule"));
+            Assets.Scripts.Mono.Common.RewardModule rewardModule = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Common.RewardModule>("RewardMenuModule"));
+            prefabs.Unload(false);
+            rewardModule.Init();
+            rewardModule.gameObject.SetActive(false);
+            GameObject menuObject = new GameObject("MenuUIManager");
+            menuObject.SetActive(false);
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = menuObject.AddComponent<Assets.Scripts.Mono.Menus.MenuUIManager>();
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            menu.GetType().GetField("_loginPanel", flags).SetValue(menu, panel);
+            menu.GetType().GetField("_rewardModule", flags).SetValue(menu, rewardModule);
+            string mail = "a" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
+            Backend.AddAccount(mail, "pw");
+            panel.UsernameFieldContent = mail;
+            panel.PasswordFieldContent = "pw";
+            AchievmentManager before = Menu.AchievmentManager;
+
+            menu.GetType().GetMethod("LoginPanelLoginButtonHandler", flags).Invoke(menu, null);
+            Assert.True(StepUntil(delegate { return Menu.AchievmentManager != before; }), "the menu's login did not complete");
+            Assert.True(Request(new CreateCardProfileCommand { CardId = Globals.CardsDatabase.Cards[0].DatabaseId }).success);
+
+            BackendReceivedTask claim = null;
+            Assert.True(StepUntil(delegate
+            {
+                claim = Backend.ReceivedTasks.Find(delegate (BackendReceivedTask r) { return r.TaskType.EndsWith("ClaimAchievmentRewardProfileTask"); });
+                return claim != null && rewardModule.gameObject.activeSelf;
+            }), "the achievement's reward was not claimed and shown");
+            Assert.Equal(7, (int)JObject.Parse(claim.Json)["_achievmentId"]);
+        }
     }
 }

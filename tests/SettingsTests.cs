@@ -195,8 +195,7 @@ namespace Tests
             Assert.True(StepUntil(delegate { return login != null; }));
             Assert.True(login.success);
 
-            NotificationConfig config = new GameObject("NotificationConfig").AddComponent<NotificationConfig>();
-            BootScene.StepFrame();
+            NotificationConfig config = UnityEngine.Object.FindObjectOfType<NotificationConfig>();
             config.SetProfile(Menu.ClientProfileSession.Profile);
             Dictionary<string, SwitchButton> switches;
             NotificationsBody body = BuildNotificationsBody(out switches);
@@ -214,8 +213,8 @@ namespace Tests
             Assert.True(StepUntil(delegate { return (bool?)JObject.Parse(Backend.GetProfileDocument(mail)).SelectToken("pub.HasAcceptedDailyQuest") == true; }));
 
             ResetEngine();
-            NotificationConfig restarted = new GameObject("NotificationConfig").AddComponent<NotificationConfig>();
-            BootScene.StepFrame();
+            RunBootFlow();
+            NotificationConfig restarted = UnityEngine.Object.FindObjectOfType<NotificationConfig>();
             NotificationsBody shownAgain = BuildNotificationsBody(out switches);
             shownAgain.SetNotificationConfig(restarted);
             shownAgain.Show();

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Assets.Scripts;
 using Assets.Scripts.Mono.AssetsLoading;
+using Assets.Scripts.Mono.Common;
 using Boot;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -13,9 +17,31 @@ namespace Tests
         [Fact]
         public void TheBootFlowDownloadsTheDataAndAsksForTheNextScene()
         {
-            RunBootFlow();
+            List<string> exceptions = new List<string>();
+            Application.LogCallback onLog = delegate (string condition, string stackTrace, LogType type)
+            {
+                if (type == LogType.Exception)
+                {
+                    exceptions.Add(condition + stackTrace);
+                }
+            };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                RunBootFlow();
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+            }
 
+            Assert.Empty(exceptions);
             Assert.Equal(BootScene.NextSceneName, EngineLoop.RequestedScene);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<NotificationConfig>());
+            LoadingScreen loading = UnityEngine.Object.FindObjectOfType<LoadingScreen>();
+            string hint = ((TextMeshProUGUI)typeof(LoadingScreen).GetField("_tipText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading)).text;
+            Assert.False(string.IsNullOrEmpty(hint));
+            Assert.DoesNotContain(":EnglishFinal", hint);
             string[] dataFiles = Directory.GetFiles(ServedDataFolder, "*.json");
             Assert.NotEmpty(dataFiles);
             foreach (string file in dataFiles)

@@ -79,6 +79,7 @@ namespace Boot
             new GameObject("ApplicationSupervisor").AddComponent<ApplicationSupervisor>();
             new GameObject("AutoLog").AddComponent<AutoLog>();
             new GameObject("TimerFactory").AddComponent<TimerFactory>();
+            new GameObject("NotificationConfig").AddComponent<NotificationConfig>();
             // The object the online services run their requests on (NetworkPrefabManager.Default).
             GameObject network = new GameObject("Network");
             network.AddComponent<NetworkPrefab>();

@@ -26,8 +26,6 @@ namespace Assets.Scripts.Mono.Menus.Components
         protected GameObject _invalidAdditionFeedback;
 
         private FromType _type;
-        private int _regularAmount;
-        private int _foilAmount;
         private bool _isLocked;
 
         public FromType Type
@@ -40,11 +38,6 @@ namespace Assets.Scripts.Mono.Menus.Components
             get { return _isLocked; }
         }
 
-        public int Amount
-        {
-            get { return IsFoil ? _foilAmount : _regularAmount; }
-        }
-
         public void SetFromType(FromType type)
         {
             _type = type;
@@ -52,13 +45,11 @@ namespace Assets.Scripts.Mono.Menus.Components
 
         public void SetAmount(int regularAmount, int foilAmount)
         {
-            _regularAmount = regularAmount;
-            _foilAmount = foilAmount;
             _isLocked = (regularAmount + foilAmount) == 0;
 
             if (_amountText != null)
             {
-                _amountText.text = string.Format("x{0}", Amount);
+                _amountText.text = string.Format("x{0}", IsFoil ? foilAmount : regularAmount);
             }
 
             if (_lockedFeedback != null)
@@ -86,8 +77,6 @@ namespace Assets.Scripts.Mono.Menus.Components
         public override void Clear()
         {
             base.Clear();
-            _regularAmount = 0;
-            _foilAmount = 0;
             _isLocked = false;
             ActivateNewCardIndicator(false);
         }

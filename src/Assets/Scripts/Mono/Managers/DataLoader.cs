@@ -28,6 +28,7 @@ namespace Assets.Scripts.Mono
             Globals.LoadTasksDatabase();
             Globals.LoadCraftDatas();
             Strings.InitStringTable();
+            GameConfigProcessor.Init();
       
             // iniciamos el game manager de los bundles.
             AssetBundleManager.Initialize(AssetBundleManagerInitializedHandler);

@@ -377,6 +377,7 @@ namespace Assets.Scripts.Mono.Menus
                 Menu.InitializeMissionManager();
                 Menu.InitializeQuestManager();
                 Menu.InitializeAchievmentManager();
+                Menu.AchievmentManager.RegisterAchievmentCompleteHandler(AchievmentCompletedHandler);
                 OnLoggedIn();
             }
             else
@@ -414,6 +415,11 @@ namespace Assets.Scripts.Mono.Menus
                 {
                     // The account was already bound to another profile: the menus start again with this one
                     ShutdownSocialUi();
+                    Menu.AchievmentManager.UnregisterAchievmentCompleteHandler(AchievmentCompletedHandler);
+                    Menu.InitializeMissionManager();
+                    Menu.InitializeQuestManager();
+                    Menu.InitializeAchievmentManager();
+                    Menu.AchievmentManager.RegisterAchievmentCompleteHandler(AchievmentCompletedHandler);
                     OnLoggedIn();
                 }
                 else if (_currentState == EMenuState.MainMenu)

@@ -283,20 +283,6 @@ namespace Tests
         public void AnAchievmentCompletedAfterAMenuLoginIsClaimedAndItsRewardShown()
         {
             RunBootFlow();
-            Backend.SetTaskHandler("CreateCardProfileTask", delegate (BackendTaskContext c)
-            {
-                c.Sec["AchievmentCounters"] = JObject.Parse("{\"Counters\":[{\"Type\":\"CardCraft\",\"Count\":1}]}");
-                return null;
-            });
-            Backend.SetTaskHandler("ClaimAchievmentRewardProfileTask", delegate (BackendTaskContext c)
-            {
-                return JObject.Parse("{\"$type\":\"Assets.Scripts.ClaimTaskRewardData\",\"TaskId\":" + c.Task["_achievmentId"] + "}");
-            });
-            // the login panel calls MsdkHandler: the build's MSDK settings, until the start's own carry keys (issue 14)
-            MsdkSettings settings = ScriptableObject.CreateInstance<MsdkSettings>();
-            settings.MsdkSqliteKey = "local";
-            settings.AndroidPublicKey = "local";
-            EngineLoop.RegisterResource("MsdkSettings", settings);
             AssetBundle prefabs = AssetBundle.LoadFromFile(System.IO.Path.Combine(Assets.Scripts.Mono.AssetsLoading.AssetLoadingUtilities.GetPatchDirectory(), "menuprefabs"));
             Assets.Scripts.Mono.Menus.LoginPanel panel = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Menus.LoginPanel>("LoginModule"));
             Assets.Scripts.Mono.Common.RewardModule rewardModule = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Common.RewardModule>("RewardMenuModule"));
@@ -317,15 +303,13 @@ namespace Tests
 
             menu.GetType().GetMethod("LoginPanelLoginButtonHandler", flags).Invoke(menu, null);
             Assert.True(StepUntil(delegate { return Menu.AchievmentManager != before; }), "the menu's login did not complete");
-            Assert.True(Request(new CreateCardProfileCommand { CardId = Globals.CardsDatabase.Cards[0].DatabaseId }).success);
+            CardHolder card = Globals.CardsDatabase.Cards.First(c => c.Released && c.IsCreable);
+            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = Globals.CraftDatabase.GetCraftCreationCost(card.Rarity); });
+            SendAndSucceed(new CreateCardProfileCommand { CardId = card.DatabaseId });
 
-            BackendReceivedTask claim = null;
-            Assert.True(StepUntil(delegate
-            {
-                claim = Backend.ReceivedTasks.Find(delegate (BackendReceivedTask r) { return r.TaskType.EndsWith("ClaimAchievmentRewardProfileTask"); });
-                return claim != null && rewardModule.gameObject.activeSelf;
-            }), "the achievement's reward was not claimed and shown");
-            Assert.Equal(7, (int)JObject.Parse(claim.Json)["_achievmentId"]);
+            Assert.True(StepUntil(delegate { return rewardModule.gameObject.activeSelf; }), "the achievement's reward was not shown");
+            Assert.Equal(7, (int)Tasks("ClaimAchievmentRewardProfileTask").Single()["_achievmentId"]);
+            Assert.True(Session.Profile.IsAchievementComplete(7));
         }
     }
 }

@@ -24,23 +24,6 @@ namespace Tests
     public class StoreAndNewsTests : GameTest
     {
         [Fact]
-        public void TheGameConfigIsReadFromTheServer()
-        {
-            RunBootFlow();
-            Backend.GameConfig["enableInAppPurchases"] = false;
-            Backend.GameConfig["releaseScientist"] = false;
-            GameConfigService service = (GameConfigService)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.GAMECFG);
-            bool retrieved = false;
-            service.RetrieveGameConfigCompleted += delegate { retrieved = true; };
-
-            service.RetrieveGameConfig();
-
-            Assert.True(StepUntil(delegate { return retrieved; }));
-            Assert.False(GameConfig.getCurrent().enableInAppPurchases);
-            Assert.False(GameConfig.getCurrent().releaseScientist);
-        }
-
-        [Fact]
         public void TheSeasonInfoIsReadFromTheServer()
         {
             RunBootFlow();

@@ -14,7 +14,9 @@
 // a ScriptableObject type T from <path>.json (made with CreateInstance and filled with Newtonsoft.Json,
 // private [SerializeField] fields included); an untyped Load of a .json with a top-level "$type" naming a
 // ScriptableObject class gives that object; a .json whose "$type" names a component class is a prefab (a
-// GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load. Objects handed to EngineLoop.RegisterResource(path, asset) are
+// GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load;
+// in a prefab, a field's object whose "$type" names a component class (or UnityEngine.GameObject) is a part: a blank
+// child of the object holding the field, carrying that component, filled alike. Objects handed to EngineLoop.RegisterResource(path, asset) are
 // found first (a component type T is looked up on a registered GameObject). Anything else: null.
 // Debug.Log* write to Console.Out and raise Application.logMessageReceived.
 
@@ -1071,6 +1073,7 @@ namespace UnityEngine
             JsonSerializerSettings settings = new JsonSerializerSettings();
             settings.ContractResolver = new UnitySerializationContractResolver();
             settings.ObjectCreationHandling = ObjectCreationHandling.Replace;
+            settings.Converters.Add(new PrefabPartConverter(prefab));
             JsonConvert.PopulateObject(obj.ToString(), component, settings);
             ISerializationCallbackReceiver receiver = component as ISerializationCallbackReceiver;
             if (receiver != null)
@@ -1184,6 +1187,59 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object assetToUnload)
         {
+        }
+    }
+
+    // A prefab's part (see Resources.Load): a blank child of the object holding the field, its fields filled alike.
+    internal sealed class PrefabPartConverter : JsonConverter
+    {
+        private GameObject _owner;
+
+        public PrefabPartConverter(GameObject owner)
+        {
+            _owner = owner;
+        }
+
+        public override bool CanWrite
+        {
+            get { return false; }
+        }
+
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType);
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+            JObject obj = JObject.Load(reader);
+            Type type = EngineCore.FindType((string)obj["$type"] ?? objectType.FullName) ?? objectType;
+            obj.Remove("$type");
+            GameObject child = GameObject.CreateAsset(type.Name);
+            child.AddComponent(typeof(RectTransform));
+            child.transform.SetParent(_owner.transform, false);
+            if (type == typeof(GameObject))
+            {
+                return child;
+            }
+            Component part = child.GetComponent(type) ?? child.AddComponent(type);
+            if (obj.HasValues)
+            {
+                GameObject owner = _owner;
+                _owner = child;
+                serializer.Populate(obj.CreateReader(), part);
+                _owner = owner;
+            }
+            return part;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
         }
     }
 

@@ -186,6 +186,49 @@ namespace Tests
             return PumpUntil(delegate { return Client.ActivePlayer == ActorType.Player1 && Server.CurrentGameState == GameState.GameStarted; });
         }
 
+        // A simple policy for the player's turn, then its end: the fury when asked and ready, the weapon when it
+        // can strike, a card for an empty slot or a colorless one, once a turn any other card but a weapon, a move
+        // into the weapon's range.
+        public void PlayTurn(bool fury)
+        {
+            bool replaced = false;
+            for (int actions = 0; actions < 15 && _ended == null; actions++)
+            {
+                GameSession s = Client;
+                Card activable = s.GetCurrentlyActivableCards(ActorType.Player1).FirstOrDefault();
+                Card card = s.GetPlayableCards(ActorType.Player1).FirstOrDefault(c => c.CardType == CardType.Colorless || s.GetEquipedCard(ActorType.Player1, c.CardType) == null);
+                Card other = replaced ? null : s.GetPlayableCards(ActorType.Player1).FirstOrDefault(c => c.CardType != CardType.Weapon);
+                Card weapon = s.GetWeapon(ActorType.Player1);
+                int opponent = s.GetCharacterPosition(ActorType.Player2);
+                int closer = s.GetReachablePositionsWithMoveAction(ActorType.Player1).OrderBy(p => Math.Abs(p - opponent)).DefaultIfEmpty(-1).First();
+                if (fury && s.IsFuryUnleashable(ActorType.Player1))
+                {
+                    Send(new LaunchFuryCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                }
+                else if (activable != null)
+                {
+                    Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = activable.SessionId });
+                }
+                else if (card != null || other != null)
+                {
+                    replaced = card == null;
+                    Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = (card ?? other).SessionId });
+                }
+                else if (weapon != null && closer >= 0 && s.GetDistanceBetweenPlayers() > weapon.GetAttackRange() && Math.Abs(closer - opponent) < s.GetDistanceBetweenPlayers())
+                {
+                    Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = closer });
+                }
+                else
+                {
+                    break;
+                }
+            }
+            if (_ended == null)
+            {
+                Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            }
+        }
+
         // The server's answer to the last command it treated (valid or refused).
         public NotifyIdleServerCommand LastIdle()
         {
@@ -260,6 +303,33 @@ namespace Tests
             Assert.True(client.IsGameFinished());
             // Menu's end of game: the match's gateway is gone.
             Assert.Null(NetworkGatewayManager.Default);
+        }
+
+        // A solo match played to a death by the simple policy above (the fury cycles a card back into the draw pile,
+        // so neither side runs dry), after one left for the main menu whose server then ended it unseen: the new
+        // match starts from a fresh node session.
+        [Fact]
+        public void ASoloMatchIsPlayedToItsEndAfterOneWhoseEndNeverReachedTheMenu()
+        {
+            LocalMatch left = LocalMatch.StartSolo();
+            GameSession leftServer = left.Server;
+            Menu.OnMainmenuLoaded();
+            leftServer.OnGameCommand(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            Assert.Null(left.Ended);
+
+            LocalMatch match = LocalMatch.PrepareSolo();
+            match.EnterMatchScene();
+            match.Mulligan();
+            for (int turn = 0; turn < 60 && match.Ended == null; turn++)
+            {
+                Assert.True(match.PumpUntil(delegate { return match.Ended != null || (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted); }));
+                match.PlayTurn(true);
+            }
+
+            Assert.NotNull(match.Ended);
+            Assert.Equal(GameLostCause.Death, match.Ended.GameResultInfos.Cause);
+            ActorType loser = match.Ended.GameResultInfos.Result == GameResult.Win ? ActorType.Player2 : ActorType.Player1;
+            Assert.Equal(0, match.Server.GetCharacterLife(loser));
         }
 
         [Fact]

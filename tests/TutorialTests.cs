@@ -5,6 +5,7 @@ using Assets.Scripts;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.NetworkClasses;
 using Assets.Scripts.EventsHandlers;
+using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Tutorial;
 using Boot;
@@ -41,26 +42,6 @@ namespace Tests
             Assert.Equal(4, client.GetCharacterPosition(ActorType.Player2));
         }
 
-        [Fact]
-        public void MissionOnesScriptedBotStepsUpToThePlayerAndStrikesWithItsSword()
-        {
-            LocalMatch match = StartMissionOne();
-            Assert.True(match.PumpUntil(delegate { return match.Server.CurrentGameState == GameState.GameStarted; }));
-
-            // The steps as TutorialUIManager starts them once the previous ones are done: the popup, the turn panel,
-            // then the AI step (move to square 2, play the first card of the hand: the sword), the pause, the attack.
-            // With the bot's first-turn energy (2) and its class's speed, the data must allow a move of 2 squares and
-            // the sword's cost plus its activation cost.
-            Menu.Tutorial.StartNextStep();
-            Menu.Tutorial.StartNextStep();
-            Menu.Tutorial.StartNextStep();
-            Assert.Equal(262, match.Client.GetSlots(ActorType.Player2).First(slot => slot.Type == SlotType.Weapon).Card.DatabaseId);
-            Assert.True(match.Client.GetCharacterPosition(ActorType.Player2) == 2, "the bot stays on square " + match.Client.GetCharacterPosition(ActorType.Player2) + " with " + match.Server.GetCharacterRemainingMoves(ActorType.Player2) + " move(s) for square 2 (its class's speed)");
-            Menu.Tutorial.StartNextStep();
-            Menu.Tutorial.StartNextStep();
-            Assert.True(match.Client.GetCharacterLife(ActorType.Player1) < 15, "the sword did not strike (energy left: " + match.Server.GetCharacterCurrentEnergy(ActorType.Player2) + ")");
-        }
-
         // Tutorial mission 1 as the menus launch it (LaunchTutorial) and the match scene starts it (UIManager.Start,
         // then the UI's readiness once its assets are loaded).
         private static LocalMatch StartMissionOne()
@@ -76,8 +57,12 @@ namespace Tests
             return match;
         }
 
+        // Mission 1 played as its script asks, with the TutorialUIManager placeholder of data/Resources that the match
+        // scene's UIManager loads: each step's end comes as the match scene gives it (the popup's button, the ends of
+        // the turn, card, move and attack animations, taps, the player's own commands), then the free end of the
+        // match. The player wins, the tutorial end goes to the backend and the menu's next launch starts mission 2.
         [Fact]
-        public void MissionOneGoesPastItsTapStepWhenATapIsReported()
+        public void MissionOnePlayedAsItsScriptAsksIsWonAndMissionTwoStartsNext()
         {
             LocalMatch.BootAndLogIn();
             Menu.SetExecMode(ExecMode.Tutorial);
@@ -85,51 +70,114 @@ namespace Tests
             Menu.InitializeGameBasedOnExecMode();
             List<MissionStep> steps = new List<MissionStep>();
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
+            bool completed = false;
+            Menu.Tutorial.MissionCompleted += delegate { completed = true; };
             LocalMatch match = new LocalMatch();
             match.Listen();
-            // The match scene: UIManager.Start starts the local server; once the HUD is loaded it instantiates the
-            // TutorialUIManager prefab; once all is loaded it tells the server it is ready.
             Menu.OnGameMapLoaded();
             MatchScene.Build();
-            MatchScene.EnableMsdk();
-            UnityEngine.Object.Instantiate(MatchScene.TutorialUIManagerPrefab());
+            MatchScene.EnableMsdk(); // until issue 14 lands
+            TutorialUIManager manager = UnityEngine.Object.Instantiate(Resources.Load<TutorialUIManager>("Tutorial/TutorialUIManager"));
             BootScene.StepFrame();
             match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-            Assert.True(match.PumpUntil(delegate { return UnityEngine.Object.FindObjectOfType<GenericPopup>() != null; }), "no mission popup");
-            Assert.Single(steps);
 
-            // The mission's popup is dismissed; the turn panel plays; the bot, driven by the mission, equips its sword,
-            // then attacks (the match scene's UIManager raises the ends of these animations: here the test does).
-            GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
-            ((Button)MatchScene.GetField(popup, "_dismissButton")).onClick.Invoke();
-            Assert.True(match.PumpUntil(delegate { return StepHas<CardInSlotTutorialCondition>(steps); }));
-            Assert.Equal(262, match.Client.GetSlots(ActorType.Player2).First(slot => slot.Type == SlotType.Weapon).Card.DatabaseId);
-            AnimationEventsHandler.OnCardPlayedAnimationEnded(262);
-            Assert.True(match.PumpUntil(delegate { return StepHas<LaunchAttackTutorialCondition>(steps); }));
-            AnimationEventsHandler.OnAttackSequenceAnimationStarted();
-            AnimationEventsHandler.OnAttackSequenceAnimationEnded();
-            Assert.True(match.PumpUntil(delegate { return StepHas<TapTutorialCondition>(steps); }));
+            int ended = 0;
+            int playedTurn = 0;
+            Assert.True(match.PumpUntil(delegate
+            {
+                TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
+                if (match.Ended != null)
+                {
+                    manager.LeaveTutorialSession();
+                }
+                else if (condition is EndGameTutorialCondition)
+                {
+                    if (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
+                    {
+                        playedTurn = match.Client.CurrentTurn;
+                        match.PlayTurn(false);
+                    }
+                }
+                else if (condition != null && EndStep(match, condition))
+                {
+                    ended++;
+                }
+                return completed;
+            }), "mission 1 stopped at step " + steps.Count);
 
-            // The tap step waits for a tap; a tap ends it (one made while its text is still typing shows the whole text).
-            int tapStep = steps.Count;
-            for (int i = 0; i < 30; i++)
-            {
-                BootScene.StepFrame();
-            }
-            Assert.Equal(tapStep, steps.Count);
-            for (int taps = 0; taps < 2 && steps.Count == tapStep; taps++)
-            {
-                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
-                BootScene.StepFrame();
-                BootScene.StepFrame();
-            }
-            Assert.Equal(tapStep + 1, steps.Count);
-            Assert.IsType<EndTurnTutorialCondition>(steps.Last().EndConditions.Single());
+            Assert.Equal(18, steps.Count);
+            Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
+            Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
+            Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
+            Menu.OnMainmenuLoaded();
+            Menu.SetExecMode(ExecMode.Tutorial);
+            Menu.InitializeGameBasedOnExecMode();
+            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
         }
 
-        private static bool StepHas<TCondition>(List<MissionStep> steps)
+        // Ends the step's condition as the match scene would, once the match is where the step waits; false until then.
+        private static bool EndStep(LocalMatch match, TutorialCondition condition)
         {
-            return steps.Count > 0 && steps.Last().EndConditions.Any(condition => condition is TCondition);
+            GameSession client = match.Client;
+            if (condition is DismissPopupTutorialCondition)
+            {
+                GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+                if (popup == null)
+                {
+                    return false;
+                }
+                ((Button)MatchScene.GetField(popup, "_dismissButton")).onClick.Invoke();
+            }
+            else if (condition is CardInSlotTutorialCondition)
+            {
+                CardInSlotTutorialCondition card = (CardInSlotTutorialCondition)condition;
+                if (card.Player == PlayerType.Player)
+                {
+                    match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card.CardId).SessionId });
+                }
+                Assert.Equal(card.CardId, client.GetSlots(card.Player == PlayerType.Player ? ActorType.Player1 : ActorType.Player2).Single(slot => slot.Type == card.Slot).Card.DatabaseId);
+                AnimationEventsHandler.OnCardPlayedAnimationEnded(card.CardId);
+            }
+            else if (condition is LaunchAttackTutorialCondition)
+            {
+                // the bot's scripted strike is made when its step starts, the player's is made here
+                ActorType attacked = GameTools.GetOtherPlayer(client.ActivePlayer);
+                int life = attacked == ActorType.Player1 ? 15 : client.GetCharacterLife(attacked);
+                if (attacked == ActorType.Player2)
+                {
+                    match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
+                }
+                Assert.True(client.GetCharacterLife(attacked) < life, "the scripted attack did not strike");
+                AnimationEventsHandler.OnAttackSequenceAnimationStarted();
+                AnimationEventsHandler.OnAttackSequenceAnimationEnded();
+            }
+            else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
+            {
+                int space = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space;
+                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = space });
+                AnimationEventsHandler.OnRabbidMoveAnimationEnded(new GraphicEvent { Args = new CharacterMovedArgs { EventActor = ActorType.Player1, Destination = client.GetCharacterPosition(ActorType.Player1) } });
+            }
+            else if (condition is TapTutorialCondition)
+            {
+                // a tap made while the text is still typing shows the whole text; the next one ends the step
+                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
+                BootScene.StepFrame();
+                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
+            }
+            else if (condition is EndTurnTutorialCondition)
+            {
+                ActorType player = ((EndTurnTutorialCondition)condition).Player;
+                if (player == ActorType.Player1 && client.ActivePlayer == ActorType.Player1)
+                {
+                    match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                }
+                if (client.ActivePlayer == player)
+                {
+                    return false;
+                }
+                AnimationEventsHandler.OnPlayerEndTurnAnimationEnded(player);
+            }
+            return true;
         }
     }
 }

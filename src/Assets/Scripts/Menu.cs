@@ -263,6 +263,7 @@ namespace Assets.Scripts
         private static void StartLocalNetworkGateway()
         {
             NetworkGatewayManager.CreateDefaultGateway();
+            NodeSessionManager.ResetDefault();
             StartNetworkGateway(true);
         }
 

@@ -23,10 +23,14 @@ namespace Assets.Scripts
         {
             InitializeDrawPileWithKnownCards();
 
-            // tutorial decks are dealt in the order they were written
+            // tutorial decks are not shuffled: one copy of each card in turn, as the missions' scripts deal them
             if (!Menu.IsTutorialGame())
             {
                 ShuffleDrawPile();
+            }
+            else
+            {
+                _drawPile = _drawPile.OrderBy(card => _drawPile.TakeWhile(other => other != card).Count(other => other.DatabaseId == card.DatabaseId)).ToList();
             }
 
             DrawFromDrawPile(_handSize, CardMoveCause.Unspecified);
@@ -162,7 +166,7 @@ namespace Assets.Scripts
                 OnRandomnessOccured();
             }
 
-            MoveCardFromSlot(weakestSlot.Type, MoveCardType.Discard, cause);
+            MoveCardFromSlot(weakestSlot.Type, MoveCardType.Cycle, cause);
         }
 
         public override void DiscardSlotCard(SlotType slotType, CardMoveCause cause)

@@ -131,16 +131,16 @@ namespace Tests
             GameEndedArgs ended = null;
             client.GameEnded += delegate (object s, GameEndedArgs e) { ended = e; };
             NetworkGatewayManager.Default.Send(new ConcedeCommand { Sender = Menu.GetAiPlayer(), Receiver = ActorType.Server });
-            Assert.True(StepUntil(delegate { return ended != null && Backend.ReceivedTasks.Exists(t => t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
+            Assert.True(StepUntil(delegate { return ended != null && Tasks("NotifyTutorialMissionEndProfileTask").Count > 0; }), "the tutorial end was not sent");
 
             int xp = xpBefore + 45 - botLife + 20 - Globals.XpNeedToLevelUp(1);
             Assert.Equal(GameResult.Win, ended.GameResultInfos.Result);
             Assert.Equal(2, ended.GameResultInfos.AfterGameXpInfos.Level[ninja]);
             Assert.Equal(xp, ended.GameResultInfos.AfterGameXpInfos.XpInLevel[ninja]);
             Assert.Equal(9, ended.GameResultInfos.LevelUpRewardId);
-            JObject levelReward = JObject.Parse(Backend.ReceivedTasks.Last(t => t.TaskType.EndsWith("CollectLevelRewardProfileTask")).Json);
+            JObject levelReward = Tasks("CollectLevelRewardProfileTask").Single();
             Assert.Equal(9, (int)levelReward["_levelUpRewardId"]);
-            JObject tutorialEnd = JObject.Parse(Backend.ReceivedTasks.Last(t => t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")).Json);
+            JObject tutorialEnd = Tasks("NotifyTutorialMissionEndProfileTask").Single();
             Assert.Equal(2, (int)tutorialEnd["_xpInfos"]["_level"][ninja]);
             Assert.Equal(xp, (int)tutorialEnd["_xpInfos"]["_xpInLevel"][ninja]);
             Reload();
@@ -227,7 +227,7 @@ namespace Tests
 
             socialUi.FacebookConnectionChangedState(true);
 
-            Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.TaskType.EndsWith("UpdateFacebookConnectCountProfileTask")); }), "the Facebook connection was not counted");
+            Assert.True(StepUntil(delegate { return Tasks("UpdateFacebookConnectCountProfileTask").Count > 0; }), "the Facebook connection was not counted");
         }
 
         // === helpers ===

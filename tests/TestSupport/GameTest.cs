@@ -79,7 +79,7 @@ namespace Tests
 
         // Ends a start as the end of the process would: every engine object, and the game's statics that a start
         // sets up and that a next start would find stale (the bundles AssetBundleManager keeps loaded, the online
-        // services and the tracking, the metadata listener of the destroyed NetworkInitializer).
+        // services and the tracking, the metadata listener of the destroyed NetworkInitializer, NodeProfile's defaults).
         public static void ResetEngine()
         {
             if (UnityEngine.Object.FindObjectOfType<AssetBundleManager>() != null)
@@ -90,6 +90,8 @@ namespace Tests
             TrackingManager.Term();
             EngineLoop.Reset();
             BuildInfo.MetadataRequestCompleted = null;
+            // NodeProfile's defaults (the public data a new profile reads, such as its onboarding) are made once a process
+            typeof(NodeProfile).GetField("_host_id", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
         private static int _accounts;

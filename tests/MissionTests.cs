@@ -283,25 +283,17 @@ namespace Tests
         public void AnAchievmentCompletedAfterAMenuLoginIsClaimedAndItsRewardShown()
         {
             RunBootFlow();
-            AssetBundle prefabs = AssetBundle.LoadFromFile(System.IO.Path.Combine(Assets.Scripts.Mono.AssetsLoading.AssetLoadingUtilities.GetPatchDirectory(), "menuprefabs"));
-            Assets.Scripts.Mono.Menus.LoginPanel panel = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Menus.LoginPanel>("LoginModule"));
-            Assets.Scripts.Mono.Common.RewardModule rewardModule = UnityEngine.Object.Instantiate(prefabs.LoadAsset<Assets.Scripts.Mono.Common.RewardModule>("RewardMenuModule"));
-            prefabs.Unload(false);
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = BuildMenu("_loginPanel", "LoginModule", "_rewardModule", "RewardMenuModule");
+            Assets.Scripts.Mono.Menus.LoginPanel panel = (Assets.Scripts.Mono.Menus.LoginPanel)MatchScene.GetField(menu, "_loginPanel");
+            Assets.Scripts.Mono.Common.RewardModule rewardModule = (Assets.Scripts.Mono.Common.RewardModule)MatchScene.GetField(menu, "_rewardModule");
             rewardModule.Init();
             rewardModule.gameObject.SetActive(false);
-            GameObject menuObject = new GameObject("MenuUIManager");
-            menuObject.SetActive(false);
-            Assets.Scripts.Mono.Menus.MenuUIManager menu = menuObject.AddComponent<Assets.Scripts.Mono.Menus.MenuUIManager>();
-            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            menu.GetType().GetField("_loginPanel", flags).SetValue(menu, panel);
-            menu.GetType().GetField("_rewardModule", flags).SetValue(menu, rewardModule);
-            string mail = "a" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
-            Backend.AddAccount(mail, "pw");
+            string mail = NewAccount();
             panel.UsernameFieldContent = mail;
-            panel.PasswordFieldContent = "pw";
+            panel.PasswordFieldContent = Password;
             AchievmentManager before = Menu.AchievmentManager;
 
-            menu.GetType().GetMethod("LoginPanelLoginButtonHandler", flags).Invoke(menu, null);
+            menu.GetType().GetMethod("LoginPanelLoginButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
             Assert.True(StepUntil(delegate { return Menu.AchievmentManager != before; }), "the menu's login did not complete");
             CardHolder card = Globals.CardsDatabase.Cards.First(c => c.Released && c.IsCreable);
             GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = Globals.CraftDatabase.GetCraftCreationCost(card.Rarity); });

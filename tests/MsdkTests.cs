@@ -3,6 +3,7 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
@@ -211,6 +212,28 @@ namespace Tests
 
         // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
+        // The logout popup's confirmation as the settings screen calls it: the MSDK sign-outs, the Uplay switch turned
+        // off, the session logged out at the backend and the menu back at its login panel.
+        [Fact]
+        public void TheLogoutButtonSignsOutAndShowsTheLoginPanel()
+        {
+            StartWithMsdk();
+            string mail = NewAccount();
+            SendAndSucceed(new LoginProfileCommand { MailAddress = mail, Password = Password });
+            MenuUIManager menu = BuildMenu("_loginPanel", "LoginModule", "_settingsBody", "SettingsBody", "_menuSkeleton", "MenuSkeleton", "_versusPanel", "VersusPanel", "_promptTextPopup", "PromptTextPopup");
+            ((Component)MatchScene.GetField(menu, "_versusPanel")).gameObject.SetActive(false);
+            LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
+            SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
+            settings.UplayConnectionSwitch.IsOn = true;
+
+            typeof(MenuUIManager).GetMethod("ConfirmLogoutRequestButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
+            Assert.True(StepUntil(delegate { return !Backend.GetProfileInfo(mail).LoggedIn; }), "the session did not log out");
+
+            Assert.False(Session.LoggedIn);
+            Assert.False(settings.UplayConnectionSwitch.IsOn);
+            Assert.True(panel.gameObject.activeSelf);
+        }
+
         private static ShopGameCurrencyBody BuildGoldShop()
         {
             bool loaded = false;

@@ -113,7 +113,7 @@ namespace Tests
 
         // The first tutorial game won: GameEndProcessor computes the XP of the player's class (45 - the loser's
         // life, +20 at level 1), levels up past Globals.XpNeedToLevelUp, collects the level-2 reward (task 9) and
-        // sends the new XP with the tutorial end.
+        // sends the new XP with the tutorial end; after a reload the level and the reward (40 coins) stay.
         [Fact]
         public void TutorialWinGivesXpLevelUpAndItsReward()
         {
@@ -127,6 +127,7 @@ namespace Tests
             int ninja = (int)CharacterClassType.Ninja;
             int botLife = Menu.EmulatedServerSession.GetCharacterLife(Menu.GetAiPlayer());
             int xpBefore = Menu.GetXpInLevelOfClass(CharacterClassType.Ninja);
+            int goldBefore = Session.Currency;
             Assert.Equal(1, Menu.GetLevelOfClass(CharacterClassType.Ninja));
             GameEndedArgs ended = null;
             client.GameEnded += delegate (object s, GameEndedArgs e) { ended = e; };
@@ -144,6 +145,7 @@ namespace Tests
             Assert.Equal(2, (int)tutorialEnd["_xpInfos"]["_level"][ninja]);
             Assert.Equal(xp, (int)tutorialEnd["_xpInfos"]["_xpInLevel"][ninja]);
             Reload();
+            Assert.Equal(goldBefore + 40, Session.Currency);
             Assert.Equal(2, Menu.GetLevelOfClass(CharacterClassType.Ninja));
             Assert.Equal(xp, Menu.GetXpInLevelOfClass(CharacterClassType.Ninja));
         }

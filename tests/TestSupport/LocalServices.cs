@@ -92,6 +92,7 @@ namespace Boot
             HandleTask(backend, "OpenPackProfileTask", OpenPack);
             HandleTask(backend, "CollectMissionRewardProfileTask", CollectMissionReward);
             HandleTask(backend, "ClaimAchievmentRewardProfileTask", ClaimAchievmentReward);
+            HandleTask(backend, "CollectLevelRewardProfileTask", CollectLevelReward);
             HandleTask(backend, "ResetSeasonProfileTask", ResetSeason);
             HandleTask(backend, "NotifyTutorialMissionEndProfileTask", EndTutorialMission);
             backend.Start();
@@ -241,6 +242,12 @@ namespace Boot
             sec.CompletedAchievmentList.AchievmentIds.Add(id);
             Grant(sec, RewardManager.GetRewardListParametersFromHolderId(id));
             return new ClaimTaskRewardData { TaskId = id };
+        }
+
+        private static object CollectLevelReward(JObject task, NodeProfileSecuredData sec)
+        {
+            Grant(sec, RewardManager.GetRewardListParametersFromHolderId((int)task["_levelUpRewardId"]));
+            return null;
         }
 
         // The rank of the season that ended is kept, the rewards of its tier given, and the rank starts again.

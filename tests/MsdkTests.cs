@@ -234,6 +234,24 @@ namespace Tests
             Assert.True(panel.gameObject.activeSelf);
         }
 
+        // A match won, as the match scene's UI ends it, makes the review reminder ask; an answer of "later" puts it off.
+        [Fact]
+        public void AWonMatchMakesTheReviewReminderAskAndALaterAnswerPutsItOff()
+        {
+            LocalMatch.BootAndLogIn();
+            LocalMatch match = LocalMatch.PrepareSolo();
+            match.EnterMatchScene();
+            match.Mulligan();
+            MatchScene.AddUIManager();
+            Assert.False(MsdkHandler.Instance.ShouldAskForReview);
+
+            match.Send(new ConcedeCommand { Sender = ActorType.Player2, Receiver = ActorType.Server });
+            Assert.True(StepUntil(delegate { return MsdkHandler.Instance.ShouldAskForReview; }), "the won match did not make the reminder ask");
+
+            MsdkHandler.Instance.AskForReviewLater();
+            Assert.False(MsdkHandler.Instance.ShouldAskForReview);
+        }
+
         private static ShopGameCurrencyBody BuildGoldShop()
         {
             bool loaded = false;

@@ -213,7 +213,7 @@ namespace Tests
         // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
         // The logout popup's confirmation as the settings screen calls it: the MSDK sign-outs, the Uplay switch turned
-        // off, the session logged out at the backend and the menu back at its login panel.
+        // off, the session logged out at the backend, its end sent to the analytics and the menu back at its login panel.
         [Fact]
         public void TheLogoutButtonSignsOutAndShowsTheLoginPanel()
         {
@@ -232,6 +232,7 @@ namespace Tests
             Assert.False(Session.LoggedIn);
             Assert.False(settings.UplayConnectionSwitch.IsOn);
             Assert.True(panel.gameObject.activeSelf);
+            Assert.True(StepUntil(delegate { return MSDK.AnalyticsEvents.Exists(delegate (MSDK.msdk_AnalyticsEvent e) { return e.name == "02_END_SESSION"; }); }), "no end of session was sent");
         }
 
         // A match won, as the match scene's UI ends it, makes the review reminder ask; an answer of "later" puts it off.

@@ -374,10 +374,7 @@ namespace Assets.Scripts.Mono.Menus
                 }
 
                 _loginPanel.Hide();
-                Menu.InitializeMissionManager();
-                Menu.InitializeQuestManager();
-                Menu.InitializeAchievmentManager();
-                Menu.AchievmentManager.RegisterAchievmentCompleteHandler(AchievmentCompletedHandler);
+                InitializeProfileManagers();
                 OnLoggedIn();
             }
             else
@@ -385,6 +382,14 @@ namespace Assets.Scripts.Mono.Menus
                 Debug.LogErrorFormat("Login failed: error {0} -> {1}", args.errorCode, args.errorMessage);
                 _loginPanel.DisplayErrorMessage(Strings.Get(StringID.LOGIN_MSG_BAD_CREDENTIALS));
             }
+        }
+
+        private void InitializeProfileManagers()
+        {
+            Menu.InitializeMissionManager();
+            Menu.InitializeQuestManager();
+            Menu.InitializeAchievmentManager();
+            Menu.AchievmentManager.RegisterAchievmentCompleteHandler(AchievmentCompletedHandler);
         }
 
         private void RequestMigrationProfileCommand(MigrationProfileCommand command, LoginInfos credentials, bool withFacebook)
@@ -416,10 +421,7 @@ namespace Assets.Scripts.Mono.Menus
                     // The account was already bound to another profile: the menus start again with this one
                     ShutdownSocialUi();
                     Menu.AchievmentManager.UnregisterAchievmentCompleteHandler(AchievmentCompletedHandler);
-                    Menu.InitializeMissionManager();
-                    Menu.InitializeQuestManager();
-                    Menu.InitializeAchievmentManager();
-                    Menu.AchievmentManager.RegisterAchievmentCompleteHandler(AchievmentCompletedHandler);
+                    InitializeProfileManagers();
                     OnLoggedIn();
                 }
                 else if (_currentState == EMenuState.MainMenu)

@@ -16,7 +16,7 @@
 // ScriptableObject class gives that object; a .json whose "$type" names a component class is a prefab (a
 // GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load;
 // in a prefab, a field's object whose "$type" names a component class (or UnityEngine.GameObject) is a part: a blank
-// child of the object holding the field, carrying that component, filled alike. Objects handed to EngineLoop.RegisterResource(path, asset) are
+// child of the object holding the field (named after it), carrying that component, filled alike. Objects handed to EngineLoop.RegisterResource(path, asset) are
 // found first (a component type T is looked up on a registered GameObject). Anything else: null.
 // Debug.Log* write to Console.Out and raise Application.logMessageReceived.
 
@@ -1190,7 +1190,8 @@ namespace UnityEngine
         }
     }
 
-    // A prefab's part (see Resources.Load): a blank child of the object holding the field, its fields filled alike.
+    // A prefab's part (see Resources.Load): a blank child of the object holding the field, named after the field, its
+    // fields filled alike.
     internal sealed class PrefabPartConverter : JsonConverter
     {
         private GameObject _owner;
@@ -1219,7 +1220,9 @@ namespace UnityEngine
             JObject obj = JObject.Load(reader);
             Type type = EngineCore.FindType((string)obj["$type"] ?? objectType.FullName) ?? objectType;
             obj.Remove("$type");
-            GameObject child = GameObject.CreateAsset(type.Name);
+            string fieldName = reader.Path.Substring(reader.Path.LastIndexOf('.') + 1);
+            int index = fieldName.IndexOf('[');
+            GameObject child = GameObject.CreateAsset(index < 0 ? fieldName : fieldName.Substring(0, index));
             child.AddComponent(typeof(RectTransform));
             child.transform.SetParent(_owner.transform, false);
             if (type == typeof(GameObject))

@@ -8,7 +8,8 @@
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
-//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"); "types" names the type of an
+//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
+//       classes wired alike, a few levels deep ("asset/field/field"); "types" names the type of an
 //       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -597,7 +598,10 @@ namespace UnityEngine
 
         // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
         // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
-        // carries the components that "components" names under "asset/field".
+        // carries the components that "components" names under "asset/field", and a part of the game's own classes
+        // has its references wired alike, down to MaxPartDepth levels ("asset/field/field...").
+        private const int MaxPartDepth = 4;
+
         private void WireBlankReferences(GameObject go, Component component, string assetName)
         {
             for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
@@ -614,12 +618,27 @@ namespace UnityEngine
                     GameObject child = GameObject.CreateAsset(field.Name);
                     child.AddComponent(typeof(RectTransform));
                     child.transform.SetParent(go.transform, false);
+                    string partName = assetName + "/" + field.Name;
                     List<string> partTypes;
-                    if (_components.TryGetValue(assetName + "/" + field.Name, out partTypes))
+                    if (_components.TryGetValue(partName, out partTypes))
                     {
-                        AddComponents(child, assetName + "/" + field.Name, partTypes);
+                        AddComponents(child, partName, partTypes);
                     }
-                    field.SetValue(component, fieldType == typeof(GameObject) ? (object)child : child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
+                    if (fieldType == typeof(GameObject))
+                    {
+                        field.SetValue(component, child);
+                        continue;
+                    }
+                    Component part = child.GetComponent(fieldType);
+                    if (part == null)
+                    {
+                        part = child.AddComponent(fieldType);
+                        if (part is MonoBehaviour && fieldType.Assembly != typeof(AssetBundle).Assembly && partName.Split('/').Length <= MaxPartDepth)
+                        {
+                            WireBlankReferences(child, part, partName);
+                        }
+                    }
+                    field.SetValue(component, part);
                 }
             }
         }

@@ -1533,6 +1533,7 @@ namespace UnityEngine
                 }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            InitSerializedFields(c, 0);
             c._gameObject = go;
             go._components.Add(c);
             MonoBehaviour mb = c as MonoBehaviour;
@@ -1542,6 +1543,42 @@ namespace UnityEngine
                 RefreshBehaviour(mb);
             }
             return c;
+        }
+
+        // As Unity's deserialisation gives a scene's or a prefab's component: no serialised field of the game's classes
+        // is null but an object reference; strings are empty, arrays and lists empty, events and serialisable classes made.
+        private static void InitSerializedFields(object target, int depth)
+        {
+            for (Type t = target.GetType(); t != null && !IsEngineBase(t) && t.Assembly != _standInAssembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (!IsSerializedField(f) || ft.IsValueType || typeof(Object).IsAssignableFrom(ft) || f.GetValue(target) != null)
+                    {
+                        continue;
+                    }
+                    object value;
+                    if (ft == typeof(string))
+                    {
+                        value = string.Empty;
+                    }
+                    else if (ft.IsArray)
+                    {
+                        value = Array.CreateInstance(ft.GetElementType(), 0);
+                    }
+                    else if (depth < 7 && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        value = Activator.CreateInstance(ft, true);
+                        InitSerializedFields(value, depth + 1);
+                    }
+                    else
+                    {
+                        continue;
+                    }
+                    f.SetValue(target, value);
+                }
+            }
         }
 
         private static void ReplaceTransform(GameObject go, Transform replacement)

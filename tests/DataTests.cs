@@ -145,7 +145,7 @@ namespace Tests
 
             Assert.Contains(errors, delegate (string e) { return e.Contains("Invalid JSON"); });
             Assert.Contains("Loading default language file...", errors);
-            Assert.Equal("SETTINGS_TITLE:EnglishFinal", Strings.Get(StringID.SETTINGS_TITLE));
+            Assert.Equal("Settings", Strings.Get(StringID.SETTINGS_TITLE));
         }
 
         // The game config served with releaseScientist false: once the databases are loaded, the Scientist's cards

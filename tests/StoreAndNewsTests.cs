@@ -130,7 +130,7 @@ namespace Tests
             Assert.DoesNotContain("POST /tasks/v1/request", requests);
             GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
             Assert.NotNull(popup);
-            Assert.Equal(Strings.Get(StringID.SHOP_DESC_NOT_ENOUGH_CURRENCY), popup.transform.Find("Content").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Strings.Get(StringID.SHOP_DESC_NOT_ENOUGH_CURRENCY), popup.transform.Find("_content").GetComponent<TextMeshProUGUI>().text);
         }
 
         [Fact]

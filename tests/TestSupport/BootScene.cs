@@ -1,7 +1,6 @@
 // The boot scene as Unity builds it from the scene file: its objects, the serialized fields of their components
-// (stand-in components where the scene has UI), the GenericPopup prefab of the Resources folder, and the frame loop
-// that runs the scene until GameFlow asks for the next one. Shared by the start program (example/, which compiles
-// this file too) and the tests.
+// (stand-in components where the scene has UI), and the frame loop that runs the scene until GameFlow asks for the
+// next one. Shared by the start program (example/, which compiles this file too) and the tests.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -62,7 +61,7 @@ namespace Boot
                 {
                     return null;
                 }
-                return popup.transform.Find("Content").GetComponent<TextMeshProUGUI>().text;
+                return popup.transform.Find("_content").GetComponent<TextMeshProUGUI>().text;
             }
         }
 
@@ -74,7 +73,6 @@ namespace Boot
         public static BootScene Build()
         {
             BootScene scene = new BootScene();
-            EngineLoop.RegisterResource("GenericPopup", BuildGenericPopupPrefab());
 
             new GameObject("ApplicationSupervisor").AddComponent<ApplicationSupervisor>();
             new GameObject("AutoLog").AddComponent<AutoLog>();
@@ -205,24 +203,6 @@ namespace Boot
         private static Type GameType(string fullName)
         {
             return typeof(GameFlow).Assembly.GetType(fullName, true);
-        }
-
-        // The popup GameFlow opens on a step failure (Resources/GenericPopup).
-        private static GameObject BuildGenericPopupPrefab()
-        {
-            GameObject prefab = EngineLoop.CreateAsset("GenericPopup");
-            GenericPopup popup = prefab.AddComponent<GenericPopup>();
-            SetField(popup, "_title", AddChild(prefab, "Title").AddComponent<TextMeshProUGUI>());
-            SetField(popup, "_content", AddChild(prefab, "Content").AddComponent<TextMeshProUGUI>());
-            GameObject dismiss = AddChild(prefab, "DismissButton");
-            SetField(popup, "_dismissButton", dismiss.AddComponent<Button>());
-            SetField(popup, "_dismissText", AddChild(dismiss, "Text").AddComponent<TextMeshProUGUI>());
-            GameObject confirm = AddChild(prefab, "ConfirmButton");
-            SetField(popup, "_confirmButton", confirm.AddComponent<Button>());
-            SetField(popup, "_confirmText", AddChild(confirm, "Text").AddComponent<TextMeshProUGUI>());
-            SetField(popup, "_confirmButtonGlow", AddChild(confirm, "Glow"));
-            popup.CloseButton = AddChild(prefab, "CloseButton").AddComponent<Button>();
-            return prefab;
         }
 
         // As the scene file sets a serialized field (private ones too, of the class or of a base class).

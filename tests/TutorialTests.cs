@@ -57,18 +57,48 @@ namespace Tests
             return match;
         }
 
-        // Mission 1 played as its script asks, with the TutorialUIManager placeholder of data/Resources that the match
-        // scene's UIManager loads: each step's end comes as the match scene gives it (the popup's button, the ends of
-        // the turn, card, move and attack animations, taps, the player's own commands), then the free end of the
-        // match. The player wins, the tutorial end goes to the backend and the menu's next launch starts mission 2.
+        // Mission 1 played as its script asks: the player wins, the tutorial end goes to the backend and the menu's
+        // next launch starts mission 2.
         [Fact]
         public void MissionOnePlayedAsItsScriptAsksIsWonAndMissionTwoStartsNext()
         {
+            List<MissionStep> steps = new List<MissionStep>();
+            LocalMatch match = PlayMission(1, steps);
+
+            Assert.Equal(18, steps.Count);
+            Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
+            Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
+            Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
+            Menu.OnMainmenuLoaded();
+            Menu.SetExecMode(ExecMode.Tutorial);
+            Menu.InitializeGameBasedOnExecMode();
+            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
+        }
+
+        // Mission 3 as the menu's mission button starts it: the bot's card 135 lands in the weapon slot that the script
+        // waits for (EndStep checks the slot a step names), and the mission plays through all its steps to the match's end.
+        [Fact]
+        public void MissionThreePlayedAsItsScriptAsksPutsTheBotsCard135InItsWeaponSlot()
+        {
+            List<MissionStep> steps = new List<MissionStep>();
+            LocalMatch match = PlayMission(3, steps);
+
+            Assert.Contains(steps, step => step.EndConditions.Single() is CardInSlotTutorialCondition);
+            Assert.Equal(16, steps.Count);
+            Assert.NotNull(match.Ended);
+        }
+
+        // The mission played as its script asks, with the TutorialUIManager placeholder of data/Resources that the
+        // match scene's UIManager loads: each step's end comes as the match scene gives it (the popup's button, the
+        // ends of the turn, card, move and attack animations, taps, the player's own commands), then the free end of
+        // the match, until the mission is completed.
+        private static LocalMatch PlayMission(int mission, List<MissionStep> steps)
+        {
             LocalMatch.BootAndLogIn();
+            Menu.ClientProfileSession.LastSuccessfulMission = mission - 1;
             Menu.SetExecMode(ExecMode.Tutorial);
             Menu.SetGameMode(GameMode.Tutorial);
             Menu.InitializeGameBasedOnExecMode();
-            List<MissionStep> steps = new List<MissionStep>();
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
             bool completed = false;
             Menu.Tutorial.MissionCompleted += delegate { completed = true; };
@@ -102,16 +132,8 @@ namespace Tests
                     ended++;
                 }
                 return completed;
-            }), "mission 1 stopped at step " + steps.Count);
-
-            Assert.Equal(18, steps.Count);
-            Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
-            Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
-            Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
-            Menu.OnMainmenuLoaded();
-            Menu.SetExecMode(ExecMode.Tutorial);
-            Menu.InitializeGameBasedOnExecMode();
-            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
+            }), "mission " + mission + " stopped at step " + steps.Count);
+            return match;
         }
 
         // Ends the step's condition as the match scene would, once the match is where the step waits; false until then.

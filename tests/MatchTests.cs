@@ -434,6 +434,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCheatPanelsRestoreLifeGivesAWoundedPlayerBackItsStartingLife()
+        {
+            LocalMatch match = LocalMatch.StartSolo();
+            match.Mulligan();
+            Assert.True(match.PumpUntilPlayerTurn());
+            new GameObject("CHEAT").AddComponent<CheatUi>();
+            match.Server.ForceCharacterHitPoints(ActorType.Player1, 12);
+            match.Client.ForceCharacterHitPoints(ActorType.Player1, 12);
+
+            GUI.ClickNextButton("Restore Life");
+            BootScene.StepFrame();
+            Assert.Equal(GlobalConstants.InitialHitPoints, match.Server.GetCharacterLife(ActorType.Player1));
+            Assert.Equal(GlobalConstants.InitialHitPoints, match.Client.GetCharacterLife(ActorType.Player1));
+        }
+
+        [Fact]
         public void TheDebugBoardsButtonsDriveTheMatch()
         {
             LocalMatch.BootAndLogIn();

@@ -2972,6 +2972,20 @@ namespace Assets.Scripts
 
         private void OnRestoreLifeCommand(RestoreLifeCommand command)
         {
+            var holder = new HealGameplayActionHolder
+            {
+                TargetPlayer = PlayerType.Player,
+                BaseValueType = ActionValueType.Constant,
+                BaseConstantValue = GlobalConstants.InitialHitPoints - GetCharacterLife(command.ActualTargetPlayer),
+            };
+
+            var action = new HealGameplayAction
+            {
+                TargetActor = command.ActualTargetPlayer
+            };
+
+            action.ResolveInfos(holder);
+            OnHealGameplayAction(action);
         }
 
         private void OnUnlockAllEnergySlotsCommand(UnlockAllEnergySlotsCommand command)

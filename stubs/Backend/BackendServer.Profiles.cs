@@ -3,7 +3,7 @@
 // A profile document is {"pub": {...}, "sec": {...}} as NodeProfile reads it; it is sent unsigned (the
 // signature value "unknown"), no key is made. Tasks store what they carry (decks, the trade they name) and
 // compute none of the game's rules; the start adds a handler per task type whose effect needs the game's classes
-// (SetTaskHandler, see LocalServices.StartBackend).
+// (SetTaskHandler, see stubs/Backend.Tasks).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

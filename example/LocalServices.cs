@@ -69,10 +69,12 @@ namespace Boot
         }
 
         // The backend stand-in on 127.0.0.1: the data files of the folder and its AssetBundles folder, and the server's
-        // part of the profile tasks whose result the client reads back (stubs/Backend.Tasks).
-        public static BackendServer StartBackend(int port, string dataFolder)
+        // part of the profile tasks whose result the client reads back (stubs/Backend.Tasks); the profiles and the
+        // acceptance of the legal opt-ins kept under the run folder, for a next start.
+        public static BackendServer StartBackend(int port, string dataFolder, string runFolder)
         {
             BackendServer backend = new BackendServer(port, dataFolder, Path.Combine(dataFolder, "AssetBundles"));
+            backend.ProfileFolder = Path.Combine(runFolder, "backend");
             ProfileTasks.Register(backend);
             backend.Start();
             return backend;

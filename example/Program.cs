@@ -1,6 +1,7 @@
 // The start: the engine's part for the boot scene and no more. It points the engine stand-in's folders at a run
-// folder, starts the backend stand-in on 127.0.0.1 serving the data folder, points Config at it (its RCG_*
-// settings), builds the boot scene's objects and steps frames until GameFlow asks for the next scene.
+// folder, starts the backend stand-in on 127.0.0.1 serving the data folder (its profiles kept under the run folder),
+// points Config at it (its RCG_* settings), builds the boot scene's objects and steps frames until GameFlow asks for
+// the next scene.
 //   dotnet run --project example/Example.csproj -- [run folder, default ./run] [data folder, default the repository's data/]
 //   RABBIDS_BACKEND_PORT  the backend stand-in's port (default: a free port)
 // Exit code 0 when the next scene was asked for; 1 when a step failed (GameFlow's error popup) or on timeout.
@@ -27,7 +28,7 @@ namespace Example
             }
 
             LocalServices.SetEnginePaths(runFolder, dataFolder);
-            BackendServer backend = LocalServices.StartBackend(LocalServices.BackendPort(), dataFolder);
+            BackendServer backend = LocalServices.StartBackend(LocalServices.BackendPort(), dataFolder, runFolder);
             try
             {
                 LocalServices.PointConfigAt(backend);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Mono.AssetsLoading;
@@ -106,7 +107,8 @@ namespace Tests
         public void AnAnonymousLoginIsRefusedUntilTheEulaIsAccepted()
         {
             StartWithMsdk();
-            Assert.False(Backend.PoliciesAccepted, "another test accepted the EULA of this backend");
+            // as on a backend where nobody accepted them yet (the tests share one backend)
+            Backend.PoliciesAccepted = false;
 
             // as SendAnonymousLoginInfos sends it: no e-mail, the silent login of the device
             NodeProfileEventArgs refused = Send(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
@@ -233,6 +235,33 @@ namespace Tests
             Assert.False(settings.UplayConnectionSwitch.IsOn);
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(StepUntil(delegate { return MSDK.AnalyticsEvents.Exists(delegate (MSDK.msdk_AnalyticsEvent e) { return e.name == "02_END_SESSION"; }); }), "no end of session was sent");
+        }
+
+        // A second start over the same run folder: the backend started anew (on the same port) finds the guest's profile
+        // and the acceptance of the opt-ins, and the guest's login (as the saved credentials send it) reaches the same profile.
+        [Fact]
+        public void ASecondStartOverTheSameRunFolderLogsTheGuestInToTheSameProfile()
+        {
+            StartWithMsdk();
+            Backend.PoliciesAccepted = true;
+            SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+            string profileId = Session.UserId;
+            Backend.Stop();
+            BackendServer second = LocalServices.StartBackend(Backend.Port, ServedDataFolder, Path.GetDirectoryName(Backend.ProfileFolder));
+            try
+            {
+                ResetEngine();
+                StartWithMsdk();
+                SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+
+                Assert.Equal(profileId, Session.UserId);
+                Assert.Contains("POST /profiles/v1/login", second.RequestLog);
+            }
+            finally
+            {
+                second.Stop();
+                Backend.Start();
+            }
         }
 
         // A match won, as the match scene's UI ends it, makes the review reminder ask; an answer of "later" puts it off.

@@ -187,11 +187,11 @@ namespace Tests
         {
             string mail = StartAndLogIn();
 
-            SendAndSucceed(new ChangeUsernameProfileCommand { Username = "Lapinou" });
+            SendAndSucceed(new ChangeUsernameProfileCommand { Username = "LapinRigolo12" });
             Reload();
 
-            Assert.Equal("Lapinou", Session.Username);
-            Assert.Equal("Lapinou", Backend.GetProfileInfo(mail).Username);
+            Assert.Equal("LapinRigolo12", Session.Username);
+            Assert.Equal("LapinRigolo12", Backend.GetProfileInfo(mail).Username);
         }
 
         [Fact]

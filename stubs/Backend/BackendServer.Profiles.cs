@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -18,6 +19,12 @@ namespace Backend
     {
         // The value NodeProfile reads as "not signed".
         public const string UnsignedSignature = "unknown";
+
+        // The game's GlobalConstants.MaxNicknameLength.
+        private const int MaxUsernameLength = 15;
+
+        // The file of the profile folder that tells that the legal opt-ins were accepted.
+        private const string PoliciesFileName = "legal-optins-accepted";
 
         private readonly Dictionary<string, string> _accounts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, UbiSession> _ubiSessionsByTicket = new Dictionary<string, UbiSession>(StringComparer.Ordinal);
@@ -42,13 +49,15 @@ namespace Backend
         // When true (default), profiles/v1/check compares the client's data hash with DataHash.
         public bool CheckDataHash { get; set; }
 
-        // Folder where each profile is kept as <id>.json (optional; read at Start of a new server too).
+        // Folder where each profile is kept as <id>.json, and the acceptance of the legal opt-ins (optional; read by a
+        // new server at its first profile request).
         public string ProfileFolder { get; set; }
 
         // Whether the EULA/policies were accepted (an anonymous session needs it).
         public bool PoliciesAccepted
         {
             get { lock (_lock) { return _policiesAccepted; } }
+            set { lock (_lock) { AcceptPolicies(value); } }
         }
 
         public string PoliciesKey
@@ -360,6 +369,7 @@ namespace Backend
             {
                 return;
             }
+            _policiesAccepted = _policiesAccepted || File.Exists(Path.Combine(ProfileFolder, PoliciesFileName));
             foreach (string file in Directory.GetFiles(ProfileFolder, "*.json"))
             {
                 try
@@ -376,6 +386,38 @@ namespace Backend
             }
         }
 
+        // The acceptance, kept in the profile folder; an anonymous login that waits for it goes on.
+        private void AcceptPolicies(bool accepted)
+        {
+            _policiesAccepted = accepted;
+            Monitor.PulseAll(_lock);
+            if (string.IsNullOrEmpty(ProfileFolder))
+            {
+                return;
+            }
+            Directory.CreateDirectory(ProfileFolder);
+            if (accepted)
+            {
+                File.WriteAllText(Path.Combine(ProfileFolder, PoliciesFileName), string.Empty);
+            }
+            else
+            {
+                File.Delete(Path.Combine(ProfileFolder, PoliciesFileName));
+            }
+        }
+
+        // The client sends the acceptance and the anonymous login in the same frame, so that the acceptance may come
+        // second: the login waits a little for it.
+        private bool AwaitPolicies()
+        {
+            DateTime until = DateTime.UtcNow.AddSeconds(2);
+            while (!_policiesAccepted && _running && DateTime.UtcNow < until)
+            {
+                Monitor.Wait(_lock, 100);
+            }
+            return _policiesAccepted;
+        }
+
         private string NewUsername(string nameOnPlatform)
         {
             StringBuilder name = new StringBuilder();
@@ -387,7 +429,7 @@ namespace Backend
                     {
                         name.Append(c);
                     }
-                    if (name.Length == 10)
+                    if (name.Length == MaxUsernameLength)
                     {
                         break;
                     }
@@ -485,7 +527,7 @@ namespace Backend
             if (ticket == null || !_ubiSessionsByTicket.TryGetValue(ticket, out session))
             {
                 session = MobileSession(uplayId, ticket);
-                if (session != null && session.Anonymous && !_policiesAccepted)
+                if (session != null && session.Anonymous && !AwaitPolicies())
                 {
                     return Error(ErrorCodes.NOT_AUTHORIZED, "The legal opt-ins must be accepted before an anonymous login.");
                 }
@@ -589,7 +631,7 @@ namespace Backend
             {
                 return Error(ErrorCodes.USERNAME_TOO_SHORT, "The username is too short.");
             }
-            if (username.Length > 10)
+            if (username.Length > MaxUsernameLength)
             {
                 return Error(ErrorCodes.USERNAME_TOO_LONG, "The username is too long.");
             }

@@ -31,7 +31,7 @@ namespace Backend
                 "{\"item_id\":\"2980\",\"type\":\"booster\",\"title\":\"Card pack\",\"description\":\"A pack of cards\",\"params\":[]}," +
                 "{\"item_id\":\"2982\",\"type\":\"currency\",\"title\":\"Gold\",\"description\":\"Game currency\",\"params\":[]}]," +
                 "\"category\":[{\"category_id\":\"1\",\"category_name\":\"Packs\",\"start_date\":\"" + start + "\",\"end_date\":\"" + end + "\",\"occur_every\":\"\"}]," +
-                "\"primaryStore\":[{\"trade_id\":\"7423\",\"icon\":\"starter\",\"min_version\":\"\",\"max_version\":\"\",\"start_date\":\"" + start + "\",\"end_date\":\"" + end + "\",\"occur_every\":\"\",\"args\":[]," +
+                "\"primaryStore\":[{\"trade_id\":\"7423\",\"icon\":\"gold_s\",\"min_version\":\"\",\"max_version\":\"\",\"start_date\":\"" + start + "\",\"end_date\":\"" + end + "\",\"occur_every\":\"\",\"args\":[]," +
                 "\"for\":{\"product_id\":\"starter_pack\",\"title\":\"Starter pack\",\"description\":\"Gold and packs\",\"price\":\"0.99\",\"currency\":\"EUR\",\"formatted_price\":\"0,99 EUR\",\"type\":\"consumable\"}," +
                 "\"get\":{\"title\":\"Starter pack\",\"description\":\"Gold and packs\",\"items\":[{\"item_id\":\"2982\",\"amount\":\"500\"},{\"item_id\":\"2980\",\"amount\":\"3\"}]}}]," +
                 "\"secondaryStore\":[{\"trade_id\":\"5000\",\"icon\":\"pack\",\"min_version\":\"\",\"max_version\":\"\",\"start_date\":\"" + start + "\",\"end_date\":\"" + end + "\",\"occur_every\":\"\",\"args\":[]," +
@@ -175,7 +175,7 @@ namespace Backend
                 }
                 lock (_lock)
                 {
-                    _policiesAccepted = true;
+                    AcceptPolicies(true);
                 }
                 return BackendAnswer.Raw(200, "application/json", "{}");
             }

@@ -131,7 +131,7 @@ namespace Tests
                 _servedData = Path.Combine(_root, "data");
                 CopyFolder(_repoData, _servedData);
                 LocalServices.SetEnginePaths(_root, _servedData);
-                _backend = LocalServices.StartBackend(LocalServices.FreePort(), _servedData);
+                _backend = LocalServices.StartBackend(LocalServices.FreePort(), _servedData, _root);
                 LocalServices.PointConfigAt(_backend);
                 AppDomain.CurrentDomain.ProcessExit += delegate
                 {

@@ -6,6 +6,7 @@ using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
+using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
@@ -235,6 +236,42 @@ namespace Tests
             Assert.False(settings.UplayConnectionSwitch.IsOn);
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(StepUntil(delegate { return MSDK.AnalyticsEvents.Exists(delegate (MSDK.msdk_AnalyticsEvent e) { return e.name == "02_END_SESSION"; }); }), "no end of session was sent");
+        }
+
+        // "Play without account" pressed once by a guest who played the tutorial, on a backend where nobody accepted the
+        // EULA yet: the EULA popup's close button sends the acceptance and the login in the same frame; the main menu
+        // shows the guest's name and gold (and, for a guest, the account sync); out through the logout button, and in again.
+        [Fact]
+        public void AGuestLogsInToTheMainMenuOutThroughTheLogoutButtonAndInAgain()
+        {
+            StartWithMsdk();
+            Backend.PoliciesAccepted = true;
+            SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+            Session.HasFinishedTutorialOnce = true;
+            Session.MainMenuOnboarding = 0;
+            SendAndSucceed(new LogoutProfileCommand());
+            Backend.PoliciesAccepted = false;
+            MenuUIManager menu = BuildMenu("_loginPanel", "LoginModule", "_settingsBody", "SettingsBody", "_menuSkeleton", "MenuSkeleton", "_versusPanel", "VersusPanel", "_promptTextPopup", "PromptTextPopup", "_mainMenuColumn", "MainMenuColumn", "_mainMenuBody", "MainMenuBody", "_cardZoomModule", "CardZoomModule");
+            // as the menu's Init methods leave them, and the scene's camera that the skeleton's canvas shows
+            ((Component)MatchScene.GetField(menu, "_versusPanel")).gameObject.SetActive(false);
+            ((Component)MatchScene.GetField(menu, "_cardZoomModule")).gameObject.SetActive(false);
+            MatchScene.SetField(menu, "_loadingScreen", UnityEngine.Object.FindObjectOfType<LoadingScreen>());
+            MatchScene.SetField(MatchScene.GetField(menu, "_menuSkeleton"), "_menuCamera", new GameObject("MenuCamera").AddComponent<Camera>());
+            LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
+            MainMenuColumn column = (MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn");
+            for (int i = 0; i < 2; i++)
+            {
+                // as ShowEulaPopup opens the EULA popup, and its close button
+                ((PoliciesClient)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.PC)).Retrieve("US");
+                typeof(MenuUIManager).GetMethod("DoAnonymousLogin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
+                Assert.True(StepUntil(delegate { return !panel.gameObject.activeSelf; }), "the guest's first press did not log in");
+
+                Assert.Equal(Session.Username, ((TextMeshProUGUI)MatchScene.GetField(column, "_playerName")).text);
+                Assert.Equal(Session.Currency.ToString(), ((TextMeshProUGUI)MatchScene.GetField(MatchScene.GetField(menu, "_mainMenuBody"), "_currencyText")).text);
+                Assert.True(((Button)MatchScene.GetField(column, "_syncAccountButton")).gameObject.activeSelf);
+                typeof(MenuUIManager).GetMethod("ConfirmLogoutRequestButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
+                Assert.True(StepUntil(delegate { return !Session.LoggedIn && panel.gameObject.activeSelf; }), "the guest did not log out");
+            }
         }
 
         // A second start over the same run folder: the backend started anew (on the same port) finds the guest's profile

@@ -1,3 +1,4 @@
+using Assets.Scripts.NetworkClasses;
 using UnityEngine;
 
 /// <summary>
@@ -46,6 +47,9 @@ public class PlaygroundHandler : MonoBehaviour
             loginData.UserName = result.Account.Username;
             loginData.IsFacebookAccount = result.Account.IsFacebook;
             _loginData = loginData;
+            VallaraSession session = VallaraSession.GetInstanceBySource(VallaraSessionSource.PLAYGROUND);
+            session.UserId = loginData.VallaraId;
+            session.VallaraTicket = loginData.VallaraTicket;
 
             MsdkLogger.LogDebugMsg("Playground", "Logged in: " + loginData.UserName);
 

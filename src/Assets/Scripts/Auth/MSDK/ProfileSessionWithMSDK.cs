@@ -15,6 +15,7 @@ namespace Assets.Scripts
         {
             if (!string.IsNullOrEmpty(command.UplayId) && !string.IsNullOrEmpty(command.VallaraTicket))
             {
+                VallaraSession.SetMainInstanceBySource(VallaraSessionSource.PLAYGROUND);
                 _profile.LoginCompleted += LoginCompletedHandler;
                 _profile.Login(command.UplayId, command.VallaraTicket, _key, true);
             }
@@ -43,6 +44,7 @@ namespace Assets.Scripts
 
         private void silentLoginDoneHandler(SilentLoginData loginData)
         {
+            VallaraSession.SetMainInstanceBySource(VallaraSessionSource.MOBILEAUTH);
             _profile.LoginCompleted += LoginCompletedHandler;
             _profile.Login(loginData.VallaraId, loginData.VallaraTicket, _key, true);
         }

@@ -1,6 +1,6 @@
 // The boot scene as Unity builds it from the scene file: its objects, the serialized fields of their components
 // (stand-in components where the scene has UI), and the frame loop that runs the scene until GameFlow asks for the
-// next one. Shared by the start program (example/, which compiles this file too) and the tests.
+// next one. Shared by the start program and the tests (which compile this file too).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

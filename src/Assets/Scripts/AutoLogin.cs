@@ -7,7 +7,10 @@ namespace Assets.Scripts
 {
 	public static class AutoLogin
 	{
-		private const string CredentialsFileName = "autologin.txt";
+		private static string CredentialsFileName
+		{
+			get { return Path.Combine(Application.persistentDataPath, "autologin.txt"); }
+		}
 
 		private static LoginInfos _loginInfos;
 

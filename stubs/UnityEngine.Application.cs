@@ -16,7 +16,8 @@
 // ScriptableObject class gives that object; a .json whose "$type" names a component class is a prefab (a
 // GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load;
 // in a prefab, a field's object whose "$type" names a component class (or UnityEngine.GameObject) is a part: a blank
-// child of the object holding the field (named after it), carrying that component, filled alike. Objects handed to EngineLoop.RegisterResource(path, asset) are
+// child of the object holding the field (named after it), carrying that component, filled alike; a GameObject field
+// gets that child. Objects handed to EngineLoop.RegisterResource(path, asset) are
 // found first (a component type T is looked up on a registered GameObject). Anything else: null.
 // Debug.Log* write to Console.Out and raise Application.logMessageReceived.
 
@@ -1237,7 +1238,7 @@ namespace UnityEngine
                 serializer.Populate(obj.CreateReader(), part);
                 _owner = owner;
             }
-            return part;
+            return objectType == typeof(GameObject) ? (object)child : part;
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -596,21 +596,48 @@ namespace UnityEngine
             }
         }
 
-        // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
-        // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
-        // carries the components that "components" names under "asset/field", and a part of the game's own classes
-        // has its references wired alike, down to MaxPartDepth levels ("asset/field/field...").
-        private const int MaxPartDepth = 4;
+        // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field, also
+        // one of a serialisable class's field, "asset/field/field", under a blank child named after that field) are wired to blank child objects of that kind, so
+        // that the placeholder's code finds them; such a part carries the components that "components" names under
+        // "asset/field", and a part of the game's own classes has its references wired alike, down to MaxPartDepth
+        // levels ("asset/field/field..."). A list of parts gets one part for each component that its key names.
+        private const int MaxPartDepth = 6;
 
-        private void WireBlankReferences(GameObject go, Component component, string assetName)
+        private void WireBlankReferences(GameObject go, object target, string assetName)
         {
-            for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
                     Type fieldType = field.FieldType;
-                    if (!serialized || field.GetValue(component) != null || fieldType.IsAbstract
+                    object value = serialized ? field.GetValue(target) : null;
+                    string partName = assetName + "/" + field.Name;
+                    List<string> partTypes;
+                    if (value != null && !(value is Object) && fieldType.IsClass && !fieldType.IsArray && fieldType != typeof(string) && fieldType.IsSerializable && fieldType.Assembly != typeof(AssetBundle).Assembly && partName.Split('/').Length <= MaxPartDepth)
+                    {
+                        System.Collections.IList list = value as System.Collections.IList;
+                        if (list == null)
+                        {
+                            GameObject group = GameObject.CreateAsset(field.Name);
+                            group.AddComponent(typeof(RectTransform));
+                            group.transform.SetParent(go.transform, false);
+                            WireBlankReferences(group, value, partName);
+                        }
+                        else if (list.Count == 0 && _components.TryGetValue(partName, out partTypes))
+                        {
+                            foreach (string typeName in partTypes)
+                            {
+                                GameObject element = GameObject.CreateAsset(field.Name);
+                                element.AddComponent(typeof(RectTransform));
+                                element.transform.SetParent(go.transform, false);
+                                AddComponents(element, partName, new List<string> { typeName });
+                                list.Add(element.GetComponent(fieldType.GetGenericArguments()[0]));
+                            }
+                        }
+                        continue;
+                    }
+                    if (!serialized || value != null || fieldType.IsAbstract
                         || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
                     {
                         continue;
@@ -618,15 +645,13 @@ namespace UnityEngine
                     GameObject child = GameObject.CreateAsset(field.Name);
                     child.AddComponent(typeof(RectTransform));
                     child.transform.SetParent(go.transform, false);
-                    string partName = assetName + "/" + field.Name;
-                    List<string> partTypes;
                     if (_components.TryGetValue(partName, out partTypes))
                     {
                         AddComponents(child, partName, partTypes);
                     }
                     if (fieldType == typeof(GameObject))
                     {
-                        field.SetValue(component, child);
+                        field.SetValue(target, child);
                         continue;
                     }
                     Component part = child.GetComponent(fieldType);
@@ -638,7 +663,7 @@ namespace UnityEngine
                             WireBlankReferences(child, part, partName);
                         }
                     }
-                    field.SetValue(component, part);
+                    field.SetValue(target, part);
                 }
             }
         }

@@ -11,6 +11,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         private Color _color = Color.white;
+        private static Material _defaultMaterial;
         private Material _material;
 
         public virtual Color color
@@ -19,9 +20,22 @@ namespace UnityEngine.UI
             set { _color = value; }
         }
 
+        // As in Unity: a graphic with no material of its own gives the shared default UI material.
         public virtual Material material
         {
-            get { return _material; }
+            get
+            {
+                if (_material != null)
+                {
+                    return _material;
+                }
+                if (_defaultMaterial == null)
+                {
+                    _defaultMaterial = new Material((Shader)null);
+                    _defaultMaterial.name = "Default UI Material";
+                }
+                return _defaultMaterial;
+            }
             set { _material = value; }
         }
 
@@ -199,7 +213,14 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution { get; set; }
+        private Vector2 _referenceResolution = new Vector2(800f, 600f);
+
+        // Unity's default reference resolution.
+        public Vector2 referenceResolution
+        {
+            get { return _referenceResolution; }
+            set { _referenceResolution = value; }
+        }
     }
 
     public class Mask : UIBehaviour

@@ -7,6 +7,7 @@ using Assets.Scripts.NetworkClasses;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Session;
 using Assets.Scripts.Mono.Tutorial;
 using Boot;
 using TouchScript;
@@ -57,41 +58,43 @@ namespace Tests
             return match;
         }
 
-        // Mission 1 played as its script asks, with the TutorialUIManager placeholder of data/Resources that the match
-        // scene's UIManager loads: each step's end comes as the match scene gives it (the popup's button, the ends of
-        // the turn, card, move and attack animations, taps, the player's own commands), then the free end of the
-        // match. The player wins, the tutorial end goes to the backend and the menu's next launch starts mission 2.
-        [Fact]
-        public void MissionOnePlayedAsItsScriptAsksIsWonAndMissionTwoStartsNext()
+        // Each of the three missions as the menus launch it after the ones before (the profile's last won mission), in
+        // the match scene that the game fills itself (HUD, arena, characters, the TutorialUIManager of data/Resources),
+        // played as its script asks: each step's end comes as the match scene gives it (the popup's button, taps, the
+        // player's own commands, the animations that the UI plays), then the free end of the match. The player wins
+        // and the tutorial's end goes to the backend.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void EachMissionIsPlayedToTheEndOfItsMatchAndSendsTheTutorialEnd(int mission)
         {
             LocalMatch.BootAndLogIn();
+            Menu.ClientProfileSession.LastSuccessfulMission = mission - 1;
             Menu.SetExecMode(ExecMode.Tutorial);
             Menu.SetGameMode(GameMode.Tutorial);
             Menu.InitializeGameBasedOnExecMode();
+            Assert.Equal(mission, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
             List<MissionStep> steps = new List<MissionStep>();
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
             bool completed = false;
             Menu.Tutorial.MissionCompleted += delegate { completed = true; };
             LocalMatch match = new LocalMatch();
             match.Listen();
-            Menu.OnGameMapLoaded();
             MatchScene.Build();
-            TutorialUIManager manager = UnityEngine.Object.Instantiate(Resources.Load<TutorialUIManager>("Tutorial/TutorialUIManager"));
-            BootScene.StepFrame();
-            match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
 
             int ended = 0;
             int playedTurn = 0;
-            Assert.True(match.PumpUntil(delegate
+            Assert.True(GameTest.StepUntil(delegate
             {
-                TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
-                if (match.Ended != null)
+                foreach (RabbidCharacter rabbid in UnityEngine.Object.FindObjectsOfType<RabbidCharacter>())
                 {
-                    manager.LeaveTutorialSession();
+                    rabbid.GetComponent<Animator>().RaiseStateExit(null);
                 }
-                else if (condition is EndGameTutorialCondition)
+                TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
+                if (condition is EndGameTutorialCondition)
                 {
-                    if (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
+                    if (match.Ended == null && match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
                     {
                         playedTurn = match.Client.CurrentTurn;
                         match.PlayTurn(false);
@@ -101,20 +104,14 @@ namespace Tests
                 {
                     ended++;
                 }
-                return completed;
-            }), "mission 1 stopped at step " + steps.Count);
+                return completed && match.Ended != null;
+            }), "mission " + mission + " stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
 
-            Assert.Equal(18, steps.Count);
             Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
-            Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
             Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
-            Menu.OnMainmenuLoaded();
-            Menu.SetExecMode(ExecMode.Tutorial);
-            Menu.InitializeGameBasedOnExecMode();
-            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
         }
 
-        // Ends the step's condition as the match scene would, once the match is where the step waits; false until then.
+        // Does the player's part of the step once the match is where the step waits (the UI ends it); false until then.
         private static bool EndStep(LocalMatch match, TutorialCondition condition)
         {
             GameSession client = match.Client;
@@ -135,7 +132,6 @@ namespace Tests
                     match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card.CardId).SessionId });
                 }
                 Assert.Equal(card.CardId, client.GetSlots(card.Player == PlayerType.Player ? ActorType.Player1 : ActorType.Player2).Single(slot => slot.Type == card.Slot).Card.DatabaseId);
-                AnimationEventsHandler.OnCardPlayedAnimationEnded(card.CardId);
             }
             else if (condition is LaunchAttackTutorialCondition)
             {
@@ -147,14 +143,11 @@ namespace Tests
                     match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
                 }
                 Assert.True(client.GetCharacterLife(attacked) < life, "the scripted attack did not strike");
-                AnimationEventsHandler.OnAttackSequenceAnimationStarted();
-                AnimationEventsHandler.OnAttackSequenceAnimationEnded();
             }
             else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
             {
                 int space = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space;
                 match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = space });
-                AnimationEventsHandler.OnRabbidMoveAnimationEnded(new GraphicEvent { Args = new CharacterMovedArgs { EventActor = ActorType.Player1, Destination = client.GetCharacterPosition(ActorType.Player1) } });
             }
             else if (condition is TapTutorialCondition)
             {
@@ -174,7 +167,6 @@ namespace Tests
                 {
                     return false;
                 }
-                AnimationEventsHandler.OnPlayerEndTurnAnimationEnded(player);
             }
             return true;
         }

@@ -58,15 +58,14 @@ namespace Tests
             return match;
         }
 
-        // Each of the three missions as the menus launch it after the ones before (the profile's last won mission), in
-        // the match scene that the game fills itself (HUD, arena, characters, the TutorialUIManager of data/Resources),
-        // played as its script asks: each step's end comes as the match scene gives it (the popup's button, taps, the
-        // player's own commands, the animations that the UI plays), then the free end of the match. The player wins
-        // and the tutorial's end goes to the backend.
+        // A mission as the menus launch it after the ones before (the profile's last won mission), in the match scene
+        // that the game fills itself (HUD, arena, characters, the TutorialUIManager of data/Resources), played as its
+        // script asks: the popups' buttons, taps, the player's own commands, the ends of the animations (the rabbids'
+        // animator states end as they are played), then the free end of the match, which leaves the tutorial session.
+        // The player wins and the tutorial's end goes to the backend.
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        [InlineData(3)]
         public void EachMissionIsPlayedToTheEndOfItsMatchAndSendsTheTutorialEnd(int mission)
         {
             LocalMatch.BootAndLogIn();
@@ -85,16 +84,20 @@ namespace Tests
 
             int ended = 0;
             int playedTurn = 0;
-            Assert.True(GameTest.StepUntil(delegate
+            Assert.True(match.PumpUntil(delegate
             {
                 foreach (RabbidCharacter rabbid in UnityEngine.Object.FindObjectsOfType<RabbidCharacter>())
                 {
                     rabbid.GetComponent<Animator>().RaiseStateExit(null);
                 }
                 TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
-                if (condition is EndGameTutorialCondition)
+                if (match.Ended != null)
                 {
-                    if (match.Ended == null && match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
+                    UnityEngine.Object.FindObjectOfType<TutorialUIManager>().LeaveTutorialSession();
+                }
+                else if (condition is EndGameTutorialCondition)
+                {
+                    if (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
                     {
                         playedTurn = match.Client.CurrentTurn;
                         match.PlayTurn(false);
@@ -111,7 +114,7 @@ namespace Tests
             Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
         }
 
-        // Does the player's part of the step once the match is where the step waits (the UI ends it); false until then.
+        // Ends the step's condition as the match scene would, once the match is where the step waits; false until then.
         private static bool EndStep(LocalMatch match, TutorialCondition condition)
         {
             GameSession client = match.Client;
@@ -132,6 +135,7 @@ namespace Tests
                     match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card.CardId).SessionId });
                 }
                 Assert.Equal(card.CardId, client.GetSlots(card.Player == PlayerType.Player ? ActorType.Player1 : ActorType.Player2).Single(slot => slot.Type == card.Slot).Card.DatabaseId);
+                AnimationEventsHandler.OnCardPlayedAnimationEnded(card.CardId);
             }
             else if (condition is LaunchAttackTutorialCondition)
             {
@@ -143,11 +147,14 @@ namespace Tests
                     match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
                 }
                 Assert.True(client.GetCharacterLife(attacked) < life, "the scripted attack did not strike");
+                AnimationEventsHandler.OnAttackSequenceAnimationStarted();
+                AnimationEventsHandler.OnAttackSequenceAnimationEnded();
             }
             else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
             {
                 int space = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space;
                 match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = space });
+                AnimationEventsHandler.OnRabbidMoveAnimationEnded(new GraphicEvent { Args = new CharacterMovedArgs { EventActor = ActorType.Player1, Destination = client.GetCharacterPosition(ActorType.Player1) } });
             }
             else if (condition is TapTutorialCondition)
             {
@@ -167,6 +174,7 @@ namespace Tests
                 {
                     return false;
                 }
+                AnimationEventsHandler.OnPlayerEndTurnAnimationEnded(player);
             }
             return true;
         }

@@ -9,9 +9,10 @@
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
 //       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
-//       classes wired alike, a few levels deep ("asset/field/field"); "types" names the type of an
-//       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
-//       stands for any text, e.g. "*_Mini").
+//       classes wired alike, a few levels deep ("asset/field/field"), so are the fields of a serialisable
+//       class ("asset/classField/field"), and a list of parts gets one part per component named under its
+//       key; "types" names the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...),
+//       a name may hold one '*' that stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
 //       {"manifest":{"bundle":["direct dependency",...],...}, "hashes":{"bundle":"32 hex digits",...}}
 //       ("hashes" optional); LoadAsset<AssetBundleManifest>("AssetBundleManifest") returns the manifest.
@@ -596,11 +597,12 @@ namespace UnityEngine
             }
         }
 
-        // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field, also
-        // one of a serialisable class's field, "asset/field/field", under a blank child named after that field) are wired to blank child objects of that kind, so
-        // that the placeholder's code finds them; such a part carries the components that "components" names under
-        // "asset/field", and a part of the game's own classes has its references wired alike, down to MaxPartDepth
-        // levels ("asset/field/field..."). A list of parts gets one part for each component that its key names.
+        // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
+        // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
+        // carries the components that "components" names under "asset/field", and a part of the game's own classes
+        // has its references wired alike, down to MaxPartDepth levels ("asset/field/field..."). The parts of a
+        // serialisable class's fields ("asset/field/field") hang under a blank child named after the class's field;
+        // an empty list of parts gets one part for each component that its key names.
         private const int MaxPartDepth = 6;
 
         private void WireBlankReferences(GameObject go, object target, string assetName)

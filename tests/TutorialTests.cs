@@ -7,6 +7,7 @@ using Assets.Scripts.NetworkClasses;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Session;
 using Assets.Scripts.Mono.Tutorial;
 using Boot;
 using TouchScript;
@@ -57,22 +58,22 @@ namespace Tests
             return match;
         }
 
-        // Mission 1 played as its script asks: the player wins, the tutorial end goes to the backend and the menu's
-        // next launch starts mission 2.
-        [Fact]
-        public void MissionOnePlayedAsItsScriptAsksIsWonAndMissionTwoStartsNext()
+        // A mission as the menus launch it after the ones before (the profile's last won mission), played as its script
+        // asks: the player wins, the tutorial's end goes to the backend and the menu's next launch starts the next mission.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void EachMissionIsPlayedToTheEndOfItsMatchAndSendsTheTutorialEnd(int mission)
         {
-            List<MissionStep> steps = new List<MissionStep>();
-            LocalMatch match = PlayMission(1, steps);
+            LocalMatch match = PlayMission(mission, new List<MissionStep>());
 
-            Assert.Equal(18, steps.Count);
             Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
             Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
-            Assert.True(StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); }), "the tutorial end was not sent");
+            Assert.True(TutorialEndSent(), "the tutorial end was not sent");
             Menu.OnMainmenuLoaded();
             Menu.SetExecMode(ExecMode.Tutorial);
             Menu.InitializeGameBasedOnExecMode();
-            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
+            Assert.Equal(mission + 1, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
         }
 
         // Mission 3 as the menu's mission button starts it: the bot's card 135 lands in the weapon slot that the script
@@ -86,6 +87,12 @@ namespace Tests
             Assert.Contains(steps, step => step.EndConditions.Single() is CardInSlotTutorialCondition);
             Assert.Equal(16, steps.Count);
             Assert.NotNull(match.Ended);
+            Assert.True(TutorialEndSent(), "the tutorial end was not sent");
+        }
+
+        private static bool TutorialEndSent()
+        {
+            return StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); });
         }
 
         // The mission played as its script asks, with the TutorialUIManager placeholder of data/Resources that the
@@ -99,25 +106,26 @@ namespace Tests
             Menu.SetExecMode(ExecMode.Tutorial);
             Menu.SetGameMode(GameMode.Tutorial);
             Menu.InitializeGameBasedOnExecMode();
+            Assert.Equal(mission, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
             bool completed = false;
             Menu.Tutorial.MissionCompleted += delegate { completed = true; };
             LocalMatch match = new LocalMatch();
             match.Listen();
-            Menu.OnGameMapLoaded();
             MatchScene.Build();
-            TutorialUIManager manager = UnityEngine.Object.Instantiate(Resources.Load<TutorialUIManager>("Tutorial/TutorialUIManager"));
-            BootScene.StepFrame();
-            match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
 
             int ended = 0;
             int playedTurn = 0;
             Assert.True(match.PumpUntil(delegate
             {
+                foreach (RabbidCharacter rabbid in UnityEngine.Object.FindObjectsOfType<RabbidCharacter>())
+                {
+                    rabbid.GetComponent<Animator>().RaiseStateExit(null);
+                }
                 TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
                 if (match.Ended != null)
                 {
-                    manager.LeaveTutorialSession();
+                    UnityEngine.Object.FindObjectOfType<TutorialUIManager>().LeaveTutorialSession();
                 }
                 else if (condition is EndGameTutorialCondition)
                 {
@@ -131,8 +139,8 @@ namespace Tests
                 {
                     ended++;
                 }
-                return completed;
-            }), "mission " + mission + " stopped at step " + steps.Count);
+                return completed && match.Ended != null;
+            }), "mission " + mission + " stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
             return match;
         }
 

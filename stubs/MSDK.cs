@@ -652,7 +652,7 @@ public static class MSDK
     {
         List<msdk_PrimaryStoreItem> items = new List<msdk_PrimaryStoreItem>();
         // the backend store's primary trades: trade id, product id
-        items.Add(CreateStoreItem(7423, "starter_pack", "Starter pack", "0.99", "starter"));
+        items.Add(CreateStoreItem(7423, "starter_pack", "Starter pack", "0.99", "gold_s"));
         return items;
     }
 

@@ -9,7 +9,8 @@
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
 //       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
-//       classes wired alike, a few levels deep ("asset/field/field"); "types" names the type of an
+//       classes wired alike, a few levels deep ("asset/field/field"), and an engine component's reference property
+//       where "components" names it ("asset/field/content": a ScrollRect's content); "types" names the type of an
 //       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -639,6 +640,25 @@ namespace UnityEngine
                         }
                     }
                     field.SetValue(component, part);
+                }
+            }
+            if (component.GetType().Assembly == typeof(AssetBundle).Assembly)
+            {
+                // an engine component's serialised reference (ScrollRect.content, Canvas.worldCamera...) where "components"
+                // names that part ("asset/field/property")
+                foreach (PropertyInfo property in component.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    List<string> partTypes;
+                    if (!property.CanWrite || property.GetIndexParameters().Length > 0 || !typeof(Component).IsAssignableFrom(property.PropertyType)
+                        || !_components.TryGetValue(assetName + "/" + property.Name, out partTypes) || property.GetValue(component, null) != null)
+                    {
+                        continue;
+                    }
+                    GameObject child = GameObject.CreateAsset(property.Name);
+                    child.AddComponent(typeof(RectTransform));
+                    child.transform.SetParent(go.transform, false);
+                    AddComponents(child, assetName + "/" + property.Name, partTypes);
+                    property.SetValue(component, child.GetComponent(property.PropertyType), null);
                 }
             }
         }

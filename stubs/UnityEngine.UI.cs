@@ -199,7 +199,14 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution { get; set; }
+        private Vector2 _referenceResolution = new Vector2(800f, 600f);
+
+        // Unity's default reference resolution
+        public Vector2 referenceResolution
+        {
+            get { return _referenceResolution; }
+            set { _referenceResolution = value; }
+        }
     }
 
     public class Mask : UIBehaviour

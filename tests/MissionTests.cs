@@ -285,11 +285,9 @@ namespace Tests
         public void AnAchievmentCompletedAfterAMenuLoginIsClaimedAndItsRewardShown()
         {
             RunBootFlow();
-            Assets.Scripts.Mono.Menus.MenuUIManager menu = BuildMenu("_loginPanel", "LoginModule", "_rewardModule", "RewardMenuModule");
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
             Assets.Scripts.Mono.Menus.LoginPanel panel = (Assets.Scripts.Mono.Menus.LoginPanel)MatchScene.GetField(menu, "_loginPanel");
             Assets.Scripts.Mono.Common.RewardModule rewardModule = (Assets.Scripts.Mono.Common.RewardModule)MatchScene.GetField(menu, "_rewardModule");
-            rewardModule.Init();
-            rewardModule.gameObject.SetActive(false);
             string mail = NewAccount();
             panel.UsernameFieldContent = mail;
             panel.PasswordFieldContent = Password;

@@ -1,16 +1,15 @@
 using System;
 using System.Linq;
 using Assets.Scripts;
-using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
+using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Boot;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -128,16 +127,17 @@ namespace Tests
         [Fact]
         public void TheGoldShopListsTheStoresProductAndBuyingItEndsUnpaidWithTheGoldUnchanged()
         {
-            BuyingGoldSetUp();
+            MenuUIManager menu = BuyingGoldSetUp();
             int goldBefore = Session.Currency;
-            ShopGameCurrencyBody shop = BuildGoldShop();
+            ShopGameCurrencyBody shop = OpenGoldShop(menu);
+            Transform items = (Transform)MatchScene.GetField(shop, "_currencyItemHelper");
             bool? success = null;
             msdk_TransactionStatus status = msdk_TransactionStatus.MSDK_TX_STATUS_PENDING;
             shop.PurchaseCompleted += delegate { success = true; };
             shop.PurchaseError += delegate (string message, msdk_TransactionStatus s) { success = false; status = s; };
-            Assert.True(StepUntil(delegate { return UnityEngine.Object.FindObjectOfType<CurrencyItem>() != null; }), "the gold shop listed nothing");
+            Assert.True(StepUntil(delegate { return items.childCount > 0; }), "the gold shop listed nothing");
 
-            UnityEngine.Object.FindObjectsOfType<CurrencyItem>().Single().BuyButonClickedEvent.Invoke();
+            items.GetComponentsInChildren<CurrencyItem>().Single().BuyButonClickedEvent.Invoke();
             Assert.True(StepUntil(delegate { return success.HasValue; }));
             Reload();
 
@@ -212,22 +212,28 @@ namespace Tests
 
         // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
-        // The logout popup's confirmation as the settings screen calls it: the MSDK sign-outs, the Uplay switch turned
-        // off, the session logged out at the backend, its end sent to the analytics and the menu back at its login panel.
+        // The menu as the Menu scene starts it: its login panel logs in (the tutorial skipped at the debug build's
+        // question), the main menu opens the settings, whose Uplay switch is the logout button; its popup's confirmation:
+        // the MSDK sign-outs, the switch turned off, the session logged out at the backend, its end sent to the
+        // analytics and the menu back at its login panel.
         [Fact]
-        public void TheLogoutButtonSignsOutAndShowsTheLoginPanel()
+        public void TheMenuLogsInFromItsLoginPanelAndItsLogoutButtonSignsOut()
         {
             StartWithMsdk();
-            string mail = NewAccount();
-            SendAndSucceed(new LoginProfileCommand { MailAddress = mail, Password = Password });
-            MenuUIManager menu = BuildMenu("_loginPanel", "LoginModule", "_settingsBody", "SettingsBody", "_menuSkeleton", "MenuSkeleton", "_versusPanel", "VersusPanel", "_promptTextPopup", "PromptTextPopup");
-            ((Component)MatchScene.GetField(menu, "_versusPanel")).gameObject.SetActive(false);
+            MenuUIManager menu = MenuScene.Build();
             LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
-            SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
-            settings.UplayConnectionSwitch.IsOn = true;
+            Assert.True(panel.gameObject.activeSelf);
+            string mail = NewAccount();
 
-            typeof(MenuUIManager).GetMethod("ConfirmLogoutRequestButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
-            Assert.True(StepUntil(delegate { return !Backend.GetProfileInfo(mail).LoggedIn; }), "the session did not log out");
+            MenuScene.LogIn(menu, mail, Password);
+            Assert.False(panel.gameObject.activeSelf);
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+            SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
+            Assert.True(settings.gameObject.activeSelf);
+            settings.UplayConnectionSwitch.IsOn = true;
+            ((Button)MatchScene.GetField(settings.UplayConnectionSwitch, "_onButton")).onClick.Invoke();
+            UnityEngine.Object.FindObjectOfType<GenericPopup>().ConfirmButton.onClick.Invoke();
+            Assert.True(StepUntil(delegate { return !Backend.GetProfileInfo(mail).LoggedIn && panel.gameObject.activeSelf; }), "the session did not log out");
 
             Assert.False(Session.LoggedIn);
             Assert.False(settings.UplayConnectionSwitch.IsOn);
@@ -253,41 +259,24 @@ namespace Tests
             Assert.False(MsdkHandler.Instance.ShouldAskForReview);
         }
 
-        private static ShopGameCurrencyBody BuildGoldShop()
+        // The gold shop as the player opens it from the menu's main menu.
+        private static ShopGameCurrencyBody OpenGoldShop(MenuUIManager menu)
         {
-            bool loaded = false;
-            AssetBundleManager.LoadManualAssetBundle(EAssetBundle.menuspritesheets, delegate { loaded = true; });
-            Assert.True(StepUntil(delegate { return loaded; }));
-            GameObject itemObject = EngineLoop.CreateAsset("CurrencyItem");
-            itemObject.AddComponent<RectTransform>();
-            CurrencyItem item = itemObject.AddComponent<CurrencyItem>();
-            foreach (string text in new string[] { "_titleText", "_quantityText", "_bonusText", "_priceText", "_promoQuantityText", "_promoBonusText", "_promoEndText" })
-            {
-                MatchScene.SetField(item, text, new GameObject(text).AddComponent<TextMeshProUGUI>());
-            }
-            foreach (string panel in new string[] { "_bonusPanel", "_promoPanel", "_promoBonusPanel" })
-            {
-                MatchScene.SetField(item, panel, new GameObject(panel));
-            }
-            MatchScene.SetField(item, "_buyButton", new GameObject("Buy").AddComponent<Button>());
-            GameObject shopObject = new GameObject("ShopGameCurrencyBody");
-            shopObject.SetActive(false);
-            ShopGameCurrencyBody shop = shopObject.AddComponent<ShopGameCurrencyBody>();
-            MatchScene.SetField(shop, "_currencyItemPrefab", item);
-            MatchScene.SetField(shop, "_currencyItemHelper", new GameObject("Items", typeof(RectTransform)).transform);
-            shopObject.SetActive(true);
-            return shop;
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).ShopButtonClickedEvent.Invoke();
+            ((ShopColumn)MatchScene.GetField(menu, "_shopColumn")).GameCurrencyButtonClicked.Invoke();
+            return (ShopGameCurrencyBody)MatchScene.GetField(menu, "_shopGameCurrencyBody");
         }
 
-        // A logged-in player with the store loaded (the dynamic store the gold shop reads).
-        private static void BuyingGoldSetUp()
+        // A player logged in through the menu, with the store loaded (the dynamic store the gold shop reads).
+        private static MenuUIManager BuyingGoldSetUp()
         {
             StartWithMsdk();
-            string mail = NewAccount();
-            SendAndSucceed(new LoginProfileCommand { MailAddress = mail, Password = Password });
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogIn(menu, NewAccount(), Password);
             DynamicStore store = (DynamicStore)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.DS);
             Assert.True(StepUntil(delegate { return store.GetPrimaryTradeByProductId("starter_pack") != null; }), "the store was not loaded");
             Assert.Equal(500, InAppPurchasesHandler.Instance.getCurrencyAmountFromProduct("starter_pack"));
+            return menu;
         }
     }
 }

@@ -6,12 +6,10 @@ using Assets.Scripts;
 using Assets.Scripts.Crafting;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Filters;
-using Assets.Scripts.Mono.AssetsLoading;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -95,22 +93,6 @@ namespace Tests
             JObject collection = new JObject();
             collection["_cards"] = cards;
             return collection;
-        }
-
-        // The menu scene's MenuUIManager, not enabled, with the parts a test needs (pairs of its field and the menu
-        // bundle's placeholder prefab that the menu puts there).
-        protected static MenuUIManager BuildMenu(params string[] fieldAndAsset)
-        {
-            AssetBundle prefabs = AssetBundle.LoadFromFile(Path.Combine(AssetLoadingUtilities.GetPatchDirectory(), "menuprefabs"));
-            GameObject menuObject = new GameObject("MenuUIManager");
-            menuObject.SetActive(false);
-            MenuUIManager menu = menuObject.AddComponent<MenuUIManager>();
-            for (int i = 0; i < fieldAndAsset.Length; i += 2)
-            {
-                MatchScene.SetField(menu, fieldAndAsset[i], UnityEngine.Object.Instantiate(prefabs.LoadAsset<GameObject>(fieldAndAsset[i + 1])).GetComponents<Component>().Last());
-            }
-            prefabs.Unload(false);
-            return menu;
         }
 
         // The tasks of a type the backend received from the logged-in player.

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.IngameNews;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
@@ -15,8 +15,6 @@ using Boot;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -91,9 +89,8 @@ namespace Tests
         public void BuyingACardPackSendsTheStoresTradeAndTakesItsPrice()
         {
             RunBootFlow();
-            ProfileSession session = LogInWithCurrency(250);
-            ShopCardPackBody body;
-            MenuUIManager menu = BuildShop(out body);
+            ShopCardPackBody body = OpenCardPackShop(250);
+            ProfileSession session = Menu.ClientProfileSession;
             int tasksBefore = Backend.ReceivedTasks.Count;
             bool bought = false;
             session.SecondaryTradeCompleted += delegate { bought = true; };
@@ -115,9 +112,7 @@ namespace Tests
         public void ACardPackIsRefusedBeforeAnyRequestWhenTheCurrencyIsShort()
         {
             RunBootFlow();
-            LogInWithCurrency(99);
-            ShopCardPackBody body;
-            BuildShop(out body);
+            ShopCardPackBody body = OpenCardPackShop(99);
             int requestsBefore = Backend.RequestLog.Count;
 
             body.BuyButtonClicked.Invoke();
@@ -178,15 +173,15 @@ namespace Tests
             return promo;
         }
 
-        private static ProfileSession LogInWithCurrency(int currency)
+        // The shop's card pack page as the player opens it from the menu's main menu, logged in through the menu with
+        // the currency given.
+        private static ShopCardPackBody OpenCardPackShop(int currency)
         {
             string mail = "store-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
             Backend.AddAccount(mail, "secret");
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogIn(menu, mail, "secret");
             ProfileSession session = Menu.ClientProfileSession;
-            NodeProfileEventArgs result = null;
-            session.RequestProfileCommand(new LoginProfileCommand { MailAddress = mail, Password = "secret" }, delegate (object sender, NodeProfileEventArgs e) { result = e; });
-            Assert.True(StepUntil(delegate { return result != null; }));
-            Assert.True(result.success, result.errorMessage);
             JObject sec = (JObject)JObject.Parse(Backend.GetProfileDocument(session.Profile.id))["sec"];
             sec["currency"] = currency;
             Backend.SetSecuredData(session.Profile.id, sec.ToString());
@@ -194,46 +189,9 @@ namespace Tests
             session.RequestProfileCommand(new LoadProfileCommand(), delegate (object sender, NodeProfileEventArgs e) { loaded = e; });
             Assert.True(StepUntil(delegate { return loaded != null; }));
             Assert.Equal(currency, session.Currency);
-            return session;
-        }
-
-        // The shop's card pack page as the menu sets it up (InitShopCardPackBody): the pack price from the store's
-        // trade 5000, the buy button joined to the menu's handler.
-        private static MenuUIManager BuildShop(out ShopCardPackBody body)
-        {
-            GameObject bodyObject = new GameObject("ShopCardPackBody");
-            bodyObject.SetActive(false);
-            body = bodyObject.AddComponent<ShopCardPackBody>();
-            SetField(body, "_buyButton", new GameObject("Buy").AddComponent<Button>());
-            SetField(body, "_minusButton", new GameObject("Minus").AddComponent<Button>());
-            SetField(body, "_plusButton", new GameObject("Plus").AddComponent<Button>());
-            SetField(body, "_cardPacksCounter", new GameObject("Counter").AddComponent<TextMeshProUGUI>());
-            SetField(body, "_currentPriceText", new GameObject("Price").AddComponent<TextMeshProUGUI>());
-            SetField(body, "_buyButtonGlow", new GameObject("Glow"));
-            SetField(body, "_cardPacks", new GameObject[] { new GameObject("Pack") });
-            bodyObject.SetActive(true);
-            GameObject menuObject = new GameObject("MenuUIManager");
-            menuObject.SetActive(false);
-            MenuUIManager menu = menuObject.AddComponent<MenuUIManager>();
-            SetField(menu, "_shopCardPackBody", body);
-            // InitShopCardPackBody's own lines after the prefab is instantiated
-            body.BuyButtonClicked.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), menu, "ShopCardPackBuyButtonHandler"));
-            body.SetCardPackPrice((int)typeof(MenuUIManager).GetMethod("GetCardPackPrice", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
-            return menu;
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).ShopButtonClickedEvent.Invoke();
+            ((ShopColumn)MatchScene.GetField(menu, "_shopColumn")).CardPacksButtonClicked.Invoke();
+            return (ShopCardPackBody)MatchScene.GetField(menu, "_shopCardPackBody");
         }
     }
 }

@@ -2,15 +2,17 @@
 // bundles are blank placeholder files (the art is missing) in a plain format of the stand-in's own:
 //
 //   a bundle file is JSON text   {"assets":["name",...], "texts":{"name":"text",...},
-//                                 "components":{"name":["ComponentType",...],...},
+//                                 "components":{"name":["ComponentType",...],...}, "values":{"name/field":value,...},
 //                                 "types":{"name":"AssetType",...}}
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
 //       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
-//       classes wired alike, a few levels deep ("asset/field/field"), and an engine component's reference property
-//       where "components" names it ("asset/field/content": a ScrollRect's content); "types" names the type of an
+//       classes wired alike, a few levels deep ("asset/field/field"), a list or array of parts with one element for each
+//       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
+//       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names the type of an
 //       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -142,13 +144,21 @@ namespace UnityEngine
         private readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
         private readonly Dictionary<string, List<string>> _components = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, JToken> _values = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
         private bool _unloaded;
 
-        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types)
+        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types, JObject values)
         {
             name = bundleName;
             _assetNames = assetNames;
             _manifest = manifest;
+            if (values != null)
+            {
+                foreach (KeyValuePair<string, JToken> pair in values)
+                {
+                    _values[pair.Key] = pair.Value;
+                }
+            }
             if (types != null)
             {
                 foreach (KeyValuePair<string, JToken> pair in types)
@@ -243,7 +253,7 @@ namespace UnityEngine
                 {
                     manifest = new AssetBundleManifest(manifestObject, root["hashes"] as JObject);
                 }
-                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject);
+                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject, root["values"] as JObject);
                 _loaded[bundleName] = bundle;
                 return bundle;
             }
@@ -593,17 +603,17 @@ namespace UnityEngine
                     Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
                     continue;
                 }
-                WireBlankReferences(go, go.AddComponent(componentType), assetName);
+                WireBlankReferences(go, go.AddComponent(componentType), assetName, 0);
             }
         }
 
         // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
         // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
         // carries the components that "components" names under "asset/field", and a part of the game's own classes
-        // has its references wired alike, down to MaxPartDepth levels ("asset/field/field...").
+        // has its references wired alike, down to MaxPartDepth levels below the asset or a part that "components" names.
         private const int MaxPartDepth = 4;
 
-        private void WireBlankReferences(GameObject go, Component component, string assetName)
+        private void WireBlankReferences(GameObject go, Component component, string assetName, int depth)
         {
             for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
@@ -611,35 +621,40 @@ namespace UnityEngine
                 {
                     bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
                     Type fieldType = field.FieldType;
-                    if (!serialized || field.GetValue(component) != null || fieldType.IsAbstract
-                        || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
-                    {
-                        continue;
-                    }
-                    GameObject child = GameObject.CreateAsset(field.Name);
-                    child.AddComponent(typeof(RectTransform));
-                    child.transform.SetParent(go.transform, false);
                     string partName = assetName + "/" + field.Name;
-                    List<string> partTypes;
-                    if (_components.TryGetValue(partName, out partTypes))
+                    JToken value;
+                    if (serialized && _values.TryGetValue(partName, out value))
                     {
-                        AddComponents(child, partName, partTypes);
-                    }
-                    if (fieldType == typeof(GameObject))
-                    {
-                        field.SetValue(component, child);
+                        field.SetValue(component, value.ToObject(fieldType));
                         continue;
                     }
-                    Component part = child.GetComponent(fieldType);
-                    if (part == null)
+                    Type elementType = fieldType.IsArray ? fieldType.GetElementType()
+                        : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
+                    if (serialized && elementType != null && IsPartType(elementType) && _components.ContainsKey(partName + "/0"))
                     {
-                        part = child.AddComponent(fieldType);
-                        if (part is MonoBehaviour && fieldType.Assembly != typeof(AssetBundle).Assembly && partName.Split('/').Length <= MaxPartDepth)
+                        // a list of parts: one element for each "asset/field/0", "asset/field/1"... that "components" names
+                        System.Collections.IList parts = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                        for (int i = 0; _components.ContainsKey(partName + "/" + i); i++)
                         {
-                            WireBlankReferences(child, part, partName);
+                            parts.Add(MakePart(go, field.Name + i, partName + "/" + i, elementType, depth));
                         }
+                        if (fieldType.IsArray)
+                        {
+                            Array array = Array.CreateInstance(elementType, parts.Count);
+                            parts.CopyTo(array, 0);
+                            field.SetValue(component, array);
+                        }
+                        else
+                        {
+                            field.SetValue(component, parts);
+                        }
+                        continue;
                     }
-                    field.SetValue(component, part);
+                    if (!serialized || field.GetValue(component) != null || !IsPartType(fieldType))
+                    {
+                        continue;
+                    }
+                    field.SetValue(component, MakePart(go, field.Name, partName, fieldType, depth));
                 }
             }
             if (component.GetType().Assembly == typeof(AssetBundle).Assembly)
@@ -648,19 +663,46 @@ namespace UnityEngine
                 // names that part ("asset/field/property")
                 foreach (PropertyInfo property in component.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    List<string> partTypes;
-                    if (!property.CanWrite || property.GetIndexParameters().Length > 0 || !typeof(Component).IsAssignableFrom(property.PropertyType)
-                        || !_components.TryGetValue(assetName + "/" + property.Name, out partTypes) || property.GetValue(component, null) != null)
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && IsPartType(property.PropertyType)
+                        && _components.ContainsKey(assetName + "/" + property.Name) && property.GetValue(component, null) == null)
                     {
-                        continue;
+                        property.SetValue(component, MakePart(go, property.Name, assetName + "/" + property.Name, property.PropertyType, depth), null);
                     }
-                    GameObject child = GameObject.CreateAsset(property.Name);
-                    child.AddComponent(typeof(RectTransform));
-                    child.transform.SetParent(go.transform, false);
-                    AddComponents(child, assetName + "/" + property.Name, partTypes);
-                    property.SetValue(component, child.GetComponent(property.PropertyType), null);
                 }
             }
+        }
+
+        private static bool IsPartType(Type type)
+        {
+            return !type.IsAbstract && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+        }
+
+        // A blank child of the placeholder that carries the components named under its part name, and the part of the
+        // given type on it (the child itself for a GameObject).
+        private Object MakePart(GameObject go, string childName, string partName, Type partType, int depth)
+        {
+            GameObject child = GameObject.CreateAsset(childName);
+            child.AddComponent(typeof(RectTransform));
+            child.transform.SetParent(go.transform, false);
+            List<string> partTypes;
+            if (_components.TryGetValue(partName, out partTypes))
+            {
+                AddComponents(child, partName, partTypes);
+            }
+            if (partType == typeof(GameObject))
+            {
+                return child;
+            }
+            Component part = child.GetComponent(partType);
+            if (part == null)
+            {
+                part = child.AddComponent(partType);
+                if (part is MonoBehaviour && partType.Assembly != typeof(AssetBundle).Assembly && depth + 1 < MaxPartDepth)
+                {
+                    WireBlankReferences(child, part, partName, depth + 1);
+                }
+            }
+            return part;
         }
 
         public Object[] LoadAllAssets()

@@ -92,6 +92,11 @@ namespace Tests
             BuildInfo.MetadataRequestCompleted = null;
             // NodeProfile's defaults (the public data a new profile reads, such as its onboarding) are made once a process
             typeof(NodeProfile).GetField("_host_id", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            // the news feed's services and downloads, made once a process on the services of the start that first shows news
+            foreach (string field in new string[] { "_service", "_bservice", "_imagesToDownload" })
+            {
+                typeof(NewsFeed).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
         }
 
         private static int _accounts;

@@ -4,9 +4,10 @@ using System.IO;
 using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Localization;
+using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
+using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.RightBodies;
-using Assets.Scripts.NetworkClasses;
 using Boot;
 using FullSerializer;
 using Newtonsoft.Json.Linq;
@@ -142,11 +143,12 @@ namespace Tests
         public void TheSettingsSwitchesMuteAndUnmuteMusicAndSoundEffects()
         {
             RunBootFlow();
-            SwitchButton music;
-            SwitchButton sound;
-            SettingsBody settings = BuildSettingsBody(out music, out sound);
+            MenuUIManager menu = LogInToMenu(NewAccount());
+            ((MainMenuColumn)GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+            SettingsBody settings = (SettingsBody)GetField(menu, "_settingsBody");
+            SwitchButton music = (SwitchButton)GetField(settings, "_musicSwitch");
+            SwitchButton sound = (SwitchButton)GetField(settings, "_soundSwitch");
 
-            settings.Show();
             Assert.True(music.IsOn);
             Assert.True(sound.IsOn);
 
@@ -188,19 +190,9 @@ namespace Tests
         public void ANotificationSwitchIsKeptInTheFileAndTheProfileAndShowsAgainAfterARestart()
         {
             RunBootFlow();
-            string mail = "n" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
-            Backend.AddAccount(mail, "rabbid-pw");
-            NodeProfileEventArgs login = null;
-            Menu.ClientProfileSession.RequestProfileCommand(new LoginProfileCommand { MailAddress = mail, Password = "rabbid-pw" }, delegate (object sender, NodeProfileEventArgs e) { login = e; });
-            Assert.True(StepUntil(delegate { return login != null; }));
-            Assert.True(login.success);
-
+            string mail = NewAccount();
+            Dictionary<string, SwitchButton> switches = OpenNotifications(LogInToMenu(mail));
             NotificationConfig config = UnityEngine.Object.FindObjectOfType<NotificationConfig>();
-            config.SetProfile(Menu.ClientProfileSession.Profile);
-            Dictionary<string, SwitchButton> switches;
-            NotificationsBody body = BuildNotificationsBody(out switches);
-            body.SetNotificationConfig(config);
-            body.Show();
             foreach (SwitchButton s in switches.Values)
             {
                 Assert.False(s.IsOn);
@@ -214,15 +206,12 @@ namespace Tests
 
             ResetEngine();
             RunBootFlow();
-            NotificationConfig restarted = UnityEngine.Object.FindObjectOfType<NotificationConfig>();
-            NotificationsBody shownAgain = BuildNotificationsBody(out switches);
-            shownAgain.SetNotificationConfig(restarted);
-            shownAgain.Show();
+            switches = OpenNotifications(LogInToMenu(mail));
             Assert.True(switches["_dailyQuestSwitch"].IsOn);
             Assert.False(switches["_newsSwitch"].IsOn);
         }
 
-        // ---- the screens' parts as the menu prefabs carry them ----
+        // ---- the settings screens as the menu opens them ----
 
         private static void Click(SwitchButton switchButton)
         {
@@ -230,51 +219,32 @@ namespace Tests
             visible.onClick.Invoke();
         }
 
-        private static SwitchButton NewSwitch(GameObject parent, string name)
+        private static MenuUIManager LogInToMenu(string mail)
         {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            go.transform.SetParent(parent.transform, false);
-            SwitchButton switchButton = go.AddComponent<SwitchButton>();
-            SetField(switchButton, "_onButton", NewButton(go, "On"));
-            SetField(switchButton, "_offButton", NewButton(go, "Off"));
-            go.SetActive(true);
-            return switchButton;
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogIn(menu, mail, "rabbid-pw");
+            return menu;
         }
 
-        private static Button NewButton(GameObject parent, string name)
+        private static string NewAccount()
         {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<Button>();
+            string mail = "n" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
+            Backend.AddAccount(mail, "rabbid-pw");
+            return mail;
         }
 
-        private static SettingsBody BuildSettingsBody(out SwitchButton music, out SwitchButton sound)
+        // The notification page as the settings column opens it, with its switches.
+        private static Dictionary<string, SwitchButton> OpenNotifications(MenuUIManager menu)
         {
-            GameObject root = new GameObject("SettingsBody", typeof(RectTransform));
-            root.SetActive(false);
-            SettingsBody body = root.AddComponent<SettingsBody>();
-            music = NewSwitch(root, "Music");
-            sound = NewSwitch(root, "Sound");
-            SetField(body, "_musicSwitch", music);
-            SetField(body, "_soundSwitch", sound);
-            SetField(body, "_facebookConnectionSwitch", NewSwitch(root, "Facebook"));
-            SetField(body, "_ContactUsButton", NewButton(root, "ContactUs"));
-            return body;
-        }
-
-        private static NotificationsBody BuildNotificationsBody(out Dictionary<string, SwitchButton> switches)
-        {
-            GameObject root = new GameObject("NotificationBody", typeof(RectTransform));
-            root.SetActive(false);
-            NotificationsBody body = root.AddComponent<NotificationsBody>();
-            switches = new Dictionary<string, SwitchButton>();
+            ((MainMenuColumn)GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+            ((SettingSelectorColumn)GetField(menu, "_settingSelectorColumn")).NotificationsButtonClickedEvent.Invoke();
+            NotificationsBody body = (NotificationsBody)GetField(menu, "_notificationsBody");
+            Dictionary<string, SwitchButton> switches = new Dictionary<string, SwitchButton>();
             foreach (string field in new string[] { "_dailyQuestSwitch", "_friendRequestSwitch", "_newsSwitch", "_otherSwitch", "_seasonResetSwitch" })
             {
-                switches[field] = NewSwitch(root, field);
-                SetField(body, field, switches[field]);
+                switches[field] = (SwitchButton)GetField(body, field);
             }
-            return body;
+            return switches;
         }
 
         private static FieldInfo FindField(Type type, string name)

@@ -12,8 +12,8 @@
 //       classes wired alike, a few levels deep ("asset/field/field"), a list or array of parts with one element for each
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
-//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names the type of an
-//       asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names
+//       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
 //       {"manifest":{"bundle":["direct dependency",...],...}, "hashes":{"bundle":"32 hex digits",...}}

@@ -2,17 +2,20 @@
 // bundles are blank placeholder files (the art is missing) in a plain format of the stand-in's own:
 //
 //   a bundle file is JSON text   {"assets":["name",...], "texts":{"name":"text",...},
-//                                 "components":{"name":["ComponentType",...],...},
+//                                 "components":{"name":["ComponentType",...],...}, "values":{"name/field":value,...},
 //                                 "types":{"name":"AssetType",...}}
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
 //       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
-//       classes wired alike, a few levels deep ("asset/field/field"), so are the fields of a serialisable
-//       class ("asset/classField/field"), and a list of parts gets one part per component named under its
-//       key; "types" names the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...),
-//       a name may hold one '*' that stands for any text, e.g. "*_Mini").
+//       classes wired alike, a few levels deep ("asset/field/field"), so are the fields of a serialisable class
+//       ("asset/classField/field"), a list or array of parts with one element for each
+//       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
+//       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names
+//       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
+//       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
 //       {"manifest":{"bundle":["direct dependency",...],...}, "hashes":{"bundle":"32 hex digits",...}}
 //       ("hashes" optional); LoadAsset<AssetBundleManifest>("AssetBundleManifest") returns the manifest.
@@ -142,13 +145,21 @@ namespace UnityEngine
         private readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
         private readonly Dictionary<string, List<string>> _components = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, JToken> _values = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
         private bool _unloaded;
 
-        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types)
+        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types, JObject values)
         {
             name = bundleName;
             _assetNames = assetNames;
             _manifest = manifest;
+            if (values != null)
+            {
+                foreach (KeyValuePair<string, JToken> pair in values)
+                {
+                    _values[pair.Key] = pair.Value;
+                }
+            }
             if (types != null)
             {
                 foreach (KeyValuePair<string, JToken> pair in types)
@@ -243,7 +254,7 @@ namespace UnityEngine
                 {
                     manifest = new AssetBundleManifest(manifestObject, root["hashes"] as JObject);
                 }
-                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject);
+                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject, root["values"] as JObject);
                 _loaded[bundleName] = bundle;
                 return bundle;
             }
@@ -593,19 +604,17 @@ namespace UnityEngine
                     Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
                     continue;
                 }
-                WireBlankReferences(go, go.AddComponent(componentType), assetName);
+                WireBlankReferences(go, go.AddComponent(componentType), assetName, 0);
             }
         }
 
         // The prefab's references to its own parts (a GameObject, a Transform or a component in a serialised field)
         // are wired to blank child objects of that kind, so that the placeholder's code finds them; such a part
         // carries the components that "components" names under "asset/field", and a part of the game's own classes
-        // has its references wired alike, down to MaxPartDepth levels ("asset/field/field..."). The parts of a
-        // serialisable class's fields ("asset/field/field") hang under a blank child named after the class's field;
-        // an empty list of parts gets one part for each component that its key names.
+        // has its references wired alike, down to MaxPartDepth levels below the asset or a part that "components" names.
         private const int MaxPartDepth = 6;
 
-        private void WireBlankReferences(GameObject go, object target, string assetName)
+        private void WireBlankReferences(GameObject go, object target, string assetName, int depth)
         {
             for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
             {
@@ -613,61 +622,99 @@ namespace UnityEngine
                 {
                     bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
                     Type fieldType = field.FieldType;
-                    object value = serialized ? field.GetValue(target) : null;
                     string partName = assetName + "/" + field.Name;
-                    List<string> partTypes;
-                    if (value != null && !(value is Object) && fieldType.IsClass && !fieldType.IsArray && fieldType != typeof(string) && fieldType.IsSerializable && fieldType.Assembly != typeof(AssetBundle).Assembly && partName.Split('/').Length <= MaxPartDepth)
+                    JToken value;
+                    if (serialized && _values.TryGetValue(partName, out value))
                     {
-                        System.Collections.IList list = value as System.Collections.IList;
-                        if (list == null)
+                        field.SetValue(target, value.ToObject(fieldType));
+                        continue;
+                    }
+                    object current = serialized ? field.GetValue(target) : null;
+                    if (current != null && fieldType.IsClass && !fieldType.IsArray && !fieldType.IsGenericType && fieldType.IsSerializable && !(current is Object) && !(current is Delegate)
+                        && fieldType.Assembly != typeof(AssetBundle).Assembly && fieldType.Assembly != typeof(object).Assembly && depth + 1 < MaxPartDepth)
+                    {
+                        // a serialisable class's parts ("asset/classField/field"), under a blank child named after the field
+                        GameObject group = GameObject.CreateAsset(field.Name);
+                        group.AddComponent(typeof(RectTransform));
+                        group.transform.SetParent(go.transform, false);
+                        WireBlankReferences(group, current, partName, depth + 1);
+                        continue;
+                    }
+                    Type elementType = fieldType.IsArray ? fieldType.GetElementType()
+                        : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
+                    if (serialized && elementType != null && IsPartType(elementType) && _components.ContainsKey(partName + "/0"))
+                    {
+                        // a list of parts: one element for each "asset/field/0", "asset/field/1"... that "components" names
+                        System.Collections.IList parts = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                        for (int i = 0; _components.ContainsKey(partName + "/" + i); i++)
                         {
-                            GameObject group = GameObject.CreateAsset(field.Name);
-                            group.AddComponent(typeof(RectTransform));
-                            group.transform.SetParent(go.transform, false);
-                            WireBlankReferences(group, value, partName);
+                            parts.Add(MakePart(go, field.Name + i, partName + "/" + i, elementType, depth));
                         }
-                        else if (list.Count == 0 && _components.TryGetValue(partName, out partTypes))
+                        if (fieldType.IsArray)
                         {
-                            foreach (string typeName in partTypes)
-                            {
-                                GameObject element = GameObject.CreateAsset(field.Name);
-                                element.AddComponent(typeof(RectTransform));
-                                element.transform.SetParent(go.transform, false);
-                                AddComponents(element, partName, new List<string> { typeName });
-                                list.Add(element.GetComponent(fieldType.GetGenericArguments()[0]));
-                            }
+                            Array array = Array.CreateInstance(elementType, parts.Count);
+                            parts.CopyTo(array, 0);
+                            field.SetValue(target, array);
+                        }
+                        else
+                        {
+                            field.SetValue(target, parts);
                         }
                         continue;
                     }
-                    if (!serialized || value != null || fieldType.IsAbstract
-                        || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
+                    if (!serialized || current != null || !IsPartType(fieldType))
                     {
                         continue;
                     }
-                    GameObject child = GameObject.CreateAsset(field.Name);
-                    child.AddComponent(typeof(RectTransform));
-                    child.transform.SetParent(go.transform, false);
-                    if (_components.TryGetValue(partName, out partTypes))
-                    {
-                        AddComponents(child, partName, partTypes);
-                    }
-                    if (fieldType == typeof(GameObject))
-                    {
-                        field.SetValue(target, child);
-                        continue;
-                    }
-                    Component part = child.GetComponent(fieldType);
-                    if (part == null)
-                    {
-                        part = child.AddComponent(fieldType);
-                        if (part is MonoBehaviour && fieldType.Assembly != typeof(AssetBundle).Assembly && partName.Split('/').Length <= MaxPartDepth)
-                        {
-                            WireBlankReferences(child, part, partName);
-                        }
-                    }
-                    field.SetValue(target, part);
+                    field.SetValue(target, MakePart(go, field.Name, partName, fieldType, depth));
                 }
             }
+            if (target.GetType().Assembly == typeof(AssetBundle).Assembly)
+            {
+                // an engine component's serialised reference (ScrollRect.content, Canvas.worldCamera...) where "components"
+                // names that part ("asset/field/property")
+                foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && IsPartType(property.PropertyType)
+                        && _components.ContainsKey(assetName + "/" + property.Name) && property.GetValue(target, null) == null)
+                    {
+                        property.SetValue(target, MakePart(go, property.Name, assetName + "/" + property.Name, property.PropertyType, depth), null);
+                    }
+                }
+            }
+        }
+
+        private static bool IsPartType(Type type)
+        {
+            return !type.IsAbstract && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+        }
+
+        // A blank child of the placeholder that carries the components named under its part name, and the part of the
+        // given type on it (the child itself for a GameObject).
+        private Object MakePart(GameObject go, string childName, string partName, Type partType, int depth)
+        {
+            GameObject child = GameObject.CreateAsset(childName);
+            child.AddComponent(typeof(RectTransform));
+            child.transform.SetParent(go.transform, false);
+            List<string> partTypes;
+            if (_components.TryGetValue(partName, out partTypes))
+            {
+                AddComponents(child, partName, partTypes);
+            }
+            if (partType == typeof(GameObject))
+            {
+                return child;
+            }
+            Component part = child.GetComponent(partType);
+            if (part == null)
+            {
+                part = child.AddComponent(partType);
+                if (part is MonoBehaviour && partType.Assembly != typeof(AssetBundle).Assembly && depth + 1 < MaxPartDepth)
+                {
+                    WireBlankReferences(child, part, partName, depth + 1);
+                }
+            }
+            return part;
         }
 
         public Object[] LoadAllAssets()

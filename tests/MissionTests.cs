@@ -224,7 +224,7 @@ namespace Tests
         {
             Login();
             Assert.Equal(-1, Menu.ClientProfileSession.Profile.GetCountForAchievmentType(AchievmentCounterType.ConnectToFaceBook));
-            SocialUI socialUi = new GameObject("SocialUI").AddComponent<SocialUI>();
+            SocialUI socialUi = SocialUI.SpawnSocialUi(Menu.ClientProfileSession.Profile);
             Menu.AchievmentManager.RegisterForSocialEvents(socialUi);
 
             socialUi.FacebookConnectionChangedState(true);

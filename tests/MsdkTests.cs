@@ -216,7 +216,8 @@ namespace Tests
         // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
         // The menu as the Menu scene starts it: its login panel logs in (the tutorial skipped at the debug build's
-        // question), the main menu opens the settings, whose Uplay switch is the logout button; its popup's confirmation:
+        // question), the main menu's practice selects a deck (the class always unlocked, the default one), then the
+        // settings, whose Uplay switch is the logout button; its popup's confirmation:
         // the MSDK sign-outs, the switch turned off, the session logged out at the backend, its end sent to the
         // analytics and the menu back at its login panel.
         [Fact]
@@ -230,6 +231,9 @@ namespace Tests
 
             MenuScene.LogIn(menu, mail, Password);
             Assert.False(panel.gameObject.activeSelf);
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
+            ((PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
+            Assert.NotNull(((ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn")).GetActiveDeckSelector().SelectedDeck);
             ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
             SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
             Assert.True(settings.gameObject.activeSelf);

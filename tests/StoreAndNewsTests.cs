@@ -83,6 +83,9 @@ namespace Tests
             Assert.Equal(1, handler.newsItems[0].priority);
             Assert.False(handler.newsItems[0].obj.ispaid);
             Assert.Contains("GET /v1/spaces/news", Backend.RequestLog);
+            object banner = null;
+            NewsFeed.DownloadImageFromServer(InGameNewsHandler.GetMediaURL(handler.newsItems[0]), delegate (object sender, EventArgs e) { banner = ((NewsFeedDonwloadImageEventArgs)e).data; });
+            Assert.True(StepUntil(delegate { return banner != null; }), "the news item's banner was not served");
         }
     
         [Fact]

@@ -282,7 +282,8 @@ namespace Backend
             return BackendAnswer.Bytes(200, "application/octet-stream", File.ReadAllBytes(file));
         }
 
-        // Plain files of the public storage; news.txt has a default text when the folder has none.
+        // Plain files of the public storage; news.txt (a default text) and news.png (a blank 1x1 image, the in-game news
+        // banner) when the folder has none.
         private BackendAnswer PublicFile(string path)
         {
             if (path.IndexOf("..", StringComparison.Ordinal) >= 0)
@@ -301,6 +302,10 @@ namespace Backend
             if (path == "news.txt")
             {
                 return BackendAnswer.Raw(200, "text/plain", NewsText);
+            }
+            if (path == "news.png")
+            {
+                return BackendAnswer.Bytes(200, "image/png", Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII="));
             }
             return null;
         }

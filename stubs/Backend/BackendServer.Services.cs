@@ -41,7 +41,7 @@ namespace Backend
                 "\"views\":[]}");
             InGameNews = JObject.Parse(
                 "{\"news\":[{\"title\":\"Welcome\",\"body\":\"The local server is up.\",\"priority\":1,\"displayTime\":\"5\",\"type\":\"info\"," +
-                "\"mediaURL\":\"\",\"mediaType\":\"none\",\"placement\":\"home\",\"links\":[],\"obj\":{\"country\":\"\",\"isPaid\":\"no\"}}]}");
+                "\"mediaURL\":\"news.png\",\"mediaType\":\"none\",\"placement\":\"home\",\"links\":[],\"obj\":{\"country\":\"\",\"isPaid\":\"no\"}}]}");
         }
 
         // The store document that store/v2 answers (items, category, primaryStore, secondaryStore, promos, views).

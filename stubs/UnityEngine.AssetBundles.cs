@@ -642,9 +642,9 @@ namespace UnityEngine
                     }
                     Type elementType = fieldType.IsArray ? fieldType.GetElementType()
                         : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
-                    if (serialized && elementType != null && IsPartType(elementType) && _components.ContainsKey(partName + "/0"))
+                    if (serialized && elementType != null && (IsPartType(elementType) || typeof(Component).IsAssignableFrom(elementType)) && _components.ContainsKey(partName + "/0"))
                     {
-                        // a list of parts: one element for each "asset/field/0", "asset/field/1"... that "components" names
+                        // a list of parts (of an abstract type too): one element for each "asset/field/0", "asset/field/1"... that "components" names
                         System.Collections.IList parts = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
                         for (int i = 0; _components.ContainsKey(partName + "/" + i); i++)
                         {

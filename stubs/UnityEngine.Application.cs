@@ -17,8 +17,7 @@
 // GameObject asset with that component, its fields filled the same way) for an untyped, GameObject or component Load;
 // in a prefab, a field's object whose "$type" names a component class (or UnityEngine.GameObject) is a part: a blank
 // child of the object holding the field (named after it), carrying that component, filled alike; a GameObject field
-// gets that child. Objects handed to EngineLoop.RegisterResource(path, asset) are
-// found first (a component type T is looked up on a registered GameObject). Anything else: null.
+// gets that child; a prefab once loaded is kept until Reset. Anything else: null.
 // Debug.Log* write to Console.Out and raise Application.logMessageReceived.
 
 using System;

@@ -28,11 +28,6 @@
 //   UnityEngine.EngineLoop.QuitRequested  true once Application.Quit was called (until Reset).
 //   UnityEngine.EngineLoop.PauseApplication(bool paused)
 //       sends OnApplicationFocus(!paused) and OnApplicationPause(paused) to the running behaviours.
-//   UnityEngine.EngineLoop.CreateAsset(string name)
-//       a GameObject outside the scene (a prefab): components added to it get no lifecycle calls; Instantiate
-//       makes a live copy.
-//   UnityEngine.EngineLoop.RegisterResource(string path, Object asset)
-//       Resources.Load(path) returns this asset (cleared by Reset).
 
 using System;
 using System.Collections;
@@ -1279,18 +1274,6 @@ namespace UnityEngine
             RequestedScene = null;
             QuitRequested = false;
             _quitSent = false;
-        }
-
-        // A GameObject outside the scene, like a prefab asset: no Awake/Start until it is instantiated.
-        public static GameObject CreateAsset(string name)
-        {
-            return GameObject.CreateAsset(name);
-        }
-
-        // Makes Resources.Load(path) return this asset (a GameObject prefab, a ScriptableObject, a TextAsset...).
-        public static void RegisterResource(string path, Object asset)
-        {
-            Resources.Register(path, asset);
         }
     }
 

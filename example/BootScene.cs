@@ -19,7 +19,7 @@ namespace Boot
 {
     public class BootScene
     {
-        public const string NextSceneName = "Menu";
+        public const string NextSceneName = MenuScene.Name;
         public const float FrameTime = 1f / 30f;
 
         private GameFlow _gameFlow;
@@ -73,6 +73,9 @@ namespace Boot
         public static BootScene Build()
         {
             BootScene scene = new BootScene();
+            // the build settings' other scenes, loaded by Application.LoadLevel
+            EngineLoop.Scenes[MenuScene.Name] = MenuScene.Build;
+            EngineLoop.Scenes[GameSessionScene.Name] = GameSessionScene.Build;
 
             new GameObject("ApplicationSupervisor").AddComponent<ApplicationSupervisor>();
             new GameObject("AutoLog").AddComponent<AutoLog>();
@@ -206,7 +209,7 @@ namespace Boot
         }
 
         // As the scene file sets a serialized field (private ones too, of the class or of a base class).
-        private static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             for (Type type = target.GetType(); type != null; type = type.BaseType)
             {

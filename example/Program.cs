@@ -1,12 +1,17 @@
-// The start: the engine's part for the boot scene and no more. It points the engine stand-in's folders at a run
-// folder, starts the backend stand-in on 127.0.0.1 serving the data folder (its profiles kept under the run folder),
-// points Config at it (its RCG_* settings), builds the boot scene's objects and steps frames until GameFlow asks for
-// the next scene.
+// The start: the engine's part and no more. It points the engine stand-in's folders at a run folder, starts the
+// backend stand-in on 127.0.0.1 serving the data folder (its profiles kept under the run folder), points Config at it
+// (its RCG_* settings), builds the boot scene's objects and steps frames: GameFlow asks for the Menu scene, which the
+// engine stand-in loads (example/MenuScene.cs), until the menu shows its login panel, or, when a saved login logs in
+// by itself, the main menu or the question that the game asks first.
 //   dotnet run --project example/Example.csproj -- [run folder, default ./run] [data folder, default the repository's data/]
 //   RABBIDS_BACKEND_PORT  the backend stand-in's port (default: a free port)
-// Exit code 0 when the next scene was asked for; 1 when a step failed (GameFlow's error popup) or on timeout.
+// Exit code 0 when the menu shows; 1 when a step failed (GameFlow's error popup) or on timeout.
 using System;
 using System.IO;
+using Assets.Scripts;
+using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Menus.LeftColumns;
 using Backend;
 using Boot;
 using UnityEngine;
@@ -42,7 +47,7 @@ namespace Example
                 if (done)
                 {
                     Console.WriteLine("Next scene: " + EngineLoop.RequestedScene);
-                    return 0;
+                    return ShowMenu() ? 0 : 1;
                 }
                 if (scene.ErrorMessage != null)
                 {
@@ -58,6 +63,32 @@ namespace Example
             {
                 backend.Stop();
             }
+        }
+
+        // Steps the Menu scene until it shows its login panel, or, with a saved login, the main menu or a question.
+        private static bool ShowMenu()
+        {
+            bool savedLogin = AutoLogin.GetAutoLoginData() != null;
+            string shown = null;
+            BootScene.StepUntil(delegate
+            {
+                GenericPopup question = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+                if (savedLogin && question != null)
+                {
+                    shown = "the question \"" + question.transform.Find("_content").GetComponent<TMPro.TextMeshProUGUI>().text + "\" to " + Menu.PlayerName;
+                }
+                else if (savedLogin && UnityEngine.Object.FindObjectOfType<MainMenuColumn>() != null)
+                {
+                    shown = "the main menu of " + Menu.PlayerName;
+                }
+                else if (!savedLogin && UnityEngine.Object.FindObjectOfType<LoginPanel>() != null)
+                {
+                    shown = "the login panel";
+                }
+                return shown != null;
+            }, Timeout);
+            Console.WriteLine(shown != null ? "Menu: " + shown : "Timeout while loading the menu");
+            return shown != null;
         }
 
         private static void PrintMessage(string message)

@@ -426,6 +426,8 @@ namespace UnityEngine
         private static LogCallback _logMessageReceivedThreaded;
         private static string _loadedLevelName = string.Empty;
         private static int _loadedLevel;
+        private static string _pendingScene;
+        private static AsyncOperation _pendingLoad;
 
         public static event LogCallback logMessageReceived
         {
@@ -653,10 +655,7 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAsync(string levelName)
         {
-            RequestScene(levelName);
-            AsyncOperation op = new AsyncOperation();
-            op.CompleteNextFrame();
-            return op;
+            return RequestScene(levelName);
         }
 
         public static AsyncOperation LoadLevelAsync(int index)
@@ -669,16 +668,45 @@ namespace UnityEngine
             return LoadLevelAsync(levelName);
         }
 
-        internal static void RequestScene(string name)
+        // The scene is loaded at the end of the frame (LoadSceneAtEndOfFrame).
+        internal static AsyncOperation RequestScene(string name)
         {
             EngineLoop.RequestedScene = name;
+            _pendingScene = name;
+            _pendingLoad = new AsyncOperation();
+            Console.Out.WriteLine("Application: scene requested: " + name);
+            return _pendingLoad;
+        }
+
+        // As the engine: every object of the current scene that is not kept (DontDestroyOnLoad) goes, then the asked
+        // scene's objects are built by its scene builder (EngineLoop.Scenes) and the load's operation completes.
+        internal static void LoadSceneAtEndOfFrame()
+        {
+            string name = _pendingScene;
+            AsyncOperation load = _pendingLoad;
+            if (name == null)
+            {
+                return;
+            }
+            _pendingScene = null;
+            _pendingLoad = null;
+            Action build;
+            if (!EngineLoop.Scenes.TryGetValue(name, out build))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            EngineCore.DestroySceneObjects();
             _loadedLevelName = name;
             Time.MarkLevelLoad();
-            Console.Out.WriteLine("Application: scene requested: " + name);
+            build();
+            load.SetDone();
         }
 
         internal static void ResetState()
         {
+            _pendingScene = null;
+            _pendingLoad = null;
             _loadedLevelName = string.Empty;
             _loadedLevel = 0;
         }

@@ -24,6 +24,12 @@
 //   UnityEngine.EngineLoop.RequestedScene
 //       the last scene name asked for by Application.LoadLevel/LoadLevelAsync or
 //       SceneManager.LoadScene/LoadSceneAsync (null when none).
+//   UnityEngine.EngineLoop.Scenes
+//       the scene builders by scene name (the build settings' scenes; kept across Reset). A scene asked for is
+//       loaded at the end of that frame: the objects not kept (DontDestroyOnLoad) go, then its builder runs.
+//   UnityEngine.EngineLoop.CreateAsset(string name)
+//       a GameObject outside the scene (a prefab that a scene references): components added to it get no
+//       lifecycle calls; Instantiate makes a live copy.
 //   UnityEngine.EngineLoop.FrameCount  frames stepped since the last Reset.
 //   UnityEngine.EngineLoop.QuitRequested  true once Application.Quit was called (until Reset).
 //   UnityEngine.EngineLoop.PauseApplication(bool paused)
@@ -1224,6 +1230,8 @@ namespace UnityEngine
 
         public static string RequestedScene { get; set; }
 
+        public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+
         // Set by Application.Quit; OnApplicationQuit is sent to the running behaviours at the end of that frame.
         public static bool QuitRequested { get; internal set; }
 
@@ -1274,6 +1282,11 @@ namespace UnityEngine
             RequestedScene = null;
             QuitRequested = false;
             _quitSent = false;
+        }
+
+        public static GameObject CreateAsset(string name)
+        {
+            return GameObject.CreateAsset(name);
         }
     }
 
@@ -2334,7 +2347,19 @@ namespace UnityEngine
             }
             CoroutineScheduler.ResumeEndOfFrame();
             ProcessPendingDestroys();
+            Application.LoadSceneAtEndOfFrame();
             EngineLoop.AfterFrame();
+        }
+
+        internal static void DestroySceneObjects()
+        {
+            foreach (GameObject go in _sceneObjects.ToArray())
+            {
+                if (!go._destroyed && !go._dontDestroyOnLoad && go._transform._parent == null)
+                {
+                    DestroyGameObject(go, true);
+                }
+            }
         }
 
         internal static void Reset()

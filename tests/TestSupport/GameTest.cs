@@ -86,6 +86,8 @@ namespace Tests
             {
                 AssetBundleManager.Shutdown();
             }
+            // a bundle whose load was in flight (the menu's, loading as the test ended) completes into them at the shutdown
+            ((System.Collections.IDictionary)typeof(AssetBundleManager).GetField("_loadedAssetBundles", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
             OnlineServiceLocator.Release();
             TrackingManager.Term();
             EngineLoop.Reset();

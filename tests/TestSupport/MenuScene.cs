@@ -1,6 +1,4 @@
-// The Menu scene as its file holds it: the MenuUIManager object with its serialized fields (its two cameras; the
-// loading screen it finds is the one the boot flow made). The menu loads its bundles and builds its screens itself
-// (LoadManualAssetBundle, AssetBundleManager, Resources).
+// The Menu scene that the boot flow loads (example/MenuScene.cs), and a player's way through it.
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
 using UnityEngine;
@@ -10,15 +8,12 @@ namespace Tests
 {
     public static class MenuScene
     {
-        // After the boot flow: stepped until the menu has made its login panel.
+        // After the boot flow, which loads the Menu scene (example/MenuScene.cs): stepped until the menu has made its
+        // login panel.
         public static MenuUIManager Build()
         {
-            GameObject menuObject = new GameObject("MenuUIManager");
-            menuObject.SetActive(false);
-            MenuUIManager menu = menuObject.AddComponent<MenuUIManager>();
-            MatchScene.SetField(menu, "_cameraUi", new GameObject("CameraUI").AddComponent<Camera>());
-            MatchScene.SetField(menu, "_camera3d", new GameObject("Camera3D").AddComponent<Camera>());
-            menuObject.SetActive(true);
+            MenuUIManager menu = Object.FindObjectOfType<MenuUIManager>();
+            Assert.NotNull(menu);
             Assert.True(GameTest.StepUntil(delegate { return MatchScene.GetField(menu, "_loginPanel") != null; }), "the menu did not load");
             return menu;
         }

@@ -3,7 +3,8 @@
 //
 //   a bundle file is JSON text   {"assets":["name",...], "texts":{"name":"text",...},
 //                                 "components":{"name":["ComponentType",...],...}, "values":{"name/field":value,...},
-//                                 "types":{"name":"AssetType",...}}
+//                                 "types":{"name":"AssetType",...}, "animations":{"name":{"state":["Event",...]},...},
+//                                 "listeners":{"name/part":["Component.Method",...]}}
 //       (all keys optional; an empty or blank file is a bundle with no list, which means "any name";
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
@@ -13,9 +14,13 @@
 //       ("asset/classField/field"), a list or array of parts with one element for each
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
-//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name), or an engine
+//       component's property ("asset/loop": a ParticleSystem's); "types" names
 //       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
-//       stands for any text, e.g. "*_Mini").
+//       stands for any text, e.g. "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
+//       events of its clips: for each trigger or state (a bool or "integer=value" parameter, a legacy clip, "" for
+//       its default one), the methods that its clip's events call on the object when it has played; "listeners" gives
+//       a part's Button the persistent listeners that the prefab holds (a method of a component of the asset's root).
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
 //       {"manifest":{"bundle":["direct dependency",...],...}, "hashes":{"bundle":"32 hex digits",...}}
 //       ("hashes" optional); LoadAsset<AssetBundleManifest>("AssetBundleManifest") returns the manifest.
@@ -146,13 +151,22 @@ namespace UnityEngine
         private readonly Dictionary<string, List<string>> _components = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, JToken> _values = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Dictionary<string, string[]>> _animations = new Dictionary<string, Dictionary<string, string[]>>(StringComparer.OrdinalIgnoreCase);
+        private JObject _listeners;
         private bool _unloaded;
 
-        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types, JObject values)
+        private AssetBundle(string bundleName, List<string> assetNames, JObject texts, AssetBundleManifest manifest, JObject components, JObject types, JObject values, JObject animations)
         {
             name = bundleName;
             _assetNames = assetNames;
             _manifest = manifest;
+            if (animations != null)
+            {
+                foreach (KeyValuePair<string, JToken> pair in animations)
+                {
+                    _animations[pair.Key] = pair.Value.ToObject<Dictionary<string, string[]>>();
+                }
+            }
             if (values != null)
             {
                 foreach (KeyValuePair<string, JToken> pair in values)
@@ -254,7 +268,8 @@ namespace UnityEngine
                 {
                     manifest = new AssetBundleManifest(manifestObject, root["hashes"] as JObject);
                 }
-                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject, root["values"] as JObject);
+                AssetBundle bundle = new AssetBundle(bundleName, names, root["texts"] as JObject, manifest, root["components"] as JObject, root["types"] as JObject, root["values"] as JObject, root["animations"] as JObject);
+                bundle._listeners = root["listeners"] as JObject;
                 _loaded[bundleName] = bundle;
                 return bundle;
             }
@@ -590,6 +605,7 @@ namespace UnityEngine
                 {
                     AddComponents(go, assetName, typeNames);
                 }
+                AddListeners(go, assetName);
                 return go;
             });
         }
@@ -604,7 +620,58 @@ namespace UnityEngine
                     Debug.LogWarning("AssetBundle '" + this.name + "': no component type " + typeName + " for " + assetName);
                     continue;
                 }
-                WireBlankReferences(go, go.AddComponent(componentType), assetName, 0);
+                Component added = go.AddComponent(componentType);
+                SetClipEvents(added, assetName);
+                WireBlankReferences(go, added, assetName, 0);
+            }
+        }
+
+        private void AddListeners(GameObject go, string assetName)
+        {
+            if (_listeners == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<string, JToken> pair in _listeners)
+            {
+                if (!pair.Key.StartsWith(assetName + "/", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+                Transform part = go.transform;
+                foreach (string child in pair.Key.Substring(assetName.Length + 1).Split('/'))
+                {
+                    part = part != null ? part.Find(child) : null;
+                }
+                UI.Button button = part != null ? part.GetComponent<UI.Button>() : null;
+                if (button == null)
+                {
+                    Debug.LogWarning("AssetBundle '" + this.name + "': no button " + pair.Key);
+                    continue;
+                }
+                foreach (JToken call in (JArray)pair.Value)
+                {
+                    string[] target = ((string)call).Split('.');
+                    Type type = EngineCore.FindType(target[0]);
+                    button.onClick.AddPersistentListener(type != null ? go.GetComponent(type) : null, target[1]);
+                }
+            }
+        }
+
+        private void SetClipEvents(Component component, string assetName)
+        {
+            Dictionary<string, string[]> clipEvents;
+            if (!_animations.TryGetValue(assetName, out clipEvents))
+            {
+                return;
+            }
+            if (component is Animator)
+            {
+                ((Animator)component).SetClipEvents(clipEvents);
+            }
+            else if (component is Animation)
+            {
+                ((Animation)component).SetClipEvents(clipEvents);
             }
         }
 
@@ -675,7 +742,12 @@ namespace UnityEngine
                 // names that part ("asset/field/property")
                 foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && IsPartType(property.PropertyType)
+                    JToken propertyValue;
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && _values.TryGetValue(assetName + "/" + property.Name, out propertyValue))
+                    {
+                        property.SetValue(target, propertyValue.ToObject(property.PropertyType), null);
+                    }
+                    else if (property.CanWrite && property.GetIndexParameters().Length == 0 && IsPartType(property.PropertyType)
                         && _components.ContainsKey(assetName + "/" + property.Name) && property.GetValue(target, null) == null)
                     {
                         property.SetValue(target, MakePart(go, property.Name, assetName + "/" + property.Name, property.PropertyType, depth), null);
@@ -709,6 +781,7 @@ namespace UnityEngine
             if (part == null)
             {
                 part = child.AddComponent(partType);
+                SetClipEvents(part, partName);
                 if (part is MonoBehaviour && partType.Assembly != typeof(AssetBundle).Assembly && depth + 1 < MaxPartDepth)
                 {
                     WireBlankReferences(child, part, partName, depth + 1);

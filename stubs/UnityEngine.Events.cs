@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Events: UnityAction, UnityEvent, UnityEvent<T0>, UnityEvent<T0, T1>):
-// not the engine; the listeners added in code are kept and invoked for real, in the order they were added
-// (there are no persistent, inspector-made listeners).
+// not the engine; the listeners added in code are kept and invoked for real, in the order they were added,
+// after the persistent ones that a placeholder prefab holds (a method of a component, by name; Instantiate points
+// them at the copy's component).
 
 using System;
 using System.Collections.Generic;
@@ -17,16 +18,41 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private List<Delegate> _listeners = new List<Delegate>();
+        private List<KeyValuePair<Object, string>> _persistent = new List<KeyValuePair<Object, string>>();
 
-        // A copy with the same listeners (used by Instantiate, where Unity copies an event's listeners).
-        internal UnityEventBase CloneWithListeners()
+        // A copy with the same listeners (used by Instantiate, where Unity copies an event's listeners), the persistent
+        // ones pointed at the copies of their targets.
+        internal UnityEventBase CloneWithListeners(IDictionary<Object, Object> map)
         {
             UnityEventBase copy = (UnityEventBase)MemberwiseClone();
             lock (_listeners)
             {
                 copy._listeners = new List<Delegate>(_listeners);
             }
+            copy._persistent = new List<KeyValuePair<Object, string>>();
+            foreach (KeyValuePair<Object, string> call in _persistent)
+            {
+                Object target;
+                copy._persistent.Add(new KeyValuePair<Object, string>(map.TryGetValue(call.Key, out target) ? target : call.Key, call.Value));
+            }
             return copy;
+        }
+
+        internal void AddPersistentListener(Object target, string methodName)
+        {
+            _persistent.Add(new KeyValuePair<Object, string>(target, methodName));
+        }
+
+        protected void InvokePersistent()
+        {
+            foreach (KeyValuePair<Object, string> call in _persistent.ToArray())
+            {
+                MonoBehaviour target = call.Key as MonoBehaviour;
+                if (target != null)
+                {
+                    EngineCore.SendMessageTo(target, call.Value, null);
+                }
+            }
         }
 
         internal void AddDelegate(Delegate listener)
@@ -90,6 +116,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Snapshot())
             {
                 ((UnityAction)d)();

@@ -2075,7 +2075,7 @@ namespace UnityEngine
             UnityEngine.Events.UnityEventBase ev = value as UnityEngine.Events.UnityEventBase;
             if (ev != null)
             {
-                return ev.CloneWithListeners();
+                return ev.CloneWithListeners(map);
             }
             if (depth > 7)
             {
@@ -2331,6 +2331,7 @@ namespace UnityEngine
                 }
             }
             CoroutineScheduler.ResumeUpdate();
+            AnimationPlayer.EndAsked();
             foreach (MonoBehaviour mb in snapshot)
             {
                 if (!mb._destroyed && mb._running && mb._started)

@@ -4,6 +4,8 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.DebugClasses;
+using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Session;
 using Assets.Scripts.NetworkClasses;
 using Boot;
 using UnityEngine;
@@ -16,7 +18,6 @@ namespace Tests
     public class LocalMatch
     {
         private readonly List<GameCommand> _received = new List<GameCommand>();
-        private bool _turnBegan;
         private GameEndedArgs _ended;
         private List<GameCommand> _recorded;
 
@@ -91,20 +92,33 @@ namespace Tests
         // Starts listening to the session and the gateway (call once the sessions exist).
         public void Listen()
         {
-            Client.PlayerTurnBegan += delegate { _turnBegan = true; };
             Client.GameEnded += delegate(object sender, GameEndedArgs e) { _ended = e; };
             NetworkGatewayManager.Default.OnRecieveInfos += delegate(GameCommand command) { _received.Add(command); };
         }
 
-        // The match scene: UIManager.Start calls Menu.OnGameMapLoaded; the fury picker sends SelectFury; once its
-        // assets are loaded the UI tells the server it is ready.
+        // The fury picker sends SelectFury, then the match scene: UIManager.Start calls Menu.OnGameMapLoaded and, once
+        // its assets are loaded and at each turn start, tells the server it is ready.
         public void EnterMatchScene()
         {
             Listen();
-            Menu.OnGameMapLoaded();
             int fury = Globals.CharacterClassesDatabase.GetCharacterClass(DeckManager.Default.LocalPlayerDeck.Class).GetFuryCardIndex(0);
             Send(new SelectFuryCommand { Sender = Menu.DetermineHostedPlayer(), Receiver = ActorType.Server, FuryCardIndex = fury });
-            Send(new NotifyClientIsReadyCommand { Sender = Client.Owner, Receiver = ActorType.Server });
+            MatchScene.Build();
+            Assert.True(GameTest.StepUntil(delegate { return Client.IsWaitingForMulliganCommands() && Hud != null && UnityEngine.Object.FindObjectOfType<SessionCards>().GraphicMulligan.GraphicCards.Count(c => c.GetComponent<TouchScript.Gestures.TapGesture>().enabled) == 5; }), "the mulligan was not shown");
+        }
+
+        public SessionHUD Hud
+        {
+            get { return UnityEngine.Object.FindObjectOfType<SessionHUD>(); }
+        }
+
+        // Four fingers on the menu's settings screen turn the cheats on (the menu bundle's SettingsBody, here a bare one).
+        public static void TurnCheatsOn()
+        {
+            new GameObject("SettingsBody").AddComponent<Assets.Scripts.Mono.Menus.RightBodies.SettingsBody>();
+            Input.SetTouches(new Touch(), new Touch(), new Touch(), new Touch { phase = TouchPhase.Began });
+            BootScene.StepFrame();
+            Input.SetTouches();
         }
 
         public static LocalMatch StartSolo()
@@ -164,21 +178,12 @@ namespace Tests
 
         public void Mulligan()
         {
-            Send(new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, RerolledCardsId = new List<int>() });
+            Hud.Buttons.MulliganConfirmButton.onClick.Invoke();
         }
 
-        // Steps frames; at each turn start the UI (NotifyPlayerTurnBegan) tells the server it is ready.
         public bool PumpUntil(Func<bool> condition)
         {
-            return GameTest.StepUntil(delegate
-            {
-                if (_turnBegan)
-                {
-                    _turnBegan = false;
-                    Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-                }
-                return condition();
-            });
+            return GameTest.StepUntil(condition);
         }
 
         public bool PumpUntilPlayerTurn()
@@ -196,8 +201,10 @@ namespace Tests
             {
                 GameSession s = Client;
                 Card activable = s.GetCurrentlyActivableCards(ActorType.Player1).FirstOrDefault();
-                Card card = s.GetPlayableCards(ActorType.Player1).FirstOrDefault(c => c.CardType == CardType.Colorless || s.GetEquipedCard(ActorType.Player1, c.CardType) == null);
-                Card other = replaced ? null : s.GetPlayableCards(ActorType.Player1).FirstOrDefault(c => c.CardType != CardType.Weapon);
+                // only a card that the HUD shows a slot for can be dropped (the tutorial hides some)
+                List<Card> playable = s.GetPlayableCards(ActorType.Player1).Where(c => c.CardType == CardType.Colorless || Hud.Slots.PlayerSlotsList.Exists(g => g.Type.ToString() == c.CardType.ToString())).ToList();
+                Card card = playable.FirstOrDefault(c => c.CardType == CardType.Colorless || s.GetEquipedCard(ActorType.Player1, c.CardType) == null);
+                Card other = replaced ? null : playable.FirstOrDefault(c => c.CardType != CardType.Weapon);
                 Card weapon = s.GetWeapon(ActorType.Player1);
                 int opponent = s.GetCharacterPosition(ActorType.Player2);
                 int closer = s.GetReachablePositionsWithMoveAction(ActorType.Player1).OrderBy(p => Math.Abs(p - opponent)).DefaultIfEmpty(-1).First();
@@ -229,6 +236,21 @@ namespace Tests
             }
         }
 
+        // After the match's end: the end screen's skip button once it shows, then a tap on the XP popup once its bar is
+        // filled, as a player does until the menu comes back.
+        public void TapEndScreens()
+        {
+            SessionHUD hud = Hud;
+            if (hud != null && hud.EndGame != null && hud.EndGame.gameObject.activeInHierarchy)
+            {
+                ((UnityEngine.UI.Button)MatchScene.GetField(hud.EndGame, "_skipScreenButton")).onClick.Invoke();
+            }
+            else if (hud != null && hud.IsXpAnimComplete())
+            {
+                TouchScript.TouchManagerInstance.Instance.RaiseTouchesBegan(new List<TouchScript.ITouch> { new TouchScript.TouchPoint(0, Vector2.zero) });
+            }
+        }
+
         // The server's answer to the last command it treated (valid or refused).
         public NotifyIdleServerCommand LastIdle()
         {
@@ -248,10 +270,12 @@ namespace Tests
             Assert.Equal(5, client.GetCardsInHandCount(ActorType.Player1));
 
             // The mulligan: two cards tapped, then confirmed; two others come in their place.
-            List<int> rerolled = client.GetHand(ActorType.Player1).Take(2).Select(c => c.SessionId).ToList();
+            List<GraphicCard3d> tapped = UnityEngine.Object.FindObjectOfType<SessionCards>().GraphicMulligan.GraphicCards.Take(2).ToList();
+            List<int> rerolled = tapped.Select(c => c.LogicCard.SessionId).ToList();
             int drawPile = match.Server.GetDrawPile(ActorType.Player1).Count();
-            match.Send(new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, RerolledCardsId = rerolled });
-            Assert.True(client.HasAlreadyPerformedMulligan(ActorType.Player1));
+            tapped.ForEach(c => c.GetComponent<TouchScript.Gestures.TapGesture>().RaiseTapped());
+            match.Mulligan();
+            Assert.True(GameTest.StepUntil(delegate { return client.HasAlreadyPerformedMulligan(ActorType.Player1); }));
             Assert.True(client.HasAlreadyPerformedMulligan(ActorType.Player2), "the bot did not answer the mulligan");
             Assert.Equal(5, client.GetCardsInHandCount(ActorType.Player1));
             Assert.Equal(drawPile, match.Server.GetDrawPile(ActorType.Player1).Count());
@@ -311,7 +335,11 @@ namespace Tests
         [Fact]
         public void ASoloMatchIsPlayedToItsEndAfterOneWhoseEndNeverReachedTheMenu()
         {
-            LocalMatch left = LocalMatch.StartSolo();
+            // the left match: its server started (Menu.OnGameMapLoaded), then the player back in the main menu
+            LocalMatch.BootAndLogIn();
+            LocalMatch left = LocalMatch.PrepareSolo();
+            left.Listen();
+            Menu.OnGameMapLoaded();
             GameSession leftServer = left.Server;
             Menu.OnMainmenuLoaded();
             leftServer.OnGameCommand(new ConcedeCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
@@ -398,11 +426,7 @@ namespace Tests
         [Fact]
         public void TheCheatPanelsAutoWinEndsTheLocalMatchWithThePlayerWinning()
         {
-            LocalMatch match = LocalMatch.StartSolo();
-            match.Mulligan();
-            Assert.True(match.PumpUntilPlayerTurn());
-            // SessionHUD creates the panel when DebugConstants.UseCheat is set; the options popup shows it.
-            new GameObject("CHEAT").AddComponent<CheatUi>();
+            LocalMatch match = StartWithCheatPanel();
 
             // Its energy button fills every slot (10) and every point of energy, on the server and the client.
             GUI.ClickNextButton("Unlock Energy");
@@ -436,10 +460,7 @@ namespace Tests
         [Fact]
         public void TheCheatPanelsRestoreLifeGivesAWoundedPlayerBackItsStartingLife()
         {
-            LocalMatch match = LocalMatch.StartSolo();
-            match.Mulligan();
-            Assert.True(match.PumpUntilPlayerTurn());
-            new GameObject("CHEAT").AddComponent<CheatUi>();
+            LocalMatch match = StartWithCheatPanel();
             match.Server.ForceCharacterHitPoints(ActorType.Player1, 12);
             match.Client.ForceCharacterHitPoints(ActorType.Player1, 12);
 
@@ -447,6 +468,22 @@ namespace Tests
             BootScene.StepFrame();
             Assert.Equal(GlobalConstants.InitialHitPoints, match.Server.GetCharacterLife(ActorType.Player1));
             Assert.Equal(GlobalConstants.InitialHitPoints, match.Client.GetCharacterLife(ActorType.Player1));
+            Assert.True(StepUntil(delegate { return match.Hud.Stats.PlayerHealthPointsText.text == GlobalConstants.InitialHitPoints.ToString(); }), "the HUD shows " + match.Hud.Stats.PlayerHealthPointsText.text);
+        }
+
+        // Cheats on in the menu's settings, a match to the player's turn, then the HUD's options button, whose popup
+        // shows the cheat panel that SessionHUD makes.
+        private static LocalMatch StartWithCheatPanel()
+        {
+            LocalMatch.BootAndLogIn();
+            LocalMatch.TurnCheatsOn();
+            LocalMatch match = LocalMatch.PrepareSolo();
+            match.EnterMatchScene();
+            match.Mulligan();
+            Assert.True(match.PumpUntilPlayerTurn());
+            match.Hud.Buttons.OptionsButton.onClick.Invoke();
+            Assert.True(UnityEngine.Object.FindObjectOfType<CheatUi>().gameObject.activeInHierarchy);
+            return match;
         }
 
         [Fact]
@@ -468,7 +505,7 @@ namespace Tests
             // The board shows its buttons to the active player; before the mulligan, whoever starts.
             if (match.Client.ActivePlayer != ActorType.Player1)
             {
-                match.Mulligan();
+                match.Send(new MulliganCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, RerolledCardsId = new List<int>() });
             }
             else
             {
@@ -476,7 +513,7 @@ namespace Tests
                 BootScene.StepFrame();
             }
             Assert.True(match.Client.HasAlreadyPerformedMulligan(ActorType.Player1));
-            Assert.True(match.PumpUntilPlayerTurn());
+            Assert.True(BoardPumpUntilPlayerTurn(match));
 
             Card card = match.Client.GetPlayableCards(ActorType.Player1).First();
             int handSize = match.Client.GetCardsInHandCount(ActorType.Player1);
@@ -496,7 +533,7 @@ namespace Tests
             GUI.ClickNextButton("End Turn");
             BootScene.StepFrame();
             Assert.Equal(ActorType.Player2, match.Server.ActivePlayer);
-            Assert.True(match.PumpUntilPlayerTurn(), "the bot did not give the turn back");
+            Assert.True(BoardPumpUntilPlayerTurn(match), "the bot did not give the turn back");
             Assert.Equal(turn + 1, match.Client.CurrentTurn);
         }
 
@@ -532,6 +569,20 @@ namespace Tests
             Assert.Equal(hand, replay.Client.GetHand(ActorType.Player1).Select(c => c.DatabaseId).ToList());
             Assert.Equal(positions, new[] { replay.Client.GetCharacterPosition(ActorType.Player1), replay.Client.GetCharacterPosition(ActorType.Player2) });
             Assert.Equal(lives, new[] { replay.Client.GetCharacterLife(ActorType.Player1), replay.Client.GetCharacterLife(ActorType.Player2) });
+        }
+
+        // The board without the match scene: its Display hides the UIManager, which says at each turn start that the
+        // client is ready; the board says it only at its Start, so its player says it at each turn start.
+        private static bool BoardPumpUntilPlayerTurn(LocalMatch match)
+        {
+            return StepUntil(delegate
+            {
+                if (match.Server.IsWaitingForPlayersToBeReady())
+                {
+                    match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                }
+                return match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted;
+            });
         }
 
         private static List<string> Hand(GameSession session)

@@ -315,7 +315,6 @@ namespace Tests
             LocalMatch match = LocalMatch.PrepareSolo();
             match.EnterMatchScene();
             match.Mulligan();
-            MatchScene.AddUIManager();
             Assert.False(MsdkHandler.Instance.ShouldAskForReview);
 
             match.Send(new ConcedeCommand { Sender = ActorType.Player2, Receiver = ActorType.Server });

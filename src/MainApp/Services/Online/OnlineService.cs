@@ -341,6 +341,7 @@ namespace Assets.Scripts.NetworkClasses
 			lock (_crcs)
 			{
 				_currentRequest = null;
+				_currentCallback = null;
 				_queuedRequests.Clear();
 			}
 		}

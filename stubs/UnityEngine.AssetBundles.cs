@@ -8,7 +8,8 @@
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
-//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
+//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"); a field named "...Prefab" holds
+//       a prefab: its part is a blank asset of its own, not a child (Instantiate leaves it out); a part of the game's own
 //       classes wired alike, a few levels deep ("asset/field/field"), so are the fields of a serialisable class
 //       ("asset/classField/field"), a list or array of parts with one element for each
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
@@ -666,7 +667,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    field.SetValue(target, MakePart(go, field.Name, partName, fieldType, depth));
+                    field.SetValue(target, MakePart(field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? null : go, field.Name, partName, fieldType, depth));
                 }
             }
             if (target.GetType().Assembly == typeof(AssetBundle).Assembly)
@@ -690,12 +691,16 @@ namespace UnityEngine
         }
 
         // A blank child of the placeholder that carries the components named under its part name, and the part of the
-        // given type on it (the child itself for a GameObject).
+        // given type on it (the child itself for a GameObject); with no placeholder given (a field that holds a prefab),
+        // a blank asset of its own, outside the placeholder's hierarchy.
         private Object MakePart(GameObject go, string childName, string partName, Type partType, int depth)
         {
             GameObject child = GameObject.CreateAsset(childName);
             child.AddComponent(typeof(RectTransform));
-            child.transform.SetParent(go.transform, false);
+            if (go != null)
+            {
+                child.transform.SetParent(go.transform, false);
+            }
             List<string> partTypes;
             if (_components.TryGetValue(partName, out partTypes))
             {

@@ -1,6 +1,8 @@
 // Plain stand-in for Ubisoft's Playground V3 SDK: the component that shows the Ubisoft-account (Uplay) and
 // Facebook login screens and hands back the signed-in account. No screen is shown and no service is called:
 // nobody is signed in until a test calls SignInAccount, and an authentication with nobody signed in is cancelled.
+// An authentication gives the account's ticket ("playground-ticket-<profile id>", which the backend stand-in's
+// sign-in knows) valid for three hours.
 using System;
 using UnityEngine;
 
@@ -9,6 +11,7 @@ public class PlaygroundAccount
     public string ProfileId;
     public string Username;
     public string Ticket;
+    public DateTime Expiration;
     public bool IsFacebook;
 }
 
@@ -80,6 +83,7 @@ public class PlaygroundInitializer : MonoBehaviour
 
         if (account != null && (!facebookOnly || account.IsFacebook))
         {
+            account.Expiration = DateTime.Now.AddHours(3);
             _currentAccount = account;
             result.Success = true;
             result.Account = account;

@@ -278,23 +278,17 @@ namespace Tests
             return client;
         }
 
-        // A login through the menu's login panel (the panel and reward module of the menu bundle, set up as the menu's
-        // InitLoginPanel and InitRewardModule do): an achievement completed afterwards (the first craft) is claimed by
+        // A login through the menu's login panel: an achievement completed afterwards (the first craft) is claimed by
         // the menu at once and its reward shown.
         [Fact]
         public void AnAchievmentCompletedAfterAMenuLoginIsClaimedAndItsRewardShown()
         {
             RunBootFlow();
             Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
-            Assets.Scripts.Mono.Menus.LoginPanel panel = (Assets.Scripts.Mono.Menus.LoginPanel)MatchScene.GetField(menu, "_loginPanel");
             Assets.Scripts.Mono.Common.RewardModule rewardModule = (Assets.Scripts.Mono.Common.RewardModule)MatchScene.GetField(menu, "_rewardModule");
-            string mail = NewAccount();
-            panel.UsernameFieldContent = mail;
-            panel.PasswordFieldContent = Password;
-            AchievmentManager before = Menu.AchievmentManager;
+            string mail = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-            menu.GetType().GetMethod("LoginPanelLoginButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
-            Assert.True(StepUntil(delegate { return Menu.AchievmentManager != before; }), "the menu's login did not complete");
+            MenuScene.LogIn(menu, mail);
             CardHolder card = Globals.CardsDatabase.Cards.First(c => c.Released && c.IsCreable);
             GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = Globals.CraftDatabase.GetCraftCreationCost(card.Rarity); });
             SendAndSucceed(new CreateCardProfileCommand { CardId = card.DatabaseId });

@@ -6,6 +6,7 @@ using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.LeftColumns;
+using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
@@ -133,6 +134,7 @@ namespace Tests
             MenuUIManager menu = BuyingGoldSetUp();
             int goldBefore = Session.Currency;
             ShopGameCurrencyBody shop = OpenGoldShop(menu);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GenericPopup>());
             Transform items = (Transform)MatchScene.GetField(shop, "_currencyItemHelper");
             bool? success = null;
             msdk_TransactionStatus status = msdk_TransactionStatus.MSDK_TX_STATUS_PENDING;
@@ -215,44 +217,61 @@ namespace Tests
 
         // The gold shop as its prefab gives it: the currency item prefab (texts, panels, buy button), the list it fills;
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
-        // The menu as the Menu scene starts it: its login panel logs in (the tutorial skipped at the debug build's
-        // question), the main menu's practice selects a deck (the class always unlocked, the default one), then the
-        // settings, whose Uplay switch is the logout button; its popup's confirmation:
-        // the MSDK sign-outs, the switch turned off, the session logged out at the backend, its end sent to the
-        // analytics and the menu back at its login panel.
+        // The menu as the Menu scene starts it, with a Ubisoft account signed in on the device: its login panel's Uplay
+        // button logs in (the tutorial skipped at the debug build's question); practice shows the class info, whose
+        // Fight shows the opponents, and Back the class info again with a working Fight; ten minutes pass with no ticket
+        // refresh error; the settings' Uplay switch shows on, and tapped, its popup's confirmation logs out: the MSDK
+        // sign-outs, the switch off, the session logged out at the backend, its end sent to the analytics and the menu
+        // back at its login panel.
         [Fact]
-        public void TheMenuLogsInFromItsLoginPanelAndItsLogoutButtonSignsOut()
+        public void TheMenuLogsInWithUplayAndItsUplaySwitchLogsOut()
         {
             StartWithMsdk();
             MenuUIManager menu = MenuScene.Build();
             LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
             Assert.True(panel.gameObject.activeSelf);
-            string mail = NewAccount();
-
-            MenuScene.LogIn(menu, mail, Password);
-            Assert.False(panel.gameObject.activeSelf);
-            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
-            ((PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
-            Assert.NotNull(((ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn")).GetActiveDeckSelector().SelectedDeck);
-            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+            string account = "uplay-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ClassInfoBody classInfo = (ClassInfoBody)MatchScene.GetField(menu, "_classInfoBody");
+            RightBody opponents = (RightBody)MatchScene.GetField(menu, "_opponentInfoBody");
             SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
+
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                MenuScene.LogIn(menu, account);
+                Assert.False(panel.gameObject.activeSelf);
+                ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
+                ((PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
+                Assert.NotNull(((ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn")).GetActiveDeckSelector().SelectedDeck);
+                classInfo.FightButton.onClick.Invoke();
+                Assert.True(opponents.gameObject.activeSelf);
+                ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header.BackButtonClickedEvent.Invoke();
+                Assert.True(classInfo.gameObject.activeSelf);
+                classInfo.FightButton.onClick.Invoke();
+                Assert.True(opponents.gameObject.activeSelf);
+                for (int i = 0; i < 600; i++)
+                {
+                    EngineLoop.Step(1f);
+                }
+                ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+            }));
+            Assert.True(Session.LoggedIn);
             Assert.True(settings.gameObject.activeSelf);
-            settings.UplayConnectionSwitch.IsOn = true;
+            Assert.True(settings.UplayConnectionSwitch.IsOn);
             ((Button)MatchScene.GetField(settings.UplayConnectionSwitch, "_onButton")).onClick.Invoke();
             UnityEngine.Object.FindObjectOfType<GenericPopup>().ConfirmButton.onClick.Invoke();
-            Assert.True(StepUntil(delegate { return !Backend.GetProfileInfo(mail).LoggedIn && panel.gameObject.activeSelf; }), "the session did not log out");
+            Assert.True(StepUntil(delegate { return !Backend.GetProfileInfo(account).LoggedIn && panel.gameObject.activeSelf; }), "the session did not log out");
 
             Assert.False(Session.LoggedIn);
             Assert.False(settings.UplayConnectionSwitch.IsOn);
-            Assert.True(panel.gameObject.activeSelf);
+            Assert.False(MsdkHandler.Instance.isPlaygroundLoggedIn());
             Assert.True(StepUntil(delegate { return MSDK.AnalyticsEvents.Exists(delegate (MSDK.msdk_AnalyticsEvent e) { return e.name == "02_END_SESSION"; }); }), "no end of session was sent");
         }
 
-        // "Play without account" pressed once by a guest who played the tutorial, on a backend where nobody accepted the
-        // EULA yet: the EULA popup's close button sends the acceptance and the login in the same frame; the main menu
-        // shows the guest's name and gold (and, for a guest, the account sync); out through the logout button, and in again.
+        // "Play without account" pressed by a guest who played the tutorial, on a backend where nobody accepted the EULA
+        // yet: the EULA popup's accept button, enabled once its checkboxes are ticked, sends the acceptance and the
+        // login; the main menu shows the guest's name and gold and, for a guest, the account sync.
         [Fact]
-        public void AGuestLogsInToTheMainMenuOutThroughTheLogoutButtonAndInAgain()
+        public void AGuestTicksTheEulaAcceptsItAndReachesTheMainMenu()
         {
             StartWithMsdk();
             Backend.PoliciesAccepted = true;
@@ -262,22 +281,16 @@ namespace Tests
             SendAndSucceed(new LogoutProfileCommand());
             Backend.PoliciesAccepted = false;
             MenuUIManager menu = MenuScene.Build();
-            LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
             MainMenuColumn column = (MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn");
-            for (int i = 0; i < 2; i++)
-            {
-                // as ShowEulaPopup opens the EULA popup, and its close button
-                ((PoliciesClient)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.PC)).Retrieve("US");
-                typeof(MenuUIManager).GetMethod("DoAnonymousLogin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
-                Assert.True(StepUntil(delegate { return !panel.gameObject.activeSelf; }), "the guest's first press did not log in");
-                MenuScene.ToMainMenu(menu);
 
-                Assert.Equal(Session.Username, ((TextMeshProUGUI)MatchScene.GetField(column, "_playerName")).text);
-                Assert.Equal(Session.Currency.ToString(), ((TextMeshProUGUI)MatchScene.GetField(MatchScene.GetField(menu, "_mainMenuBody"), "_currencyText")).text);
-                Assert.True(((Button)MatchScene.GetField(column, "_syncAccountButton")).gameObject.activeSelf);
-                typeof(MenuUIManager).GetMethod("ConfirmLogoutRequestButtonHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
-                Assert.True(StepUntil(delegate { return !Session.LoggedIn && panel.gameObject.activeSelf; }), "the guest did not log out");
-            }
+            Assert.Empty(MenuScene.Logged(delegate { MenuScene.LogInAsGuest(menu); }));
+
+            Assert.True(Session.LoggedIn);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<EulaPopup>());
+            Assert.Equal(Backend.GetProfileInfo(MsdkHandler.Instance.GetSilentLoginData().VallaraId).Id, Session.UserId);
+            Assert.Equal(Session.Username, ((TextMeshProUGUI)MatchScene.GetField(column, "_playerName")).text);
+            Assert.Equal(Session.Currency.ToString(), ((TextMeshProUGUI)MatchScene.GetField(MatchScene.GetField(menu, "_mainMenuBody"), "_currencyText")).text);
+            Assert.True(((Button)MatchScene.GetField(column, "_syncAccountButton")).gameObject.activeSelf);
         }
 
         // A second start over the same run folder: the backend started anew (on the same port) finds the guest's profile
@@ -338,7 +351,7 @@ namespace Tests
         {
             StartWithMsdk();
             MenuUIManager menu = MenuScene.Build();
-            MenuScene.LogIn(menu, NewAccount(), Password);
+            MenuScene.LogIn(menu, "gold-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             DynamicStore store = (DynamicStore)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.DS);
             Assert.True(StepUntil(delegate { return store.GetPrimaryTradeByProductId("starter_pack") != null; }), "the store was not loaded");
             Assert.Equal(500, InAppPurchasesHandler.Instance.getCurrencyAmountFromProduct("starter_pack"));

@@ -219,18 +219,17 @@ namespace Tests
             visible.onClick.Invoke();
         }
 
-        private static MenuUIManager LogInToMenu(string mail)
+        private static MenuUIManager LogInToMenu(string accountId)
         {
             MenuUIManager menu = MenuScene.Build();
-            MenuScene.LogIn(menu, mail, "rabbid-pw");
+            MenuScene.LogIn(menu, accountId);
             return menu;
         }
 
+        // A Ubisoft account of its own (the Playground stand-in signs it in).
         private static string NewAccount()
         {
-            string mail = "n" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
-            Backend.AddAccount(mail, "rabbid-pw");
-            return mail;
+            return "n" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         // The notification page as the settings column opens it, with its switches.

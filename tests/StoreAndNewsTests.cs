@@ -180,10 +180,8 @@ namespace Tests
         // the currency given.
         private static ShopCardPackBody OpenCardPackShop(int currency)
         {
-            string mail = "store-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.local";
-            Backend.AddAccount(mail, "secret");
             MenuUIManager menu = MenuScene.Build();
-            MenuScene.LogIn(menu, mail, "secret");
+            MenuScene.LogIn(menu, "store-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             ProfileSession session = Menu.ClientProfileSession;
             JObject sec = (JObject)JObject.Parse(Backend.GetProfileDocument(session.Profile.id))["sec"];
             sec["currency"] = currency;

@@ -176,6 +176,10 @@ namespace Backend
                     UbiSession session = SessionFromAuthorization(request.Header("Authorization"));
                     if (session == null)
                     {
+                        session = PlaygroundSession(request.Header("Authorization"));
+                    }
+                    if (session == null)
+                    {
                         return UbiError(401, 1100, "Ticket is invalid or expired.");
                     }
                     _ubiSessionsByTicket.Remove(session.Ticket);
@@ -271,6 +275,7 @@ namespace Backend
             session.Expiration = DateTime.UtcNow.AddHours(3);
             if (ticket == "playground-ticket-" + uplayId)
             {
+                session.ProfileId = uplayId;
                 session.Email = uplayId;
                 session.NameOnPlatform = uplayId;
                 return session;
@@ -283,6 +288,18 @@ namespace Backend
                 return session;
             }
             return null;
+        }
+
+        // The session of a Playground sign-in's ticket ("vallara_v1 t=playground-ticket-<account id>"), null for another.
+        private UbiSession PlaygroundSession(string authorization)
+        {
+            int index = authorization == null ? -1 : authorization.IndexOf("t=playground-ticket-", StringComparison.Ordinal);
+            if (index < 0)
+            {
+                return null;
+            }
+            string ticket = authorization.Substring(index + 2).Trim();
+            return MobileSession(ticket.Substring("playground-ticket-".Length), ticket);
         }
 
         private UbiSession SessionFromAuthorization(string authorization)

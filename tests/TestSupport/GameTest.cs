@@ -89,6 +89,7 @@ namespace Tests
             OnlineServiceLocator.Release();
             TrackingManager.Term();
             EngineLoop.Reset();
+            PlaygroundInitializer.SignOutAccount();
             BuildInfo.MetadataRequestCompleted = null;
             // NodeProfile's defaults (the public data a new profile reads, such as its onboarding) are made once a process
             typeof(NodeProfile).GetField("_host_id", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);

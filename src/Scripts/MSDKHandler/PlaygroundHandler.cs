@@ -50,6 +50,8 @@ public class PlaygroundHandler : MonoBehaviour
             VallaraSession session = VallaraSession.GetInstanceBySource(VallaraSessionSource.PLAYGROUND);
             session.UserId = loginData.VallaraId;
             session.VallaraTicket = loginData.VallaraTicket;
+            session.ProfileId = result.Account.ProfileId;
+            session.Expiration = result.Account.Expiration;
 
             MsdkLogger.LogDebugMsg("Playground", "Logged in: " + loginData.UserName);
 

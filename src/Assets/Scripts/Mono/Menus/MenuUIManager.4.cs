@@ -175,6 +175,7 @@ namespace Assets.Scripts.Mono.Menus
             _settingSelectorColumn.SelectSettingsButton();
 
             _settingsBody.SetFacebookConnect(_socialUi.FacebookConnected);
+            _settingsBody.UplayConnectionSwitch.IsOn = MsdkHandler.Instance.isPlaygroundLoggedIn();
         }
         
         private void SettingsUplayButtonHandler()

@@ -14,7 +14,8 @@
 //       ("asset/classField/field"), a list or array of parts with one element for each
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
-//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name); "types" names
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name; "asset/part/m_IsActive":
+//       false, a part saved inactive); "types" names
 //       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini").
 //   the platform manifest bundle (the bundle named like its folder, e.g. "Windows") is
@@ -700,6 +701,11 @@ namespace UnityEngine
             if (go != null)
             {
                 child.transform.SetParent(go.transform, false);
+            }
+            JToken active;
+            if (_values.TryGetValue(partName + "/m_IsActive", out active))
+            {
+                child.SetActive((bool)active);
             }
             List<string> partTypes;
             if (_components.TryGetValue(partName, out partTypes))

@@ -5,8 +5,10 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Crafting;
 using Assets.Scripts.DataHolders;
-using Assets.Scripts.Filters;
 using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Menus.Components;
+using Assets.Scripts.Mono.Menus.LeftColumns;
+using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Newtonsoft.Json.Linq;
@@ -260,32 +262,39 @@ namespace Tests
             Assert.Throws<Exception>(delegate { Session.RequestProfileCommand(new ModifyDeckProfileCommand { Deck = basics[0] }, null); });
         }
 
+        // The collection as the player browses it from the main menu: the neutral (None) class button shows the neutral
+        // cards the player owns, one as a pack gives it; the filter column's mana switch of its cost keeps only the cards
+        // of that cost, and off again, all.
         [Fact]
-        public void TheCollectionIsBrowsedAndFilteredAsTheCollectionScreenDoes()
+        public void TheCollectionScreenShowsTheNeutralCardsAndItsManaButtonsFilterThem()
         {
-            string mail = StartAndLogIn();
-            int ownedBefore = Session.CardsCollection.AllCards.Count();
-            List<CardHolder> warriorCards = Globals.CardsDatabase.Cards.Where(delegate (CardHolder c) { return c.Released && c.Class == CharacterClassType.Knight && Session.CardsCollection.GetCardQuantity(c.DatabaseId) == 0; }).Take(2).ToList();
-            CardHolder first = warriorCards[0];
-            CardHolder second = warriorCards[1];
-            GiveSecuredData(mail, delegate (JObject sec) { sec["cards"] = CardsJson(first.DatabaseId, "Regular", 2, second.DatabaseId, "Foil", 1); });
+            RunBootFlow();
+            MenuUIManager menu = MenuScene.Build();
+            string account = "c" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            MenuScene.LogIn(menu, account);
+            CardHolder packed = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsOpenableInPack && c.Class == CharacterClassType.None; });
+            CardHolder other = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.Class == CharacterClassType.None && c.ManaCost != packed.ManaCost; });
+            GiveSecuredData(account, delegate (JObject sec) { sec["cards"] = CardsJson(packed.DatabaseId, "Regular", 1, other.DatabaseId, "Regular", 2); });
+            CardCollectionClassSelectorColumn classes = (CardCollectionClassSelectorColumn)MatchScene.GetField(menu, "_cardCollectionClassSelectorColumn");
+            MenuHeader header = ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
+            SwitchButton mana = ((SwitchButton[])MatchScene.GetField(MatchScene.GetField(menu, "_filterSelectorColumn"), "_manaButtons"))[packed.ManaCost];
 
-            CardsCollection owned = Session.CardsCollection;
-            Assert.Equal(2, owned.GetCardQuantity(first.DatabaseId, CardAlternateRarity.Regular));
-            Assert.Equal(1, owned.GetCardQuantity(second.DatabaseId, CardAlternateRarity.Foil));
-            Assert.Equal(ownedBefore + 3, owned.AllCards.Count());
-
-            CardFilter filter = new CardFilter();
-            filter.SetCharacterClass(CharacterClassType.Knight);
-            filter.SetClassCardsOnly(true);
-            filter.SetFilterByType(first.Type, true);
-            List<int> shown = owned.AllUniqueCards.Select(delegate (CollectedCard c) { return c.Infos; }).Where(filter.Filter).Select(delegate (CardHolder c) { return c.DatabaseId; }).Distinct().ToList();
-            Assert.Contains(first.DatabaseId, shown);
-            Assert.Equal(second.Type == first.Type, shown.Contains(second.DatabaseId));
-
-            filter.ClearFilter();
-            filter.SetFilterByName("no card is named like this");
-            Assert.DoesNotContain(owned.AllUniqueCards, delegate (CollectedCard c) { return filter.Filter(c.Infos); });
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).DeckbuilderButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "no collection");
+                classes.GetClassButton(CharacterClassType.None).Btn.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return Shown(menu).Contains(packed.DatabaseId) && Shown(menu).Contains(other.DatabaseId); }), "the neutral cards were not shown");
+                List<int> neutral = Shown(menu);
+                Assert.All(neutral, delegate (int id) { Assert.Equal(CharacterClassType.None, Globals.CardsDatabase.FindCard(id).Class); });
+                Tap(header, "_filterButton");
+                Tap(mana, null);
+                Assert.Contains(packed.DatabaseId, Shown(menu));
+                Assert.DoesNotContain(other.DatabaseId, Shown(menu));
+                Assert.All(Shown(menu), delegate (int id) { Assert.Equal(packed.ManaCost, Globals.CardsDatabase.FindCard(id).ManaCost); });
+                Tap(mana, null);
+                Assert.Equal(neutral, Shown(menu));
+            }));
         }
 
         [Fact]
@@ -372,6 +381,25 @@ namespace Tests
             Assert.All(opened.OpenedRegularCardsId, delegate (int id) { Assert.True(Globals.CardsDatabase.FindCard(id).IsOpenableInPack); });
             Assert.Equal(owned + 5, Session.CardsCollection.Count());
             Assert.Equal(0, Session.BoosterCount);
+        }
+
+        // The ids of the cards the collection screen shows.
+        private static List<int> Shown(MenuUIManager menu)
+        {
+            CollectionOverviewBody body = (CollectionOverviewBody)MatchScene.GetField(menu, "_currentCollectionOverviewBody");
+            List<int> shown = new List<int>();
+            for (int i = 0; i < (int)MatchScene.GetField(body, "_loadedCardsCount"); i++)
+            {
+                shown.Add(body.GetCard(i).CardId);
+            }
+            return shown;
+        }
+
+        // A tap on a switch's shown button (the owner's switch field named, or the switch itself).
+        private static void Tap(object owner, string switchField)
+        {
+            SwitchButton button = (SwitchButton)(switchField == null ? owner : MatchScene.GetField(owner, switchField));
+            ((UnityEngine.UI.Button)MatchScene.GetField(button, button.IsOn ? "_onButton" : "_offButton")).onClick.Invoke();
         }
 
         private static int CraftValue(string table, CardRarity rarity)

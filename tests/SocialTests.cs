@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Assets.Scripts;
 using System.Reflection;
 using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Newtonsoft.Json.Linq;
@@ -14,45 +15,41 @@ namespace Tests
 {
     public class SocialTests : GameTest
     {
+        // Two players with the friends overlay (SocialUI, from the player bundle): one in the menu, the other with an
+        // overlay of its own, each opened with its arrow. The second adds the first (add friends, the gamertag typed,
+        // send) and sees the sent invitation as a row; the first sees it as a row of its list and accepts it with the
+        // row's yes button; both lists then show the other as a friend's row.
         [Fact]
-        public void AFriendInvitationIsSeenAfterAPollAcceptedAndBothListsShowTheFriendship()
+        public void AFriendInvitationIsARowOfBothListsAcceptedWithItsButtonAndBothListsShowTheFriend()
         {
             RunBootFlow();
-            ProfileSession alice = LogIn(Menu.ClientProfileSession);
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogIn(menu, "s" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            ProfileSession alice = Menu.ClientProfileSession;
             ProfileSession bob = LogIn(ProfileSessionFactory.spawn(null));
-            SocialFacade aliceSocial = new SocialFacade(alice.Profile);
-            SocialFacade bobSocial = new SocialFacade(bob.Profile);
-            List<Notification> bobNotifications = new List<Notification>();
-            bobSocial.NotificationReceived += bobNotifications.Add;
-            aliceSocial.Init();
-            bobSocial.Init();
-            try
+            SocialUI aliceUi = (SocialUI)MatchScene.GetField(menu, "_socialUi");
+            SocialUI bobUi = SocialUI.SpawnSocialUi(bob.Profile);
+            SocialPanel aliceList = (SocialPanel)MatchScene.GetField(aliceUi, "_friendOverviewPanel");
+            FriendOverviewPanel bobList = (FriendOverviewPanel)MatchScene.GetField(bobUi, "_friendOverviewPanel");
+            InviteFriendPanel bobInvites = (InviteFriendPanel)MatchScene.GetField(bobUi, "_inviteFriendPanel");
+
+            Assert.Empty(MenuScene.Logged(delegate
             {
-                NodeProfileEventArgs sent = null;
-                aliceSocial.AddFriend(bob.Profile.gamertag.ToString(), delegate (NodeProfileEventArgs e) { sent = e; });
-                Assert.True(StepUntil(delegate { return sent != null; }));
-                Assert.True(sent.success, sent.errorMessage);
-
-                Assert.True(StepUntil(delegate { return bobSocial.FindReceivedInvite(alice.Profile.id) != null; }));
-                Assert.IsType<FriendUpdateNotification>(bobNotifications[0]);
-                Assert.Equal("request", ((FriendUpdateNotification)bobNotifications[0]).action);
-                Assert.True(StepUntil(delegate { return aliceSocial.FindSentInvite(bob.Profile.id) != null; }));
-
-                NodeProfileEventArgs accepted = null;
-                bobSocial.AcceptFriendInvite(bobSocial.FindReceivedInvite(alice.Profile.id).id, delegate (NodeProfileEventArgs e) { accepted = e; });
-                Assert.True(StepUntil(delegate { return accepted != null; }));
-                Assert.True(accepted.success, accepted.errorMessage);
-
-                Assert.True(StepUntil(delegate { return bobSocial.FindFriend(alice.Profile.id) != null && aliceSocial.FindFriend(bob.Profile.id) != null; }));
-                Assert.Empty(bobSocial.ReceivedFriendInvites);
-                Assert.Empty(aliceSocial.SentFriendInvites);
-                Assert.Equal(bob.Profile.gamertag.ToString(), aliceSocial.FindFriend(bob.Profile.id).username);
-            }
-            finally
-            {
-                aliceSocial.Dispose();
-                bobSocial.Dispose();
-            }
+                Tap(aliceUi, "_arrowButton");
+                Tap(bobUi, "_arrowButton");
+                bobList.AddFriendsButtonClickedEvent.Invoke();
+                ((InputField)MatchScene.GetField(bobInvites, "_friendGamertagField")).text = alice.Profile.gamertag.ToString();
+                Assert.True(((Button)MatchScene.GetField(bobInvites, "_sendButton")).interactable);
+                Tap(bobInvites, "_sendButton");
+                Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 1 && Rows(aliceList).Length == 1; }), "no invitation row");
+                Tap(Rows(aliceList)[0], "_yesButton");
+                Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 0 && Rows(aliceList).Length == 1 && ((Button)MatchScene.GetField(Rows(aliceList)[0], "_fightButton")).gameObject.activeSelf; }), "no friend row");
+                Tap(bobInvites.BackButton, null);
+                Assert.True(StepUntil(delegate { return Rows(bobList).Length == 1; }), "no friend row for the other");
+            }));
+            Assert.Equal(bob.Profile.gamertag.ToString(), ((TMPro.TextMeshProUGUI)MatchScene.GetField(Rows(aliceList)[0], "_friendNameText")).text);
+            Assert.Equal(alice.Profile.gamertag.ToString(), ((TMPro.TextMeshProUGUI)MatchScene.GetField(Rows(bobList)[0], "_friendNameText")).text);
+            bobUi.Clear();
         }
 
         [Fact]
@@ -196,6 +193,18 @@ namespace Tests
             NodeProfileEventArgs accepted = null;
             invited.AcceptFriendInvite(invited.FindReceivedInvite(inviterId).id, delegate (NodeProfileEventArgs e) { accepted = e; });
             Assert.True(StepUntil(delegate { return accepted != null && invited.FindFriend(inviterId) != null && inviter.Friends.Count > 0; }));
+        }
+
+        // A tap on a button of the screen (the object's button field named, or the button itself).
+        private static void Tap(object owner, string buttonField)
+        {
+            ((Button)(buttonField == null ? owner : MatchScene.GetField(owner, buttonField))).onClick.Invoke();
+        }
+
+        // The rows of a friends overlay's list.
+        private static FriendEntry[] Rows(SocialPanel panel)
+        {
+            return ((ScrollRect)MatchScene.GetField(panel, "_scrollRect")).content.GetComponentsInChildren<FriendEntry>();
         }
 
         // The server's rank and stars of a profile (its secured data).

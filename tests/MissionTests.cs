@@ -102,6 +102,8 @@ namespace Tests
             Assert.True(reset.PlayedPreviousSeason);
             Assert.Equal(8, Session.LastSeasonRank);
             Assert.Equal(15, RewardManager.GetSeasonResetId(Session.LastSeasonRank));
+            // as the season's reward screen shows its text
+            Assert.Equal("Season ended at rank 10 or better.", Assets.Scripts.Localization.Strings.GetLocalizedTaskDescription(15));
             Assert.Equal(15, Session.Profile.Rank);
             Assert.Equal(2, reset.RewardsList.Count);
             Assert.Equal(RewardType.SeasonResetCard, reset.RewardsList[0].Type);
@@ -169,6 +171,7 @@ namespace Tests
 
             Assert.True(againstNinja.IsComplete);
             Assert.Equal(0, manager.GetMissionByTaskId(5).CompletionCounter);
+            Assert.Equal("Knight in training", manager.GetMissionByTaskId(5).ComputeMissionTitle());
             Assert.Equal(17, Assert.Single(completed).MissionId);
             Assert.Equal(ActorType.Player1, completed[0].Actor);
             Assert.True(manager.HasUnclaimedCompletedMission());

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.DataHolders;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
@@ -219,10 +220,10 @@ namespace Tests
         // the menu's sprite sheets (its icons) loaded as the menu loads them.
         // The menu as the Menu scene starts it, with a Ubisoft account signed in on the device: its login panel's Uplay
         // button logs in (the tutorial skipped at the debug build's question); practice shows the class info, whose
-        // Fight shows the opponents, and Back the class info again with a working Fight; ten minutes pass with no ticket
-        // refresh error; the settings' Uplay switch shows on, and tapped, its popup's confirmation logs out: the MSDK
-        // sign-outs, the switch off, the session logged out at the backend, its end sent to the analytics and the menu
-        // back at its login panel.
+        // Fight shows the opponents, and Back the class info again with a working Fight; once a match was launched with
+        // the deck, practice and PvP show its class; ten minutes pass with no ticket refresh error; the settings' Uplay
+        // switch shows on, and tapped, its popup's confirmation logs out: the MSDK sign-outs, the switch off, the
+        // session logged out at the backend, its end sent to the analytics and the menu back at its login panel.
         [Fact]
         public void TheMenuLogsInWithUplayAndItsUplaySwitchLogsOut()
         {
@@ -231,8 +232,11 @@ namespace Tests
             LoginPanel panel = (LoginPanel)MatchScene.GetField(menu, "_loginPanel");
             Assert.True(panel.gameObject.activeSelf);
             string account = "uplay-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            PlayModeSelectorColumn modes = (PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn");
+            ClassSelectorColumn classes = (ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
             ClassInfoBody classInfo = (ClassInfoBody)MatchScene.GetField(menu, "_classInfoBody");
             RightBody opponents = (RightBody)MatchScene.GetField(menu, "_opponentInfoBody");
+            MenuHeader header = ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
             SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
 
             Assert.Empty(MenuScene.Logged(delegate
@@ -240,14 +244,28 @@ namespace Tests
                 MenuScene.LogIn(menu, account);
                 Assert.False(panel.gameObject.activeSelf);
                 ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
-                ((PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
-                Assert.NotNull(((ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn")).GetActiveDeckSelector().SelectedDeck);
+                modes.ArcadeButtonClickedEvent.Invoke();
+                DeckHolder deck = classes.GetActiveDeckSelector().SelectedDeck;
+                Assert.NotNull(deck);
                 classInfo.FightButton.onClick.Invoke();
                 Assert.True(opponents.gameObject.activeSelf);
-                ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header.BackButtonClickedEvent.Invoke();
+                header.BackButtonClickedEvent.Invoke();
                 Assert.True(classInfo.gameObject.activeSelf);
                 classInfo.FightButton.onClick.Invoke();
                 Assert.True(opponents.gameObject.activeSelf);
+                // as the versus screen's launch of a match records it
+                Session.SetLastUsedDeck(deck.Id, deck.Class);
+                header.BackButtonClickedEvent.Invoke();
+                header.BackButtonClickedEvent.Invoke();
+                modes.ArcadeButtonClickedEvent.Invoke();
+                Assert.Equal(deck.Class, classes.ClassSelector.SelectedCharacterType);
+                classInfo.FightButton.onClick.Invoke();
+                Assert.True(opponents.gameObject.activeSelf);
+                header.BackButtonClickedEvent.Invoke();
+                header.BackButtonClickedEvent.Invoke();
+                modes.QuickFightButtonClickedEvent.Invoke();
+                Assert.True(classInfo.gameObject.activeSelf);
+                Assert.Equal(deck.Class, classes.ClassSelector.SelectedCharacterType);
                 for (int i = 0; i < 600; i++)
                 {
                     EngineLoop.Step(1f);

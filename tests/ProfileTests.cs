@@ -354,8 +354,9 @@ namespace Tests
             Crafter crafter = new Crafter(Session.Profile);
             Assert.Equal(ECraftValidity.Valid, crafter.GetCardDestructionValidity(card, false));
             Assert.Equal(reward, crafter.GetCraftDestructionReward(card, false));
-            // the last copy is in a deck: the screen asks to confirm that the deck becomes invalid
+            // the last copy is in a deck: the screen asks to confirm that the deck becomes invalid (else, as it asks)
             Assert.False(Session.HasEnoughCardsForPlayerDecks(card.DatabaseId, CardAlternateRarity.Regular, 0));
+            Assert.Equal("Destroy this card for moon slime?", Assets.Scripts.Localization.Strings.Get(StringID.DECKBUILDER_CRAFT_DESTROY_CONFIRMATION));
             NodeProfileEventArgs result = null;
             crafter.DestroyCard(card, false, delegate (object s, NodeProfileEventArgs e) { result = e; });
             Assert.True(StepUntil(delegate { return result != null; }));

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI event system (UnityEngine.EventSystems: UIBehaviour, BaseEventData, PointerEventData,
 // the handler interfaces): inert holder, not the real library. No pointer is read; handlers run only when
-// code calls them.
+// code calls them, or when a test taps an object of the screen (PointerInput.Tap, as the input module would send it).
 
 namespace UnityEngine.EventSystems
 {
@@ -44,6 +44,39 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler
     {
+    }
+
+    // The screen's pointer, for tests: a tap (press and release) on an object, sent to its components' handlers.
+    public static class PointerInput
+    {
+        public static void Tap(GameObject target)
+        {
+            PointerEventData data = new PointerEventData();
+            foreach (Component c in target.GetComponents<Component>())
+            {
+                IPointerDownHandler handler = c as IPointerDownHandler;
+                if (handler != null)
+                {
+                    handler.OnPointerDown(data);
+                }
+            }
+            foreach (Component c in target.GetComponents<Component>())
+            {
+                IPointerUpHandler handler = c as IPointerUpHandler;
+                if (handler != null)
+                {
+                    handler.OnPointerUp(data);
+                }
+            }
+            foreach (Component c in target.GetComponents<Component>())
+            {
+                IPointerClickHandler handler = c as IPointerClickHandler;
+                if (handler != null)
+                {
+                    handler.OnPointerClick(data);
+                }
+            }
+        }
     }
 
     public interface IPointerDownHandler : IEventSystemHandler

@@ -8,10 +8,12 @@ using Assets.Scripts.DataHolders;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.LeftColumns;
+using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
 using Newtonsoft.Json.Linq;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -264,19 +266,21 @@ namespace Tests
 
         // The collection as the player browses it from the main menu: the neutral (None) class button shows the neutral
         // cards the player owns, one as a pack gives it; the filter column's mana switch of its cost keeps only the cards
-        // of that cost, and off again, all.
+        // of that cost, and off again, all; the card tapped shows its zoom, whose destroy button (confirmed) destroys it
+        // and create button crafts it again.
         [Fact]
-        public void TheCollectionScreenShowsTheNeutralCardsAndItsManaButtonsFilterThem()
+        public void TheCollectionScreenShowsFiltersDestroysAndCraftsANeutralCard()
         {
             RunBootFlow();
             MenuUIManager menu = MenuScene.Build();
             string account = "c" + Guid.NewGuid().ToString("N").Substring(0, 8);
             MenuScene.LogIn(menu, account);
-            CardHolder packed = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsOpenableInPack && c.Class == CharacterClassType.None; });
+            CardHolder packed = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsOpenableInPack && c.Class == CharacterClassType.None && c.IsCreable && c.IsDestroyable && Globals.CraftDatabase.GetCraftCreationCost(c.Rarity) > 0; });
             CardHolder other = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.Class == CharacterClassType.None && c.ManaCost != packed.ManaCost; });
-            GiveSecuredData(account, delegate (JObject sec) { sec["cards"] = CardsJson(packed.DatabaseId, "Regular", 1, other.DatabaseId, "Regular", 2); });
+            GiveSecuredData(account, delegate (JObject sec) { sec["cards"] = CardsJson(packed.DatabaseId, "Regular", 1, other.DatabaseId, "Regular", 2); sec["craftCurrency"] = CraftValue("_craftCreationCosts", packed.Rarity); });
             CardCollectionClassSelectorColumn classes = (CardCollectionClassSelectorColumn)MatchScene.GetField(menu, "_cardCollectionClassSelectorColumn");
             MenuHeader header = ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
+            CardZoomModule zoom = (CardZoomModule)MatchScene.GetField(menu, "_cardZoomModule");
             SwitchButton mana = ((SwitchButton[])MatchScene.GetField(MatchScene.GetField(menu, "_filterSelectorColumn"), "_manaButtons"))[packed.ManaCost];
 
             Assert.Empty(MenuScene.Logged(delegate
@@ -294,6 +298,14 @@ namespace Tests
                 Assert.All(Shown(menu), delegate (int id) { Assert.Equal(packed.ManaCost, Globals.CardsDatabase.FindCard(id).ManaCost); });
                 Tap(mana, null);
                 Assert.Equal(neutral, Shown(menu));
+                CollectionOverviewBody body = (CollectionOverviewBody)MatchScene.GetField(menu, "_currentCollectionOverviewBody");
+                PointerInput.Tap(body.GetCard(neutral.IndexOf(packed.DatabaseId)).gameObject);
+                Assert.True(zoom.IsOpened);
+                zoom.DestroyCardButton.onClick.Invoke();
+                UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return Session.CardsCollection.GetCardQuantity(packed.DatabaseId) == 0; }), "the card was not destroyed");
+                zoom.CreateCardButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return Session.CardsCollection.GetCardQuantity(packed.DatabaseId) == 1; }), "the card was not crafted");
             }));
         }
 

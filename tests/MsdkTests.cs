@@ -105,8 +105,9 @@ namespace Tests
             Assert.DoesNotContain(Backend.RequestLog.Skip(requests), delegate (string r) { return r.Contains("profiles/v1/login"); });
         }
 
+        // The acceptance itself goes through the EULA popup (AGuestTicksTheEulaAcceptsItAndReachesTheMainMenu).
         [Fact]
-        public void AnAnonymousLoginIsRefusedUntilTheEulaIsAccepted()
+        public void AnAnonymousLoginIsRefusedBeforeTheEulaIsAccepted()
         {
             StartWithMsdk();
             // as on a backend where nobody accepted them yet (the tests share one backend)
@@ -114,19 +115,10 @@ namespace Tests
 
             // as SendAnonymousLoginInfos sends it: no e-mail, the silent login of the device
             NodeProfileEventArgs refused = Send(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
+
             Assert.False(refused.success);
             Assert.Equal((int)NOSEC.NOT_AUTHORIZED, refused.errorCode);
             Assert.False(Session.LoggedIn);
-
-            // as ShowEulaPopup and DoAnonymousLogin do
-            PoliciesClient policies = (PoliciesClient)OnlineServiceLocator.GetOnlineService(OnlineServiceKey.PC);
-            policies.Retrieve("US");
-            policies.Accept();
-            Assert.True(StepUntil(delegate { return policies.IsAccepted; }));
-            SendAndSucceed(new LoginProfileCommand { MailAddress = string.Empty, Password = string.Empty });
-
-            Assert.True(Session.LoggedIn);
-            Assert.Equal(Backend.GetProfileInfo(MsdkHandler.Instance.GetSilentLoginData().VallaraId).Id, Session.UserId);
         }
 
         [Fact]

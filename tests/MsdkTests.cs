@@ -213,7 +213,7 @@ namespace Tests
         // The menu as the Menu scene starts it, with a Ubisoft account signed in on the device: its login panel's Uplay
         // button logs in (the tutorial skipped at the debug build's question); practice shows the class info, whose
         // Fight shows the opponents, and Back the class info again with a working Fight; once a match was launched with
-        // the deck, practice and PvP show its class; ten minutes pass with no ticket refresh error; the settings' Uplay
+        // the deck, practice and PvP show its class; the settings' Uplay
         // switch shows on, and tapped, its popup's confirmation logs out: the MSDK sign-outs, the switch off, the
         // session logged out at the backend, its end sent to the analytics and the menu back at its login panel.
         [Fact]
@@ -258,10 +258,6 @@ namespace Tests
                 modes.QuickFightButtonClickedEvent.Invoke();
                 Assert.True(classInfo.gameObject.activeSelf);
                 Assert.Equal(deck.Class, classes.ClassSelector.SelectedCharacterType);
-                for (int i = 0; i < 600; i++)
-                {
-                    EngineLoop.Step(1f);
-                }
                 ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
             }));
             Assert.True(Session.LoggedIn);

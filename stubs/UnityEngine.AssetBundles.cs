@@ -9,13 +9,14 @@
 //       "components" names, by full or simple class name, the components that the placeholder of that
 //       asset carries, added without lifecycle calls, their fields left blank but for references to the
 //       prefab's own parts (a GameObject, Transform or component field), wired to blank child objects, which
-//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"), a part of the game's own
+//       carry the components named under "asset/field" (e.g. "LoadingScreen/_runningRabbid"); a field named "...Prefab" holds
+//       a prefab: its part is a blank asset of its own, not a child (Instantiate leaves it out); a part of the game's own
 //       classes wired alike, a few levels deep ("asset/field/field"), so are the fields of a serialisable class
 //       ("asset/classField/field"), a list or array of parts with one element for each
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
-//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name), or an engine
-//       component's property ("asset/loop": a ParticleSystem's); "types" names
+//       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name; "asset/part/m_IsActive":
+//       false, a part saved inactive), or an engine component's property ("asset/loop": a ParticleSystem's); "types" names
 //       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
 //       events of its clips: for each trigger or state (a bool or "integer=value" parameter, a legacy clip, "" for
@@ -733,7 +734,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    field.SetValue(target, MakePart(go, field.Name, partName, fieldType, depth));
+                    field.SetValue(target, MakePart(field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? null : go, field.Name, partName, fieldType, depth));
                 }
             }
             if (target.GetType().Assembly == typeof(AssetBundle).Assembly)
@@ -762,12 +763,21 @@ namespace UnityEngine
         }
 
         // A blank child of the placeholder that carries the components named under its part name, and the part of the
-        // given type on it (the child itself for a GameObject).
+        // given type on it (the child itself for a GameObject); with no placeholder given (a field that holds a prefab),
+        // a blank asset of its own, outside the placeholder's hierarchy.
         private Object MakePart(GameObject go, string childName, string partName, Type partType, int depth)
         {
             GameObject child = GameObject.CreateAsset(childName);
             child.AddComponent(typeof(RectTransform));
-            child.transform.SetParent(go.transform, false);
+            if (go != null)
+            {
+                child.transform.SetParent(go.transform, false);
+            }
+            JToken active;
+            if (_values.TryGetValue(partName + "/m_IsActive", out active))
+            {
+                child.SetActive((bool)active);
+            }
             List<string> partTypes;
             if (_components.TryGetValue(partName, out partTypes))
             {

@@ -92,6 +92,7 @@ namespace Tests
             TrackingManager.Term();
             EngineLoop.Reset();
             DebugConstants.UseCheat = false;
+            PlaygroundInitializer.SignOutAccount();
             BuildInfo.MetadataRequestCompleted = null;
             // NodeProfile's defaults (the public data a new profile reads, such as its onboarding) are made once a process
             typeof(NodeProfile).GetField("_host_id", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);

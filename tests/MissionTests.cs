@@ -297,6 +297,11 @@ namespace Tests
             SendAndSucceed(new CreateCardProfileCommand { CardId = card.DatabaseId });
 
             Assert.True(StepUntil(delegate { return rewardModule.gameObject.activeSelf; }), "the achievement's reward was not shown");
+            // its tap to continue comes on once the panel has animated in; a tap closes it
+            UnityEngine.UI.Button tap = (UnityEngine.UI.Button)MatchScene.GetField(rewardModule, "_tapToContinueButton");
+            Assert.True(StepUntil(delegate { return tap.enabled; }), "tap to continue stayed off");
+            tap.onClick.Invoke();
+            Assert.True(StepUntil(delegate { return !rewardModule.gameObject.activeSelf; }), "the reward screen did not close");
             Assert.Equal(7, (int)Tasks("ClaimAchievmentRewardProfileTask").Single()["_achievmentId"]);
             Assert.True(Session.Profile.IsAchievementComplete(7));
         }

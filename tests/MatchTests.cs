@@ -104,7 +104,33 @@ namespace Tests
             int fury = Globals.CharacterClassesDatabase.GetCharacterClass(DeckManager.Default.LocalPlayerDeck.Class).GetFuryCardIndex(0);
             Send(new SelectFuryCommand { Sender = Menu.DetermineHostedPlayer(), Receiver = ActorType.Server, FuryCardIndex = fury });
             MatchScene.Build();
+            WaitForTheMulligan();
+        }
+
+        public void WaitForTheMulligan()
+        {
             Assert.True(GameTest.StepUntil(delegate { return Client.IsWaitingForMulliganCommands() && Hud != null && UnityEngine.Object.FindObjectOfType<SessionCards>().GraphicMulligan.GraphicCards.Count(c => c.GetComponent<TouchScript.Gestures.TapGesture>().enabled) == 5; }), "the mulligan was not shown");
+        }
+
+        // The mulligan, then the player's turns by the simple policy below to the match's end, its end screen and XP
+        // tapped away, until the game is back in the menu.
+        public bool PlayToTheMenu()
+        {
+            Mulligan();
+            int played = -1;
+            return GameTest.StepUntil(delegate
+            {
+                if (_ended != null)
+                {
+                    TapEndScreens();
+                }
+                else if (Client.ActivePlayer == ActorType.Player1 && Server.CurrentGameState == GameState.GameStarted && played != Client.CurrentTurn)
+                {
+                    played = Client.CurrentTurn;
+                    PlayTurn(true);
+                }
+                return Application.loadedLevelName == "Menu";
+            });
         }
 
         public SessionHUD Hud

@@ -9,6 +9,7 @@ using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -279,6 +280,39 @@ namespace Tests
             NetworkGatewayManager.Default.Send(new NotifyClientIsReadyCommand { Sender = client.Owner, Receiver = ActorType.Server });
             Assert.True(StepUntil(delegate { return client.CurrentGameState == GameState.WaitingForMulligan || client.CurrentGameState == GameState.GameStarted; }), "the match did not start");
             return client;
+        }
+
+        // A new season while the player is in the menu: the season's end popup, closed, opens its reward screen, which a
+        // tap closes; the new season's popup follows.
+        [Fact]
+        public void ASeasonResetShowsItsRankThenItsRewardsThenTheNewSeason()
+        {
+            RunBootFlow();
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
+            Assets.Scripts.Mono.Common.RewardModule rewardModule = (Assets.Scripts.Mono.Common.RewardModule)MatchScene.GetField(menu, "_rewardModule");
+            Assets.Scripts.Mono.Menus.Popups.RankPopup rankPopup = (Assets.Scripts.Mono.Menus.Popups.RankPopup)MatchScene.GetField(menu, "_rankPopup");
+            string account = "s" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            MenuScene.LogIn(menu, account);
+            GiveSecuredData(account, delegate (JObject sec) { sec["rank"] = 8; sec["stars"] = 2; });
+            Backend.CurrentSeason = 2;
+            try
+            {
+                Assert.Empty(MenuScene.Logged(delegate
+                {
+                    Reload();
+                    Assert.True(StepUntil(delegate { return rankPopup.gameObject.activeSelf; }), "no season end popup");
+                    rankPopup.CloseButton.onClick.Invoke();
+                    Assert.True(StepUntil(delegate { return rewardModule.gameObject.activeSelf; }), "no season reward screen");
+                    Button tapToContinue = (Button)MatchScene.GetField(rewardModule, "_tapToContinueButton");
+                    Assert.True(StepUntil(delegate { return tapToContinue.enabled; }), "the reward screen cannot be tapped");
+                    tapToContinue.onClick.Invoke();
+                    Assert.True(StepUntil(delegate { return !rewardModule.gameObject.activeSelf && rankPopup.gameObject.activeSelf; }), "the new season's popup did not follow");
+                }));
+            }
+            finally
+            {
+                Backend.CurrentSeason = 1;
+            }
         }
 
         // A login through the menu's login panel: an achievement completed afterwards (the first craft) is claimed by

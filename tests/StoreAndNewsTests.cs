@@ -93,6 +93,7 @@ namespace Tests
         {
             RunBootFlow();
             ShopCardPackBody body = OpenCardPackShop(250);
+            MenuUIManager menu = UnityEngine.Object.FindObjectOfType<MenuUIManager>();
             ProfileSession session = Menu.ClientProfileSession;
             int tasksBefore = Backend.ReceivedTasks.Count;
             bool bought = false;
@@ -109,6 +110,28 @@ namespace Tests
             Assert.Equal("100", (string)task["_o"]["source"]["items"][0]["amount"]);
             Assert.Equal(1, (int)task["_count"]);
             Assert.Equal(1, session.BoosterCount);
+
+            // the popup's Open, the machine's button, a tap on each card of the pack; back once the five are revealed
+            BoosterOpeningPanel booster = null;
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                UnityEngine.Object.FindObjectOfType<GenericPopup>().ConfirmButton.onClick.Invoke();
+                booster = UnityEngine.Object.FindObjectOfType<BoosterOpeningPanel>();
+                ((UnityEngine.UI.Button)MatchScene.GetField(booster, "_openPackButton")).onClick.Invoke();
+                Assert.True(StepUntil(delegate { return booster.IsBoosterOpened; }), "the pack's cards did not come out");
+                List<GraphicCard3d> cards = (List<GraphicCard3d>)MatchScene.GetField(booster, "_cardList");
+                Assert.Equal(5, cards.Count);
+                foreach (GraphicCard3d card in cards)
+                {
+                    Assert.False(booster.BackButton.gameObject.activeSelf);
+                    card.GetComponent<TouchScript.Gestures.TapGesture>().RaiseTapped();
+                }
+                booster.BackButton.onClick.Invoke();
+                BootScene.StepFrame();
+                booster.BackButton.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return MenuScene.State(menu) == EMenuState.MainMenu; }), "the booster's back button did not lead back");
+            }));
+            Assert.False(booster.gameObject.activeSelf);
         }
 
         [Fact]

@@ -87,7 +87,10 @@ namespace Tests
                 AssetBundleManager.Shutdown();
             }
             // a bundle whose load was in flight (the menu's, loading as the test ended) completes into them at the shutdown
-            ((System.Collections.IDictionary)typeof(AssetBundleManager).GetField("_loadedAssetBundles", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+            foreach (string field in new string[] { "_loadedAssetBundles", "_dependencies" })
+            {
+                ((System.Collections.IDictionary)typeof(AssetBundleManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+            }
             OnlineServiceLocator.Release();
             TrackingManager.Term();
             EngineLoop.Reset();

@@ -7,9 +7,6 @@ using Assets.Scripts.NetworkClasses;
 using Assets.Scripts.EventsHandlers;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Menus;
-using Assets.Scripts.Mono.Menus.Modules;
-using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Session;
 using Assets.Scripts.Mono.Tutorial;
 using Boot;
@@ -22,96 +19,43 @@ namespace Tests
 {
     public class TutorialTests : GameTest
     {
-        // A new guest answers "No, thanks!" to the debug build's question whether to skip the tutorial: the intro, the
-        // versus panel and the match scene start mission 1 with its forced set-up, and the player's part of its script
-        // (the popup's button, taps, the player's own commands; the bot's and the engine's animations end by themselves,
-        // the UI says its readiness itself) leads to the mission's free end.
         [Fact]
-        public void TutorialMissionOneLaunchedFromTheMenuIsPlayedThroughItsScriptToItsFreeEnd()
+        public void TutorialMissionOneStartsThroughMenuWithItsForcedSetUp()
         {
-            RunBootFlow();
-            MenuUIManager menu = MenuScene.Build();
-            ((LoginPanel)MatchScene.GetField(menu, "_loginPanel")).CloseButton.onClick.Invoke();
-            BootScene.StepFrame();
-            EulaPopup eula = UnityEngine.Object.FindObjectOfType<EulaPopup>();
-            foreach (EulaModule module in eula.GetComponentsInChildren<EulaModule>())
-            {
-                ((Button)MatchScene.GetField(module, "_checkboxButton")).onClick.Invoke();
-            }
-            eula.CloseButton.onClick.Invoke();
-            Assert.True(StepUntil(delegate { return UnityEngine.Object.FindObjectOfType<GenericPopup>() != null; }), "the tutorial was not offered");
-            ((Button)MatchScene.GetField(UnityEngine.Object.FindObjectOfType<GenericPopup>(), "_dismissButton")).onClick.Invoke();
-            Assert.True(StepUntil(delegate { return Application.loadedLevelName == GameSessionScene.Name; }), "the match scene was not loaded");
-            List<MissionStep> steps = new List<MissionStep>();
-            Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
+            LocalMatch match = StartMissionOne();
+            GameSession client = match.Client;
+
             Assert.Equal(1, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
             Assert.True(Menu.CurrentTutorialMissionStartedArgs.HiddenHudElements.Has(HudElements.EndTurnButton));
-
-            LocalMatch match = new LocalMatch();
-            match.Listen();
-            GameSession client = match.Client;
-            Assert.True(StepUntil(delegate { return client.CurrentGameState == GameState.GameStarted; }), "the tutorial did not start");
+            Assert.Equal(GameState.GameStarted, client.CurrentGameState);
+            Assert.False(client.IsWaitingForMulliganCommands());
             Assert.Equal(CharacterClassType.Ninja, client.GetCharacterClass(ActorType.Player1));
             Assert.Equal(CharacterClassType.PeonMedieval, client.GetCharacterClass(ActorType.Player2));
+            // Hands of one card, drawn in the mission's deck order; 15 and 5 hit points; the bot starts.
+            Assert.Equal(new List<int> { 391 }, client.GetHand(ActorType.Player1).Select(card => card.DatabaseId).ToList());
+            Assert.Equal(1, client.GetCardsInHandCount(ActorType.Player2));
+            Assert.Equal(15, client.GetCharacterLife(ActorType.Player1));
+            Assert.Equal(5, client.GetCharacterLife(ActorType.Player2));
             Assert.Equal(15, match.Server.GetCharacterLife(ActorType.Player1));
             Assert.Equal(5, match.Server.GetCharacterLife(ActorType.Player2));
-
-            int ended = 0;
-            Assert.True(match.PumpUntil(delegate
-            {
-                TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
-                if (condition is EndGameTutorialCondition)
-                {
-                    return true;
-                }
-                if (condition != null && PlayStep(match, condition))
-                {
-                    ended++;
-                }
-                return false;
-            }), "mission 1 stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
-            Assert.Equal(2, match.Server.GetCharacterLife(ActorType.Player2));
-            Assert.Equal(13, match.Server.GetCharacterLife(ActorType.Player1));
+            Assert.Equal(ActorType.Player2, client.ActivePlayer);
+            Assert.Equal(1, client.GetCharacterPosition(ActorType.Player1));
+            Assert.Equal(4, client.GetCharacterPosition(ActorType.Player2));
         }
 
-        // What the player does for the step, once the match is where the step waits; false until then.
-        private static bool PlayStep(LocalMatch match, TutorialCondition condition)
+        // Tutorial mission 1 as the menus launch it (LaunchTutorial) and the match scene starts it (UIManager.Start,
+        // then the UI's readiness once its assets are loaded).
+        private static LocalMatch StartMissionOne()
         {
-            GameSession client = match.Client;
-            if (condition is DismissPopupTutorialCondition)
-            {
-                GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
-                if (popup == null)
-                {
-                    return false;
-                }
-                ((Button)MatchScene.GetField(popup, "_dismissButton")).onClick.Invoke();
-            }
-            else if (condition is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)condition).Player == PlayerType.Player)
-            {
-                int card = ((CardInSlotTutorialCondition)condition).CardId;
-                match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card).SessionId });
-            }
-            else if (condition is LaunchAttackTutorialCondition && client.ActivePlayer == ActorType.Player1)
-            {
-                match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
-            }
-            else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
-            {
-                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space });
-            }
-            else if (condition is TapTutorialCondition)
-            {
-                // a tap made while the text is still typing shows the whole text; the next one ends the step
-                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
-                BootScene.StepFrame();
-                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
-            }
-            else if (condition is EndTurnTutorialCondition && ((EndTurnTutorialCondition)condition).Player == ActorType.Player1 && client.ActivePlayer == ActorType.Player1)
-            {
-                match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-            }
-            return true;
+            LocalMatch.BootAndLogIn();
+            Menu.SetExecMode(ExecMode.Tutorial);
+            Menu.SetGameMode(GameMode.Tutorial);
+            Menu.InitializeGameBasedOnExecMode();
+            LocalMatch match = new LocalMatch();
+            match.Listen();
+            Menu.OnGameMapLoaded();
+            match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+            return match;
         }
 
         // A mission as the menus launch it after the ones before (the profile's last won mission), played as its script

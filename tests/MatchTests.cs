@@ -271,10 +271,20 @@ namespace Tests
             {
                 ((UnityEngine.UI.Button)MatchScene.GetField(hud.EndGame, "_skipScreenButton")).onClick.Invoke();
             }
+            else if (hud != null && Reward(hud).gameObject.activeInHierarchy && Reward(hud).enabled)
+            {
+                // a level's reward, its tap to continue on once the panel has animated in
+                Reward(hud).onClick.Invoke();
+            }
             else if (hud != null && hud.IsXpAnimComplete())
             {
                 TouchScript.TouchManagerInstance.Instance.RaiseTouchesBegan(new List<TouchScript.ITouch> { new TouchScript.TouchPoint(0, Vector2.zero) });
             }
+        }
+
+        private static UnityEngine.UI.Button Reward(SessionHUD hud)
+        {
+            return (UnityEngine.UI.Button)MatchScene.GetField(MatchScene.GetField(hud, "_rewardModule"), "_tapToContinueButton");
         }
 
         // The server's answer to the last command it treated (valid or refused).

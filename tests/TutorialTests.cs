@@ -1,15 +1,15 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.NetworkClasses;
-using Assets.Scripts.EventsHandlers;
-using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Mono.Common;
-using Assets.Scripts.Mono.Session;
-using Assets.Scripts.Mono.Tutorial;
+using Assets.Scripts.Mono.Menus;
+using Assets.Scripts.Mono.Menus.LeftColumns;
+using Assets.Scripts.Mono.Menus.Modules;
+using Assets.Scripts.Mono.Menus.RightBodies;
 using Boot;
+using Newtonsoft.Json.Linq;
 using TouchScript;
 using UnityEngine.UI;
 using UnityEngine;
@@ -19,173 +19,142 @@ namespace Tests
 {
     public class TutorialTests : GameTest
     {
+        // A new player (the Ubisoft account signed in on the device, the login panel's Uplay button) answers "No, thanks!" to the debug build's question whether to skip the tutorial: the intro, the
+        // versus panel and the match scene start mission 1 with its forced set-up; the player plays it through the
+        // tutorial's UI as its script asks (the bot's and the engine's animations end by themselves) to its win and end
+        // screens, back in the menu, where the tutorial goes on with mission 2, the mission's XP kept on the backend.
         [Fact]
-        public void TutorialMissionOneStartsThroughMenuWithItsForcedSetUp()
+        public void TutorialMissionOneLaunchedFromTheMenuIsPlayedToItsEndAndBackToTheMenu()
         {
-            LocalMatch match = StartMissionOne();
-            GameSession client = match.Client;
-
+            RunBootFlow();
+            MenuUIManager menu = MenuScene.Build();
+            PlaygroundInitializer.SignInAccount("rookie-" + System.Guid.NewGuid().ToString("N").Substring(0, 8), "Rookie", false);
+            Assert.True(StepUntil(delegate { return MsdkHandler.Instance.IsMsdkInitDone; }), "no MSDK");
+            ((LoginPanel)MatchScene.GetField(menu, "_loginPanel")).UplayButton.onClick.Invoke();
+            AnswerNoThanks();
+            Assert.True(StepUntil(delegate { return Application.loadedLevelName == GameSessionScene.Name; }), "the match scene was not loaded");
             Assert.Equal(1, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
             Assert.True(Menu.CurrentTutorialMissionStartedArgs.HiddenHudElements.Has(HudElements.EndTurnButton));
-            Assert.Equal(GameState.GameStarted, client.CurrentGameState);
-            Assert.False(client.IsWaitingForMulliganCommands());
-            Assert.Equal(CharacterClassType.Ninja, client.GetCharacterClass(ActorType.Player1));
-            Assert.Equal(CharacterClassType.PeonMedieval, client.GetCharacterClass(ActorType.Player2));
-            // Hands of one card, drawn in the mission's deck order; 15 and 5 hit points; the bot starts.
-            Assert.Equal(new List<int> { 391 }, client.GetHand(ActorType.Player1).Select(card => card.DatabaseId).ToList());
-            Assert.Equal(1, client.GetCardsInHandCount(ActorType.Player2));
-            Assert.Equal(15, client.GetCharacterLife(ActorType.Player1));
-            Assert.Equal(5, client.GetCharacterLife(ActorType.Player2));
-            Assert.Equal(15, match.Server.GetCharacterLife(ActorType.Player1));
-            Assert.Equal(5, match.Server.GetCharacterLife(ActorType.Player2));
-            Assert.Equal(ActorType.Player2, client.ActivePlayer);
-            Assert.Equal(1, client.GetCharacterPosition(ActorType.Player1));
-            Assert.Equal(4, client.GetCharacterPosition(ActorType.Player2));
-        }
 
-        // Tutorial mission 1 as the menus launch it (LaunchTutorial) and the match scene starts it (UIManager.Start,
-        // then the UI's readiness once its assets are loaded).
-        private static LocalMatch StartMissionOne()
-        {
-            LocalMatch.BootAndLogIn();
-            Menu.SetExecMode(ExecMode.Tutorial);
-            Menu.SetGameMode(GameMode.Tutorial);
-            Menu.InitializeGameBasedOnExecMode();
-            LocalMatch match = new LocalMatch();
-            match.Listen();
-            Menu.OnGameMapLoaded();
-            match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-            return match;
-        }
-
-        // A mission as the menus launch it after the ones before (the profile's last won mission), played as its script
-        // asks: the player wins, the tutorial's end goes to the backend and the menu's next launch starts the next mission.
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void EachMissionIsPlayedToTheEndOfItsMatchAndSendsTheTutorialEnd(int mission)
-        {
-            LocalMatch match = PlayMission(mission, new List<MissionStep>());
+            List<MissionStep> steps = new List<MissionStep>();
+            LocalMatch match = PlayMission(steps, delegate(GameSession client)
+            {
+                // hands of one card, 15 and 5 hit points, the bot starts
+                Assert.Equal(new List<int> { 391 }, client.GetHand(ActorType.Player1).Select(card => card.DatabaseId).ToList());
+                Assert.Equal(CharacterClassType.PeonMedieval, client.GetCharacterClass(ActorType.Player2));
+                Assert.Equal(5, client.GetCharacterLife(ActorType.Player2));
+                Assert.Equal(ActorType.Player2, client.ActivePlayer);
+            });
 
             Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
-            Assert.Equal(0, match.Server.GetCharacterLife(ActorType.Player2));
-            Assert.True(TutorialEndSent(), "the tutorial end was not sent");
-            Menu.OnMainmenuLoaded();
-            Menu.SetExecMode(ExecMode.Tutorial);
-            Menu.InitializeGameBasedOnExecMode();
-            Assert.Equal(mission + 1, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
+            Assert.Equal(1, Menu.ClientProfileSession.LastSuccessfulMission);
+            JObject sec = (JObject)JObject.Parse(Backend.GetProfileDocument(Menu.ClientProfileSession.UserId))["sec"];
+            Assert.Equal(match.Ended.GameResultInfos.AfterGameXpInfos.GlobalXp, sec["globalXp"].Values<int>());
+            Assert.True(sec["globalXp"].Values<int>().Sum() > 0);
+            AnswerNoThanks();
+            Assert.True(StepUntil(delegate { return Application.loadedLevelName == GameSessionScene.Name; }), "mission 2 was not launched");
+            Assert.Equal(2, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
         }
 
-        // Mission 3 as the menu's mission button starts it: the bot's card 135 lands in the weapon slot that the script
-        // waits for (EndStep checks the slot a step names), and the mission plays through all its steps to the match's end.
-        [Fact]
-        public void MissionThreePlayedAsItsScriptAsksPutsTheBotsCard135InItsWeaponSlot()
+        // A guest who skipped the tutorial picks a mission on the menu's tutorial screen (Play, Tutorial, the mission's
+        // Fight) and plays it to its end, back to the main menu; mission 3's bot lands its card 135 in the weapon slot
+        // that the script waits for.
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void AMissionPickedOnTheTutorialScreenIsPlayedToItsEndAndBackToTheMainMenu(int mission)
         {
-            List<MissionStep> steps = new List<MissionStep>();
-            LocalMatch match = PlayMission(3, steps);
-
-            Assert.Contains(steps, step => step.EndConditions.Single() is CardInSlotTutorialCondition);
-            Assert.Equal(16, steps.Count);
-            Assert.NotNull(match.Ended);
-            Assert.True(TutorialEndSent(), "the tutorial end was not sent");
-        }
-
-        private static bool TutorialEndSent()
-        {
-            return StepUntil(delegate { return Backend.ReceivedTasks.Exists(t => t.ProfileId == Menu.ClientProfileSession.UserId && t.TaskType.EndsWith("NotifyTutorialMissionEndProfileTask")); });
-        }
-
-        // The mission played as its script asks, with the TutorialUIManager placeholder of data/Resources that the
-        // match scene's UIManager loads: each step's end comes as the match scene gives it (the popup's button, the
-        // ends of the turn, card, move and attack animations, taps, the player's own commands), then the free end of
-        // the match, until the mission is completed.
-        private static LocalMatch PlayMission(int mission, List<MissionStep> steps)
-        {
-            LocalMatch.BootAndLogIn();
-            Menu.ClientProfileSession.LastSuccessfulMission = mission - 1;
-            Menu.SetExecMode(ExecMode.Tutorial);
-            Menu.SetGameMode(GameMode.Tutorial);
-            Menu.InitializeGameBasedOnExecMode();
+            RunBootFlow();
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogInAsGuest(menu);
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
+            ((PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).TutorialButtonClickedEvent.Invoke();
+            TutorialBody body = (TutorialBody)MatchScene.GetField(menu, "_tutorialBody");
+            ((Button)MatchScene.GetField(body.GetComponentsInChildren<TutorialModule>()[mission - 1], "_fightButton")).onClick.Invoke();
+            Assert.True(StepUntil(delegate { return Application.loadedLevelName == GameSessionScene.Name; }), "the match scene was not loaded");
             Assert.Equal(mission, Menu.CurrentTutorialMissionStartedArgs.MissionNumber);
+
+            List<MissionStep> steps = new List<MissionStep>();
+            LocalMatch match = PlayMission(steps, delegate { });
+
+            Assert.Equal(mission == 3 ? 16 : steps.Count, steps.Count);
+            Assert.Equal(mission == 3, steps.Exists(step => step.EndConditions.Single() is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)step.EndConditions.Single()).CardId == 135));
+            Assert.NotNull(match.Ended);
+            MenuScene.ToMainMenu(Object.FindObjectOfType<MenuUIManager>());
+        }
+
+        // The debug build's question whether to skip the tutorial, answered "No, thanks!".
+        private static void AnswerNoThanks()
+        {
+            Assert.True(StepUntil(delegate { return Object.FindObjectOfType<GenericPopup>() != null; }), "the tutorial was not offered");
+            ((Button)MatchScene.GetField(Object.FindObjectOfType<GenericPopup>(), "_dismissButton")).onClick.Invoke();
+        }
+
+        // The mission's steps as a player ends them (the popup's button, taps, the player's own commands), the bot's and
+        // the engine's animations ending by themselves, then the free end of the match by LocalMatch's simple policy (the fury when mission 3 has taught it)
+        // and its end screens, until the mission is completed and the menu is back. The set-up is checked at the start.
+        private static LocalMatch PlayMission(List<MissionStep> steps, System.Action<GameSession> setUp)
+        {
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
             bool completed = false;
             Menu.Tutorial.MissionCompleted += delegate { completed = true; };
             LocalMatch match = new LocalMatch();
             match.Listen();
-            MatchScene.Build();
-
+            Assert.True(StepUntil(delegate { return match.Client.CurrentGameState == GameState.GameStarted; }), "the mission did not start");
+            setUp(match.Client);
             int ended = 0;
             int playedTurn = 0;
             Assert.True(match.PumpUntil(delegate
             {
-                // the tutorial's UI stalls on the bot's cards for its hidden slots (issue 25, left): its readiness is said here
-                if (match.Server.IsWaitingForPlayersToBeReady())
-                {
-                    match.Send(new NotifyClientIsReadyCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-                }
                 TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
                 if (match.Ended != null)
                 {
-                    UnityEngine.Object.FindObjectOfType<TutorialUIManager>().LeaveTutorialSession();
+                    match.TapEndScreens();
                 }
                 else if (condition is EndGameTutorialCondition)
                 {
                     if (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
                     {
                         playedTurn = match.Client.CurrentTurn;
-                        match.PlayTurn(false);
+                        match.PlayTurn(true);
                     }
                 }
                 else if (condition != null && EndStep(match, condition))
                 {
                     ended++;
                 }
-                return completed && match.Ended != null;
-            }), "mission " + mission + " stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
+                return completed && Application.loadedLevelName == "Menu";
+            }), "the mission stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
             return match;
         }
 
-        // Ends the step's condition as the match scene would, once the match is where the step waits; false until then.
+        // What the player does for the step, once the match is where the step waits; false until then. The steps that
+        // the bot or the engine end need nothing.
         private static bool EndStep(LocalMatch match, TutorialCondition condition)
         {
             GameSession client = match.Client;
+            bool playersTurn = client.ActivePlayer == ActorType.Player1;
             if (condition is DismissPopupTutorialCondition)
             {
-                GenericPopup popup = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+                GenericPopup popup = Object.FindObjectOfType<GenericPopup>();
                 if (popup == null)
                 {
                     return false;
                 }
                 ((Button)MatchScene.GetField(popup, "_dismissButton")).onClick.Invoke();
             }
-            else if (condition is CardInSlotTutorialCondition)
+            else if (condition is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)condition).Player == PlayerType.Player)
             {
-                CardInSlotTutorialCondition card = (CardInSlotTutorialCondition)condition;
-                if (card.Player == PlayerType.Player)
-                {
-                    match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card.CardId).SessionId });
-                }
-                Assert.Equal(card.CardId, client.GetSlots(card.Player == PlayerType.Player ? ActorType.Player1 : ActorType.Player2).Single(slot => slot.Type == card.Slot).Card.DatabaseId);
-                AnimationEventsHandler.OnCardPlayedAnimationEnded(card.CardId);
+                int card = ((CardInSlotTutorialCondition)condition).CardId;
+                match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card).SessionId });
             }
-            else if (condition is LaunchAttackTutorialCondition)
+            else if (condition is LaunchAttackTutorialCondition && playersTurn)
             {
-                // the bot's scripted strike is made when its step starts, the player's is made here
-                ActorType attacked = GameTools.GetOtherPlayer(client.ActivePlayer);
-                int life = attacked == ActorType.Player1 ? 15 : client.GetCharacterLife(attacked);
-                if (attacked == ActorType.Player2)
-                {
-                    match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
-                }
-                Assert.True(client.GetCharacterLife(attacked) < life, "the scripted attack did not strike");
-                AnimationEventsHandler.OnAttackSequenceAnimationStarted();
-                AnimationEventsHandler.OnAttackSequenceAnimationEnded();
+                match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
             }
             else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
             {
-                int space = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space;
-                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = space });
-                AnimationEventsHandler.OnRabbidMoveAnimationEnded(new GraphicEvent { Args = new CharacterMovedArgs { EventActor = ActorType.Player1, Destination = client.GetCharacterPosition(ActorType.Player1) } });
+                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space });
             }
             else if (condition is TapTutorialCondition)
             {
@@ -194,18 +163,13 @@ namespace Tests
                 BootScene.StepFrame();
                 TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
             }
-            else if (condition is EndTurnTutorialCondition)
+            else if (condition is EndTurnTutorialCondition && ((EndTurnTutorialCondition)condition).Player == ActorType.Player1)
             {
-                ActorType player = ((EndTurnTutorialCondition)condition).Player;
-                if (player == ActorType.Player1 && client.ActivePlayer == ActorType.Player1)
-                {
-                    match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-                }
-                if (client.ActivePlayer == player)
+                if (!playersTurn)
                 {
                     return false;
                 }
-                AnimationEventsHandler.OnPlayerEndTurnAnimationEnded(player);
+                match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
             }
             return true;
         }

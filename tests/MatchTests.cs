@@ -138,13 +138,40 @@ namespace Tests
             get { return UnityEngine.Object.FindObjectOfType<SessionHUD>(); }
         }
 
-        // Four fingers on the menu's settings screen turn the cheats on (the menu bundle's SettingsBody, here a bare one).
-        public static void TurnCheatsOn()
+        // A practice match launched from the main menu as a guest does (Play, Practice, the class's Fight, the bot's
+        // Fight, the versus panel's fury), to the mulligan shown by the match scene; the bot's class tapped on the class
+        // column when given (else the one it shows); with cheats, four fingers on the menu's settings screen turn them on first.
+        public static LocalMatch FromTheMenu(bool cheats, CharacterClassType bot = CharacterClassType.None)
         {
-            new GameObject("SettingsBody").AddComponent<Assets.Scripts.Mono.Menus.RightBodies.SettingsBody>();
-            Input.SetTouches(new Touch(), new Touch(), new Touch(), new Touch { phase = TouchPhase.Began });
-            BootScene.StepFrame();
-            Input.SetTouches();
+            GameTest.RunBootFlow();
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogInAsGuest(menu);
+            Config.getCurrent().debugSoloInLocal = true;
+            if (cheats)
+            {
+                ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+                Input.SetTouches(new Touch(), new Touch(), new Touch(), new Touch { phase = TouchPhase.Began });
+                BootScene.StepFrame();
+                Input.SetTouches();
+                ((Assets.Scripts.Mono.Menus.MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header.BackButtonClickedEvent.Invoke();
+            }
+            ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
+            ((Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
+            ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
+            if (bot != CharacterClassType.None)
+            {
+                Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn classes = (Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
+                classes.ClassSelector.Buttons.Single(b => ((Assets.Scripts.Mono.Menus.Components.ClassSelectorButton)b).ClassType == bot).Btn.onClick.Invoke();
+            }
+            ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_opponentInfoBody")).FightButton.onClick.Invoke();
+            UnityEngine.UI.Button fury = (UnityEngine.UI.Button)MatchScene.GetField(MatchScene.GetField(MatchScene.GetField(menu, "_versusPanel"), "_furyModule"), "_chooseFuryButton");
+            Assert.True(GameTest.StepUntil(delegate { return fury.gameObject.activeInHierarchy; }), "no fury choice");
+            fury.onClick.Invoke();
+            Assert.True(GameTest.StepUntil(delegate { return Application.loadedLevelName == GameSessionScene.Name; }), "the match scene was not loaded");
+            LocalMatch match = new LocalMatch();
+            match.Listen();
+            match.WaitForTheMulligan();
+            return match;
         }
 
         public static LocalMatch StartSolo()
@@ -511,10 +538,7 @@ namespace Tests
         // shows the cheat panel that SessionHUD makes.
         private static LocalMatch StartWithCheatPanel()
         {
-            LocalMatch.BootAndLogIn();
-            LocalMatch.TurnCheatsOn();
-            LocalMatch match = LocalMatch.PrepareSolo();
-            match.EnterMatchScene();
+            LocalMatch match = LocalMatch.FromTheMenu(true);
             match.Mulligan();
             Assert.True(match.PumpUntilPlayerTurn());
             match.Hud.Buttons.OptionsButton.onClick.Invoke();

@@ -80,13 +80,15 @@ namespace Boot
             return backend;
         }
 
-        // Points every service at the backend through Config's own settings (read by NetworkInitializer).
+        // Points every service at the backend through Config's own settings (read by NetworkInitializer); practice
+        // matches against the bot are played in the process, as the backend stand-in plays no bot.
         public static void PointConfigAt(BackendServer backend)
         {
             foreach (string setting in AddressSettings)
             {
                 Environment.SetEnvironmentVariable(setting, backend.BaseUrl);
             }
+            Environment.SetEnvironmentVariable("RCG_DEBUG_SOLO_IN_LOCAL", "true");
         }
 
         // The names of the files that the backend served under a path ("data/v1/download/", "assetbundles/") since

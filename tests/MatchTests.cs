@@ -69,7 +69,6 @@ namespace Tests
         // onGateway: called as soon as Menu has created the gateway, before the first command.
         public static LocalMatch PrepareSolo(Action<NetworkGateway> onGateway)
         {
-            Config.getCurrent().debugSoloInLocal = true;
             Menu.SetExecMode(ExecMode.Solo);
             Menu.SetGameMode(GameMode.BasicPractice);
             List<DeckHolder> decks = Menu.ClientProfileSession.DecksCollection.Where(d => GameTools.IsPlayableCharacterClassType(d.Class)).ToList();
@@ -146,7 +145,6 @@ namespace Tests
             GameTest.RunBootFlow();
             Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
             MenuScene.LogInAsGuest(menu);
-            Config.getCurrent().debugSoloInLocal = true;
             if (cheats)
             {
                 ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();

@@ -263,7 +263,6 @@ namespace Tests
         // A solo match against the bot in local, started as the play-mode screens start it.
         private static GameSession StartSoloMatch(CharacterClassType playerClass, CharacterClassType botClass)
         {
-            Config.getCurrent().debugSoloInLocal = true;
             DeckHolder deck = Menu.ClientProfileSession.DecksCollection.First(d => d.Class == playerClass);
             Menu.SetExecMode(ExecMode.Solo);
             Menu.SetGameMode(GameMode.BasicPractice);

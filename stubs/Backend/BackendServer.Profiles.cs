@@ -283,6 +283,7 @@ namespace Backend
             if (uplayId.StartsWith("device-", StringComparison.Ordinal) && ticket == "silent-ticket-" + uplayId.Substring("device-".Length))
             {
                 session.Anonymous = true;
+                session.ProfileId = new Guid(uplayId.Substring("device-".Length)).ToString();
                 session.Email = uplayId;
                 session.NameOnPlatform = "Guest";
                 return session;
@@ -290,16 +291,17 @@ namespace Backend
             return null;
         }
 
-        // The session of a Playground sign-in's ticket ("vallara_v1 t=playground-ticket-<account id>"), null for another.
+        // The session of a Playground sign-in's ticket ("vallara_v1 t=playground-ticket-<account id>") or of a silent
+        // login's ("vallara_v1 t=silent-ticket-<device id>"), null for another.
         private UbiSession PlaygroundSession(string authorization)
         {
-            int index = authorization == null ? -1 : authorization.IndexOf("t=playground-ticket-", StringComparison.Ordinal);
-            if (index < 0)
+            int index = authorization == null ? -1 : authorization.IndexOf("t=", StringComparison.Ordinal);
+            string ticket = index < 0 ? string.Empty : authorization.Substring(index + 2).Trim();
+            if (ticket.StartsWith("silent-ticket-", StringComparison.Ordinal))
             {
-                return null;
+                return MobileSession("device-" + ticket.Substring("silent-ticket-".Length), ticket);
             }
-            string ticket = authorization.Substring(index + 2).Trim();
-            return MobileSession(ticket.Substring("playground-ticket-".Length), ticket);
+            return ticket.StartsWith("playground-ticket-", StringComparison.Ordinal) ? MobileSession(ticket.Substring("playground-ticket-".Length), ticket) : null;
         }
 
         private UbiSession SessionFromAuthorization(string authorization)

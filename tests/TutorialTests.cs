@@ -60,9 +60,9 @@ namespace Tests
         // Fight) and plays it to its end, back to the main menu; mission 3's bot lands its card 135 in the weapon slot
         // that the script waits for.
         [Theory]
-        [InlineData(2)]
-        [InlineData(3)]
-        public void AMissionPickedOnTheTutorialScreenIsPlayedToItsEndAndBackToTheMainMenu(int mission)
+        [InlineData(2, 9)]
+        [InlineData(3, 16)]
+        public void AMissionPickedOnTheTutorialScreenIsPlayedToItsEndAndBackToTheMainMenu(int mission, int stepCount)
         {
             RunBootFlow();
             MenuUIManager menu = MenuScene.Build();
@@ -77,7 +77,7 @@ namespace Tests
             List<MissionStep> steps = new List<MissionStep>();
             LocalMatch match = PlayMission(steps, delegate { });
 
-            Assert.Equal(mission == 3 ? 16 : steps.Count, steps.Count);
+            Assert.Equal(stepCount, steps.Count);
             Assert.Equal(mission == 3, steps.Exists(step => step.EndConditions.Single() is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)step.EndConditions.Single()).CardId == 135));
             Assert.NotNull(match.Ended);
             MenuScene.ToMainMenu(Object.FindObjectOfType<MenuUIManager>());

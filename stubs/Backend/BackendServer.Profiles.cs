@@ -176,7 +176,7 @@ namespace Backend
                     UbiSession session = SessionFromAuthorization(request.Header("Authorization"));
                     if (session == null)
                     {
-                        session = PlaygroundSession(request.Header("Authorization"));
+                        session = DeviceSignInSession(request.Header("Authorization"));
                     }
                     if (session == null)
                     {
@@ -293,7 +293,7 @@ namespace Backend
 
         // The session of a Playground sign-in's ticket ("vallara_v1 t=playground-ticket-<account id>") or of a silent
         // login's ("vallara_v1 t=silent-ticket-<device id>"), null for another.
-        private UbiSession PlaygroundSession(string authorization)
+        private UbiSession DeviceSignInSession(string authorization)
         {
             int index = authorization == null ? -1 : authorization.IndexOf("t=", StringComparison.Ordinal);
             string ticket = index < 0 ? string.Empty : authorization.Substring(index + 2).Trim();

@@ -1,12 +1,14 @@
 // The match scene ("GameSession") as Unity builds it from the scene file: the UIManager with the arena (its camera,
-// the scene's main camera, its roots, panels and nine board tiles) and the cards (their camera, light and piles) as
-// blank parts, and the FxManager. The MatchInfoHolder is the menu's (its versus panel leaves it for the match); the
+// the scene's main camera, its roots, panels and nine board tiles) and the cards (their camera, light, piles and the
+// hand's drop zone, the bottom of the screen) as blank parts, and the FxManager; each camera is touched through its
+// TouchScript layer. The MatchInfoHolder is the menu's (its versus panel leaves it for the match); the
 // game loads the rest (HUD, arena, characters, the tutorial's UI).
 using System.Collections.Generic;
 using Assets.Scripts.Mono;
 using Assets.Scripts.Mono.Common;
 using Assets.Scripts.Mono.Session;
 using TMPro;
+using TouchScript.Layers;
 using UnityEngine;
 
 namespace Boot
@@ -35,6 +37,7 @@ namespace Boot
             BootScene.SetField(arena, "_arenaEnvironmentRoot", Part<Transform>(arena.gameObject, "Environment"));
             Camera camera = Part<Camera>(arena.gameObject, "Camera");
             camera.gameObject.tag = "MainCamera";
+            camera.gameObject.AddComponent<CameraLayer>();
             BootScene.SetField(arena, "_camera", camera);
             BootScene.SetField(arena, "_playerRoot", Part<Transform>(arena.gameObject, "PlayerRoot"));
             BootScene.SetField(arena, "_opponentRoot", Part<Transform>(arena.gameObject, "OpponentRoot"));
@@ -46,7 +49,13 @@ namespace Boot
             BootScene.SetField(cards, "_graphicHand", Part<GraphicHandPile>(cards.gameObject, "Hand"));
             BootScene.SetField(cards, "_graphicMulligan", CoverFlow<GraphicMulliganPile>(cards.gameObject, "Mulligan"));
             BootScene.SetField(cards, "_graphicWound", CoverFlow<GraphicWoundPile>(cards.gameObject, "Wound"));
-            BootScene.SetField(cards, "_camera", Part<Camera>(cards.gameObject, "Camera"));
+            Camera cardsCamera = Part<Camera>(cards.gameObject, "Camera");
+            cardsCamera.gameObject.AddComponent<CameraLayer>();
+            BootScene.SetField(cards, "_camera", cardsCamera);
+            RectTransform handZone = Part<RectTransform>(cards.gameObject, "HandDropZone");
+            handZone.position = new Vector3(Screen.width * 0.5f, 150f, 0f);
+            handZone.sizeDelta = new Vector2(Screen.width, 300f);
+            BootScene.SetField(cards, "_handCardDropZones", new List<RectTransform> { handZone });
             BootScene.SetField(cards, "_zoomedCardLight", Part<Light>(cards.gameObject, "ZoomedCardLight"));
             Part<FxManager>(root, "FxManager");
             UIManager ui = Part<UIManager>(root, "UIManager");

@@ -1,7 +1,10 @@
 // Stand-in for TouchScript (TouchManager, gestures, layers, touches): inert holder, not the real library.
-// No device is read; events are raised only when code calls the Raise* members.
+// No device is read; events are raised only when code calls the Raise* members. A finger is a touch that carries its
+// hit (what it is on): begun, it presses the PressGestures of what it is on and of its parents; ended, it releases the
+// ReleaseGestures of what it began on and taps the TapGestures of what it is on when it began on it too.
 using System;
 using System.Collections.Generic;
+using TouchScript.Gestures;
 using TouchScript.Hit;
 using TouchScript.Layers;
 using UnityEngine;
@@ -64,6 +67,7 @@ namespace TouchScript
 
         private readonly List<TouchLayer> _layers = new List<TouchLayer>();
         private readonly List<ITouch> _activeTouches = new List<ITouch>();
+        private readonly Dictionary<ITouch, Transform> _beganOn = new Dictionary<ITouch, Transform>();
 
         public static TouchManagerInstance Instance
         {
@@ -121,6 +125,11 @@ namespace TouchScript
             foreach (ITouch touch in touches)
             {
                 _activeTouches.Add(touch);
+                _beganOn[touch] = HitTransform(touch);
+                foreach (PressGesture gesture in GesturesOn<PressGesture>(_beganOn[touch]))
+                {
+                    gesture.RaisePressed();
+                }
             }
             var handler = TouchesBegan;
             if (handler != null) handler(this, new TouchEventArgs(touches));
@@ -137,9 +146,45 @@ namespace TouchScript
             foreach (ITouch touch in touches)
             {
                 _activeTouches.Remove(touch);
+                Transform began;
+                _beganOn.TryGetValue(touch, out began);
+                _beganOn.Remove(touch);
+                foreach (ReleaseGesture gesture in GesturesOn<ReleaseGesture>(began))
+                {
+                    gesture.RaiseReleased();
+                }
+                foreach (TapGesture gesture in GesturesOn<TapGesture>(HitTransform(touch)))
+                {
+                    if (began != null && began.IsChildOf(gesture.transform))
+                    {
+                        gesture.RaiseTapped();
+                    }
+                }
             }
             var handler = TouchesEnded;
             if (handler != null) handler(this, new TouchEventArgs(touches));
+        }
+
+        private static Transform HitTransform(ITouch touch)
+        {
+            return touch.Hit != null ? touch.Hit.Transform : null;
+        }
+
+        // The gestures that are on, on the touched object and its parents, as TouchScript hands them a touch.
+        private static List<T> GesturesOn<T>(Transform hit) where T : Gesture
+        {
+            List<T> gestures = new List<T>();
+            for (Transform part = hit; part != null; part = part.parent)
+            {
+                foreach (T gesture in part.gameObject.GetComponents<T>())
+                {
+                    if (gesture.isActiveAndEnabled)
+                    {
+                        gestures.Add(gesture);
+                    }
+                }
+            }
+            return gestures;
         }
     }
 }

@@ -16,7 +16,7 @@
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
 //       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name; "asset/part/m_IsActive":
-//       false, a part saved inactive), or an engine component's property ("asset/loop": a ParticleSystem's); "types" names
+//       false, a part saved inactive; "asset/part/m_Father": a name, a part held under a blank object of that name), or an engine component's property ("asset/loop": a ParticleSystem's); "types" names
 //       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
 //       stands for any text, e.g. "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
 //       events of its clips: for each trigger or state (a bool or "integer=value" parameter, a legacy clip, "" for
@@ -769,7 +769,19 @@ namespace UnityEngine
         {
             GameObject child = GameObject.CreateAsset(childName);
             child.AddComponent(typeof(RectTransform));
-            if (go != null)
+            JToken father;
+            if (go != null && _values.TryGetValue(partName + "/m_Father", out father))
+            {
+                // a part that the prefab holds under a blank object of its own ("asset/part/m_Father": its name)
+                Transform holder = go.transform.Find((string)father);
+                if (holder == null)
+                {
+                    holder = GameObject.CreateAsset((string)father).AddComponent<RectTransform>();
+                    holder.SetParent(go.transform, false);
+                }
+                child.transform.SetParent(holder, false);
+            }
+            else if (go != null)
             {
                 child.transform.SetParent(go.transform, false);
             }

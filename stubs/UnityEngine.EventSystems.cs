@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI event system (UnityEngine.EventSystems: UIBehaviour, BaseEventData, PointerEventData,
 // the handler interfaces): inert holder, not the real library. No pointer is read; handlers run only when
-// code calls them, or when a test taps an object of the screen (PointerInput.Tap, as the input module would send it).
+// code calls them, or when a test taps or drags an object of the screen (PointerInput, as the input module would send it).
 
 namespace UnityEngine.EventSystems
 {
@@ -46,34 +46,39 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    // The screen's pointer, for tests: a tap (press and release) on an object, sent to its components' handlers.
+    // The screen's pointer, for tests: a tap (press and release) on an object, or a drag on it from a point to
+    // another, sent to its components' handlers as the input module would send them.
     public static class PointerInput
     {
         public static void Tap(GameObject target)
         {
             PointerEventData data = new PointerEventData();
+            Send<IPointerDownHandler>(target, delegate(IPointerDownHandler handler) { handler.OnPointerDown(data); });
+            Send<IPointerUpHandler>(target, delegate(IPointerUpHandler handler) { handler.OnPointerUp(data); });
+            Send<IPointerClickHandler>(target, delegate(IPointerClickHandler handler) { handler.OnPointerClick(data); });
+        }
+
+        // Pressed at a point, moved to the other and released there: no click.
+        public static void Drag(GameObject target, Vector2 from, Vector2 to)
+        {
+            PointerEventData data = new PointerEventData { position = from };
+            Send<IPointerDownHandler>(target, delegate(IPointerDownHandler handler) { handler.OnPointerDown(data); });
+            Send<IBeginDragHandler>(target, delegate(IBeginDragHandler handler) { handler.OnBeginDrag(data); });
+            data.position = to;
+            data.delta = to - from;
+            Send<IDragHandler>(target, delegate(IDragHandler handler) { handler.OnDrag(data); });
+            Send<IPointerUpHandler>(target, delegate(IPointerUpHandler handler) { handler.OnPointerUp(data); });
+            Send<IEndDragHandler>(target, delegate(IEndDragHandler handler) { handler.OnEndDrag(data); });
+        }
+
+        private static void Send<T>(GameObject target, System.Action<T> send) where T : class
+        {
             foreach (Component c in target.GetComponents<Component>())
             {
-                IPointerDownHandler handler = c as IPointerDownHandler;
+                T handler = c as T;
                 if (handler != null)
                 {
-                    handler.OnPointerDown(data);
-                }
-            }
-            foreach (Component c in target.GetComponents<Component>())
-            {
-                IPointerUpHandler handler = c as IPointerUpHandler;
-                if (handler != null)
-                {
-                    handler.OnPointerUp(data);
-                }
-            }
-            foreach (Component c in target.GetComponents<Component>())
-            {
-                IPointerClickHandler handler = c as IPointerClickHandler;
-                if (handler != null)
-                {
-                    handler.OnPointerClick(data);
+                    send(handler);
                 }
             }
         }

@@ -111,36 +111,15 @@ namespace Tests
             Assert.True(GameTest.StepUntil(delegate { return Client.IsWaitingForMulliganCommands() && Hud != null && UnityEngine.Object.FindObjectOfType<SessionCards>().GraphicMulligan.GraphicCards.Count(c => c.GetComponent<TouchScript.Gestures.TapGesture>().enabled) == 5; }), "the mulligan was not shown");
         }
 
-        // The mulligan, then the player's turns by the simple policy below to the match's end, its end screen and XP
-        // tapped away, until the game is back in the menu.
-        public bool PlayToTheMenu()
-        {
-            Mulligan();
-            int played = -1;
-            return GameTest.StepUntil(delegate
-            {
-                if (_ended != null)
-                {
-                    TapEndScreens();
-                }
-                else if (Client.ActivePlayer == ActorType.Player1 && Server.CurrentGameState == GameState.GameStarted && played != Client.CurrentTurn)
-                {
-                    played = Client.CurrentTurn;
-                    PlayTurn(true);
-                }
-                return Application.loadedLevelName == "Menu";
-            });
-        }
-
         public SessionHUD Hud
         {
             get { return UnityEngine.Object.FindObjectOfType<SessionHUD>(); }
         }
 
         // A practice match launched from the main menu as a guest does (Play, Practice, the class's Fight, the bot's
-        // Fight, the versus panel's fury), to the mulligan shown by the match scene; the bot's class tapped on the class
-        // column when given (else the one it shows); with cheats, four fingers on the menu's settings screen turn them on first.
-        public static LocalMatch FromTheMenu(bool cheats, CharacterClassType bot = CharacterClassType.None)
+        // Fight, the versus panel's fury), to the mulligan shown by the match scene; the player's and the bot's classes tapped
+        // on the class column when given (else the ones it shows); with cheats, four fingers on the menu's settings screen turn them on first.
+        public static LocalMatch FromTheMenu(bool cheats, CharacterClassType bot = CharacterClassType.None, CharacterClassType player = CharacterClassType.None)
         {
             GameTest.RunBootFlow();
             Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
@@ -155,12 +134,9 @@ namespace Tests
             }
             ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
             ((Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
+            TapClass(menu, player);
             ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
-            if (bot != CharacterClassType.None)
-            {
-                Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn classes = (Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
-                classes.ClassSelector.Buttons.Single(b => ((Assets.Scripts.Mono.Menus.Components.ClassSelectorButton)b).ClassType == bot).Btn.onClick.Invoke();
-            }
+            TapClass(menu, bot);
             ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_opponentInfoBody")).FightButton.onClick.Invoke();
             UnityEngine.UI.Button fury = (UnityEngine.UI.Button)MatchScene.GetField(MatchScene.GetField(MatchScene.GetField(menu, "_versusPanel"), "_furyModule"), "_chooseFuryButton");
             Assert.True(GameTest.StepUntil(delegate { return fury.gameObject.activeInHierarchy; }), "no fury choice");
@@ -170,6 +146,16 @@ namespace Tests
             match.Listen();
             match.WaitForTheMulligan();
             return match;
+        }
+
+        // The class tapped on the class column, when given.
+        private static void TapClass(Assets.Scripts.Mono.Menus.MenuUIManager menu, CharacterClassType type)
+        {
+            if (type != CharacterClassType.None)
+            {
+                Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn classes = (Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
+                classes.ClassSelector.Buttons.Single(b => ((Assets.Scripts.Mono.Menus.Components.ClassSelectorButton)b).ClassType == type).Btn.onClick.Invoke();
+            }
         }
 
         public static LocalMatch StartSolo()
@@ -242,49 +228,114 @@ namespace Tests
             return PumpUntil(delegate { return Client.ActivePlayer == ActorType.Player1 && Server.CurrentGameState == GameState.GameStarted; });
         }
 
-        // A simple policy for the player's turn, then its end: the fury when asked and ready, the weapon when it
-        // can strike, a card for an empty slot or a colorless one, once a turn any other card but a weapon, a move
-        // into the weapon's range.
-        public void PlayTurn(bool fury)
+        // The HUD ready for the player's hand: no animation of the match running or waiting (UIManager's graphic events).
+        public bool HudIdle
         {
-            bool replaced = false;
-            for (int actions = 0; actions < 15 && _ended == null; actions++)
+            get
             {
-                GameSession s = Client;
-                Card activable = s.GetCurrentlyActivableCards(ActorType.Player1).FirstOrDefault();
-                // only a card that the HUD shows a slot for can be dropped (the tutorial hides some)
-                List<Card> playable = s.GetPlayableCards(ActorType.Player1).Where(c => c.CardType == CardType.Colorless || Hud.Slots.PlayerSlotsList.Exists(g => g.Type.ToString() == c.CardType.ToString())).ToList();
-                Card card = playable.FirstOrDefault(c => c.CardType == CardType.Colorless || s.GetEquipedCard(ActorType.Player1, c.CardType) == null);
-                Card other = replaced ? null : playable.FirstOrDefault(c => c.CardType != CardType.Weapon);
-                Card weapon = s.GetWeapon(ActorType.Player1);
-                int opponent = s.GetCharacterPosition(ActorType.Player2);
-                int closer = s.GetReachablePositionsWithMoveAction(ActorType.Player1).OrderBy(p => Math.Abs(p - opponent)).DefaultIfEmpty(-1).First();
-                if (fury && s.IsFuryUnleashable(ActorType.Player1))
-                {
-                    Send(new LaunchFuryCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
-                }
-                else if (activable != null)
-                {
-                    Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = activable.SessionId });
-                }
-                else if (card != null || other != null)
-                {
-                    replaced = card == null;
-                    Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = (card ?? other).SessionId });
-                }
-                else if (weapon != null && closer >= 0 && s.GetDistanceBetweenPlayers() > weapon.GetAttackRange() && Math.Abs(closer - opponent) < s.GetDistanceBetweenPlayers())
-                {
-                    Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = closer });
-                }
-                else
-                {
-                    break;
-                }
+                UIManager ui = UnityEngine.Object.FindObjectOfType<UIManager>();
+                return ui != null && !((Assets.Scripts.GraphicEvents.GraphicEventManager)MatchScene.GetField(ui, "_graphicEventManager")).WaitingForGraphicEvents;
             }
-            if (_ended == null)
+        }
+
+        // The player's turns by the simple policy below to the match's end.
+        public bool PlayToTheEnd()
+        {
+            return GameTest.StepUntil(delegate
             {
-                Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                PlayNext();
+                return _ended != null;
+            });
+        }
+
+        private int _turn = -1;
+        private int _actions;
+        private bool _replaced;
+        private bool _struck;
+
+        // A simple policy for the player's turn, an action each time the HUD shows the player's turn (its end-turn button
+        // on) and is idle, made with the player's fingers: the fury button when ready, the slot of a card that can act
+        // pulled (the weapon strikes), the Rabbid dragged towards the bot while out of the weapon's range, a card dragged
+        // from the hand for an empty slot or a colorless one, once a turn any other card but a weapon, else the end-turn
+        // button.
+        public void PlayNext()
+        {
+            SessionHUD hud = Hud;
+            if (_ended != null || hud == null || !hud.Buttons.EndTurnButton.interactable || !hud.Buttons.EndTurnButton.gameObject.activeInHierarchy || !HudIdle)
+            {
+                return;
             }
+            GameSession s = Client;
+            if (_turn != s.CurrentTurn)
+            {
+                _turn = s.CurrentTurn;
+                _actions = 0;
+                _replaced = false;
+            }
+            Card activable = s.GetCurrentlyActivableCards(ActorType.Player1).FirstOrDefault();
+            // only a card that the HUD shows a slot for can be dropped (the tutorial hides some)
+            List<Card> playable = s.GetPlayableCards(ActorType.Player1).Where(c => c.CardType == CardType.Colorless || hud.Slots.PlayerSlotsList.Exists(g => g.Type.ToString() == c.CardType.ToString() && g.gameObject.activeInHierarchy)).OrderBy(c => c.CardType != CardType.Weapon).ToList();
+            Card weapon = s.GetWeapon(ActorType.Player1);
+            if (!_struck && s.GetHand(ActorType.Player1).Concat(new[] { weapon }).Any(c => c != null && c.CardType == CardType.Weapon))
+            {
+                // with a weapon, no other card (some push the bot away) before its first strike
+                playable.RemoveAll(c => c.CardType != CardType.Weapon);
+            }
+            Card card = playable.FirstOrDefault(c => c.CardType == CardType.Colorless || s.GetEquipedCard(ActorType.Player1, c.CardType) == null);
+            Card other = _replaced ? null : playable.FirstOrDefault(c => c.CardType != CardType.Weapon);
+            int opponent = s.GetCharacterPosition(ActorType.Player2);
+            int closer = s.GetReachablePositionsWithMoveAction(ActorType.Player1).OrderBy(p => Math.Abs(p - opponent)).DefaultIfEmpty(-1).First();
+            if (_actions++ >= 15)
+            {
+                hud.Buttons.EndTurnButton.onClick.Invoke();
+            }
+            else if (s.IsFuryUnleashable(ActorType.Player1) && hud.Fury.PlayerButton.gameObject.activeInHierarchy)
+            {
+                hud.Fury.PlayerButton.onClick.Invoke();
+            }
+            else if (activable != null)
+            {
+                _struck |= activable.CardType == CardType.Weapon;
+                PullSlot(activable);
+            }
+            else if (weapon != null && closer >= 0 && s.GetDistanceBetweenPlayers() > weapon.GetAttackRange() && Math.Abs(closer - opponent) < s.GetDistanceBetweenPlayers())
+            {
+                DragTheRabbid(closer);
+            }
+            else if (card != null || other != null)
+            {
+                _replaced = card == null;
+                DragFromTheHand(card ?? other);
+            }
+            else
+            {
+                hud.Buttons.EndTurnButton.onClick.Invoke();
+            }
+        }
+
+        // A finger put down on the card in the hand, moved up over the board and lifted there.
+        public void DragFromTheHand(Card card)
+        {
+            Finger finger = new Finger(UnityEngine.Object.FindObjectOfType<SessionCards>().FindHandCard(card).transform, Finger.Hand);
+            finger.MoveTo(null, Finger.Board);
+            finger.Lift();
+        }
+
+        // The card's slot on the HUD pulled down and let go.
+        public void PullSlot(Card card)
+        {
+            GameObject slot = Hud.Slots.GetGraphicSlot(true, card.CardType).gameObject;
+            UnityEngine.EventSystems.PointerInput.Drag(slot, Finger.Hand, Finger.Hand + new Vector2(0f, -150f));
+            BootScene.StepFrame();
+        }
+
+        // A finger put down on the player's Rabbid, moved onto the board's square and lifted there.
+        public void DragTheRabbid(int square)
+        {
+            SessionArena arena = UnityEngine.Object.FindObjectOfType<SessionArena>();
+            Finger finger = new Finger(arena.PlayerRoot.GetComponentInChildren<RabbidCharacter>().transform, Finger.Board);
+            finger.MoveTo(arena.BoardTiles[square].transform, Finger.Board);
+            finger.Lift();
         }
 
         // After the match's end: the end screen's skip button once it shows, then a tap on the XP popup once its bar is
@@ -303,7 +354,7 @@ namespace Tests
             }
             else if (hud != null && hud.IsXpAnimComplete())
             {
-                TouchScript.TouchManagerInstance.Instance.RaiseTouchesBegan(new List<TouchScript.ITouch> { new TouchScript.TouchPoint(0, Vector2.zero) });
+                Finger.Tap(null);
             }
         }
 
@@ -316,6 +367,46 @@ namespace Tests
         public NotifyIdleServerCommand LastIdle()
         {
             return (NotifyIdleServerCommand)_received.Last(command => command is NotifyIdleServerCommand);
+        }
+    }
+
+    // A finger of the player on the match's screen, through TouchScript (the stand-in's touches carry their hit): put
+    // down on what it touches at a point of the screen, moved, lifted, a frame passing at each.
+    public class Finger
+    {
+        // a point of the hand (the bottom of the screen) and one above, over the board and the HUD's slots
+        public static readonly Vector2 Hand = new Vector2(960f, 100f);
+        public static readonly Vector2 Board = new Vector2(960f, 540f);
+
+        private static int _ids;
+        private readonly TouchScript.TouchPoint _touch;
+
+        public Finger(Transform on, Vector2 at)
+        {
+            _touch = new TouchScript.TouchPoint(++_ids, at);
+            _touch.Hit = on != null ? new TouchScript.Hit.TouchHit(on) : null;
+            TouchScript.TouchManagerInstance.Instance.RaiseTouchesBegan(new List<TouchScript.ITouch> { _touch });
+            BootScene.StepFrame();
+        }
+
+        public void MoveTo(Transform on, Vector2 at)
+        {
+            _touch.Position = at;
+            _touch.Hit = on != null ? new TouchScript.Hit.TouchHit(on) : null;
+            TouchScript.TouchManagerInstance.Instance.RaiseTouchesMoved(new List<TouchScript.ITouch> { _touch });
+            BootScene.StepFrame();
+        }
+
+        public void Lift()
+        {
+            TouchScript.TouchManagerInstance.Instance.RaiseTouchesEnded(new List<TouchScript.ITouch> { _touch });
+            BootScene.StepFrame();
+        }
+
+        // Put down and lifted on the same thing (or on nothing but the screen).
+        public static void Tap(Transform on)
+        {
+            new Finger(on, Board).Lift();
         }
     }
 
@@ -334,7 +425,7 @@ namespace Tests
             List<GraphicCard3d> tapped = UnityEngine.Object.FindObjectOfType<SessionCards>().GraphicMulligan.GraphicCards.Take(2).ToList();
             List<int> rerolled = tapped.Select(c => c.LogicCard.SessionId).ToList();
             int drawPile = match.Server.GetDrawPile(ActorType.Player1).Count();
-            tapped.ForEach(c => c.GetComponent<TouchScript.Gestures.TapGesture>().RaiseTapped());
+            tapped.ForEach(c => Finger.Tap(c.transform));
             match.Mulligan();
             Assert.True(GameTest.StepUntil(delegate { return client.HasAlreadyPerformedMulligan(ActorType.Player1); }));
             Assert.True(client.HasAlreadyPerformedMulligan(ActorType.Player2), "the bot did not answer the mulligan");
@@ -409,11 +500,7 @@ namespace Tests
             LocalMatch match = LocalMatch.PrepareSolo();
             match.EnterMatchScene();
             match.Mulligan();
-            for (int turn = 0; turn < 60 && match.Ended == null; turn++)
-            {
-                Assert.True(match.PumpUntil(delegate { return match.Ended != null || (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted); }));
-                match.PlayTurn(true);
-            }
+            Assert.True(match.PlayToTheEnd(), "the match did not end");
 
             Assert.NotNull(match.Ended);
             Assert.Equal(GameLostCause.Death, match.Ended.GameResultInfos.Cause);
@@ -487,7 +574,7 @@ namespace Tests
         [Fact]
         public void TheCheatPanelsAutoWinEndsTheLocalMatchWithThePlayerWinning()
         {
-            LocalMatch match = StartWithCheatPanel();
+            LocalMatch match = StartWithCheatPanel(false);
 
             // Its energy button fills every slot (10) and every point of energy, on the server and the client.
             GUI.ClickNextButton("Unlock Energy");
@@ -516,29 +603,44 @@ namespace Tests
             Assert.Equal(ActorType.Player1, match.Ended.GameResultInfos.Player);
             Assert.True(match.Server.GetCharacterLife(ActorType.Player2) <= 0);
             Assert.Equal(GameState.Finished, match.Server.CurrentGameState);
+            Assert.True(StepUntil(delegate { return match.Hud.Stats.OpponentHealthPointsText.text == "0"; }), "the HUD shows the bot at " + match.Hud.Stats.OpponentHealthPointsText.text);
         }
 
+        // The player's turns ended with the HUD's button until a hit of the bot wounds the player: the HUD shows the
+        // wound, then the full life once the cheat panel's Restore Life is pressed and the options popup closed.
         [Fact]
         public void TheCheatPanelsRestoreLifeGivesAWoundedPlayerBackItsStartingLife()
         {
-            LocalMatch match = StartWithCheatPanel();
-            match.Server.ForceCharacterHitPoints(ActorType.Player1, 12);
-            match.Client.ForceCharacterHitPoints(ActorType.Player1, 12);
+            LocalMatch match = StartWithCheatPanel(true);
+            string wounded = match.Client.GetCharacterLife(ActorType.Player1).ToString();
+            Assert.NotEqual(GlobalConstants.InitialHitPoints.ToString(), wounded);
+            Assert.Equal(wounded, match.Hud.Stats.PlayerHealthPointsText.text);
 
             GUI.ClickNextButton("Restore Life");
             BootScene.StepFrame();
             Assert.Equal(GlobalConstants.InitialHitPoints, match.Server.GetCharacterLife(ActorType.Player1));
             Assert.Equal(GlobalConstants.InitialHitPoints, match.Client.GetCharacterLife(ActorType.Player1));
-            Assert.True(StepUntil(delegate { return match.Hud.Stats.PlayerHealthPointsText.text == GlobalConstants.InitialHitPoints.ToString(); }), "the HUD shows " + match.Hud.Stats.PlayerHealthPointsText.text);
+            match.Hud.Options.CloseButton.onClick.Invoke();
+            Assert.True(StepUntil(delegate { return match.HudIdle && match.Hud.Stats.PlayerHealthPointsText.text == GlobalConstants.InitialHitPoints.ToString(); }), "the HUD shows " + match.Hud.Stats.PlayerHealthPointsText.text);
         }
 
-        // Cheats on in the menu's settings, a match to the player's turn, then the HUD's options button, whose popup
-        // shows the cheat panel that SessionHUD makes.
-        private static LocalMatch StartWithCheatPanel()
+        // Cheats on in the menu's settings, a match to the player's turn (once the bot has hit the player, when asked,
+        // the player's turns ended with the HUD's button until then), then the HUD's options button, whose popup shows
+        // the cheat panel that SessionHUD makes.
+        private static LocalMatch StartWithCheatPanel(bool wounded)
         {
             LocalMatch match = LocalMatch.FromTheMenu(true);
             match.Mulligan();
-            Assert.True(match.PumpUntilPlayerTurn());
+            Assert.True(StepUntil(delegate
+            {
+                bool ready = match.Hud.Buttons.EndTurnButton.interactable && match.HudIdle;
+                if (ready && wounded && match.Client.GetCharacterLife(ActorType.Player1) == GlobalConstants.InitialHitPoints)
+                {
+                    match.Hud.Buttons.EndTurnButton.onClick.Invoke();
+                    return false;
+                }
+                return ready;
+            }), "the player's turn never came");
             match.Hud.Buttons.OptionsButton.onClick.Invoke();
             Assert.True(UnityEngine.Object.FindObjectOfType<CheatUi>().gameObject.activeInHierarchy);
             return match;

@@ -47,6 +47,29 @@ namespace Tests
             }
         }
 
+        // PvP from the menu (Play, PvP, Fight) with nobody else searching: the menu asks for any opponent class and
+        // the backend's bot comes with a class that the game manages, shown on the versus panel and loaded by the
+        // match scene, with no error.
+        [Fact]
+        public void APvpSearchWithNobodyElseMeetsABotOfARealClass()
+        {
+            RunBootFlow();
+            Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogInAsGuest(menu);
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
+                ((Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).QuickFightButtonClickedEvent.Invoke();
+                ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
+                UnityEngine.UI.Button fury = (UnityEngine.UI.Button)MatchScene.GetField(MatchScene.GetField(MatchScene.GetField(menu, "_versusPanel"), "_furyModule"), "_chooseFuryButton");
+                Assert.True(StepUntil(delegate { return fury.gameObject.activeInHierarchy; }), "no fury choice");
+                fury.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Session.SessionHUD>() != null; }), "the match scene did not load its HUD");
+            }));
+            Assert.Equal("bot", Menu.OpponentType);
+            Assert.True(GameTools.IsPlayableCharacterClassType(UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.MatchInfoHolder>().OpponentClass));
+        }
+
         [Fact]
         public void AnOpponentWhoseSyncLagsIsReportedDisconnected()
         {

@@ -10,7 +10,6 @@ using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Boot;
 using Newtonsoft.Json.Linq;
-using TouchScript;
 using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
@@ -90,7 +89,7 @@ namespace Tests
             ((Button)MatchScene.GetField(Object.FindObjectOfType<GenericPopup>(), "_dismissButton")).onClick.Invoke();
         }
 
-        // The mission's steps as a player ends them (the popup's button, taps, the player's own commands), the bot's and
+        // The mission's steps as a player ends them (the popup's button, taps, fingers on the hand, the slots and the board), the bot's and
         // the engine's animations ending by themselves, then the free end of the match by LocalMatch's simple policy (the fury when mission 3 has taught it)
         // and its end screens, until the mission is completed and the menu is back. The set-up is checked at the start.
         private static LocalMatch PlayMission(List<MissionStep> steps, System.Action<GameSession> setUp)
@@ -103,7 +102,6 @@ namespace Tests
             Assert.True(StepUntil(delegate { return match.Client.CurrentGameState == GameState.GameStarted; }), "the mission did not start");
             setUp(match.Client);
             int ended = 0;
-            int playedTurn = 0;
             Assert.True(match.PumpUntil(delegate
             {
                 TutorialCondition condition = ended < steps.Count ? steps[ended].EndConditions.Single() : null;
@@ -113,11 +111,7 @@ namespace Tests
                 }
                 else if (condition is EndGameTutorialCondition)
                 {
-                    if (match.Client.ActivePlayer == ActorType.Player1 && match.Server.CurrentGameState == GameState.GameStarted && playedTurn != match.Client.CurrentTurn)
-                    {
-                        playedTurn = match.Client.CurrentTurn;
-                        match.PlayTurn(true);
-                    }
+                    match.PlayNext();
                 }
                 else if (condition != null && EndStep(match, condition))
                 {
@@ -128,12 +122,13 @@ namespace Tests
             return match;
         }
 
-        // What the player does for the step, once the match is where the step waits; false until then. The steps that
-        // the bot or the engine end need nothing.
+        // What the player does for the step with the HUD and fingers, once the match is where the step waits and the HUD
+        // is idle; false until then. The steps that the bot or the engine end need nothing.
         private static bool EndStep(LocalMatch match, TutorialCondition condition)
         {
             GameSession client = match.Client;
             bool playersTurn = client.ActivePlayer == ActorType.Player1;
+            bool ready = playersTurn && match.HudIdle;
             if (condition is DismissPopupTutorialCondition)
             {
                 GenericPopup popup = Object.FindObjectOfType<GenericPopup>();
@@ -145,31 +140,43 @@ namespace Tests
             }
             else if (condition is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)condition).Player == PlayerType.Player)
             {
+                if (!ready)
+                {
+                    return false;
+                }
                 int card = ((CardInSlotTutorialCondition)condition).CardId;
-                match.Send(new PlayCardCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, CardId = client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card).SessionId });
+                match.DragFromTheHand(client.GetHand(ActorType.Player1).First(c => c.DatabaseId == card));
             }
             else if (condition is LaunchAttackTutorialCondition && playersTurn)
             {
-                match.Send(new PayAbilityCostCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, CardId = client.GetWeapon(ActorType.Player1).SessionId });
+                // once the weapon's slot glows
+                if (!ready || !match.Hud.Slots.GetGraphicSlot(true, SlotType.Weapon).ActivableLayout.activeSelf)
+                {
+                    return false;
+                }
+                match.PullSlot(client.GetWeapon(ActorType.Player1));
             }
             else if (condition is MovePlayerOnBoardSpaceTutorialCondition)
             {
-                match.Send(new MoveActionCommand { Sender = ActorType.Player1, Receiver = ActorType.Server, TargetPlayerType = PlayerType.Player, Position = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space });
+                if (!ready)
+                {
+                    return false;
+                }
+                match.DragTheRabbid(((MovePlayerOnBoardSpaceTutorialCondition)condition).Space);
             }
             else if (condition is TapTutorialCondition)
             {
                 // a tap made while the text is still typing shows the whole text; the next one ends the step
-                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
-                BootScene.StepFrame();
-                TouchManagerInstance.Instance.RaiseTouchesEnded(new List<ITouch> { new TouchPoint(0, Vector2.zero) });
+                Finger.Tap(null);
+                Finger.Tap(null);
             }
             else if (condition is EndTurnTutorialCondition && ((EndTurnTutorialCondition)condition).Player == ActorType.Player1)
             {
-                if (!playersTurn)
+                if (!ready || !match.Hud.Buttons.EndTurnButton.interactable)
                 {
                     return false;
                 }
-                match.Send(new EndTurnCommand { Sender = ActorType.Player1, Receiver = ActorType.Server });
+                match.Hud.Buttons.EndTurnButton.onClick.Invoke();
             }
             return true;
         }

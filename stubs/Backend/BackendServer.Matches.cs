@@ -179,7 +179,7 @@ namespace Backend
             match.PlayerIdB = "bot-" + match.StorageKey.Substring(0, 12);
             WaitingPlayer bot = new WaitingPlayer();
             bot.Username = string.IsNullOrEmpty(BotName) ? "Bot" : BotName;
-            bot.PlayerClass = !string.IsNullOrEmpty(me.OpponentClass) && me.OpponentClass != "None" ? me.OpponentClass : me.PlayerClass;
+            bot.PlayerClass = !string.IsNullOrEmpty(me.OpponentClass) && me.OpponentClass != "None" && me.OpponentClass != "Any" ? me.OpponentClass : me.PlayerClass;
             bot.DeckId = Guid.Empty.ToString();
             return MatchmakingAnswer(match, me, bot, true);
         }

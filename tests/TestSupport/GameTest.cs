@@ -94,6 +94,8 @@ namespace Tests
             OnlineServiceLocator.Release();
             TrackingManager.Term();
             EngineLoop.Reset();
+            // the touch manager, with the handlers of a start's objects
+            typeof(TouchScript.TouchManagerInstance).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             DebugConstants.UseCheat = false;
             PlaygroundInitializer.SignOutAccount();
             BuildInfo.MetadataRequestCompleted = null;

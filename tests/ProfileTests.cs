@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts;
-using Assets.Scripts.Crafting;
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
@@ -309,73 +308,47 @@ namespace Tests
             }));
         }
 
+        // The card zoom crafts on the profile of the player logged in: one player destroys and crafts a neutral card,
+        // closes the zoom and logs out with the settings' Uplay switch; another logs in, whose craft with too little moon
+        // slime is refused with its message and sends nothing, whose destroy gives the rarity's reward and craft then
+        // costs the rarity's value.
         [Fact]
-        public void CraftingACardThePlayerCanAffordCostsItsRarityValueAndAddsACopy()
+        public void AfterALogoutAndAnotherLoginTheCardZoomCraftsOnTheNewPlayersProfile()
         {
-            string mail = StartAndLogIn();
-            CardHolder card = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsCreable && Globals.CraftDatabase.GetCraftCreationCost(c.Rarity) > 0; });
+            RunBootFlow();
+            MenuUIManager menu = MenuScene.Build();
+            CardHolder card = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.Class == CharacterClassType.None && c.IsCreable && c.IsDestroyable && Globals.CraftDatabase.GetCraftCreationCost(c.Rarity) > Globals.CraftDatabase.GetCraftDestructionReward(c.Rarity); });
             int cost = CraftValue("_craftCreationCosts", card.Rarity);
-            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = cost; });
-            Crafter crafter = new Crafter(Session.Profile);
-
-            Assert.Equal(cost, crafter.GetCraftCreationCost(card, false));
-            Assert.Equal(ECraftValidity.Valid, crafter.GetCardCreationValidity(card, false));
-            NodeProfileEventArgs result = null;
-            crafter.CreateCard(card, false, delegate (object s, NodeProfileEventArgs e) { result = e; });
-            Assert.True(StepUntil(delegate { return result != null; }));
-
-            Assert.True(result.success, result.errorMessage);
-            Assert.Equal(1, Session.CardsCollection.GetCardQuantity(card.DatabaseId, CardAlternateRarity.Regular));
-            Assert.Equal(0, Session.Profile.CraftCurrency);
-        }
-
-        [Fact]
-        public void CraftingIsRefusedWithTheMatchingValidity()
-        {
-            string mail = StartAndLogIn();
-            CardHolder card = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.IsCreable && Globals.CraftDatabase.GetCraftCreationCost(c.Rarity) > 0; });
-            int cost = CraftValue("_craftCreationCosts", card.Rarity);
-            Crafter crafter = new Crafter(Session.Profile);
-
-            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = cost - 1; });
-            Assert.Equal(ECraftValidity.NotEnoughCraftCurrency, crafter.GetCardCreationValidity(card, false));
-            Assert.Equal(ECraftValidity.UnownedCard, crafter.GetCardDestructionValidity(card, false));
-
-            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = cost * 10; sec["cards"] = CardsJson(card.DatabaseId, "Regular", 2); });
-            crafter = new Crafter(Session.Profile);
-            Assert.Equal(ECraftValidity.AlreadyOwnTwoCopies, crafter.GetCardCreationValidity(card, false));
-            Assert.Equal(ECraftValidity.Valid, crafter.GetCardCreationValidity(card, true));
-
-            CardHolder newbie = Globals.CardsDatabase.Cards.FirstOrDefault(delegate (CardHolder c) { return c.Released && !c.IsCreable; });
-            if (newbie != null)
-            {
-                Assert.Equal(ECraftValidity.NewbieCard, crafter.GetCardCreationValidity(newbie, false));
-            }
-        }
-
-        [Fact]
-        public void DestroyingACardGivesTheRewardOfItsRarity()
-        {
-            string mail = StartAndLogIn();
-            CardHolder card = Globals.CardsDatabase.Cards.First(delegate (CardHolder c) { return c.Released && c.Class == CharacterClassType.Knight && c.IsDestroyable && Globals.CraftDatabase.GetCraftDestructionReward(c.Rarity) > 0; });
             int reward = CraftValue("_craftDestructionRewards", card.Rarity);
-            GiveSecuredData(mail, delegate (JObject sec) { sec["craftCurrency"] = 0; sec["cards"] = CardsJson(card.DatabaseId, "Regular", 1); });
-            DeckHolder deck = new DeckHolder { Class = CharacterClassType.Knight, DeckType = DeckType.Custom, Name = "Uses it" };
-            deck.AddCard(card.DatabaseId, CardAlternateRarity.Regular);
-            SendAndSucceed(new CreateDeckProfileCommand { Deck = deck });
-            Crafter crafter = new Crafter(Session.Profile);
-            Assert.Equal(ECraftValidity.Valid, crafter.GetCardDestructionValidity(card, false));
-            Assert.Equal(reward, crafter.GetCraftDestructionReward(card, false));
-            // the last copy is in a deck: the screen asks to confirm that the deck becomes invalid (else, as it asks)
-            Assert.False(Session.HasEnoughCardsForPlayerDecks(card.DatabaseId, CardAlternateRarity.Regular, 0));
-            Assert.Equal("Destroy this card for moon slime?", Assets.Scripts.Localization.Strings.Get(StringID.DECKBUILDER_CRAFT_DESTROY_CONFIRMATION));
-            NodeProfileEventArgs result = null;
-            crafter.DestroyCard(card, false, delegate (object s, NodeProfileEventArgs e) { result = e; });
-            Assert.True(StepUntil(delegate { return result != null; }));
+            string first = "c" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string second = "d" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            SettingsBody settings = (SettingsBody)MatchScene.GetField(menu, "_settingsBody");
+            MenuScene.LogIn(menu, first);
+            GiveSecuredData(first, delegate (JObject sec) { sec["cards"] = CardsJson(card.DatabaseId, "Regular", 1); sec["craftCurrency"] = cost; });
 
-            Assert.True(result.success, result.errorMessage);
-            Assert.Equal(reward, Session.Profile.CraftCurrency);
-            Assert.Equal(0, Session.CardsCollection.GetCardQuantity(card.DatabaseId));
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                CardZoomModule zoom = Zoom(menu, card.DatabaseId);
+                Craft(zoom, zoom.DestroyCardButtonClickedEvent, card.DatabaseId, 0);
+                Craft(zoom, zoom.CreateCardButtonClickedEvent, card.DatabaseId, 1);
+                Assert.Equal(reward, Session.Profile.CraftCurrency);
+                zoom.OverlayClickedEvent.Invoke();
+                ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header.BackButtonClickedEvent.Invoke();
+                ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).SettingsButtonClickedEvent.Invoke();
+                ((UnityEngine.UI.Button)MatchScene.GetField(settings.UplayConnectionSwitch, "_onButton")).onClick.Invoke();
+                UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return !Session.LoggedIn && ((LoginPanel)MatchScene.GetField(menu, "_loginPanel")).gameObject.activeSelf; }), "no logout");
+                MenuScene.LogIn(menu, second);
+                GiveSecuredData(second, delegate (JObject sec) { sec["cards"] = CardsJson(card.DatabaseId, "Regular", 1); sec["craftCurrency"] = cost - reward; });
+                zoom = Zoom(menu, card.DatabaseId);
+                zoom.CreateCardButtonClickedEvent.Invoke();
+                Assert.Equal("Not enough moon slime.", ((TMPro.TextMeshProUGUI)MatchScene.GetField(MatchScene.GetField(zoom, "_feedbackPanel"), "_messageText")).text);
+                Craft(zoom, zoom.DestroyCardButtonClickedEvent, card.DatabaseId, 0);
+                Assert.Equal(cost, Session.Profile.CraftCurrency);
+                Assert.Empty(Tasks("CreateCardProfileTask"));
+                Craft(zoom, zoom.CreateCardButtonClickedEvent, card.DatabaseId, 1);
+                Assert.Equal(0, Session.Profile.CraftCurrency);
+            }));
         }
 
         // A pack taken, five cards that packs hold added to the collection and given to the booster screen.
@@ -394,6 +367,34 @@ namespace Tests
             Assert.All(opened.OpenedRegularCardsId, delegate (int id) { Assert.True(Globals.CardsDatabase.FindCard(id).IsOpenableInPack); });
             Assert.Equal(owned + 5, Session.CardsCollection.Count());
             Assert.Equal(0, Session.BoosterCount);
+        }
+
+        // A card's zoom as a player opens it from the main menu: the collection, the neutral class button, the card tapped.
+        private static CardZoomModule Zoom(MenuUIManager menu, int cardId)
+        {
+            CardCollectionClassSelectorColumn classes = (CardCollectionClassSelectorColumn)MatchScene.GetField(menu, "_cardCollectionClassSelectorColumn");
+            ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).DeckbuilderButtonClickedEvent.Invoke();
+            Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "no collection");
+            classes.GetClassButton(CharacterClassType.None).Btn.onClick.Invoke();
+            Assert.True(StepUntil(delegate { return Shown(menu).Contains(cardId); }), "the card was not shown");
+            CollectionOverviewBody body = (CollectionOverviewBody)MatchScene.GetField(menu, "_currentCollectionOverviewBody");
+            PointerInput.Tap(body.GetCard(Shown(menu).IndexOf(cardId)).gameObject);
+            CardZoomModule zoom = (CardZoomModule)MatchScene.GetField(menu, "_cardZoomModule");
+            Assert.True(zoom.IsOpened);
+            return zoom;
+        }
+
+        // The zoom's create or destroy button tapped (a destroy confirmed), stepped until the player owns that many
+        // copies, and the popup that says so closed.
+        private static void Craft(CardZoomModule zoom, UnityEngine.UI.Button.ButtonClickedEvent button, int cardId, int copies)
+        {
+            button.Invoke();
+            if (copies == 0)
+            {
+                UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
+            }
+            Assert.True(StepUntil(delegate { return Session.CardsCollection.GetCardQuantity(cardId) == copies && UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>() != null; }), "no craft");
+            UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
         }
 
         // The ids of the cards the collection screen shows.

@@ -11,13 +11,6 @@ namespace Assets.Scripts.Crafting
     {
         private const int MaxCopiesPerAlternateRarity = 2;
 
-        private readonly NodeProfile _profile;
-
-        public Crafter(NodeProfile profile)
-        {
-            _profile = profile;
-        }
-
         public ECraftValidity GetCardCreationValidity(CardHolder card, bool isFoil)
         {
             if (!card.IsCreable)
@@ -30,7 +23,7 @@ namespace Assets.Scripts.Crafting
                 return ECraftValidity.AlreadyOwnTwoCopies;
             }
 
-            if (_profile.CraftCurrency < GetCraftCreationCost(card, isFoil))
+            if (Menu.ClientProfileSession.Profile.CraftCurrency < GetCraftCreationCost(card, isFoil))
             {
                 return ECraftValidity.NotEnoughCraftCurrency;
             }
@@ -77,7 +70,7 @@ namespace Assets.Scripts.Crafting
 
         private int GetOwnedQuantity(CardHolder card, bool isFoil)
         {
-            return _profile.CardsCollection.GetCardQuantity(card.DatabaseId, isFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Regular);
+            return Menu.ClientProfileSession.Profile.CardsCollection.GetCardQuantity(card.DatabaseId, isFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Regular);
         }
     }
 }

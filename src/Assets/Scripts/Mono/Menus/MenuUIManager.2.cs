@@ -112,7 +112,7 @@ namespace Assets.Scripts.Mono.Menus
                 return;
             }
 
-            var crafter = new Crafter(Menu.ClientProfileSession.Profile);
+            var crafter = new Crafter();
             _cardZoomModule.SetCrafter(crafter);
         }
 

@@ -239,6 +239,7 @@ namespace Tests
                 modes.ArcadeButtonClickedEvent.Invoke();
                 DeckHolder deck = classes.GetActiveDeckSelector().SelectedDeck;
                 Assert.NotNull(deck);
+                Assert.Equal("Basic deck", classes.GetActiveDeckSelector().SelectedButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
                 classInfo.FightButton.onClick.Invoke();
                 Assert.True(opponents.gameObject.activeSelf);
                 header.BackButtonClickedEvent.Invoke();

@@ -99,7 +99,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null)
+            if (o == null && other != null && !(other is Object))
             {
                 return false;
             }

@@ -17,8 +17,9 @@ namespace Tests
     {
         // Two players with the friends overlay (SocialUI, from the player bundle): one in the menu, the other with an
         // overlay of its own, each opened with its arrow. The second adds the first (add friends, the gamertag typed,
-        // send) and sees the sent invitation as a row; the first sees it as a row of its list and accepts it with the
-        // row's yes button; both lists then show the other as a friend's row.
+        // send) and sees the sent invitation as a row; the first sees it as a row of its list and refuses it with the
+        // row's no button; invited again, accepts it with the yes button; both lists then show the other as a friend's
+        // row, the first's under its one title (no row left empty).
         [Fact]
         public void AFriendInvitationIsARowOfBothListsAcceptedWithItsButtonAndBothListsShowTheFriend()
         {
@@ -38,16 +39,23 @@ namespace Tests
                 Tap(aliceUi, "_arrowButton");
                 Tap(bobUi, "_arrowButton");
                 bobList.AddFriendsButtonClickedEvent.Invoke();
-                ((InputField)MatchScene.GetField(bobInvites, "_friendGamertagField")).text = alice.Profile.gamertag.ToString();
-                Assert.True(((Button)MatchScene.GetField(bobInvites, "_sendButton")).interactable);
-                Tap(bobInvites, "_sendButton");
-                Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 1 && Rows(aliceList).Length == 1; }), "no invitation row");
-                Tap(Rows(aliceList)[0], "_yesButton");
+                foreach (string answer in new string[] { "_noButton", "_yesButton" })
+                {
+                    ((InputField)MatchScene.GetField(bobInvites, "_friendGamertagField")).text = alice.Profile.gamertag.ToString();
+                    Assert.True(((Button)MatchScene.GetField(bobInvites, "_sendButton")).interactable);
+                    Tap(bobInvites, "_sendButton");
+                    Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 1 && Rows(aliceList).Length == 1; }), "no invitation row");
+                    Tap(Rows(aliceList)[0], answer);
+                    Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 0 && (answer == "_yesButton" || Rows(aliceList).Length == 0); }), "the invitation stayed");
+                }
                 Assert.True(StepUntil(delegate { return Rows(bobInvites).Length == 0 && Rows(aliceList).Length == 1 && ((Button)MatchScene.GetField(Rows(aliceList)[0], "_fightButton")).gameObject.activeSelf; }), "no friend row");
                 Tap(bobInvites.BackButton, null);
                 Assert.True(StepUntil(delegate { return Rows(bobList).Length == 1; }), "no friend row for the other");
             }));
             Assert.Equal(bob.Profile.gamertag.ToString(), ((TMPro.TextMeshProUGUI)MatchScene.GetField(Rows(aliceList)[0], "_friendNameText")).text);
+            Transform content = ((ScrollRect)MatchScene.GetField(aliceList, "_scrollRect")).content;
+            Assert.Equal(2, content.childCount);
+            Assert.Equal("Online (1)", content.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(alice.Profile.gamertag.ToString(), ((TMPro.TextMeshProUGUI)MatchScene.GetField(Rows(bobList)[0], "_friendNameText")).text);
             bobUi.Clear();
         }

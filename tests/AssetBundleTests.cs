@@ -78,12 +78,12 @@ namespace Tests
             try
             {
                 Backend.BundleCheckInMaintenance = true;
-                Assert.Equal(Strings.Get(StringID.MESSAGE_DESC_MAINTENANCE), RunBootFlowToTheEnd());
+                Assert.Equal("The servers are in maintenance. Please come back later.", RunBootFlowToTheEnd());
                 ResetEngine();
 
                 Backend.BundleCheckInMaintenance = false;
                 Backend.BundleVersion = BuildInfo.VERSION + "_next";
-                Assert.Equal(Strings.Get(StringID.MESSAGE_WARNING_DESC_FORCED_UPDATE), RunBootFlowToTheEnd());
+                Assert.Equal("A new version of the game is available. Please update the game.", RunBootFlowToTheEnd());
                 Assert.Null(EngineLoop.RequestedScene);
                 Assert.Empty(Directory.GetFiles(AssetLoadingUtilities.GetPatchDirectory()));
             }

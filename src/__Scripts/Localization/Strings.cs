@@ -80,7 +80,7 @@ namespace Assets.Scripts.Localization
             }
         }
 
-        private static void InitDefaultStringTable(Language lng)
+        public static void InitDefaultStringTable(Language lng)
         {
             try
             {

@@ -1,8 +1,10 @@
+using Assets.Scripts.Localization;
 using UnityEngine;
 
 namespace Assets.Scripts.Mono {
 	public class AppInitializer : GameFlowStep {
 		private void OnEnable() {
+			Strings.InitDefaultStringTable(Strings.CurrentLanguage);
 			StepMessage(string.Empty);
 			Input.multiTouchEnabled = false;
 

@@ -74,25 +74,28 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AMetadataRefusalBecomesTheFlowsErrorMessageWithTheVersionAndRegionFromTheSettings()
+        // A version the server refuses, a region it does not serve: the flow's error popup names them.
+        [Theory]
+        [InlineData("ncsa", MetadataRequestStatus.UNKNOWN_VERSION)]
+        [InlineData("atlantis", MetadataRequestStatus.INVALID_REGION)]
+        public void AMetadataRefusalBecomesTheFlowsErrorMessageWithTheVersionAndRegionFromTheSettings(string region, MetadataRequestStatus refusal)
         {
             string version = BuildInfo.VERSION;
             try
             {
-                Environment.SetEnvironmentVariable("RCG_SERVER_REGION", "ncsa");
+                Environment.SetEnvironmentVariable("RCG_SERVER_REGION", region);
                 File.WriteAllText(Config.GetConfigFilePath(), "{\"versionOverride\":\"RCG_TEST_VERSION\",\"logWebRequests\":true}");
-                Backend.RequiredVersion = version;
+                Backend.RequiredVersion = refusal == MetadataRequestStatus.UNKNOWN_VERSION ? version : null;
 
                 BootScene scene = BootScene.Build();
                 Assert.False(scene.Run(Timeout, null));
 
                 Assert.Equal("RCG_TEST_VERSION", BuildInfo.VERSION);
-                Assert.Equal("NCSA", BuildInfo.REGION);
+                Assert.Equal(region.ToUpper(), BuildInfo.REGION);
                 Assert.True(Config.getCurrent().logWebRequests);
-                Assert.Equal(MetadataRequestStatus.UNKNOWN_VERSION, scene.NetworkInitializer.Status);
-                Assert.Equal(Strings.GetMetadataRequestStatusLocErrorMessage(MetadataRequestStatus.UNKNOWN_VERSION, "RCG_TEST_VERSION", "NCSA"), scene.ErrorMessage);
-                Assert.Contains("RCG_TEST_VERSION", scene.ErrorMessage);
+                Assert.Equal(refusal, scene.NetworkInitializer.Status);
+                Assert.Equal(Strings.GetMetadataRequestStatusLocErrorMessage(refusal, "RCG_TEST_VERSION", region.ToUpper()), scene.ErrorMessage);
+                Assert.Contains("region " + region.ToUpper(), scene.ErrorMessage);
                 Assert.Null(EngineLoop.RequestedScene);
             }
             finally

@@ -21,6 +21,9 @@ namespace Backend
             "dynamic-store", "houston-store", "betamanager"
         };
 
+        // The regions the server directory serves (ServerRegion's); another gets INVALID_REGION.
+        private static readonly string[] Regions = new string[] { "EMEA", "NCSA", "APAC" };
+
         private Func<byte[], string> _fileHasher = DefaultFileHasher;
 
         // How a file is hashed for the patch checks; the client uses Security.digestBytes.
@@ -107,6 +110,10 @@ namespace Backend
             if (!string.IsNullOrEmpty(RequiredVersion) && version != RequiredVersion)
             {
                 return Error(ErrorCodes.UNKNOWN_VERSION, "Unknown version " + version);
+            }
+            if (!string.IsNullOrEmpty(region) && Array.IndexOf(Regions, region) < 0)
+            {
+                return Error(ErrorCodes.INVALID_REGION, "Unknown region " + region);
             }
             JObject data = new JObject();
             data["name"] = FarmName;

@@ -1168,6 +1168,7 @@ namespace Backend
         public const long MIGRATION_CONFIRMATION_REQUIRED = 33554503;
         public const long MIGRATION_SAME_PROFILE = 33554504;
         public const long SESSION_NOT_FOUND = 33554533;
+        public const long INVALID_REGION = 33554561;
         public const long UNKNOWN_VERSION = 33554562;
         public const long GAME_VERSION_MISMATCH = 33554566;
         public const long DATA_VERSION_MISMATCH = 33554567;

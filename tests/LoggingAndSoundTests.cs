@@ -37,8 +37,7 @@ namespace Tests
         public void TheLogFileIsAppendedToAndKeepsTheStackOfWarningsAndErrorsOnly()
         {
             File.WriteAllText(LogFile, "from the last start\n");
-            GameObject autoLog = new GameObject("AutoLog");
-            autoLog.AddComponent<AutoLog>();
+            Boot.BootScene.Build();
 
             Debug.Log("a plain message");
             Debug.LogWarning("a warning");
@@ -50,7 +49,7 @@ namespace Tests
             Assert.DoesNotContain("LoggingAndSoundTests", log.Substring(plain, warning - plain));
             Assert.Contains("LoggingAndSoundTests", log.Substring(warning));
 
-            Object.DestroyImmediate(autoLog);
+            ResetEngine();
             Debug.Log("after the log was closed");
             Assert.DoesNotContain("after the log was closed", ReadLog());
         }
@@ -58,7 +57,7 @@ namespace Tests
         [Fact]
         public void TheLoggerIsSilencedByTheDebugConstant()
         {
-            new GameObject("AutoLog").AddComponent<AutoLog>();
+            Boot.BootScene.Build();
             try
             {
                 Assets.Scripts.Logger.Log("spoken");

@@ -16,9 +16,10 @@
 //       "asset/field/0", "asset/field/1"... named, and an engine component's reference property where "components"
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
 //       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name; "asset/part/m_IsActive":
-//       false, a part saved inactive; "asset/part/m_Father": a name, a part held under a blank object of that name), or an engine component's property ("asset/loop": a ParticleSystem's); "types" names
-//       the type of an asset that is not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that
-//       stands for any text, e.g. "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
+//       false, a part saved inactive; "asset/part/m_Father": a name, a part held under a blank object of that name), or
+//       an engine component's property ("asset/loop": a ParticleSystem's); "types" names the type of an asset that is
+//       not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that stands for any text, e.g.
+//       "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
 //       events of its clips: for each trigger or state (a bool or "integer=value" parameter, a legacy clip, "" for
 //       its default one), the methods that its clip's events call on the object when it has played; "listeners" gives
 //       a part's Button the persistent listeners that the prefab holds (a method of a component of the asset's root).

@@ -68,6 +68,8 @@ namespace Tests
             }));
             Assert.Equal("bot", Menu.OpponentType);
             Assert.True(GameTools.IsPlayableCharacterClassType(UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.MatchInfoHolder>().OpponentClass));
+            NetworkGatewayManager.Default.Terminate();
+            NetworkGatewayManager.DestroyDefaultGateway();
         }
 
         [Fact]

@@ -20,6 +20,11 @@ namespace Tests
         private readonly List<GameCommand> _received = new List<GameCommand>();
         private GameEndedArgs _ended;
         private List<GameCommand> _recorded;
+        // the player's turn as PlayNext plays it
+        private int _turn = -1;
+        private int _actions;
+        private bool _replaced;
+        private bool _struck;
 
         public GameSession Client
         {
@@ -247,11 +252,6 @@ namespace Tests
                 return _ended != null;
             });
         }
-
-        private int _turn = -1;
-        private int _actions;
-        private bool _replaced;
-        private bool _struck;
 
         // A simple policy for the player's turn, an action each time the HUD shows the player's turn (its end-turn button
         // on) and is idle, made with the player's fingers: the fury button when ready, the slot of a card that can act

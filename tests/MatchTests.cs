@@ -126,6 +126,12 @@ namespace Tests
         // on the class column when given (else the ones it shows); with cheats, four fingers on the menu's settings screen turn them on first.
         public static LocalMatch FromTheMenu(bool cheats, CharacterClassType bot = CharacterClassType.None, CharacterClassType player = CharacterClassType.None)
         {
+            return Practice(GuestAtTheMainMenu(cheats), bot, player, null);
+        }
+
+        // A new guest at the main menu; with cheats, four fingers on the menu's settings screen turn them on.
+        public static Assets.Scripts.Mono.Menus.MenuUIManager GuestAtTheMainMenu(bool cheats)
+        {
             GameTest.RunBootFlow();
             Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
             MenuScene.LogInAsGuest(menu);
@@ -137,9 +143,19 @@ namespace Tests
                 Input.SetTouches();
                 ((Assets.Scripts.Mono.Menus.MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header.BackButtonClickedEvent.Invoke();
             }
+            return menu;
+        }
+
+        // The practice match from the main menu, the player's deck chosen on the class column when a choice is given.
+        public static LocalMatch Practice(Assets.Scripts.Mono.Menus.MenuUIManager menu, CharacterClassType bot, CharacterClassType player, Action<Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn> chooseDeck)
+        {
             ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
             ((Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).ArcadeButtonClickedEvent.Invoke();
             TapClass(menu, player);
+            if (chooseDeck != null)
+            {
+                chooseDeck((Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn"));
+            }
             ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
             TapClass(menu, bot);
             ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_opponentInfoBody")).FightButton.onClick.Invoke();

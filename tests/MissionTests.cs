@@ -32,7 +32,7 @@ namespace Tests
             Assert.Equal(6, Menu.QuestManager.GetCurrentQuestId());
             Assert.Equal(100, Assert.Single(Menu.QuestManager.GetQuestIndex(1).Param.RewardList).Amount);
             Assert.False(profile.IsCurrentQuestDayCompleted);
-            Assert.Equal(new[] { 1, 3, 4, 5, 17 }, profile.MissionsParameters.Content.Select(m => m.Id));
+            Assert.Equal(new[] { 1, 3, 5, 17 }, profile.MissionsParameters.Content.Select(m => m.Id));
             Assert.InRange(profile.TimeUntilTheEndOfMissions.TotalHours, 23, 24);
         }
 

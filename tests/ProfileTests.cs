@@ -8,6 +8,7 @@ using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.Components;
 using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.Modules;
+using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
@@ -193,26 +194,60 @@ namespace Tests
             Assert.Equal(before, Session.Username);
         }
 
+        // The deck builder as a player uses it from the main menu: the class's new deck button creates a deck and opens
+        // it, Back leaves it; the class selector shows one button for each of the class's decks, however often the class
+        // is left and chosen again; a tap on the saved deck's button opens it again, its information's rename button
+        // and the name typed in the prompt rename it, its delete button (confirmed) deletes it, each in the reloaded
+        // profile.
         [Fact]
         public void ADeckCreatedRenamedAndDeletedShowsEachTimeInTheReloadedProfile()
         {
-            StartAndLogIn();
-            DeckHolder deck = new DeckHolder { Class = CharacterClassType.Knight, DeckType = DeckType.Custom, Name = "First" };
+            RunBootFlow();
+            MenuUIManager menu = MenuScene.Build();
+            MenuScene.LogIn(menu, "k" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            CardCollectionClassSelectorColumn classes = (CardCollectionClassSelectorColumn)MatchScene.GetField(menu, "_cardCollectionClassSelectorColumn");
+            DeckBuilderColumn builder = (DeckBuilderColumn)MatchScene.GetField(menu, "_deckBuilderColumn");
+            DeckInformationBody information = (DeckInformationBody)MatchScene.GetField(menu, "_deckInformationBody");
+            MenuHeader header = ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
+            DeckHolder deck = null;
 
-            SendAndSucceed(new CreateDeckProfileCommand { Deck = deck });
-            Reload();
-            Assert.Equal("First", Session.FindDeck(deck.Id).Name);
-
-            DeckHolder stored = Session.FindDeck(deck.Id);
-            stored.Name = "Renamed";
-            SendAndSucceed(new ModifyDeckProfileCommand { Deck = stored });
-            Reload();
-            Assert.Equal("Renamed", Session.FindDeck(deck.Id).Name);
-            Assert.Equal(CharacterClassType.Knight, Session.FindDeck(deck.Id).Class);
-
-            SendAndSucceed(new DeleteDeckProfileCommand { DeckId = deck.Id });
-            Reload();
-            Assert.Null(Session.FindDeck(deck.Id));
+            Assert.Empty(MenuScene.Logged(delegate
+            {
+                ((MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).DeckbuilderButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "no collection");
+                classes.GetClassButton(CharacterClassType.Ninja).Btn.onClick.Invoke();
+                Assert.Single(classes.GetActiveDeckSelector().Buttons);
+                classes.NewDeckButton.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return builder.gameObject.activeSelf && builder.Deck != null; }), "the new deck was not opened");
+                deck = builder.Deck;
+                header.BackButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the deck builder was not left");
+                for (int i = 0; i < 2; i++)
+                {
+                    classes.GetClassButton(CharacterClassType.None).Btn.onClick.Invoke();
+                    classes.GetClassButton(CharacterClassType.Ninja).Btn.onClick.Invoke();
+                    Assert.Equal(2, classes.GetActiveDeckSelector().Buttons.Count);
+                }
+                BasicMenuButton saved = classes.GetActiveDeckSelector().Buttons.Single(delegate (BasicMenuButton b) { return b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == deck.DisplayedName; });
+                saved.Btn.onClick.Invoke();
+                Assert.True(builder.gameObject.activeSelf);
+                Assert.Equal(deck.Id, builder.Deck.Id);
+                Tap(builder, "_viewDeckInfoButton");
+                Assert.True(information.gameObject.activeSelf);
+                information.RenameDeckButtonClickedEvent.Invoke();
+                PromptTextPopup prompt = (PromptTextPopup)MatchScene.GetField(menu, "_promptTextPopup");
+                ((UnityEngine.UI.InputField)MatchScene.GetField(prompt, "_inputField")).text = "Renamed";
+                ((UnityEngine.UI.Button)MatchScene.GetField(prompt, "_confirmButton")).onClick.Invoke();
+                Assert.True(StepUntil(delegate { return Tasks("ModifyDeckProfileTask").Count == 1; }), "no rename");
+                Reload();
+                Assert.Equal("Renamed", Session.FindDeck(deck.Id).Name);
+                information.DeleteDeckButtonClickedEvent.Invoke();
+                UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the deleted deck was not left");
+                Reload();
+                Assert.Null(Session.FindDeck(deck.Id));
+                Assert.Single(classes.GetActiveDeckSelector().Buttons);
+            }));
         }
 
         [Fact]

@@ -106,7 +106,7 @@ namespace Backend
         {
             bool foil = (bool)task["_isFoilCard"];
             CardHolder card = Globals.CardsDatabase.FindCard((int)task["_cardId"]);
-            int cost = new Crafter().GetCraftCreationCost(card, foil);
+            int cost = new Crafter(null).GetCraftCreationCost(card, foil);
             if (sec.craftCurrency < cost)
             {
                 throw new BackendTaskException((long)NOSEC.INSUFFICIENT_CRAFT_CURRENCY, "Not enough craft currency.");
@@ -132,7 +132,7 @@ namespace Backend
                 throw new BackendTaskException((long)NOSEC.UNOWNED_CARD, "The card is not in the collection.");
             }
             sec.cards.RemoveCard(card.DatabaseId, 1, CardsCollection.AlternateRarity(foil));
-            sec.craftCurrency += new Crafter().GetCraftDestructionReward(card, foil);
+            sec.craftCurrency += new Crafter(null).GetCraftDestructionReward(card, foil);
             return null;
         }
 

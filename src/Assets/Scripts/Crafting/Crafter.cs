@@ -11,6 +11,13 @@ namespace Assets.Scripts.Crafting
     {
         private const int MaxCopiesPerAlternateRarity = 2;
 
+        private readonly NodeProfile _profile;
+
+        public Crafter(NodeProfile profile)
+        {
+            _profile = profile;
+        }
+
         public ECraftValidity GetCardCreationValidity(CardHolder card, bool isFoil)
         {
             if (!card.IsCreable)
@@ -23,7 +30,7 @@ namespace Assets.Scripts.Crafting
                 return ECraftValidity.AlreadyOwnTwoCopies;
             }
 
-            if (Menu.ClientProfileSession.Profile.CraftCurrency < GetCraftCreationCost(card, isFoil))
+            if (_profile.CraftCurrency < GetCraftCreationCost(card, isFoil))
             {
                 return ECraftValidity.NotEnoughCraftCurrency;
             }
@@ -70,7 +77,7 @@ namespace Assets.Scripts.Crafting
 
         private int GetOwnedQuantity(CardHolder card, bool isFoil)
         {
-            return Menu.ClientProfileSession.Profile.CardsCollection.GetCardQuantity(card.DatabaseId, isFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Regular);
+            return _profile.CardsCollection.GetCardQuantity(card.DatabaseId, isFoil ? CardAlternateRarity.Foil : CardAlternateRarity.Regular);
         }
     }
 }

@@ -1,5 +1,6 @@
 using Assets.Scripts.DataHolders;
 using Assets.Scripts.Mono.Common;
+using Assets.Scripts.Mono.Menus.Modules;
 using TMPro;
 using UnityEngine;
 
@@ -20,6 +21,17 @@ namespace Assets.Scripts.Mono.Menus.Components
         public CharacterClassType ClassType
         {
             get { return _classType; }
+        }
+
+        public override void Unselect()
+        {
+            base.Unselect();
+            DeckSelectorModule deckSelector = GetComponent<DeckSelectorModule>();
+            if (deckSelector != null)
+            {
+                deckSelector.UnSelectButton();
+                deckSelector.DestroyAllButtons();
+            }
         }
 
         public void UpdateCardsCountText()

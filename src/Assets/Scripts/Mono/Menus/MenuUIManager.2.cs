@@ -112,7 +112,7 @@ namespace Assets.Scripts.Mono.Menus
                 return;
             }
 
-            var crafter = new Crafter();
+            var crafter = new Crafter(Menu.ClientProfileSession.Profile);
             _cardZoomModule.SetCrafter(crafter);
         }
 

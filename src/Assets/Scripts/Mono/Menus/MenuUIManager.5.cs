@@ -576,6 +576,7 @@ namespace Assets.Scripts.Mono.Menus
             DestroyPressingHand();
             DestroyMovingHand();
             DestroyTextbox();
+            _cardZoomModule.SetCrafter(null);
 
             ChangeState(EMenuState.Login);
         }

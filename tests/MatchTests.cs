@@ -176,6 +176,7 @@ namespace Tests
             {
                 Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn classes = (Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
                 classes.ClassSelector.Buttons.Single(b => ((Assets.Scripts.Mono.Menus.Components.ClassSelectorButton)b).ClassType == type).Btn.onClick.Invoke();
+                Assert.Equal(type, classes.ClassSelector.SelectedCharacterType);
             }
         }
 

@@ -209,7 +209,6 @@ namespace Tests
             DeckBuilderColumn builder = (DeckBuilderColumn)MatchScene.GetField(menu, "_deckBuilderColumn");
             DeckInformationBody information = (DeckInformationBody)MatchScene.GetField(menu, "_deckInformationBody");
             MenuHeader header = ((MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
-            DeckHolder deck = null;
 
             Assert.Empty(MenuScene.Logged(delegate
             {
@@ -219,7 +218,7 @@ namespace Tests
                 Assert.Single(classes.GetActiveDeckSelector().Buttons);
                 classes.NewDeckButton.onClick.Invoke();
                 Assert.True(StepUntil(delegate { return builder.gameObject.activeSelf && builder.Deck != null; }), "the new deck was not opened");
-                deck = builder.Deck;
+                DeckHolder deck = builder.Deck;
                 header.BackButtonClickedEvent.Invoke();
                 Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the deck builder was not left");
                 for (int i = 0; i < 2; i++)
@@ -241,6 +240,7 @@ namespace Tests
                 Assert.True(StepUntil(delegate { return Tasks("ModifyDeckProfileTask").Count == 1; }), "no rename");
                 Reload();
                 Assert.Equal("Renamed", Session.FindDeck(deck.Id).Name);
+                Assert.Equal(CharacterClassType.Ninja, Session.FindDeck(deck.Id).Class);
                 information.DeleteDeckButtonClickedEvent.Invoke();
                 UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
                 Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the deleted deck was not left");

@@ -2,8 +2,9 @@
 // and the answers of its services. A small working replacement over Newtonsoft.Json, written from the
 // game's calls: fsData (the JSON tree), fsJsonParser, fsResult, fsSerializer, fsObjectProcessor and the
 // attributes [fsProperty], [fsIgnore], [fsObject].
-// An object is a JSON object of its public fields, its public properties that have a setter and every
-// field or property marked [fsProperty] (private ones too), by member name; [fsIgnore] is skipped.
+// An object is a JSON object of its public fields, its public auto-properties that have a setter (a property with
+// no compiler backing field is skipped) and every field or property marked [fsProperty] (private ones too), by
+// member name; [fsIgnore] is skipped.
 // Enums are written by name. A value whose runtime type differs from the declared one gets
 // "$type": "<full type name>" as first key (a list, dictionary or plain value held as `object` is
 // wrapped as {"$type": ..., "$content": ...}), and is read back as that type. Unknown keys are ignored,
@@ -1601,7 +1602,7 @@ namespace FullSerializer
                             continue;
                         }
                         fsPropertyAttribute property = (fsPropertyAttribute)Attribute.GetCustomAttribute(info, typeof(fsPropertyAttribute), true);
-                        if (property == null && (!getter.IsPublic || typeof(Delegate).IsAssignableFrom(info.PropertyType)))
+                        if (property == null && (!getter.IsPublic || typeof(Delegate).IsAssignableFrom(info.PropertyType) || level.GetField("<" + info.Name + ">k__BackingField", flags) == null))
                         {
                             continue;
                         }

@@ -195,10 +195,11 @@ namespace Tests
         }
 
         // The deck builder as a player uses it from the main menu: the class's new deck button creates a deck and opens
-        // it, Back leaves it; the class selector shows one button for each of the class's decks, however often the class
-        // is left and chosen again; a tap on the saved deck's button opens it again, its information's rename button
-        // and the name typed in the prompt rename it, its delete button (confirmed) deletes it, each in the reloaded
-        // profile.
+        // it, Back leaves it (saving it, as a new deck is marked changed); the class selector shows one button for each
+        // of the class's decks, however often the class is left and chosen again; a tap on the saved deck's button opens
+        // it again, its information's rename button and the name typed in the prompt rename it; reopened from the
+        // reloaded profile and left untouched, it is not sent again; its delete button (confirmed) deletes it; each
+        // change shows in the reloaded profile.
         [Fact]
         public void ADeckCreatedRenamedAndDeletedShowsEachTimeInTheReloadedProfile()
         {
@@ -237,10 +238,21 @@ namespace Tests
                 PromptTextPopup prompt = (PromptTextPopup)MatchScene.GetField(menu, "_promptTextPopup");
                 ((UnityEngine.UI.InputField)MatchScene.GetField(prompt, "_inputField")).text = "Renamed";
                 ((UnityEngine.UI.Button)MatchScene.GetField(prompt, "_confirmButton")).onClick.Invoke();
-                Assert.True(StepUntil(delegate { return Tasks("ModifyDeckProfileTask").Count == 1; }), "no rename");
+                Assert.True(StepUntil(delegate { return Tasks("ModifyDeckProfileTask").Count == 2; }), "no rename");
                 Reload();
                 Assert.Equal("Renamed", Session.FindDeck(deck.Id).Name);
                 Assert.Equal(CharacterClassType.Ninja, Session.FindDeck(deck.Id).Class);
+                header.BackButtonClickedEvent.Invoke();
+                header.BackButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the renamed deck was not left");
+                Func<BasicMenuButton, bool> renamed = delegate (BasicMenuButton b) { return b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "Renamed"; };
+                classes.GetActiveDeckSelector().Buttons.Single(renamed).Btn.onClick.Invoke();
+                Assert.True(builder.gameObject.activeSelf);
+                header.BackButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the untouched deck was not left");
+                Assert.Equal(2, Tasks("ModifyDeckProfileTask").Count);
+                classes.GetActiveDeckSelector().Buttons.Single(renamed).Btn.onClick.Invoke();
+                Tap(builder, "_viewDeckInfoButton");
                 information.DeleteDeckButtonClickedEvent.Invoke();
                 UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.GenericPopup>().ConfirmButton.onClick.Invoke();
                 Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the deleted deck was not left");

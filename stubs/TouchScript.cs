@@ -1,7 +1,8 @@
 // Stand-in for TouchScript (TouchManager, gestures, layers, touches): inert holder, not the real library.
 // No device is read; events are raised only when code calls the Raise* members. A finger is a touch that carries its
 // hit (what it is on): begun, it presses the PressGestures of what it is on and of its parents; ended, it releases the
-// ReleaseGestures of what it began on and taps the TapGestures of what it is on when it began on it too.
+// ReleaseGestures of what it began on and taps the TapGestures of what it is on when it began on it too. An object
+// whose Collider is switched off is hit by no finger (GetHitTarget, gestures).
 using System;
 using System.Collections.Generic;
 using TouchScript.Gestures;
@@ -112,9 +113,9 @@ namespace TouchScript
         {
             foreach (ITouch touch in _activeTouches)
             {
-                if (touch.Position == position && touch.Hit != null)
+                if (touch.Position == position && HitTransform(touch) != null)
                 {
-                    return touch.Hit.Transform;
+                    return HitTransform(touch);
                 }
             }
             return null;
@@ -165,9 +166,15 @@ namespace TouchScript
             if (handler != null) handler(this, new TouchEventArgs(touches));
         }
 
+        // What the touch is on; nothing when its collider is switched off, as a ray would pass through it.
         private static Transform HitTransform(ITouch touch)
         {
-            return touch.Hit != null ? touch.Hit.Transform : null;
+            if (touch.Hit == null || touch.Hit.Transform == null)
+            {
+                return null;
+            }
+            Collider collider = touch.Hit.Transform.GetComponent<Collider>();
+            return collider != null && !collider.enabled ? null : touch.Hit.Transform;
         }
 
         // The gestures that are on, on the touched object and its parents, as TouchScript hands them a touch.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using Assets.Scripts;
@@ -47,19 +48,31 @@ namespace Tests
             }
         }
 
-        // PvP from the menu (Play, PvP, Fight) with nobody else searching: the menu asks for any opponent class and
-        // the backend's bot comes with a class that the game manages, shown on the versus panel and loaded by the
-        // match scene, with no error.
+        // PvP from the menu (Play, PvP, Fight) with nobody else searching, entered after Practice's opponent screen and
+        // back by a player who has played with a deck: the class screen shows the class's decks with that one chosen;
+        // the menu asks with it for any opponent class and the backend's bot comes with a class that the game manages,
+        // shown on the versus panel and loaded by the match scene, with no error.
         [Fact]
         public void APvpSearchWithNobodyElseMeetsABotOfARealClass()
         {
             RunBootFlow();
             Assets.Scripts.Mono.Menus.MenuUIManager menu = MenuScene.Build();
             MenuScene.LogInAsGuest(menu);
+            // as a match launched with the deck leaves it
+            DeckHolder played = Menu.ClientProfileSession.DecksCollection.First(d => GameTools.IsPlayableCharacterClassType(d.Class) && Menu.ClientProfileSession.IsCharacterClassUnlocked(d.Class));
+            Menu.ClientProfileSession.SetLastUsedDeck(played.Id, played.Class);
+            Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn modes = (Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn");
+            Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn classes = (Assets.Scripts.Mono.Menus.LeftColumns.ClassSelectorColumn)MatchScene.GetField(menu, "_classSelectorColumn");
+            Assets.Scripts.Mono.Menus.MenuHeader header = ((Assets.Scripts.Mono.Menus.MenuSkeleton)MatchScene.GetField(menu, "_menuSkeleton")).Header;
             Assert.Empty(MenuScene.Logged(delegate
             {
                 ((Assets.Scripts.Mono.Menus.LeftColumns.MainMenuColumn)MatchScene.GetField(menu, "_mainMenuColumn")).PlayButtonClickedEvent.Invoke();
-                ((Assets.Scripts.Mono.Menus.LeftColumns.PlayModeSelectorColumn)MatchScene.GetField(menu, "_playModeSelectorColumn")).QuickFightButtonClickedEvent.Invoke();
+                modes.ArcadeButtonClickedEvent.Invoke();
+                ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
+                header.BackButtonClickedEvent.Invoke();
+                header.BackButtonClickedEvent.Invoke();
+                modes.QuickFightButtonClickedEvent.Invoke();
+                Assert.Equal(played.Id, classes.GetActiveDeckSelector().SelectedDeck.Id);
                 ((Assets.Scripts.Mono.Menus.RightBodies.ChooseClassBody)MatchScene.GetField(menu, "_classInfoBody")).FightButton.onClick.Invoke();
                 UnityEngine.UI.Button fury = (UnityEngine.UI.Button)MatchScene.GetField(MatchScene.GetField(MatchScene.GetField(menu, "_versusPanel"), "_furyModule"), "_chooseFuryButton");
                 Assert.True(StepUntil(delegate { return fury.gameObject.activeInHierarchy; }), "no fury choice");
@@ -67,6 +80,7 @@ namespace Tests
                 Assert.True(StepUntil(delegate { return UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Session.SessionHUD>() != null; }), "the match scene did not load its HUD");
             }));
             Assert.Equal("bot", Menu.OpponentType);
+            Assert.Equal(played.Id, DeckManager.Default.LocalPlayerDeck.Id);
             Assert.True(GameTools.IsPlayableCharacterClassType(UnityEngine.Object.FindObjectOfType<Assets.Scripts.Mono.Common.MatchInfoHolder>().OpponentClass));
             NetworkGatewayManager.Default.Terminate();
             NetworkGatewayManager.DestroyDefaultGateway();

@@ -8,6 +8,7 @@ using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Menus.LeftColumns;
 using Assets.Scripts.Mono.Menus.Modules;
 using Assets.Scripts.Mono.Menus.RightBodies;
+using Assets.Scripts.Mono.Session;
 using Boot;
 using Newtonsoft.Json.Linq;
 using UnityEngine.UI;
@@ -18,6 +19,8 @@ namespace Tests
 {
     public class TutorialTests : GameTest
     {
+        private int _lockedHandDrags;
+
         // A new player (the Ubisoft account signed in on the device, the login panel's Uplay button) answers "No, thanks!" to the debug build's question whether to skip the tutorial: the intro, the
         // versus panel and the match scene start mission 1 with its forced set-up; the player plays it through the
         // tutorial's UI as its script asks (the bot's and the engine's animations end by themselves) to its win and end
@@ -57,7 +60,7 @@ namespace Tests
 
         // A guest who skipped the tutorial picks a mission on the menu's tutorial screen (Play, Tutorial, the mission's
         // Fight) and plays it to its end, back to the main menu; mission 3's bot lands its card 135 in the weapon slot
-        // that the script waits for.
+        // that the script waits for. A card dragged from the hand while the script locks it is not played.
         [Theory]
         [InlineData(2, 9)]
         [InlineData(3, 16)]
@@ -77,6 +80,7 @@ namespace Tests
             LocalMatch match = PlayMission(steps, delegate { });
 
             Assert.Equal(stepCount, steps.Count);
+            Assert.True(_lockedHandDrags > 0, "no card was dragged from the locked hand");
             Assert.Equal(mission == 3, steps.Exists(step => step.EndConditions.Single() is CardInSlotTutorialCondition && ((CardInSlotTutorialCondition)step.EndConditions.Single()).CardId == 135));
             Assert.NotNull(match.Ended);
             MenuScene.ToMainMenu(Object.FindObjectOfType<MenuUIManager>());
@@ -91,8 +95,10 @@ namespace Tests
 
         // The mission's steps as a player ends them (the popup's button, taps, fingers on the hand, the slots and the board), the bot's and
         // the engine's animations ending by themselves, then the free end of the match by LocalMatch's simple policy (the fury when mission 3 has taught it)
-        // and its end screens, until the mission is completed and the menu is back. The set-up is checked at the start.
-        private static LocalMatch PlayMission(List<MissionStep> steps, System.Action<GameSession> setUp)
+        // and its end screens, until the mission is completed and the menu is back. The set-up is checked at the start. Where a tap is
+        // waited for on the player's turn while the script has locked the player's interactions, a card that could be paid for is first
+        // dragged from the hand once the UI has begun the player's turn: nothing is sent and the energy stays.
+        private LocalMatch PlayMission(List<MissionStep> steps, System.Action<GameSession> setUp)
         {
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
             bool completed = false;
@@ -101,6 +107,8 @@ namespace Tests
             match.Listen();
             Assert.True(StepUntil(delegate { return match.Client.CurrentGameState == GameState.GameStarted; }), "the mission did not start");
             setUp(match.Client);
+            List<GameCommand> sent = new List<GameCommand>();
+            NetworkGatewayManager.Default.OnCommandSent = delegate(GameCommand command) { if (command.Sender == ActorType.Player1) sent.Add(command); };
             int ended = 0;
             Assert.True(match.PumpUntil(delegate
             {
@@ -113,6 +121,20 @@ namespace Tests
                 {
                     match.PlayNext();
                 }
+                else if (condition is TapTutorialCondition && _lockedHandDrags == 0 && Locked(steps, ended) && match.Client.ActivePlayer == ActorType.Player1)
+                {
+                    // once the hand is dealt and the UI has begun the player's turn
+                    Card card = match.Client.GetPlayableCards(ActorType.Player1).FirstOrDefault(c => Object.FindObjectOfType<SessionCards>().FindHandCard(c) != null);
+                    if (card != null && (ActorType)MatchScene.GetField(Object.FindObjectOfType<UIManager>(), "_playingActor") == ActorType.Player1)
+                    {
+                        int energy = match.Client.GetCharacterCurrentEnergy(ActorType.Player1);
+                        int count = sent.Count;
+                        match.DragFromTheHand(card);
+                        Assert.Equal(count, sent.Count);
+                        Assert.Equal(energy, match.Client.GetCharacterCurrentEnergy(ActorType.Player1));
+                        _lockedHandDrags++;
+                    }
+                }
                 else if (condition != null && EndStep(match, condition))
                 {
                     ended++;
@@ -120,6 +142,20 @@ namespace Tests
                 return completed && Application.loadedLevelName == "Menu";
             }), "the mission stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
             return match;
+        }
+
+        // Whether the player's interactions are off at the step, as the script's last change up to it leaves them.
+        private static bool Locked(List<MissionStep> steps, int step)
+        {
+            for (int i = step; i >= 0; i--)
+            {
+                ChangePlayerInteractionEnabilityTutorialAction change = steps[i].Actions.OfType<ChangePlayerInteractionEnabilityTutorialAction>().LastOrDefault();
+                if (change != null)
+                {
+                    return !change.Enabled;
+                }
+            }
+            return false;
         }
 
         // What the player does for the step with the HUD and fingers, once the match is where the step waits and the HUD

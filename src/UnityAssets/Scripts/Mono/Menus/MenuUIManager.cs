@@ -293,6 +293,7 @@ namespace Assets.Scripts.Mono.Menus
             }
             else
             {
+                _classSelectorColumn.UnselectClass();
                 _classSelectorColumn.SelectClass(previousSelection);
             }
 

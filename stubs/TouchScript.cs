@@ -113,9 +113,10 @@ namespace TouchScript
         {
             foreach (ITouch touch in _activeTouches)
             {
-                if (touch.Position == position && HitTransform(touch) != null)
+                Transform hit = HitTransform(touch);
+                if (touch.Position == position && hit != null)
                 {
-                    return HitTransform(touch);
+                    return hit;
                 }
             }
             return null;

@@ -2,7 +2,7 @@
 // No device is read; events are raised only when code calls the Raise* members. A finger is a touch that carries its
 // hit (what it is on): begun, it presses the PressGestures of what it is on and of its parents; ended, it releases the
 // ReleaseGestures of what it began on and taps the TapGestures of what it is on when it began on it too. An object
-// whose Collider is switched off is hit by no finger (GetHitTarget, gestures).
+// whose Collider is switched off is hit by no finger (the touch's Hit is empty, so GetHitTarget and gestures skip it).
 using System;
 using System.Collections.Generic;
 using TouchScript.Gestures;
@@ -21,6 +21,8 @@ namespace TouchScript
 
     public class TouchPoint : ITouch
     {
+        private ITouchHit _hit;
+
         public TouchPoint(int id, Vector2 position)
         {
             Id = id;
@@ -29,7 +31,21 @@ namespace TouchScript
 
         public int Id { get; set; }
         public Vector2 Position { get; set; }
-        public ITouchHit Hit { get; set; }
+
+        // What the touch is on; nothing while its collider is switched off, as a ray passes through it.
+        public ITouchHit Hit
+        {
+            get
+            {
+                if (_hit == null || _hit.Transform == null)
+                {
+                    return _hit;
+                }
+                Collider collider = _hit.Transform.GetComponent<Collider>();
+                return collider != null && !collider.enabled ? null : _hit;
+            }
+            set { _hit = value; }
+        }
     }
 
     public class TouchEventArgs : EventArgs
@@ -167,15 +183,9 @@ namespace TouchScript
             if (handler != null) handler(this, new TouchEventArgs(touches));
         }
 
-        // What the touch is on; nothing when its collider is switched off, as a ray would pass through it.
         private static Transform HitTransform(ITouch touch)
         {
-            if (touch.Hit == null || touch.Hit.Transform == null)
-            {
-                return null;
-            }
-            Collider collider = touch.Hit.Transform.GetComponent<Collider>();
-            return collider != null && !collider.enabled ? null : touch.Hit.Transform;
+            return touch.Hit == null ? null : touch.Hit.Transform;
         }
 
         // The gestures that are on, on the touched object and its parents, as TouchScript hands them a touch.

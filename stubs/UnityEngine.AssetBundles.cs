@@ -17,7 +17,8 @@
 //       names it ("asset/field/content": a ScrollRect's content); "values" sets a serialised field of a placeholder's
 //       component or part ("asset/field", "asset/part/field": a number, a flag, an enum value's name; "asset/part/m_IsActive":
 //       false, a part saved inactive; "asset/part/m_Father": a name, a part held under a blank object of that name), or
-//       an engine component's property ("asset/loop": a ParticleSystem's); "types" names the type of an asset that is
+//       an engine component's property ("asset/loop": a ParticleSystem's; "asset/part/anchoredPosition": a part's
+//       RectTransform's); "types" names the type of an asset that is
 //       not a GameObject (a Material, Texture2D, Sprite...), a name may hold one '*' that stands for any text, e.g.
 //       "*_Mini"); "animations" gives the Animator or Animation of an asset or part the
 //       events of its clips: for each trigger or state (a bool or "integer=value" parameter, a legacy clip, "" for
@@ -769,7 +770,8 @@ namespace UnityEngine
         private Object MakePart(GameObject go, string childName, string partName, Type partType, int depth)
         {
             GameObject child = GameObject.CreateAsset(childName);
-            child.AddComponent(typeof(RectTransform));
+            // its RectTransform's serialised values ("asset/part/anchoredPosition")
+            WireBlankReferences(child, child.AddComponent(typeof(RectTransform)), partName, depth);
             JToken father;
             if (go != null && _values.TryGetValue(partName + "/m_Father", out father))
             {

@@ -58,14 +58,17 @@ namespace UnityEngine.EventSystems
             Send<IPointerClickHandler>(target, delegate(IPointerClickHandler handler) { handler.OnPointerClick(data); });
         }
 
-        // Pressed at a point, moved to the other and released there: no click.
+        // Pressed at a point, moved to the other and released there: no click. The drag begins once the pointer has
+        // moved by the engine's drag threshold (10 pixels) towards the other point.
         public static void Drag(GameObject target, Vector2 from, Vector2 to)
         {
             PointerEventData data = new PointerEventData { position = from };
             Send<IPointerDownHandler>(target, delegate(IPointerDownHandler handler) { handler.OnPointerDown(data); });
+            data.delta = (to - from) * (float)System.Math.Min(1.0, 10.0 / System.Math.Sqrt((to - from).sqrMagnitude));
+            data.position = from + data.delta;
             Send<IBeginDragHandler>(target, delegate(IBeginDragHandler handler) { handler.OnBeginDrag(data); });
+            data.delta = to - data.position;
             data.position = to;
-            data.delta = to - from;
             Send<IDragHandler>(target, delegate(IDragHandler handler) { handler.OnDrag(data); });
             Send<IPointerUpHandler>(target, delegate(IPointerUpHandler handler) { handler.OnPointerUp(data); });
             Send<IEndDragHandler>(target, delegate(IEndDragHandler handler) { handler.OnEndDrag(data); });

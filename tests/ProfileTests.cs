@@ -198,8 +198,10 @@ namespace Tests
         // it, Back leaves it (saving it, as a new deck is marked changed); the class selector shows one button for each
         // of the class's decks, however often the class is left and chosen again; a tap on the saved deck's button opens
         // it again, its information's rename button and the name typed in the prompt rename it; reopened from the
-        // reloaded profile and left untouched, it is not sent again; its delete button (confirmed) deletes it; each
-        // change shows in the reloaded profile.
+        // reloaded profile and left untouched, it is not sent again; reopened, it gets two copies of a card by double taps
+        // on the collection's card and another card dragged in; a tap on a line zooms its card, a double tap takes one
+        // copy out, a line dragged out of the deck goes; its delete button (confirmed) deletes it; each change shows in
+        // the reloaded profile.
         [Fact]
         public void ADeckCreatedRenamedAndDeletedShowsEachTimeInTheReloadedProfile()
         {
@@ -251,6 +253,32 @@ namespace Tests
                 header.BackButtonClickedEvent.Invoke();
                 Assert.True(StepUntil(delegate { return classes.gameObject.activeSelf; }), "the untouched deck was not left");
                 Assert.Equal(2, Tasks("ModifyDeckProfileTask").Count);
+                classes.GetActiveDeckSelector().Buttons.Single(renamed).Btn.onClick.Invoke();
+                CollectionOverviewBody body = (CollectionOverviewBody)MatchScene.GetField(menu, "_currentCollectionOverviewBody");
+                CardZoomModule zoom = (CardZoomModule)MatchScene.GetField(menu, "_cardZoomModule");
+                UnityEngine.Vector2 deckColumn = builder.ScrollRectTransform.position;
+                UnityEngine.Vector2 collection = body.ScrollRectTransform.position;
+                List<int> owned = Shown(menu).Where(delegate (int id) { return Session.CardsCollection.GetCardQuantity(id) >= 2; }).Take(2).ToList();
+                for (int i = 0; i < 2; i++)
+                {
+                    PointerInput.Tap(body.GetCard(Shown(menu).IndexOf(owned[0])).gameObject);
+                    PointerInput.Tap(body.GetCard(Shown(menu).IndexOf(owned[0])).gameObject);
+                }
+                PointerInput.Drag(body.GetCard(Shown(menu).IndexOf(owned[1])).gameObject, collection, deckColumn);
+                zoom.Overlay.onClick.Invoke();
+                Dictionary<int, MiniCardLabel> lines = (Dictionary<int, MiniCardLabel>)MatchScene.GetField(builder, "_miniCardLabels");
+                Assert.Equal("x2", ((TMPro.TextMeshProUGUI)MatchScene.GetField(lines[owned[0]], "_cardNumberText")).text);
+                PointerInput.Tap(lines[owned[0]].gameObject);
+                Assert.Equal(owned[0], zoom.SelectedCardId);
+                PointerInput.Tap(lines[owned[0]].gameObject);
+                Assert.Equal("x1", ((TMPro.TextMeshProUGUI)MatchScene.GetField(lines[owned[0]], "_cardNumberText")).text);
+                PointerInput.Drag(lines[owned[1]].gameObject, deckColumn, collection);
+                Assert.False(lines.ContainsKey(owned[1]));
+                header.BackButtonClickedEvent.Invoke();
+                Assert.True(StepUntil(delegate { return Tasks("ModifyDeckProfileTask").Count == 3 && classes.gameObject.activeSelf; }), "the changed deck was not saved");
+                Reload();
+                Assert.Equal(1, Session.FindDeck(deck.Id).Cards.GetCardQuantity(owned[0]));
+                Assert.Equal(1, Session.FindDeck(deck.Id).Cards.Count());
                 classes.GetActiveDeckSelector().Buttons.Single(renamed).Btn.onClick.Invoke();
                 Tap(builder, "_viewDeckInfoButton");
                 information.DeleteDeckButtonClickedEvent.Invoke();

@@ -20,6 +20,7 @@ namespace Tests
     public class TutorialTests : GameTest
     {
         private int _lockedHandDrags;
+        private int _lockedSquareDrags;
 
         // A new player (the Ubisoft account signed in on the device, the login panel's Uplay button) answers "No, thanks!" to the debug build's question whether to skip the tutorial: the intro, the
         // versus panel and the match scene start mission 1 with its forced set-up; the player plays it through the
@@ -49,6 +50,7 @@ namespace Tests
             });
 
             Assert.Equal(GameResult.Win, match.Ended.GameResultInfos.Result);
+            Assert.True(_lockedSquareDrags > 0, "the Rabbid was not dragged onto a locked square");
             Assert.Equal(1, Menu.ClientProfileSession.LastSuccessfulMission);
             JObject sec = (JObject)JObject.Parse(Backend.GetProfileDocument(Menu.ClientProfileSession.UserId))["sec"];
             Assert.Equal(match.Ended.GameResultInfos.AfterGameXpInfos.GlobalXp, sec["globalXp"].Values<int>());
@@ -97,7 +99,8 @@ namespace Tests
         // the engine's animations ending by themselves, then the free end of the match by LocalMatch's simple policy (the fury when mission 3 has taught it)
         // and its end screens, until the mission is completed and the menu is back. The set-up is checked at the start. Where a tap is
         // waited for on the player's turn while the script has locked the player's interactions, a card that could be paid for is first
-        // dragged from the hand once the UI has begun the player's turn: nothing is sent and the energy stays.
+        // dragged from the hand once the UI has begun the player's turn: nothing is sent and the energy stays. Where a move is
+        // waited for while the script has locked another square, the Rabbid is first dragged onto it: nothing is sent and it stays.
         private LocalMatch PlayMission(List<MissionStep> steps, System.Action<GameSession> setUp)
         {
             Menu.Tutorial.StepStarted += delegate(object sender, StepStartedArgs e) { steps.Add(e.Step); };
@@ -135,6 +138,15 @@ namespace Tests
                         _lockedHandDrags++;
                     }
                 }
+                else if (condition is MovePlayerOnBoardSpaceTutorialCondition && _lockedSquareDrags == 0 && LockedSquare(match, condition) >= 0 && match.Client.ActivePlayer == ActorType.Player1 && match.HudIdle)
+                {
+                    int position = match.Client.GetCharacterPosition(ActorType.Player1);
+                    int count = sent.Count;
+                    match.DragTheRabbid(LockedSquare(match, condition));
+                    Assert.Equal(count, sent.Count);
+                    Assert.Equal(position, match.Client.GetCharacterPosition(ActorType.Player1));
+                    _lockedSquareDrags++;
+                }
                 else if (condition != null && EndStep(match, condition))
                 {
                     ended++;
@@ -142,6 +154,22 @@ namespace Tests
                 return completed && Application.loadedLevelName == "Menu";
             }), "the mission stopped at step " + steps.Count + " (" + (ended < steps.Count ? steps[ended].EndConditions.Single().GetType().Name : "-") + ")");
             return match;
+        }
+
+        // A square of the board that the script has locked, other than the Rabbid's and the step's; -1 when none is.
+        private static int LockedSquare(LocalMatch match, TutorialCondition condition)
+        {
+            List<GroundTile> tiles = Object.FindObjectOfType<SessionArena>().BoardTiles;
+            int position = match.Client.GetCharacterPosition(ActorType.Player1);
+            int space = ((MovePlayerOnBoardSpaceTutorialCondition)condition).Space;
+            for (int i = 0; i < tiles.Count; i++)
+            {
+                if ((bool)MatchScene.GetField(tiles[i], "_lockColliderState") && i != position && i != space)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         // Whether the player's interactions are off at the step, as the script's last change up to it leaves them.

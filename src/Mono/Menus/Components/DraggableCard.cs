@@ -53,7 +53,8 @@ namespace Assets.Scripts.Mono.Menus.Components
 
         private void Awake()
         {
-            _card2D = GetComponent<Card2d>();
+            // a deck line (MiniCardLabel) holds its card under it
+            _card2D = GetComponentInChildren<Card2d>();
 
             CardTouchedEvent = new Card2dEvent();
             CardClickedEvent = new Card2dEvent();

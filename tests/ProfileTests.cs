@@ -12,6 +12,7 @@ using Assets.Scripts.Mono.Menus.Popups;
 using Assets.Scripts.Mono.Menus.RightBodies;
 using Assets.Scripts.NetworkClasses;
 using Backend;
+using Boot;
 using Newtonsoft.Json.Linq;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -199,9 +200,9 @@ namespace Tests
         // of the class's decks, however often the class is left and chosen again; a tap on the saved deck's button opens
         // it again, its information's rename button and the name typed in the prompt rename it; reopened from the
         // reloaded profile and left untouched, it is not sent again; reopened, it gets two copies of a card by double taps
-        // on the collection's card and another card dragged in; a tap on a line zooms its card, a double tap takes one
-        // copy out, a line dragged out of the deck goes; its delete button (confirmed) deletes it; each change shows in
-        // the reloaded profile.
+        // (a few frames apart) on the collection's card and another card dragged in; a tap on a line zooms its card, a
+        // double tap takes one copy out, a line dragged out of the deck goes; its delete button (confirmed) deletes it;
+        // each change shows in the reloaded profile.
         [Fact]
         public void ADeckCreatedRenamedAndDeletedShowsEachTimeInTheReloadedProfile()
         {
@@ -262,6 +263,7 @@ namespace Tests
                 for (int i = 0; i < 2; i++)
                 {
                     PointerInput.Tap(body.GetCard(Shown(menu).IndexOf(owned[0])).gameObject);
+                    StepAFewFrames();
                     PointerInput.Tap(body.GetCard(Shown(menu).IndexOf(owned[0])).gameObject);
                 }
                 PointerInput.Drag(body.GetCard(Shown(menu).IndexOf(owned[1])).gameObject, collection, deckColumn);
@@ -269,7 +271,9 @@ namespace Tests
                 Dictionary<int, MiniCardLabel> lines = (Dictionary<int, MiniCardLabel>)MatchScene.GetField(builder, "_miniCardLabels");
                 Assert.Equal("x2", ((TMPro.TextMeshProUGUI)MatchScene.GetField(lines[owned[0]], "_cardNumberText")).text);
                 PointerInput.Tap(lines[owned[0]].gameObject);
+                Assert.True(zoom.IsOpened);
                 Assert.Equal(owned[0], zoom.SelectedCardId);
+                StepAFewFrames();
                 PointerInput.Tap(lines[owned[0]].gameObject);
                 Assert.Equal("x1", ((TMPro.TextMeshProUGUI)MatchScene.GetField(lines[owned[0]], "_cardNumberText")).text);
                 PointerInput.Drag(lines[owned[1]].gameObject, deckColumn, collection);
@@ -482,6 +486,15 @@ namespace Tests
                 shown.Add(body.GetCard(i).CardId);
             }
             return shown;
+        }
+
+        // The time between a finger's two taps (0.1 s)
+        private static void StepAFewFrames()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                BootScene.StepFrame();
+            }
         }
 
         // A tap on a switch's shown button (the owner's switch field named, or the switch itself).

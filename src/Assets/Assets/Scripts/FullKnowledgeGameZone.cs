@@ -55,7 +55,7 @@ namespace Assets.Scripts
                 var candidates = sourcePile.Where(card => drawAction.CardType == CardType.Any || card.CardType == drawAction.CardType).ToList();
                 if (candidates.Count == 0)
                 {
-                    if (drawAction.FromPile == CardPileType.DrawPile)
+                    if (drawAction.FromPile == CardPileType.DrawPile && sourcePile.Count == 0)
                     {
                         NotifyDrawPileEmptied();
                     }

@@ -700,7 +700,7 @@ namespace Assets.Scripts
 		public Card GetCardInSlot(SlotType slotType)
 		{
 			var slot = GetSlot(slotType);
-			return slot.Card;
+			return slot != null ? slot.Card : null;
 		}
 
 		public Card GetCardInHand(int id)
@@ -828,10 +828,10 @@ namespace Assets.Scripts
 
 		public void ModifyDurability(SlotType slotType, int value)
 		{
-			var potentialCards = GetEquipedCardsInSpecifiedSlotWithDurability(slotType);
+			var potentialCards = GetEquipedCardsInSpecifiedSlotWithDurability(slotType).ToList();
 			foreach (var card in potentialCards)
 			{
-				card.ModifyDurability(value);
+				ModifyDurability(card, value);
 			}
 		}
 
@@ -867,7 +867,8 @@ namespace Assets.Scripts
 
 		private IEnumerable<Card> GetEquipedCardsInSpecifiedSlotWithDurability(SlotType slotType)
 		{
-			return _slots.Select(slot => slot.Card)
+			return _slots.Where(slot => slotType == SlotType.Any || slot.Type == slotType)
+						 .Select(slot => slot.Card)
 						 .Where(card => card != null)
 						 .Where(card => card.IsCardWithLimitedDurability());
 		}
@@ -888,7 +889,7 @@ namespace Assets.Scripts
 
 		public void ModifyFading(SlotType slotType, int value)
 		{
-			var potentialCards = GetEquipedCardsInSpecifiedSlotWithFading(slotType);
+			var potentialCards = GetEquipedCardsInSpecifiedSlotWithFading(slotType).ToList();
 			foreach (var card in potentialCards)
 			{
 				ModifyFading(card, value);
@@ -948,7 +949,8 @@ namespace Assets.Scripts
 
 		private IEnumerable<Card> GetEquipedCardsInSpecifiedSlotWithFading(SlotType slotType)
 		{
-			return _slots.Select(slot => slot.Card)
+			return _slots.Where(slot => slotType == SlotType.Any || slot.Type == slotType)
+						 .Select(slot => slot.Card)
 						 .Where(card => card != null)
 						 .Where(card => card.IsFadingCard());
 		}

@@ -75,7 +75,7 @@ public class FlurryAnalyticsHandler : MonoBehaviour
         // On Calcule que les secondes du timepan, il ne nous faut pas de milliseconds
         get
         {
-            return _sessionDuration.Elapsed.Seconds;
+            return (int)_sessionDuration.Elapsed.TotalSeconds;
         }
     }
 

@@ -5,6 +5,11 @@ using UnityEngine;
 /// </summary>
 public class GameCenterHandler : SocialHandler
 {
+    void Awake()
+    {
+        OnAwake();
+    }
+
     void OnAwake()
     {
         msdkNetworkId = MSDK.msdk_NetworkId.NETWORK_GAMECENTER;

@@ -7,7 +7,7 @@ public class GameServicesHandler : SocialHandler {
     // Use this for initialization
     void Start()
     {
-
+        OnAwake();
     }
 
     void OnAwake()

@@ -113,7 +113,7 @@ namespace Assets.Scripts
             }
             else if (cardSet == CardSet.Any)
             {
-                cards = Globals.CardsDatabase.Cards.FindAll(card => card.Rarity == rarity);
+                cards = Globals.CardsDatabase.Cards.FindAll(card => rarity == CardRarity.Any || card.Rarity == rarity);
             }
             else if (rarity == CardRarity.Any)
             {

@@ -149,6 +149,7 @@ public class Character : ICloneable
         // increase list size to accommadate potential new end condition
         var originalModifiers = _statModifiers.ToArray();
         _statModifiers = new List<StatModifier>[Enum.GetNames(typeof (StatModifierEndCondition)).Length];
+        var clonedModifiers = new Dictionary<StatModifier, StatModifier>();
 
         for(var i = 0; i < Enum.GetNames(typeof (StatModifierEndCondition)).Length; i++)
         {
@@ -157,7 +158,12 @@ public class Character : ICloneable
 
             foreach(var mod in originalList)
             {
-                var clone = (StatModifier)mod.Clone();
+                StatModifier clone;
+                if (!clonedModifiers.TryGetValue(mod, out clone))
+                {
+                    clone = (StatModifier)mod.Clone();
+                    clonedModifiers.Add(mod, clone);
+                }
                 _statModifiers[i].Add(clone);
             }
         }

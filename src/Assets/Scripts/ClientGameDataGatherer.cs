@@ -186,11 +186,11 @@ namespace Assets.Scripts
                 {
                     if (reward.IsVipReward && !Menu.ClientProfileSession.Profile.IsVIP)
                     {
-                        break;
+                        continue;
                     }
                     if (!reward.IsVipReward && Menu.ClientProfileSession.Profile.IsVIP)
                     {
-                        break;
+                        continue;
                     }
                     questEndedData.RewardType = reward.Type.ToString();
                     questEndedData.PreciseReward = "NA";

@@ -239,12 +239,12 @@ namespace Assets.Scripts.DataHolders
 
         public bool HasRequirement()
         {
-            return Rules.Any(rule => rule.LaunchRequirement.Type != RequirementType.None);
+            return Rules.Any(rule => rule.LaunchRequirement != null && rule.LaunchRequirement.Type != RequirementType.None);
         }
 
         public bool HasRequirementOfType(RequirementType requirement)
         {
-            return Rules.Any(rule => rule.LaunchRequirement.Type == requirement);
+            return Rules.Any(rule => rule.LaunchRequirement != null && rule.LaunchRequirement.Type == requirement);
         }
 
         public bool HasRandomAction()

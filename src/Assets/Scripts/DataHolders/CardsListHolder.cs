@@ -65,6 +65,7 @@ namespace Assets.Scripts.DataHolders
         {
             var card = new CardHolder { DatabaseId = GenerateNewDatabaseIndex() };
             Cards.Add(card);
+            _sortedCards[card.DatabaseId] = card;
             return card;
         }
 

@@ -37,7 +37,7 @@ namespace Assets.Scripts.DataHolders
 
         public override bool CanGiveCardAbility(CardAbilities ability)
         {
-            return ModificationType == CardModificationType.AddCardAbility && CardAbilities.Has(CardAbilities.DoubleStrike);
+            return ModificationType == CardModificationType.AddCardAbility && CardAbilities.Has(ability);
         }
     }
 }

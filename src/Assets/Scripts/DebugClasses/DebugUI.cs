@@ -110,6 +110,25 @@ namespace Assets.Scripts.DebugClasses
             }
         }
 
+        void OnEnable()
+        {
+            if (_gameSession == null)
+            {
+                return;
+            }
+
+            _gameSession.RegisterCharacterMovedHandler(OnCharacterMoved);
+            _gameSession.RegisterGameEndedHandler(OnGameEnded);
+            _gameSession.RegisterCardPlayedHandler(OnCardPlayed);
+            _gameSession.RegisterCardCrushedHandler(OnCardCrushed);
+            _gameSession.RegisterCardDestroyedHandler(OnCardDestroyed);
+            _gameSession.RegisterAttackStartedHandler(OnAttackStarted);
+            _gameSession.RegisterAttackEndedHandler(OnAttackEnded);
+            _gameSession.RegisterPlayerDisconnectedHandler(OnPlayerDisconnected);
+            _gameSession.RegisterPlayerReconnectedHandler(OnPlayerReconnected);
+            _gameSession.RegisterStatusChangedHandler(OnStatusChanged);
+        }
+
         void OnDisable()
         {
             _gameSession.UnregisterCharacterMovedHandler(OnCharacterMoved);

@@ -100,6 +100,7 @@ namespace Assets.Scripts.Mono.Menus
       if (lastFury >= furiesCount)
         lastFury = 0;
 
+      _selectedFury = null;
       EnsureFuryDefaultSelection(lastFury);
 
       _endFuryChoiceTimeout = (long)( EndFuryChoiceTime * TimeSpan.TicksPerSecond ) / TimeSpan.TicksPerMillisecond

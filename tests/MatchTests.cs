@@ -523,6 +523,9 @@ namespace Tests
             Assert.Equal(GameLostCause.Death, match.Ended.GameResultInfos.Cause);
             ActorType loser = match.Ended.GameResultInfos.Result == GameResult.Win ? ActorType.Player2 : ActorType.Player1;
             Assert.Equal(0, match.Server.GetCharacterLife(loser));
+            // the bot's simulations play on clones: no player has played more turns than the match has had
+            Assert.True(match.Server.GetPlayedTurnCount(ActorType.Player1) <= match.Server.CurrentTurn);
+            Assert.True(match.Server.GetPlayedTurnCount(ActorType.Player2) <= match.Server.CurrentTurn);
         }
 
         [Fact]

@@ -56,13 +56,13 @@ namespace Assets.Scripts
 
         private Card[] _furys;
 
-        private readonly bool[] _readyPlayer = new bool[2];
+        private bool[] _readyPlayer = new bool[2];
 
-        private readonly bool[] _waitFor = new bool[2];
+        private bool[] _waitFor = new bool[2];
 
-        private readonly bool[] _perfomedMulligan = new bool[2];
+        private bool[] _perfomedMulligan = new bool[2];
 
-        protected readonly bool[] _hasBeenActiveLastTurn = new bool[2];
+        protected bool[] _hasBeenActiveLastTurn = new bool[2];
 
         private int[] _furyCardIndices = new int[2];
 
@@ -170,6 +170,13 @@ namespace Assets.Scripts
         public object Clone()
         {
             GameSession gameSession = (GameSession)base.MemberwiseClone();
+            gameSession._playedTurnCount = (int[])_playedTurnCount.Clone();
+            gameSession._readyPlayer = (bool[])_readyPlayer.Clone();
+            gameSession._waitFor = (bool[])_waitFor.Clone();
+            gameSession._perfomedMulligan = (bool[])_perfomedMulligan.Clone();
+            gameSession._hasBeenActiveLastTurn = (bool[])_hasBeenActiveLastTurn.Clone();
+            gameSession._furyCardIndices = (int[])_furyCardIndices.Clone();
+            gameSession._timeBanks = (float[])_timeBanks.Clone();
             gameSession.OnAfterClone();
             return gameSession;
         }

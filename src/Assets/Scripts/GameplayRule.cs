@@ -113,6 +113,11 @@ namespace Assets.Scripts
 
 			_trigger = (Trigger)_trigger.Clone();
 			_action = (GameplayAction)_action.Clone();
+
+			if (_requirement != null)
+			{
+				_requirement = (LaunchRequirement)_requirement.Clone();
+			}
 		}
 		#endregion
 

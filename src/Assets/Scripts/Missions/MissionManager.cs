@@ -255,7 +255,7 @@ namespace Assets.Scripts.Missions
             {
                 _missionParameters.RequiredGameMode = taskParameters.RequiredGameMode;
             }
-            else if (taskParameters.CardType == TaskParametersHolder.TaskCardType.Random)
+            else if (taskParameters.GameModeType == TaskParametersHolder.TaskGameModeType.Random)
             {
                 _missionParameters.RequiredGameMode = (GameMode)_randomSeed.Next(0, 6);
             }
@@ -387,7 +387,7 @@ namespace Assets.Scripts.Missions
             if (this.MissionInfos.TaskParameters.GameModeType == TaskParametersHolder.TaskGameModeType.None)
                 return true;
 
-            if (this.MissionInfos.TaskParameters.RequiredGameMode == gameMode)
+            if (this.MissionParameters.RequiredGameMode == gameMode)
                 return true;
 
             return false;

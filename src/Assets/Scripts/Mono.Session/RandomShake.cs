@@ -7,6 +7,9 @@ namespace Assets.Scripts.Mono.Shake
     public class RandomShake : MonoBehaviour
     {
         private Camera _cam;
+        private bool _shaking;
+        private Vector3 _shakeHomePos;
+        private GraphicEvent _shakeEvent;
         
         public float duration = 0.5f;
         public float magnitude = 0.1f;
@@ -23,6 +26,15 @@ namespace Assets.Scripts.Mono.Shake
         public void PlayShake(GraphicEvent graphicEvent)
         {
             StopAllCoroutines();
+            if (_shaking)
+            {
+                _shaking = false;
+                _cam.transform.position = _shakeHomePos;
+                if (_shakeEvent != null)
+                {
+                    _shakeEvent.OnEventDone();
+                }
+            }
             StartCoroutine(Shake(graphicEvent));
         }
 
@@ -31,6 +43,9 @@ namespace Assets.Scripts.Mono.Shake
             var elapsed = 0.0f;
             var durationReverse = 1/duration;
             var originalCamPos = _cam.transform.position;
+            _shakeHomePos = originalCamPos;
+            _shakeEvent = graphicEvent;
+            _shaking = true;
 
             while (elapsed < duration)
             {
@@ -49,6 +64,7 @@ namespace Assets.Scripts.Mono.Shake
             }
 
             _cam.transform.position = originalCamPos;
+            _shaking = false;
 
             if (graphicEvent != null)
             {

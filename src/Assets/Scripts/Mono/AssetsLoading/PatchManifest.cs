@@ -56,6 +56,9 @@ namespace Assets.Scripts.Mono.AssetsLoading
 
         public string GetBundleHash(string bundleName)
         {
+            if (_hashedFileList == null)
+                return null;
+
             return _hashedFileList.HashedFiles.Where(hashedFile => hashedFile.Filename == bundleName)
                 .Select(hashedFile => hashedFile.Hash).FirstOrDefault();
         }

@@ -133,6 +133,9 @@ namespace Assets.Scripts.Mono.Common
 
 			if( on )
 			{
+				_pan.PanStarted -= PanStartedHandler;
+				_pan.Panned -= PannedHandler;
+				_pan.PanCompleted -= PanCompletedHandler;
 				_pan.PanStarted += PanStartedHandler;
 				_pan.Panned += PannedHandler;
 				_pan.PanCompleted += PanCompletedHandler;

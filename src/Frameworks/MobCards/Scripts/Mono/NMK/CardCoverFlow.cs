@@ -94,6 +94,7 @@ namespace Assets.Scripts.Mono.Common
             {
                 card.ResetFadeEmissivComponent();
             }
+            _coverFlow.Pan.Panned -= PannedHandler;
             _coverFlow.Close();
         }
 

@@ -174,7 +174,7 @@ namespace Assets.Scripts.Mono.Common
 
         protected void ConnectionLostHandler(object sender, EventArgs e)
         {
-            if (_versusPanel.gameObject.activeSelf && Menu.IsGameHandledRemotely())
+            if (null != _versusPanel && _versusPanel.gameObject.activeSelf && Menu.IsGameHandledRemotely())
                 return;
 
             OnWillLogout();
@@ -194,7 +194,7 @@ namespace Assets.Scripts.Mono.Common
         {
             GenericPopup.KickAllInstances();
 
-            if (_versusPanel.gameObject.activeSelf)
+            if (null != _versusPanel && _versusPanel.gameObject.activeSelf)
             {
                 StopVersusFlow();
             }
@@ -244,7 +244,8 @@ namespace Assets.Scripts.Mono.Common
 
         protected virtual void StopVersusFlow()
         {
-            _versusPanel.StopVersus();
+            if (null != _versusPanel)
+                _versusPanel.StopVersus();
 
             // Release vs screen data
             MatchInfoHolder comp = FindObjectOfType<MatchInfoHolder>();

@@ -470,7 +470,7 @@ namespace Assets.Scripts.Mono.Menus
                 this._socialUi.Close();
             }
 
-            if (this._promptTextPopup.IsDisplayed)
+            if (this._promptTextPopup != null && this._promptTextPopup.IsDisplayed)
             {
                 this._promptTextPopup.Revoke();
             }
@@ -490,7 +490,10 @@ namespace Assets.Scripts.Mono.Menus
                 _rewardModule.Undisplay();
             }
 
-            _menuSkeleton.Header.SetBackButtonInteractable(true);
+            if (_menuSkeleton != null)
+            {
+                _menuSkeleton.Header.SetBackButtonInteractable(true);
+            }
 
             this.DestroyMovingHand();
             this.DestroyPressingHand();
@@ -501,7 +504,10 @@ namespace Assets.Scripts.Mono.Menus
         {
             base.StopVersusFlow();
 
-            _menuSkeleton.gameObject.SetActive(true);
+            if (_menuSkeleton != null)
+            {
+                _menuSkeleton.gameObject.SetActive(true);
+            }
         }
 
         #region Retrieve From Server

@@ -557,7 +557,10 @@ namespace Assets.Scripts.Mono.Menus
 
         protected override void LogoutUser(bool clearForm)
         {
-            _loginPanel.OnLogoutPlayer(clearForm);
+            if (_loginPanel != null)
+            {
+                _loginPanel.OnLogoutPlayer(clearForm);
+            }
 
             if (Menu.ClientProfileSession.LoggedIn)
             {

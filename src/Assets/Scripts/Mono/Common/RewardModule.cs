@@ -102,6 +102,11 @@ namespace Assets.Scripts.Mono.Common
                 hand.Stop();
             }
 
+            foreach (GameObject rewardLock in _rewardLockList)
+            {
+                rewardLock.SetActive(false);
+            }
+
             gameObject.SetActive(false);
         }
 
@@ -216,7 +221,7 @@ namespace Assets.Scripts.Mono.Common
         public void PanelAnimationCompleteHandler()
         {
             bool containsGifts = AreThereGiftsInRewards();
-            SetTapToContinueButtonClickable(!containsGifts);
+            SetTapToContinueButtonClickable(!containsGifts || AreAllGiftOpened());
 
             if (_rewardList != null)
             {
@@ -333,6 +338,8 @@ namespace Assets.Scripts.Mono.Common
                 {
                     //Init Clickable gift button
                     _rewardButtonList[i].interactable = true;
+                    _rewardButtonList[i].onClick.RemoveAllListeners();
+                    _isRewardOpenList[i] = false;
 
                     int index = i;
 
@@ -392,8 +399,15 @@ namespace Assets.Scripts.Mono.Common
             if (args.Error == true)
             {
                 Debug.LogError("RewardModule - Cards bundle is not properly loaded!");
+                _isRewardOpenList[index] = true;
+                _rewardMovingHandist[index].Stop();
+                _rewardMovingHandist[index].gameObject.SetActive(false);
+                if (AreAllGiftOpened())
+                {
+                    SetTapToContinueButtonClickable(true);
+                }
             }
-            else
+            else if (!(_rewardList[index].IsVipReward && !Menu.ClientProfileSession.Profile.IsVIP))
             {
                 _rewardButtonList[index].onClick.AddListener(() => OpenGift(index));
             }

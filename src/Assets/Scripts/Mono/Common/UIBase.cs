@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,7 +34,7 @@ namespace Assets.Scripts.Mono.Common
 
             EnableUIInteractions(_disabledSelectables, false);
 
-            EnableUIInteractions(this.transform.GetComponentsInChildren<Selectable>(), true);
+            EnableUIInteractions(this.transform.GetComponentsInChildren<Selectable>().Where(s => _disabledSelectables.Contains(s)).ToList(), true);
         }
 
 

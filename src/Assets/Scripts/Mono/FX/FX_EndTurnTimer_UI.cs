@@ -56,7 +56,10 @@ namespace Assets.Scripts.Mono.FX
             {
                 _timerParticle.Play();
             }
-            _timerMaterial.SetFloat("_Cutoff", 0f);
+            if (_timerMaterial != null)
+            {
+                _timerMaterial.SetFloat("_Cutoff", 0f);
+            }
         }
 		void OnDisable()
 		{

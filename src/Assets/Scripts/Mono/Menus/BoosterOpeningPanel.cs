@@ -448,6 +448,9 @@ namespace Assets.Scripts.Mono.Menus
                 else
                 {
                     Debug.LogError("BoosterOpeningPanel - One or more cards bundles were not properly loaded!");
+                    GenericPopup.OpenPopupError(Strings.Get(StringID.MESSAGE_ERROR_FAIL_TO_LOAD_RESSOURCE));
+                    _backButton.gameObject.SetActive(true);
+                    _backButton.interactable = true;
                 }
             }
         }

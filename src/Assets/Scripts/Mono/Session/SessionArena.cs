@@ -136,8 +136,8 @@ namespace Assets.Scripts.Mono.Session
     void InitArenaCameraPosition()
     {
       _camera.transform.position = ScreenUtils.Is169OrAlmost ? _cameraPos16_9 : _cameraPos4_3;
-      _cameraInitialPosition = _camera.transform.localPosition;
-      _cameraInitialEuler = _camera.transform.localEulerAngles;
+      _cameraInitialPosition = _camera.transform.position;
+      _cameraInitialEuler = _camera.transform.eulerAngles;
     }
 
     #endregion

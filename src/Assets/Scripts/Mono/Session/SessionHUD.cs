@@ -1406,6 +1406,9 @@ namespace Assets.Scripts.Mono.Session
 
         private void MakeHudElementScaleUpAndDown(ScaleUpDownArgs scaleUpDownArgs, bool looping)
         {
+            if (!looping && iTween.Count(scaleUpDownArgs.Element) > 0)
+                return;
+
             Hashtable hash = iTween.Hash(
                 "scale", scaleUpDownArgs.Element.transform.localScale * scaleUpDownArgs.ScaleCoef,
                 "time", scaleUpDownArgs.AnimTime);
@@ -1524,15 +1527,15 @@ namespace Assets.Scripts.Mono.Session
             if (status != CharacterStatus.None)
             {
                 string s = Strings.GetStatusDescriptionLocalizedText(status);
-                Vector3 screenPos = new Vector3(RabbidToolTipDecalX, RabbidToolTipDecalY, 0f);
+                Vector3 decal = new Vector3(RabbidToolTipDecalX, RabbidToolTipDecalY, 0f);
                 if (rabbid.transform.position.x > 0)
                 {
-                    screenPos.x = -screenPos.x;
+                    decal.x = -decal.x;
                 }
 
-                screenPos = _arenaCamera.WorldToScreenPoint(rabbid.transform.position + screenPos);
+                Vector3 screenPos = _arenaCamera.WorldToScreenPoint(rabbid.transform.position);
                 screenPos.z = -ScenesObjects.HudFrontCamera.transform.position.z;
-                screenPos = ScenesObjects.HudFrontCamera.ScreenToWorldPoint(screenPos);
+                screenPos = ScenesObjects.HudFrontCamera.ScreenToWorldPoint(screenPos) + decal;
 
                 ShowToolTip(screenPos, s);
             }

@@ -99,7 +99,11 @@ namespace Assets.Scripts.Mono.Session
                 {
                     _curvePercent -= _relativeSpeed * Time.deltaTime;
 
-                    if (_easeIn)
+                    if (_easeIn && _easeOut)
+                    {
+                        _easing = EaseInOut(0, 1, _curvePercent);
+                    }
+                    else if (_easeIn)
                     {
                         _easing = EaseIn(0, 1, _curvePercent);
                     }
@@ -112,7 +116,7 @@ namespace Assets.Scripts.Mono.Session
                         _easing = _curvePercent;
                     }
 
-                    m_BCTrail.AddElement(_curvePercent);
+                    m_BCTrail.AddElement(_easing);
                 }
                 else
                 {

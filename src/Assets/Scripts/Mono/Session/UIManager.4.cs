@@ -181,6 +181,8 @@ namespace Assets.Scripts.Mono.Session
                 _sessionHUD.SetWoundPileZone(false);
 
                 UnregisterWoundPileTouches();
+
+                SoundManager.Instance.SetContextState(ContextState.GameResumed);
             }
 
             graphicEvent.OnEventDone();

@@ -754,6 +754,7 @@ namespace Assets.Scripts.Mono.Session
             catch (ArgumentOutOfRangeException e)
             {
                 Debug.LogError(e.Message + " /Card: " + mcard + " /cardIndex: " + cards.IndexOf(mcard) );
+                graphicEvent.OnEventDone();
             }
         }
 

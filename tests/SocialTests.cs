@@ -6,6 +6,7 @@ using Assets.Scripts.Mono.Menus;
 using Assets.Scripts.Mono.Social;
 using Assets.Scripts.NetworkClasses;
 using Backend;
+using Boot;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -57,6 +58,13 @@ namespace Tests
             Assert.Equal(2, content.childCount);
             Assert.Equal("Online (1)", content.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(alice.Profile.gamertag.ToString(), ((TMPro.TextMeshProUGUI)MatchScene.GetField(Rows(bobList)[0], "_friendNameText")).text);
+            // closed by a tap beside it, the overlay leaves no back-key listener: the back key does not open it again
+            Tap(bobUi, "_arrowButton");
+            Tap(aliceUi, "_overlay");
+            Input.SetKeyDown(KeyCode.Escape, true);
+            BootScene.StepFrame();
+            Input.SetKeyDown(KeyCode.Escape, false);
+            Assert.False(aliceUi.IsOpened);
             bobUi.Clear();
         }
 

@@ -285,7 +285,10 @@ namespace Assets.Scripts.Mono.Social
 
         public void Close()
         {
-            SetVisible(false);
+            if (_isOpened)
+            {
+                ArrowButtonHandler();
+            }
         }
 
         private void SetVisible(bool visible)
@@ -454,7 +457,7 @@ namespace Assets.Scripts.Mono.Social
 
         private void OverlayButtonHandler()
         {
-            SetVisible(false);
+            Close();
         }
 
         private void OnUpdateGlobalPanelPos(Vector2 anchoredPosition)
@@ -762,8 +765,8 @@ namespace Assets.Scripts.Mono.Social
             session.PlayerIdB = notification.info.receiverId;
             session.RefereeId = notification.info.refereeId;
             session.StorageKey = notification.info.storageKey;
-            session.PlayerDeckIdA = notification.info.emitterId;
-            session.PlayerDeckIdB = notification.info.receiverId;
+            session.PlayerDeckIdA = notification.info.emitterDeckId;
+            session.PlayerDeckIdB = notification.info.receiverDeckId;
             session.OpponentType = "player";
             session.NotifyGameInit();
 

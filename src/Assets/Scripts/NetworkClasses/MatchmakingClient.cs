@@ -88,7 +88,7 @@ namespace Assets.Scripts.NetworkClasses
                 try
                 {
                     fsSerializer serializer = new fsSerializer();
-                    serializer.TryDeserialize(data as fsData, ref response);
+                    serializer.TryDeserialize(data as fsData, ref response).AssertSuccess();
                 }
                 catch (Exception ex)
                 {

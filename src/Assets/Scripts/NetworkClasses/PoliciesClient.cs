@@ -22,6 +22,8 @@ namespace Assets.Scripts.NetworkClasses
 
 		private bool _acceptRequested;
 
+		private bool _retrieving;
+
 		public PoliciesClient(List<ServiceInstance> serviceInstances = null)
 			: base(serviceInstances, null)
 		{
@@ -39,6 +41,7 @@ namespace Assets.Scripts.NetworkClasses
 		public void Retrieve(string country)
 		{
 			_country = country;
+			_retrieving = true;
 			OnlineRequest request = createNewRequest<NoRequestData>("v1/policies/" + country, HTTPMethods.Get, NO_DATA, RetrieveCompletedHandler);
 			request.AddHeaderVariable("Vallara-AppId", VALLARA_APP_ID);
 			request.AddHeaderVariable("Content-Type", "application/json");
@@ -47,10 +50,15 @@ namespace Assets.Scripts.NetworkClasses
 
 		private void RetrieveCompletedHandler(OnlineRequest request, object data)
 		{
+			_retrieving = false;
 			if (!request.Success)
 			{
 				Debug.LogWarning("Unable to retrieve the policies for '" + _country + "'.");
 				invoke(this, RetrieveCompleted, new NodeProfileEventArgs(data));
+				if (_acceptRequested)
+				{
+					Accept();
+				}
 				return;
 			}
 			try
@@ -65,6 +73,10 @@ namespace Assets.Scripts.NetworkClasses
 			catch (Exception)
 			{
 				invoke(this, RetrieveCompleted, new NodeProfileEventArgs((int)NOSEC.BAD_DATA, "Couldn't parse the policies.", null));
+				if (_acceptRequested)
+				{
+					Accept();
+				}
 				return;
 			}
 			invoke(this, RetrieveCompleted, new NodeProfileEventArgs(0, null, null));
@@ -76,7 +88,7 @@ namespace Assets.Scripts.NetworkClasses
 
 		public void Accept()
 		{
-			if (string.IsNullOrEmpty(_legalOptinsKey) && _country != null)
+			if (string.IsNullOrEmpty(_legalOptinsKey) && _retrieving)
 			{
 				_acceptRequested = true;
 				return;

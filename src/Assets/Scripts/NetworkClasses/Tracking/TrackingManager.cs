@@ -124,7 +124,7 @@ namespace Assets.Scripts.NetworkClasses
         {
             if (_ubiservices != null)
             {
-                _SendEvent(new StandardTrackingEvent(_seqId++, _contexts, DateTime.Now.ToString(DATETIME_FORMAT), type, standardData, customData));
+                _SendEvent(new StandardTrackingEvent(_seqId++, _contexts, DateTime.UtcNow.ToString(DATETIME_FORMAT), type, standardData, customData));
             }
         }
 
@@ -132,7 +132,7 @@ namespace Assets.Scripts.NetworkClasses
         {
             if (_ubiservices != null)
             {
-                _SendEvent(new CustomTrackingEvent(_seqId++, _contexts, DateTime.Now.ToString(DATETIME_FORMAT), type, customData));
+                _SendEvent(new CustomTrackingEvent(_seqId++, _contexts, DateTime.UtcNow.ToString(DATETIME_FORMAT), type, customData));
             }
         }
 

@@ -25,6 +25,7 @@ namespace Assets.Scripts.IngameNews
 
 		private InGameNewsPopupItem[] ingameNewsItems;
 		private GameObject[] newsItemNotifiers;
+		private bool isFetchingNews;
 
 		private Animation newsPanelAnimation
 		{
@@ -61,6 +62,11 @@ namespace Assets.Scripts.IngameNews
 			{
 				_remoteButton.onClick.AddListener(ChangeChannel);
 			}
+
+			if (isFetchingNews)
+			{
+				StartCoroutine(StartFetchingNews());
+			}
 		}
 
 		void OnDisable()
@@ -76,6 +82,7 @@ namespace Assets.Scripts.IngameNews
 		public void OnConnectionLost()
 		{
 			StopAllCoroutines();
+			isFetchingNews = false;
 			NewsFeed.ClearDonwloading();
 
 			if (ingameNewsPopup != null)
@@ -95,6 +102,7 @@ namespace Assets.Scripts.IngameNews
 		/// </summary>
 		private IEnumerator StartFetchingNews()
 		{
+			isFetchingNews = true;
 			while (!ServerDirectory.IsReady)
 			{
 				yield return new WaitForSeconds(0.1f);
@@ -148,6 +156,7 @@ namespace Assets.Scripts.IngameNews
 
 		public void OnNewsFetchedFromServer()
 		{
+			isFetchingNews = false;
 			IngameNewsItemsToShow = cohortSystemHandler.GetFilterdNewsItems(newsNetworkHandler.newsItems);
 			if (IngameNewsItemsToShow == null)
 			{

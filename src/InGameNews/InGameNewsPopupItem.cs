@@ -13,6 +13,7 @@ namespace Assets.Scripts.IngameNews
 		public TextMeshProUGUI NewsBody;
 
 		private string imageURL = string.Empty;
+		private bool downloadRetried = false;
 		private ScrollRect newsContentScrollRect;
 
 		public string TitleText
@@ -75,11 +76,17 @@ namespace Assets.Scripts.IngameNews
 		public void SetBannerImage(string imageURL)
 		{
 			this.imageURL = imageURL;
+			downloadRetried = false;
 			NewsFeed.DownloadImageFromServer(imageURL, OnDownloadCompleted, OnDownloadFailed);
 		}
 
 		public void OnDownloadFailed(object sender, EventArgs e)
 		{
+			if (downloadRetried)
+			{
+				return;
+			}
+			downloadRetried = true;
 			NewsFeed.DownloadImageFromServer(imageURL, OnDownloadCompleted, OnDownloadFailed);
 		}
 

@@ -50,7 +50,7 @@ namespace Assets.Scripts.NetworkClasses
         protected override void HandleRequestResponse(HTTPResponse response)
         {
             if (response.StatusCode >= 400)
-                invoke(this, CheckCompleted, new NodeProfileEventArgs(16781393, "This user is not registered on BetaManager."));
+                CompleteCurrentRequest(false, new NodeOnlineServiceError((NOSEC)16781393, "This user is not registered on BetaManager."));
             else
                 base.HandleRequestResponse(response);
         }

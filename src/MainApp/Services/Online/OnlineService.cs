@@ -285,6 +285,10 @@ namespace Assets.Scripts.NetworkClasses
 						}
 					}
 					OnUnhandledException(exception);
+					if (!flag)
+					{
+						CompleteCurrentRequest(false, exception);
+					}
 				}
 			}
 		}
@@ -388,7 +392,7 @@ namespace Assets.Scripts.NetworkClasses
 					}
 					if (_currentRequest == null)
 					{
-						yield break;
+						continue;
 					}
 					if (SuspendIfOffline && Connection.IsDown)
 					{

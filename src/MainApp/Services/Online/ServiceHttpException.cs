@@ -14,7 +14,7 @@ namespace Assets.Scripts.NetworkClasses
 
 		public bool IsFailed()
 		{
-			return 200 <= ErrorCode && ErrorCode <= 301;
+			return !(200 <= ErrorCode && ErrorCode <= 301);
 		}
 	}
 }

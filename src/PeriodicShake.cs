@@ -8,9 +8,17 @@ public class PeriodicShake : MonoBehaviour
     public float speed = 3.0f;
     public float magnitude = 0.1f;
 
+    private bool shaking;
+    private Vector3 restCamPos;
+
     public void PlayShake()
     {
         StopAllCoroutines();
+        if (shaking)
+        {
+            Camera.main.transform.position = restCamPos;
+            shaking = false;
+        }
         StartCoroutine("Shake");
     }
 
@@ -31,6 +39,8 @@ public class PeriodicShake : MonoBehaviour
         float randomStartY = Random.Range(-1000.0f, 1000.0f);
 
         Vector3 originalCamPos = Camera.main.transform.position;
+        restCamPos = originalCamPos;
+        shaking = true;
 
         while (elapsed < duration)
         {
@@ -45,11 +55,12 @@ public class PeriodicShake : MonoBehaviour
             x *= magnitude * damper;
             y *= magnitude * damper;
 			
-			Camera.main.transform.position = new Vector3(x, y, originalCamPos.z);
+			Camera.main.transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 
             yield return null;
         }
 
 		Camera.main.transform.position = originalCamPos;
+		shaking = false;
     }
 }

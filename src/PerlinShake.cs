@@ -9,10 +9,17 @@ public class PerlinShake : MonoBehaviour
     public float speed = 1f;
     public float magnitude = 0.1f;
     
+    private bool shaking;
+    private Vector3 restCamPos;
 
     public void PlayShake()
     {
         StopAllCoroutines();
+        if (shaking)
+        {
+            Camera.main.transform.position = restCamPos;
+            shaking = false;
+        }
         StartCoroutine("Shake");
     }
 
@@ -30,6 +37,8 @@ public class PerlinShake : MonoBehaviour
         var elapsed = 0.0f;
 
         Vector3 originalCamPos = Camera.main.transform.position;
+        restCamPos = originalCamPos;
+        shaking = true;
 
         float randomStart = Random.Range(-1000.0f, 1000.0f);
 
@@ -46,11 +55,12 @@ public class PerlinShake : MonoBehaviour
             x *= magnitude * damper;
             y *= magnitude * damper;
 			
-			Camera.main.transform.position = new Vector3(x, y, originalCamPos.z);
+			Camera.main.transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 
             yield return null;
         }
 
 		Camera.main.transform.position = originalCamPos;
+		shaking = false;
     }
 }

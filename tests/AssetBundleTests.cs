@@ -61,6 +61,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ABundleThatFailsToLoadFailsTheStepInsteadOfWaitingForIt()
+        {
+            File.Delete(Path.Combine(ServedBundleFolder, "loading"));
+
+            string error = RunBootFlowToTheEnd();
+
+            Assert.Equal(Strings.Get(StringID.ERROR_MSG_CARD_INITIALIZATION), error);
+        }
+
+        [Fact]
         public void ABundleTheServerNoLongerHasIsRemovedFromThePatchFolder()
         {
             string stale = Path.Combine(AssetLoadingUtilities.GetPatchDirectory(), "oldbundle");

@@ -202,7 +202,17 @@ namespace Assets.Scripts.Mono.AssetsLoading
                 if (callback != null)
                 {
                     Log(LogType.Warning, "AssetBundle already loaded or loading - " + bundleName);
-                    callback(new LoadAssetBundleCallbackArgs(bundleName, false));
+                    var loadingOperation = _bundleLoader.IsLoading(bundleName) ? _bundleLoader.GetLoadingOperation(bundleName) : null;
+                    if (loadingOperation != null)
+                    {
+                        LoadAssetBundleDlg pendingCallback;
+                        _pendingCallbacks.TryGetValue(loadingOperation, out pendingCallback);
+                        _pendingCallbacks[loadingOperation] = pendingCallback + callback;
+                    }
+                    else
+                    {
+                        callback(new LoadAssetBundleCallbackArgs(bundleName, false));
+                    }
                 }
             }
             else
@@ -253,6 +263,18 @@ namespace Assets.Scripts.Mono.AssetsLoading
                     loadingErrorMessage = operation.Loading.error;
                 }
                 Log(LogType.Error, string.Format("Fail to load asset bundle: {0} cause: {1}", bundleName, loadingErrorMessage));
+                var failedCallbacks = _pendingCallbacks.Where(p => p.Key == operation || DependsOn(p.Key.BundleName, bundleName)).ToList();
+                foreach (var pair in failedCallbacks)
+                {
+                    _pendingCallbacks.Remove(pair.Key);
+                }
+                foreach (var pair in failedCallbacks)
+                {
+                    if (pair.Value != null)
+                    {
+                        pair.Value(new LoadAssetBundleCallbackArgs(pair.Key.BundleName, true));
+                    }
+                }
             }
             else
             {
@@ -262,6 +284,12 @@ namespace Assets.Scripts.Mono.AssetsLoading
                 assetsDictionary.LoadAssetsFromBundle();
                 _loadedAssetBundles.Add(bundleName, assetsDictionary);
             }
+        }
+
+        private static bool DependsOn(string bundleName, string dependency)
+        {
+            string[] dependencies;
+            return _dependencies.TryGetValue(bundleName, out dependencies) && dependencies.Contains(dependency);
         }
 
         private static bool IsLoadedOrLoading(string bundleName)

@@ -294,12 +294,17 @@ namespace Assets.Scripts.NetworkClasses
 
 		private string InterpretUbiservicesResponse(Exception exception)
 		{
-			if (exception is HttpException)
+			if (exception is HttpException && _bestHttpRequest.Response != null)
 			{
 				string dataAsText = _bestHttpRequest.Response.DataAsText;
 				UbiserviceErrorResult res = null;
+				fsData data;
+				if (fsJsonParser.Parse(dataAsText, out data).Failed)
+				{
+					return null;
+				}
 				JsonUtils.Decode<UbiserviceErrorResult>(dataAsText, ref res);
-				return res.message;
+				return (res != null) ? res.message : null;
 			}
 			return null;
 		}

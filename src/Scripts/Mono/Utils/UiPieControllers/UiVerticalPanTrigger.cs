@@ -125,7 +125,7 @@ namespace Assets.Scripts.Mono
 			//update transform
 			transform.position = tempPos;
 
-			float panValue = Mathf.Clamp01( (_startInputPos.y - inputPos.y) * _targetPanAbsReverse );
+			float panValue = Mathf.Clamp01( (inputPos.y - _startInputPos.y) / _targetPan );
 			Pan.Invoke(panValue);
 			
 

@@ -227,13 +227,25 @@ namespace Assets.Scripts.Mono.Common
 
                 SetRankIcon(newRank);
                 SetRankText(newRank);
+                if (newRank != 0)
+                {
+                    SetStarList(newRank);
+                }
+                else
+                {
+                    UndisplayStars();
+                    _starList.Clear();
+                }
                 HighlightStars(up ? 0 : _starList.Count);
 
                 SoundManager.Instance.PlaySound(soundIdx);
 
                 // Star animation
                 starIdx = up ? 0 : _starList.Count - 1;
-                yield return StartCoroutine(CoScaleStar(_starList[starIdx].GetChild(0), up));
+                if (_starList.Count > 0)
+                {
+                    yield return StartCoroutine(CoScaleStar(_starList[starIdx].GetChild(0), up));
+                }
             }
 			else if (newRank == 0) {
 				SetRankText(newPosition);

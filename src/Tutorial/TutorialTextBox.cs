@@ -53,7 +53,7 @@ namespace Assets.Scripts.Mono.Tutorial
 
             _wantedText = text;
             StopCoroutine("CoAutoWriteText");
-            StartCoroutine(CoAutoWriteText());
+            StartCoroutine("CoAutoWriteText");
 
             _nextStepArrow.SetActive(false);
 

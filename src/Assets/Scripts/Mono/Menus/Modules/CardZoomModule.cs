@@ -163,7 +163,7 @@ namespace Assets.Scripts.Mono.Menus.Modules
 
         public void ShowCannotCraftMessage(ECraftValidity validity)
         {
-            StartCoroutine(CoShowCannotCraftMessage(Strings.GetLocalizedCraftMessage(validity)));
+            StartCoroutine("CoShowCannotCraftMessage", Strings.GetLocalizedCraftMessage(validity));
         }
 
         public void CreateCard(EventHandler<NodeProfileEventArgs> callback)

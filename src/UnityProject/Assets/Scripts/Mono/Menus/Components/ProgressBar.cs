@@ -26,6 +26,7 @@ namespace Assets.Scripts.Mono.Menus.Components
             float time = percentChange / _speed;
             if (time <= 0.07f)
             {
+                SetPercent(percent);
                 OnAnimationComplete();
                 return;
             }

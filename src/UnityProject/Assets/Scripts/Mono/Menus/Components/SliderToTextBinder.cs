@@ -28,6 +28,10 @@ namespace Assets.Scripts.Mono.Menus.Components
             {
                 UpdateValueTextAsInt();
             }
+            else
+            {
+                UpdateValueTextAsFloat();
+            }
         }
 
         private void UpdateValueTextAsInt()

@@ -79,6 +79,8 @@ namespace Assets.Scripts.Mono
             ValueGuidList = new List<AkGuidValue>();
             for (var i = 0; i < EditorList.Count; i++)
             {
+                if (SoundList.ContainsKey(EditorList[i].GameSoundName))
+                    continue;
                 SoundList.Add(EditorList[i].GameSoundName, EditorList[i].AkEventValue);
                 ValueGuidList.Add(EditorList[i].AkGuidValueClass);
             }

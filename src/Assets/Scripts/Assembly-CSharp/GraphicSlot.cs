@@ -216,15 +216,15 @@ namespace Assets.Scripts.Mono.Session
 		}
 		public virtual void SetActivityState(CardActivationStatus activationStatus)
 		{
-			bool flag = activationStatus == CardActivationStatus.Activable || _uiLogicCard.IsFadingCard();
-			bool flag2 = activationStatus == CardActivationStatus.Heavy;
-			bool flag3 = flag2 || activationStatus == CardActivationStatus.AlreadyUsedThisTurn;
-			CardInSlotImage.color = (flag3 ? Color.grey : Color.white);
-			SetSlotPosition(flag2);
-			DurabilityActiveSlot.SetActive(flag);
-			DurabilityUnactiveSlot.SetActive(!flag);
-			FadingActiveSlot.SetActive(flag);
-			FadingUnactiveSlot.SetActive(!flag);
+			bool active = activationStatus == CardActivationStatus.Activable || _uiLogicCard.IsFadingCard();
+			bool heavy = activationStatus == CardActivationStatus.Heavy;
+			bool greyed = heavy || activationStatus == CardActivationStatus.AlreadyUsedThisTurn;
+			CardInSlotImage.color = (greyed ? Color.grey : Color.white);
+			SetSlotPosition(heavy);
+			DurabilityActiveSlot.SetActive(active);
+			DurabilityUnactiveSlot.SetActive(!active);
+			FadingActiveSlot.SetActive(active);
+			FadingUnactiveSlot.SetActive(!active);
 		}
 		public void ActivateInteraction(bool on)
 		{

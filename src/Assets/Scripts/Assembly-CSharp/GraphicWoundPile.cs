@@ -36,9 +36,9 @@ namespace Assets.Scripts.Mono.Session
 		}
 		private void MakeCardsShine(int shiningCount)
 		{
-			for (int num = _graphicCards.Count - 1; num >= 0; num--)
+			for (int i = _graphicCards.Count - 1; i >= 0; i--)
 			{
-				GraphicCard3d graphicCard3d = _graphicCards[num];
+				GraphicCard3d graphicCard3d = _graphicCards[i];
 				if (shiningCount > 0)
 				{
 					graphicCard3d.PlayAppearFx();
@@ -48,14 +48,14 @@ namespace Assets.Scripts.Mono.Session
 		}
 		private void MakeNewCardsShine()
 		{
-			for (int num = _newCards.Count - 1; num >= 0; num--)
+			for (int i = _newCards.Count - 1; i >= 0; i--)
 			{
-				GraphicCard3d graphicCard3d = _newCards[num];
+				GraphicCard3d graphicCard3d = _newCards[i];
 				Renderer component = graphicCard3d.Layout.GetComponent<Renderer>();
 				if (component.isVisible)
 				{
 					graphicCard3d.PlayAppearFx();
-					_newCards.RemoveAt(num);
+					_newCards.RemoveAt(i);
 				}
 			}
 		}

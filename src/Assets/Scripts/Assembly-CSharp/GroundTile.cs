@@ -89,8 +89,8 @@ namespace Assets.Scripts.Mono.Session
 		}
 		private void SetHighlight(bool on, float alpha)
 		{
-			bool flag = !on || (_lockColliderState && !_collider.enabled);
-			Color color = (flag ? GraphicDataBank.Instance.GroundTileColors.UnlightColor : GraphicDataBank.Instance.GroundTileColors.HighlightColor);
+			bool unlit = !on || (_lockColliderState && !_collider.enabled);
+			Color color = (unlit ? GraphicDataBank.Instance.GroundTileColors.UnlightColor : GraphicDataBank.Instance.GroundTileColors.HighlightColor);
 			color.a = alpha;
 			GetComponent<Renderer>().material.SetColor("_Color", color);
 			IsReachable = on;

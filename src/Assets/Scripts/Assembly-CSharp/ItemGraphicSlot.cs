@@ -84,9 +84,9 @@ namespace Assets.Scripts.Mono.Session
 		public override void SetActivityState(CardActivationStatus activationStatus)
 		{
 			base.SetActivityState(activationStatus);
-			bool flag = activationStatus == CardActivationStatus.Activable;
-			_paidAbilityActiveSlot.SetActive(flag);
-			_paidAbilityUnactiveSlot.SetActive(!flag);
+			bool activable = activationStatus == CardActivationStatus.Activable;
+			_paidAbilityActiveSlot.SetActive(activable);
+			_paidAbilityUnactiveSlot.SetActive(!activable);
 		}
 		private void DisplayPaidAbilityArea(int remaining)
 		{

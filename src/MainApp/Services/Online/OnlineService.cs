@@ -44,18 +44,18 @@ namespace Assets.Scripts.NetworkClasses
 		{
 			get
 			{
-				int num = 0;
+				int activeCount = 0;
 				if (_serviceInstances != null)
 				{
 					for (int i = 0; i < _serviceInstances.Count; i++)
 					{
 						if (_serviceInstances[i].IsActive)
 						{
-							num++;
+							activeCount++;
 						}
 					}
 				}
-				return num;
+				return activeCount;
 			}
 		}
 
@@ -81,19 +81,19 @@ namespace Assets.Scripts.NetworkClasses
 								_serviceInstances[j].IsActive = true;
 							}
 						}
-						int num = int.MinValue;
+						int highestPriority = int.MinValue;
 						for (int k = 0; k < count; k++)
 						{
 							serviceInstance = _serviceInstances[k];
-							if (serviceInstance.IsActive && serviceInstance.Priority >= num)
+							if (serviceInstance.IsActive && serviceInstance.Priority >= highestPriority)
 							{
-								num = serviceInstance.Priority;
+								highestPriority = serviceInstance.Priority;
 							}
 						}
 						for (int l = 0; l < count; l++)
 						{
 							serviceInstance = _serviceInstances[l];
-							if (serviceInstance.IsActive && serviceInstance.Priority == num)
+							if (serviceInstance.IsActive && serviceInstance.Priority == highestPriority)
 							{
 								list.Add(serviceInstance);
 							}
@@ -104,18 +104,18 @@ namespace Assets.Scripts.NetworkClasses
 						}
 					}
 					count = list.Count;
-					int num2 = 0;
+					int loadSum = 0;
 					for (int m = 0; m < count; m++)
 					{
-						num2 += list[m].Load;
+						loadSum += list[m].Load;
 					}
-					int num3 = _random.Next(0, num2);
-					num2 = 0;
+					int drawnLoad = _random.Next(0, loadSum);
+					loadSum = 0;
 					for (int n = 0; n < count; n++)
 					{
 						serviceInstance = list[n];
-						num2 += serviceInstance.Load;
-						if (num2 > num3)
+						loadSum += serviceInstance.Load;
+						if (loadSum > drawnLoad)
 						{
 							break;
 						}
@@ -196,10 +196,10 @@ namespace Assets.Scripts.NetworkClasses
 
 		protected void SetupProxy()
 		{
-			bool flag = false;
+			bool useProxy = false;
 			if (OnlineService.PROXY_CONFIG != null)
 			{
-				flag = true;
+				useProxy = true;
 				foreach (ProxyConfigRule rule in PROXY_CONFIG.rules)
 				{
 					Regex regex = new Regex(rule.pattern);
@@ -209,10 +209,10 @@ namespace Assets.Scripts.NetworkClasses
 						switch (rule.action)
 						{
 						case "use":
-							flag = true;
+							useProxy = true;
 							break;
 						case "ignore":
-							flag = false;
+							useProxy = false;
 							break;
 						default:
 							Debug.LogWarning("Unknown proxy config action '" + rule.action + "'. Allowed actions are 'use' or 'ignore' only.");
@@ -221,7 +221,7 @@ namespace Assets.Scripts.NetworkClasses
 					}
 				}
 			}
-			_bestHttpRequest.Proxy = (flag ? new HTTPProxy(PROXY_CONFIG.uri) : null);
+			_bestHttpRequest.Proxy = (useProxy ? new HTTPProxy(PROXY_CONFIG.uri) : null);
 		}
 
 		protected virtual object serialize<T>(T data)
@@ -245,10 +245,10 @@ namespace Assets.Scripts.NetworkClasses
 			}
 			else
 			{
-				bool flag = false;
+				bool connectionLost = false;
 				if (HandleConnectionExceptions)
 				{
-					flag = (exception is ConnectionLostException || Connection.MustCheckConnectionStatus(exception));
+					connectionLost = (exception is ConnectionLostException || Connection.MustCheckConnectionStatus(exception));
 				}
 				Uri uri = _currentURL;
 				if (uri == null && _currentRequest != null)
@@ -274,18 +274,18 @@ namespace Assets.Scripts.NetworkClasses
 				{
 					if (LogUnhandledExceptions)
 					{
-						string text = flag ? "CONNECTION" : "UNHANDLED";
+						string exceptionKind = connectionLost ? "CONNECTION" : "UNHANDLED";
 						if (uri != null)
 						{
-							Debug.LogError(text + " EXCEPTION [on " + uri + "]: " + exception.Message);
+							Debug.LogError(exceptionKind + " EXCEPTION [on " + uri + "]: " + exception.Message);
 						}
 						else
 						{
-							Debug.LogError(text + " EXCEPTION: " + exception.Message);
+							Debug.LogError(exceptionKind + " EXCEPTION: " + exception.Message);
 						}
 					}
 					OnUnhandledException(exception);
-					if (!flag)
+					if (!connectionLost)
 					{
 						CompleteCurrentRequest(false, exception);
 					}

@@ -78,34 +78,34 @@ namespace Assets.Scripts.LaunchRequirements
 		public override bool IsValid(GameSession gameSession)
 		{
 			ActorType actorType = (this.Player != PlayerType.Player) ? GameTools.GetOtherPlayer(base._ownerPlayer) : base._ownerPlayer;
-			bool flag;
+			bool characterStatusValid;
 			if (this.IsNotCharacterStatus)
 			{
-				flag = !gameSession.HasCharacterStatus(actorType, this.CharacterStatus);
+				characterStatusValid = !gameSession.HasCharacterStatus(actorType, this.CharacterStatus);
 			}
 			else
 			{
-				flag = (this.CharacterStatus == CharacterStatus.None || gameSession.HasCharacterStatus(actorType, this.CharacterStatus));
+				characterStatusValid = (this.CharacterStatus == CharacterStatus.None || gameSession.HasCharacterStatus(actorType, this.CharacterStatus));
 			}
-			bool flag2;
+			bool cardStatusValid;
 			if (this.IsNotCardStatus)
 			{
-				flag2 = !gameSession.HasCharacterCardStatus(actorType, this.CardStatus);
+				cardStatusValid = !gameSession.HasCharacterCardStatus(actorType, this.CardStatus);
 			}
 			else
 			{
-				flag2 = (this.CardStatus == CardStatus.None || gameSession.HasCharacterCardStatus(actorType, this.CardStatus));
+				cardStatusValid = (this.CardStatus == CardStatus.None || gameSession.HasCharacterCardStatus(actorType, this.CardStatus));
 			}
-			bool flag3 = true;
+			bool guardValid = true;
 			if (this.GuardActivated)
 			{
-				flag3 = gameSession.IsCharacterGuardActivated(actorType);
+				guardValid = gameSession.IsCharacterGuardActivated(actorType);
 			}
 			if (this.GuardNotActivated)
 			{
-				flag3 = (flag3 && !gameSession.IsCharacterGuardActivated(actorType));
+				guardValid = (guardValid && !gameSession.IsCharacterGuardActivated(actorType));
 			}
-			return flag2 && flag && flag3;
+			return cardStatusValid && characterStatusValid && guardValid;
 		}
 
 		[SerializeField]

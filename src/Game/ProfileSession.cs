@@ -1501,7 +1501,7 @@ namespace Assets.Scripts
         private void LoadCompletedHandler(object sender, NodeProfileEventArgs e)
         {
             _profile.LoadCompleted -= LoadCompletedHandler;
-            if (e.errorCode == 50331649 || e.errorCode == 50331650)
+            if (e.errorCode == (int)NOSEC.HASH_MISMATCH || e.errorCode == (int)NOSEC.SIGNATURE_MISMATCH)
             {
                 if (!_hasTriedUpgrading)
                 {
@@ -1512,7 +1512,7 @@ namespace Assets.Scripts
                     return;
                 }
             }
-            else if (e.errorCode == 33554626 || _profile.season == -1)
+            else if (e.errorCode == (int)NOSEC.PROFILE_SEASON_UPDATE_REQUIRED || _profile.season == -1)
             {
                 ResetSeasonProfileTask resetTask = new ResetSeasonProfileTask(_profile.id);
                 _profile.TaskCompleted += OnResetSeasonCompleted;
@@ -1894,7 +1894,7 @@ namespace Assets.Scripts
 
             _preventAutoLogin = true;
             LogoutCleanup();
-            invoke(this, LogoutDetected, new NodeProfileEventArgs(33554481, string.Empty, null));
+            invoke(this, LogoutDetected, new NodeProfileEventArgs((int)NOSEC.INVALID_TOKEN, string.Empty, null));
         }
 
         // Session properties

@@ -50,7 +50,7 @@ namespace Assets.Scripts.NetworkClasses
         protected override void HandleRequestResponse(HTTPResponse response)
         {
             if (response.StatusCode >= 400)
-                CompleteCurrentRequest(false, new NodeOnlineServiceError((NOSEC)16781393, "This user is not registered on BetaManager."));
+                CompleteCurrentRequest(false, new NodeOnlineServiceError(NOSEC.BM_NOT_APPROVED, "This user is not registered on BetaManager."));
             else
                 base.HandleRequestResponse(response);
         }
@@ -90,13 +90,13 @@ namespace Assets.Scripts.NetworkClasses
                     if (approved)
                         invoke(this, CheckCompleted, new NodeProfileEventArgs(0));
                     else
-                        invoke(this, CheckCompleted, new NodeProfileEventArgs(16781393, "This user is not approved on BetaManager."));
+                        invoke(this, CheckCompleted, new NodeProfileEventArgs((int)NOSEC.BM_NOT_APPROVED, "This user is not approved on BetaManager."));
                     }
                 catch 
                 {
                     //if, for some reason, something happens in the validation, we'll want to inform
                     //of an error
-                    invoke(this, CheckCompleted, new NodeProfileEventArgs(16781313, "Couldn't parse the JSON from BetaManager."));
+                    invoke(this, CheckCompleted, new NodeProfileEventArgs((int)NOSEC.BAD_DATA, "Couldn't parse the JSON from BetaManager."));
                 }
             }
         }

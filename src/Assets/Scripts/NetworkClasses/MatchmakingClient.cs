@@ -289,7 +289,7 @@ namespace Assets.Scripts.NetworkClasses
                 {
                     TicketId = System.Guid.NewGuid().ToString(),
                     RequestedGameMode = _gameMode,
-                    PbId = 67108866,
+                    PbId = (int)NOSEC.MATCHMAKING_REQUEST_CANCELLED,
                     Outcome = MatchmakingOutcome.Cancel
                 };
 

@@ -81,7 +81,7 @@ namespace Assets.Scripts.Mono.Menus
         private void SocialChallengeErrorHandler(int code, string message)
         {
             Debug.LogError("Error in social challenges: " + message);
-            if (code == 33554610) //maintenance mode
+            if (code == (int)NOSEC.PREMAINTENANCE) //maintenance mode
             {
                 GenericPopup.OpenPopupError(Strings.Get(StringID.MESSAGE_WARNING_DESC_MAITENANCE_MODE));
             }

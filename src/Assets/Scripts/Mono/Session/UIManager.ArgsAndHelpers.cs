@@ -6,6 +6,7 @@ using Assets.Scripts.GameplayActions;
 using Assets.Scripts.GraphicEvents;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Mono.Common;
+using Assets.Scripts.NetworkClasses;
 using Assets.Scripts.Mono.Social;
 using UnityEngine;
 using UnityEngine.Events;
@@ -419,7 +420,7 @@ namespace Assets.Scripts.Mono.Session
         private void SocialInvitationSentErrorHandler(string friendName, int errorCode)
         {
             var msgType = StringID.MESSAGE_ERR_DESC_INVITE_FAIL;
-            if(errorCode == 33554673)
+            if(errorCode == (int)NOSEC.UNKNOWN_GAMERTAG)
             {
                 msgType = StringID.MESSAGE_ERR_DESC_UNKNOWN_GAMERTAG;
             }

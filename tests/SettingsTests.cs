@@ -19,7 +19,7 @@ namespace Tests
 {
     public class SettingsTests : GameTest
     {
-        // ---- server directory and Config (job 4) ----
+        // ---- server directory and Config ----
 
         [Fact]
         public void TheMetadataOfTheServerDirectoryPointsEveryServiceAtTheBackend()
@@ -140,7 +140,7 @@ namespace Tests
             }
         }
 
-        // ---- sound, music and notification settings (job 17) ----
+        // ---- sound, music and notification settings ----
 
         [Fact]
         public void TheSettingsSwitchesMuteAndUnmuteMusicAndSoundEffects()

@@ -67,12 +67,12 @@ namespace Assets.Scripts.NetworkClasses
 				{
 					ServiceInstance serviceInstance = null;
 					int count = _serviceInstances.Count;
-					List<ServiceInstance> list = null;
+					List<ServiceInstance> candidates = null;
 					for (int i = 0; i < 2; i++)
 					{
-						if (list == null)
+						if (candidates == null)
 						{
-							list = new List<ServiceInstance>();
+							candidates = new List<ServiceInstance>();
 						}
 						else
 						{
@@ -95,25 +95,25 @@ namespace Assets.Scripts.NetworkClasses
 							serviceInstance = _serviceInstances[l];
 							if (serviceInstance.IsActive && serviceInstance.Priority == highestPriority)
 							{
-								list.Add(serviceInstance);
+								candidates.Add(serviceInstance);
 							}
 						}
-						if (list.Count > 0)
+						if (candidates.Count > 0)
 						{
 							break;
 						}
 					}
-					count = list.Count;
+					count = candidates.Count;
 					int loadSum = 0;
 					for (int m = 0; m < count; m++)
 					{
-						loadSum += list[m].Load;
+						loadSum += candidates[m].Load;
 					}
 					int drawnLoad = _random.Next(0, loadSum);
 					loadSum = 0;
 					for (int n = 0; n < count; n++)
 					{
-						serviceInstance = list[n];
+						serviceInstance = candidates[n];
 						loadSum += serviceInstance.Load;
 						if (loadSum > drawnLoad)
 						{
@@ -548,11 +548,10 @@ namespace Assets.Scripts.NetworkClasses
 				}
 				_currentRequest.RetryTicks = DateTime.Now.Ticks + 10000 * _currentRequest.RetryDelay;
 				_currentRequest.RetryCount--;
-				OnlineRequest[] array = _queuedRequests.ToArray();
+				OnlineRequest[] queued = _queuedRequests.ToArray();
 				_queuedRequests.Clear();
 				_queuedRequests.Enqueue(_currentRequest);
-				OnlineRequest[] array2 = array;
-				foreach (OnlineRequest item in array2)
+				foreach (OnlineRequest item in queued)
 				{
 					_queuedRequests.Enqueue(item);
 				}

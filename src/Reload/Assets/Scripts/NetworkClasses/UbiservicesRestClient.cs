@@ -48,10 +48,10 @@ namespace Assets.Scripts.NetworkClasses
 				Password = password
 			};
 			OnlineRequest onlineRequest = createNewRequest("v2/profiles/sessions", HTTPMethods.Post, LOGIN_DATA, LoginCompletedHandler, 3000, 3);
-			string text = Security.Base64Encode(mail + ":" + password);
-			string newValue = "Basic " + text;
+			string credentials = Security.Base64Encode(mail + ":" + password);
+			string authorization = "Basic " + credentials;
 			onlineRequest.AddHeaderVariable("Vallara-AppId", _vallaraAppId);
-			onlineRequest.AddHeaderVariable("Authorization", newValue);
+			onlineRequest.AddHeaderVariable("Authorization", authorization);
 			onlineRequest.AddHeaderVariable("Content-Type", "application/json");
 			Request(onlineRequest);
 		}
@@ -176,9 +176,9 @@ namespace Assets.Scripts.NetworkClasses
 		public void RefreshTicket()
 		{
 			OnlineRequest onlineRequest = createNewRequest("v2/profiles/sessions", HTTPMethods.Put, NO_DATA, RefreshTicketCompletedHandler);
-			string text = "vallara_v1 t=" + VallaraSession.MainInstance.VallaraTicket;
+			string authorization = "vallara_v1 t=" + VallaraSession.MainInstance.VallaraTicket;
 			onlineRequest.AddHeaderVariable("Vallara-AppId", _vallaraAppId);
-			onlineRequest.AddHeaderVariable("Authorization", text);
+			onlineRequest.AddHeaderVariable("Authorization", authorization);
 			onlineRequest.AddHeaderVariable("Content-Type", "application/json");
 			Request(onlineRequest);
 		}
@@ -200,10 +200,10 @@ namespace Assets.Scripts.NetworkClasses
 		public void Logout()
 		{
 			OnlineRequest onlineRequest = createNewRequest<NoRequestData>("v2/profiles/sessions", HTTPMethods.Delete, NO_DATA, LogoutRequestCompleteHandler);
-			string text = "vallara_v1 t=" + VallaraSession.MainInstance.VallaraTicket;
+			string authorization = "vallara_v1 t=" + VallaraSession.MainInstance.VallaraTicket;
 			onlineRequest.AddHeaderVariable("Vallara-AppId", _vallaraAppId);
 			onlineRequest.AddHeaderVariable("Vallara-SessionId", VallaraSession.MainInstance.SessionId);
-			onlineRequest.AddHeaderVariable("Authorization", text);
+			onlineRequest.AddHeaderVariable("Authorization", authorization);
 			onlineRequest.AddHeaderVariable("Content-Type", "application/json");
 			Request(onlineRequest);
 		}
@@ -228,9 +228,9 @@ namespace Assets.Scripts.NetworkClasses
 				EventsRequestData.Info info = new EventsRequestData.Info(vallaraSession.ProfileId, gameSessionId, playerSessionId, _vallaraSpaceId);
 				EventsRequestData data = new EventsRequestData(info, events);
 				OnlineRequest onlineRequest = createNewRequest("v2/profiles/" + vallaraSession.ProfileId + "/events", HTTPMethods.Post, data, SendEventsCompletedHandler, 10000, 3, 5000);
-				string text = "vallara_v1 t=" + vallaraSession.VallaraTicket;
+				string authorization = "vallara_v1 t=" + vallaraSession.VallaraTicket;
 				onlineRequest.AddHeaderVariable("Vallara-AppId", _vallaraAppId);
-				onlineRequest.AddHeaderVariable("Authorization", text);
+				onlineRequest.AddHeaderVariable("Authorization", authorization);
 				onlineRequest.AddHeaderVariable("Vallara-SessionId", vallaraSession.SessionId);
 				onlineRequest.AddHeaderVariable("Content-Type", "application/json");
 				Request(onlineRequest);
@@ -255,9 +255,9 @@ namespace Assets.Scripts.NetworkClasses
 			VallaraSession vallaraSession = ((!Globals.IsRunningOnMobile()) ? VallaraSession.GetInstanceBySource(VallaraSessionSource.RESTFUL) : VallaraSession.GetInstanceBySource(VallaraSessionSource.MOBILEAUTH));
 			LinkProfileRequestData data = new LinkProfileRequestData(vallaraSession.VallaraTicket);
 			OnlineRequest onlineRequest = createNewRequest("v2/users/" + vallaraSession.UserId + "/profiles", HTTPMethods.Post, data, callback, 10000, 3, 5000);
-			string text = "fb t=" + fbAccessToken;
+			string authorization = "fb t=" + fbAccessToken;
 			onlineRequest.AddHeaderVariable("Vallara-AppId", _vallaraAppId);
-			onlineRequest.AddHeaderVariable("Authorization", text);
+			onlineRequest.AddHeaderVariable("Authorization", authorization);
 			onlineRequest.AddHeaderVariable("Vallara-SessionId", vallaraSession.SessionId);
 			onlineRequest.AddHeaderVariable("Content-Type", "application/json");
 			onlineRequest.AddHeaderVariable("Vallara-RequestedPlatformType", "uplay");
@@ -284,12 +284,12 @@ namespace Assets.Scripts.NetworkClasses
 		protected override void OnUnhandledException(Exception exception)
 		{
 			_currentRequest.Success = false;
-			string text = InterpretUbiservicesResponse(exception);
-			if (string.IsNullOrEmpty(text))
+			string message = InterpretUbiservicesResponse(exception);
+			if (string.IsNullOrEmpty(message))
 			{
-				text = exception.Message;
+				message = exception.Message;
 			}
-			CompleteCurrentRequest(false, new NodeOnlineServiceError(NOSEC.UBISERVICES_GENERIC_FAILURE, text));
+			CompleteCurrentRequest(false, new NodeOnlineServiceError(NOSEC.UBISERVICES_GENERIC_FAILURE, message));
 		}
 
 		private string InterpretUbiservicesResponse(Exception exception)

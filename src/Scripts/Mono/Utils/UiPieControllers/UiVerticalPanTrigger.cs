@@ -17,7 +17,6 @@ namespace Assets.Scripts.Mono
 		private bool	_panned;
 		private bool	_panAuthorized;
 		private float	_targetPanAbs;
-		private float	_targetPanAbsReverse;
 		private float	_minPosY;
 		private float	_maxPosY;
 		private bool	_directionToUp;
@@ -62,7 +61,6 @@ namespace Assets.Scripts.Mono
 			_initialPos = transform.position;
 
 			_targetPanAbs = Mathf.Abs(_targetPan);
-			_targetPanAbsReverse = 1f / _targetPanAbs;
 
 			_directionToUp = Mathf.Sign(_targetPan) > 0; 
 			_minPosY = _targetPan > 0 ? _initialPos.y : (_initialPos.y + _targetPan);
